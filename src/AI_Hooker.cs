@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AI_Hooker : AI_Brain
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BootupMark : MonoBehaviour
+{
+    void OnEnable()
+    {
+        GameConfig.Load();
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+public class CutsceneAchievement : MonoBehaviour {
+	public string achievementId;
+
+	public void Unlock()
+	{
+		if(achievementId != "")
+		{
+			AchievementControl.UnlockAchievement(achievementId);
+		}
+	}
+}

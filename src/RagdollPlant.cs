@@ -1,0 +1,71 @@
+/*
+ * Fades a plant ragdoll by raising a _Decay shader value on all its skinned meshes through a
+ * shared property block, then destroys it.
+ */
+using UnityEngine;
+
+
+public class RagdollPlant : MonoBehaviour
+{
+    public GameObject[] survivingObjects;
+
+    SkinnedMeshRenderer[] meshes;
+    EnemyDrop drop;
+
+    bool initialisedRagdoll;
+    private Rigidbody body;
+
+    MaterialPropertyBlock _propBlock;
+
+    private void Start()
+    {
+        Init();
+    }
+
+    public void Init()
+    {
+        // The guard lets other code call Init before Start, to reach GetBody early, without
+        // collecting components twice.
+        if (!initialisedRagdoll)
+        {
+            initialisedRagdoll = true;
+            drop = GetComponentInChildren<EnemyDrop>();
+            meshes = GetComponentsInChildren<SkinnedMeshRenderer>();
+            body = GetComponentInChildren<Rigidbody>();
+            _propBlock = new MaterialPropertyBlock();
+        }
+    }
+
+    public Rigidbody GetBody()
+    {
+        return body;
+    }
+
+    float decay;
+
+    private void Update()
+    {
+        updateDead();
+        
+    }
+
+    void updateDead()
+    {
+        // decay grows by half the fixed step each frame. With a 0.02 step that is 0.01 per frame,
+        // so the object is destroyed after about 200 frames.
+        if (decay < 2)
+        {
+            decay += Time.fixedDeltaTime / 2;
+            for (int i = 0; i < meshes.Length; i++)
+            {
+                meshes[i].GetPropertyBlock(_propBlock);
+                _propBlock.SetFloat("_Decay", decay);
+                meshes[i].SetPropertyBlock(_propBlock);
+            }
+        }
+        else
+        {
+            Destroy(gameObject);
+        }
+    }
+}

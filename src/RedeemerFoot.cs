@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class RedeemerFoot : MonoBehaviour
+{
+    Transform parent;
+
+    public void Separate()
+    {
+
+    }
+
+    public void Rejoin()
+    { 
+
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StringKey : BaseKey
+{
+	void FixedUpdate()
+	{
+		loadState();
+	}
+}
