@@ -121,15 +121,22 @@ public class AI_Brain : MonoBehaviour
     protected Vector3 spawnPoint;
     protected EnemyGroup enemyGroup;
 
-    protected float recheckAttack;
+    protected float ci;
+    protected float recheckAttack { get => ci; set => ci = value; }
+    protected float stateTimer { get => ci; set => ci = value; }
     protected CombatEngager combatEngagement;
-    protected Damageable cachedDamageable;
+    protected Damageable cj;
+    protected Damageable damageable { get => cj; set => cj = value; }
+    protected Damageable selfDamageable => cj;
+    protected Damageable dp => cj;
     protected GameRoom currentRoom;
     Emotes emotionDisplay;
     public bool alwaysKnowWherePlayerIs;
 
-    protected Animator anim;
-    protected AI_Sibling sibling;
+    protected Animator ck;
+    protected Animator anim { get => ck; set => ck = value; }
+    protected AI_Sibling cl;
+    protected AI_Sibling siblingGroup => cl;
     protected AI_Patrol patrol;
     public float cullRange;
 
@@ -144,14 +151,14 @@ public class AI_Brain : MonoBehaviour
             pathfinder = GetComponent<AI_Pathfinder>();
             control = GetComponent<CharacterMovementControl>();
             combatEngagement = GetComponent<CombatEngager>();
-            cachedDamageable = GetComponent<Damageable>();
+            cj = GetComponent<Damageable>();
             emotionDisplay = GetComponentInChildren<Emotes>();
-            anim = GetComponentInChildren<Animator>();
-            if (anim)
+            ck = GetComponentInChildren<Animator>();
+            if (ck)
             {
-                anim.keepAnimatorControllerStateOnDisable = true;
+                ck.keepAnimatorControllerStateOnDisable = true;
             }
-            sibling = GetComponent<AI_Sibling>();
+            cl = GetComponent<AI_Sibling>();
             ch = GetComponent<GroundSensor>();
             patrol = GetComponent<AI_Patrol>();
             if (brainList != null)
@@ -240,15 +247,16 @@ public class AI_Brain : MonoBehaviour
     {
     }
 
-    protected bool engaged;
+    protected bool cm;
+    protected bool engaged => cm;
     public virtual void EngageCombat()
     {
-        engaged = true;
+        cm = true;
         bool groupWide = false;
         init();
-        if (anim)
+        if (ck)
         {
-            anim.SetBool("engaged", true);
+            ck.SetBool("engaged", true);
         }
         if (emotionDisplay)
         {
@@ -268,7 +276,7 @@ public class AI_Brain : MonoBehaviour
     public void DisengageCombat()
     {
         combatEngagement.Disengage();
-        anim.SetBool("engaged", false);
+        ck.SetBool("engaged", false);
     }
 
     public bool IsInCombat()
@@ -372,7 +380,7 @@ public class AI_Brain : MonoBehaviour
 
     public bool IsAlive()
     {
-        return cachedDamageable != null && cachedDamageable.IsAlive();
+        return cj != null && cj.IsAlive();
     }
 
     public virtual void BecomeHostile()
@@ -564,10 +572,10 @@ public class AI_Brain : MonoBehaviour
         if (!paused)
         {
             paused = true;
-            if (anim)
+            if (ck)
             {
-                pauseAnimSpeed = anim.speed;
-                anim.speed = 0;
+                pauseAnimSpeed = ck.speed;
+                ck.speed = 0;
                 enabled = false;
             }
         }
@@ -578,9 +586,9 @@ public class AI_Brain : MonoBehaviour
         if (paused)
         {
             paused = false;
-            if (anim)
+            if (ck)
             {
-                anim.speed = pauseAnimSpeed;
+                ck.speed = pauseAnimSpeed;
                 enabled = true;
             }
         }

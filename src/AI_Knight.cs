@@ -24,7 +24,7 @@ public class AI_Knight : AI_Brain {
     }
 
     CharacterLightning lightningControl;
-    public WeaponBox weaponHitBox;
+    public WeaponHitbox weaponHitBox;
     public Transform handIk;
     public Vector3 ikOffset;
     Vector3 slamPos;
@@ -293,7 +293,7 @@ public class AI_Knight : AI_Brain {
             if(slamImpactPrefab) {
                 GameObject g = Instantiate(slamImpactPrefab, weaponImpactTransform.position, Quaternion.identity);
             }
-            weaponHitBox.TryDamagePlayer(transform.position);
+            weaponHitBox.CheckHitPlayer(transform.position);
             SoundEngine.Event("PoshKnightSlam", gameObject);
             if(lightningControl) {
                 lightningControl.Flash();

@@ -32,7 +32,7 @@ public class AI_MageBrain : AI_Brain
 
     public bool dontTeleportOnHit;
 
-    private RangedActivation rAct;
+    private RangedActivationCheck rAct;
     public GameObject deathSpawn;
     public float spreadAngle;
 
@@ -43,7 +43,7 @@ public class AI_MageBrain : AI_Brain
     {
         base.Start();
         _propBlock = new MaterialPropertyBlock();
-        rAct = GetComponent<RangedActivation>();
+        rAct = GetComponent<RangedActivationCheck>();
 		movement = GetComponent<CharacterMovementControl>();
         lookIk = GetComponentInChildren<AILookAtIK>();
         lightSource = GetComponentInChildren<Light>();

@@ -120,17 +120,21 @@ public class CameraMovementControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Teleports the tracked object and the rig together; with clearFocus the list ends up holding
-    /// only mainPoint at pos, otherwise earlier points remain.
+    /// Teleports the tracked object and the rig together; with lockToPos the list ends up holding
+    /// only mainPoint at pos, otherwise earlier points remain. Without instant the rig stays and
+    /// Update glides it after the tracked object.
     /// </summary>
-    public void SetPosition(Vector3 pos, bool clearFocus = true)
+    public void SetPosition(Vector3 pos, bool lockToPos = true, bool instant = true)
     {
         if (trackTransform)
         {
             trackTransform.position = pos;
         }
-        transform.position = position = pos;
-        if (clearFocus)
+        if (instant)
+        {
+            transform.position = position = pos;
+        }
+        if (lockToPos)
         {
             ClearAllFocusPoints(false);
         }
@@ -138,7 +142,7 @@ public class CameraMovementControl : MonoBehaviour
         mainPoint.pos = position;
         mainPoint.str = 1f;
         canTrackFocus = true;
-        if (clearFocus)
+        if (lockToPos)
         {
             focusPoints.Add(mainPoint);
         }
@@ -228,7 +232,7 @@ public class CameraMovementControl : MonoBehaviour
         yLerpTime = 0;
     }
 
-    public void StartCamYTracking(float lerpTime)
+    public void StartCamYTracking(float lerpTime = 1f)
     {
         yLerpTime = lerpTime;
         startLerpY = position.y;

@@ -257,9 +257,10 @@ public class CharacterMovementControl : MonoBehaviour {
 		velocity=v;
 	}
 
-	public virtual void SetVelocity(Vector3 v, bool force) {
+	// allowY: the body takes v at once, vertical part included.
+	public virtual void SetVelocity(Vector3 v, bool allowY) {
 		velocity=v;
-		if(force) {
+		if(allowY) {
 			body.velocity=v;
 		}
 	}
@@ -300,9 +301,9 @@ public class CharacterMovementControl : MonoBehaviour {
 		return true;
 	}
 
-	public void SetShouldUpdateRotation(bool b) {
-		shouldUpdateRotation=b;
-		if(b) {
+	public void SetShouldUpdateRotation(bool updateRotation) {
+		shouldUpdateRotation=updateRotation;
+		if(updateRotation) {
 			AbsorbCurrentAngle();
 		}
 	}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Direction = CameraRotationPoint.ExitWall;
 
 public class CubeBoss : _BOSS
 {

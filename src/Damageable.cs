@@ -16,7 +16,9 @@ public class Damageable : MonoBehaviour
         Hole,
         Slam,
         Poison,
-        FireDot
+        FireDot,
+        Spear,
+        Whip
     };
 
     protected float currentHealth = 1.0f;

@@ -33,6 +33,7 @@ public class DamageableCharacter : Damageable
     private int flashCount;
 
     protected Rigidbody cq;
+    protected Rigidbody rigidBody => cq;
     private Color meshBaseColor;
     private Damageable.DamageType currentDamageType;
 
@@ -47,7 +48,7 @@ public class DamageableCharacter : Damageable
 
     private bool initialisedMeshes;
 
-    protected MaterialPropertyBlock crackProp;
+    protected MaterialPropertyBlock cr;
 
     public ParticleSystem decayParticles;
     private ParticleSystem.EmissionModule decayEmission;
@@ -89,7 +90,7 @@ public class DamageableCharacter : Damageable
             deathFriction = Random.Range(0.86f, 0.94f);
 
             knockBack = GetComponent<CharacterKnockBack>();
-            crackProp = new MaterialPropertyBlock();
+            cr = new MaterialPropertyBlock();
 
             setCrackAmount(0.0f);
         }
@@ -132,18 +133,18 @@ public class DamageableCharacter : Damageable
 
     virtual protected void setCrackAmount(float c)
     {
-        if (mesh != null && crackProp != null)
+        if (mesh != null && cr != null)
         {
 
             for (int i = 0; i < mesh.Length; i++)
             {
                 if (mesh[i])
                 {
-                    mesh[i].GetPropertyBlock(crackProp);
+                    mesh[i].GetPropertyBlock(cr);
 
-                    crackProp.SetFloat("_Cracked", crackAppearanceCurve.Evaluate(c));
+                    cr.SetFloat("_Cracked", crackAppearanceCurve.Evaluate(c));
 
-                    mesh[i].SetPropertyBlock(crackProp);
+                    mesh[i].SetPropertyBlock(cr);
                 }
             }
 

@@ -50,18 +50,18 @@ public class DamageableVine : DamageableCharacter
 	    }
     }
 
-    public void SetDoDamage(bool on)
+    public void SetDoDamage(bool state)
     {
-	    doDamage = on;
+	    doDamage = state;
 	    if (doDamage && inside)
 	    {
 		    invokeDmg();
 	    }
     }
     
-    public void SetTakeDamage(bool on)
+    public void SetTakeDamage(bool state)
     {
-	    takeDamage = on;
+	    takeDamage = state;
 	    if (!takeDamage)
 	    {
 		    broken = false;

@@ -156,7 +156,7 @@ public class EnemyWave : MonoBehaviour {
 			b.cullAtRange = false;
 			brainList.Add(b);
 		}
-		RangedActivation r = g.GetComponent<RangedActivation>();
+		RangedActivationCheck r = g.GetComponent<RangedActivationCheck>();
 		if (r) {
 			r.activationRange = 9999f;
 			r.enabled = false;

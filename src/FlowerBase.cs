@@ -122,10 +122,11 @@ public class FlowerBase : MonoBehaviour
 	    ring.Open();
     }
 
-    public void EndSpin(bool force=true)
+    // instant stops the spin at once and eases back to the rest angle; otherwise it slows along deAccelCurve.
+    public void EndSpin(bool instant=true)
     {	
         Debug.Log("END SPIN");
-		forceRotation = force;
+		forceRotation = instant;
 		wasUnder = dropSpeed = false;
 		spin = false;
 		ring.Close();

@@ -118,7 +118,7 @@ public class FovZoom : MonoBehaviour
         currentBaseFov = cbz;
     }
 
-    public void Zoom(float f, float t, AnimationCurve tweenCurve) {
+    public void Zoom(float f, float t, AnimationCurve tweenCurve = null) {
         timer = -1;
 
         maxTime = t;

@@ -280,8 +280,8 @@ public class PlayerInputControl : MonoBehaviour {
         return dashPower.IsDashing();
     }
 
-    public void PauseInput(bool p = true) {
-        inputPaused = p;
+    public void PauseInput(bool pause = true) {
+        inputPaused = pause;
     }
 
     public bool IsPaused() {

@@ -15,6 +15,15 @@ public class RangedActivationCheck : MonoBehaviour
     public float range;
     float sqRange;
 
+    /// <summary>
+    /// The range as spawners set it after this object woke; the squared range follows at once.
+    /// </summary>
+    public float activationRange
+    {
+        get { return range; }
+        set { range = value; sqRange = value * value; }
+    }
+
     public bool cullSkinnedMeshRenderers;
 
     Animator anim;

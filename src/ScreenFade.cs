@@ -34,6 +34,16 @@ public class ScreenFade : MonoBehaviour
     private float maxTime;
     
     private bool fadeIn;
+
+    /// <summary>
+    /// Set by FadeOut(startFaded): the fade-out covers the screen fully from its first frame.
+    /// </summary>
+    private bool startFaded;
+
+    /// <summary>
+    /// Set by FadeIn(autoFadeBack): once the fade-in completes, a fade-out of the same time follows.
+    /// </summary>
+    private bool autoFadeBack;
     
     private AnimationCurve useCurve;
 
@@ -129,7 +139,7 @@ public class ScreenFade : MonoBehaviour
             percent = timer / maxTime;
             if (!fadeIn)
             {
-                percent = 1 - percent;
+                percent = startFaded ? 1 : 1 - percent;
             }
 
             // FadeIn starts timer 0.04 s above maxTime, which gives a percent above 1; clamping
@@ -148,10 +158,16 @@ public class ScreenFade : MonoBehaviour
             // colour; a completed fade-out leaves the screen covered.
             if (timer <= 0 && fadeIn)
             {
+                bool overUi = img.enabled;
                 img.enabled = false;
                 underUI.enabled = false;
                 UnLockFade();
                 clearStoredColor();
+                if (autoFadeBack)
+                {
+                    autoFadeBack = false;
+                    FadeOut(maxTime, overUi, useCurve);
+                }
             }
         }
 	}
@@ -159,7 +175,7 @@ public class ScreenFade : MonoBehaviour
     /// <summary>
     /// Ignored while locked. overUi chooses whether the image over the UI or underUI is enabled.
     /// </summary>
-    public void FadeOut(float t = 1, bool overUi = true, AnimationCurve c = null)
+    public void FadeOut(float t = 1, bool overUi = true, AnimationCurve c = null, bool startFaded = false)
     {
         if (fadeLocked)
         {
@@ -168,6 +184,7 @@ public class ScreenFade : MonoBehaviour
         Debug.Log("Fade Out: " + t);
         useCurve = c;
         fadeIn = false;
+        this.startFaded = startFaded;
         maxTime = timer = t;
         if (overUi)
         {
@@ -188,10 +205,15 @@ public class ScreenFade : MonoBehaviour
         FadeOut(t);
     }
 
-    public void FadeIn(float t = 1, bool overUi = true, AnimationCurve c = null)
+    /// <summary>
+    /// A fade-in always starts fully faded from its first Update; startFaded also paints full
+    /// coverage at once, so no frame shows the image as it was.
+    /// </summary>
+    public void FadeIn(float t = 1, bool overUi = true, AnimationCurve c = null, bool startFaded = false, bool autoFadeBack = false)
     {
         Debug.Log("Fade In: " + t + " Color: " + fadeColor);
         useCurve = c;
+        this.autoFadeBack = autoFadeBack;
         // A zero or negative time becomes 0.1 s; otherwise maxTime would be 0 while the timer is
         // still positive, and Update would divide by zero.
         if (t <= 0)
@@ -214,6 +236,10 @@ public class ScreenFade : MonoBehaviour
         {
             underUI.enabled = true;
         }
+        if (startFaded)
+        {
+            img.color = underUI.color = fadeColor;
+        }
     }
 
     public void LockFade()
@@ -226,7 +252,7 @@ public class ScreenFade : MonoBehaviour
         fadeLocked = false;
     }
 
-    public void SetColor(Color c, bool a = false)
+    public void SetColor(Color c, bool useAdditive = false)
     {
         if (fadeLocked)
         {
@@ -234,7 +260,7 @@ public class ScreenFade : MonoBehaviour
             return;
         }
         fadeColor = c;
-        additive = a;
+        additive = useAdditive;
     }
 
     public bool IsFaderVisible()
@@ -274,9 +300,9 @@ public class ScreenFade : MonoBehaviour
         return fadeLocked;
     }
 
-    public void SetOverrideFade(bool value)
+    public void SetOverrideFade(bool fade)
     {
-        Debug.Log("Fade override: " + value);
-        overrideFade = value;
+        Debug.Log("Fade override: " + fade);
+        overrideFade = fade;
     }
 }

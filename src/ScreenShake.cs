@@ -336,7 +336,7 @@ public class ScreenShake : MonoBehaviour
     /// Its default finalPower of 0 fades the shake out, unlike ShakeX and ShakeY, whose default of
     /// -1 holds the power constant.
     /// </summary>
-    public static void ShakeXY(float xp, float yp, int numFrames, float finalPower = 0, GameObject source = null)
+    public static void ShakeXY(float xp, float yp, int numFrames = 8, float finalPower = 0, GameObject source = null)
     {
         if (source)
         {
@@ -404,16 +404,20 @@ public class ScreenShake : MonoBehaviour
     }
 
 
-    public static void ShakeVector(Vector2 dir, float power, int numFrames, float finalPower = -1, GameObject source = null)
+    /// <summary>
+    /// scale is the shake power, noiseScale the number of fixed frames it lasts and reduction the
+    /// power it fades to (negative holds it constant).
+    /// </summary>
+    public static void ShakeVector(Vector2 dir, float scale, int noiseScale, float reduction = -1, GameObject source = null)
     {
         if (source)
         {
-            power = power * CalculateFalloffMultiplier(source.transform.position);
+            scale = scale * CalculateFalloffMultiplier(source.transform.position);
         }
 
         if (instance)
         {
-            instance.shakeVector(dir, power, numFrames, finalPower);
+            instance.shakeVector(dir, scale, noiseScale, reduction);
         }
     }
 

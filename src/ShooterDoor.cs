@@ -151,7 +151,7 @@ public class ShooterDoor : MonoBehaviour
 		}
 	}
 
-	public void DelayShoot(float t)
+	public void DelayShoot(float t = 1f)
 	{
 		shootDelay = t;
 	}

@@ -18,7 +18,7 @@ public class SpawnableObject : MonoBehaviour {
 		}
 		initMeshes();
 		flash(spawnTime);
-		RangedActivation r=GetComponent<RangedActivation>();
+		RangedActivationCheck r=GetComponent<RangedActivationCheck>();
 		if(r) {
 			r.activationRange=500f;
 		}

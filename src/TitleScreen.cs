@@ -1,3 +1,4 @@
+using TheGameWithin;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;

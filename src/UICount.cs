@@ -84,7 +84,7 @@ public class UICount : MonoBehaviour
         }
     }
 
-    public static void Show(string name, float t)
+    public static void Show(string name, float t = 1f)
     {
         if (UI_Control.instance && UI_Control.instance.IsHiddenDebug())
         {

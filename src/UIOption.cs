@@ -1,3 +1,4 @@
+using TheGameWithin;
 using UnityEngine;
 
 public class UIOption : UIButton

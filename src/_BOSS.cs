@@ -4,6 +4,9 @@ public class _BOSS : AI_Brain
 {
     protected AILookAtIK ikLookAt;
     protected bool startedFight = false;
+    protected float wait { get => ci; set => ci = value; }
+    protected float timer { get => ci; set => ci = value; }
+    protected Damageable health => cj;
 
     public virtual void StartFight() {
         startedFight = true;
@@ -21,6 +24,10 @@ public class _BOSS : AI_Brain
         damageable = GetComponent<Damageable>();
     }
 
+
+    public Damageable GetHealth() {
+        return cj;
+    }
 
     public float GetHealthPercent() {
         return damageable.GetCurrentHealthPercent();

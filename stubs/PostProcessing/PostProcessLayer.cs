@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.Rendering.PostProcessing.PostProcessLayer: keeps the anti-aliasing mode; renders nothing.
+namespace UnityEngine.Rendering.PostProcessing {
+	public sealed class PostProcessLayer : MonoBehaviour {
+		public enum Antialiasing {
+			None = 0,
+			TemporalAntialiasing = 3
+		}
+
+		public Antialiasing antialiasingMode = Antialiasing.None;
+	}
+}

@@ -1,0 +1,100 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (engine object model): component access, enabled state, messages, coroutines and Invoke.
+using System;
+using System.Collections;
+
+namespace UnityEngine {
+	public class Component : Object {
+		internal GameObject owner;
+
+		public GameObject gameObject => owner;
+		public Transform transform => owner?.transform;
+
+		public override string name {
+			get { return owner != null ? owner.name : base.name; }
+			set { if (owner != null) owner.name = value; else base.name = value; }
+		}
+
+		public string tag {
+			get { return owner.tag; }
+			set { owner.tag = value; }
+		}
+
+		public bool CompareTag(string tag) { return owner.tag == tag; }
+
+		public T GetComponent<T>() { return owner.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return owner.GetComponent(type); }
+		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+
+		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
+		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
+		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+	}
+
+	public class Behaviour : Component {
+		bool isEnabled = true;
+
+		public bool enabled {
+			get { return isEnabled; }
+			set {
+				if (isEnabled == value) return;
+				isEnabled = value;
+				(this as MonoBehaviour)?.RefreshState();
+			}
+		}
+
+		internal void SetEnabledSilently(bool value) { isEnabled = value; }
+
+		public bool isActiveAndEnabled => isEnabled && owner != null && owner.activeInHierarchy;
+	}
+
+	public class MonoBehaviour : Behaviour {
+		internal bool awoken, enableCalled, started;
+		internal Action updateCall, fixedUpdateCall, lateUpdateCall;
+		internal bool callsResolved;
+
+		// Sends Awake on first activation, then OnEnable/OnDisable as the enabled-and-active state changes.
+		internal void RefreshState() {
+			if (destroyed || owner == null) return;
+			bool goActive = owner.activeInHierarchy && !owner.dying;
+			if (goActive && !awoken) {
+				awoken = true;
+				Messages.CallMessage(this, "Awake");
+				if (destroyed) return;
+				goActive = owner.activeInHierarchy;
+			}
+			bool want = goActive && enabled && awoken;
+			if (want && !enableCalled) {
+				enableCalled = true;
+				Messages.CallMessage(this, "OnEnable");
+			} else if (!want && enableCalled) {
+				enableCalled = false;
+				Messages.CallMessage(this, "OnDisable");
+			}
+			if (!goActive) StopAllCoroutines();
+		}
+
+		public Coroutine StartCoroutine(IEnumerator routine) {
+			if (routine == null) return null;
+			if (owner == null || !owner.activeInHierarchy || destroyed) {
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return Coroutine.Start(this, routine);
+		}
+
+		public void StopCoroutine(IEnumerator routine) { Coroutine.Stop(this, routine); }
+		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
+		public void StopAllCoroutines() { Coroutine.StopAll(this); }
+
+		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { EngineLoop.CancelInvoke(this, null); }
+		public void CancelInvoke(string methodName) { EngineLoop.CancelInvoke(this, methodName); }
+	}
+}

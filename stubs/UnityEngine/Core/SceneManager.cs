@@ -1,0 +1,147 @@
+// Stand-in for UnityEngine.SceneManagement (engine scenes): scenes hold nothing; loading one destroys the objects not kept by DontDestroyOnLoad and fires sceneLoaded. Loads finish in the next EngineLoop.Step.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement {
+	public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+	internal sealed class SceneData {
+		static int nextHandle;
+		internal readonly int handle = ++nextHandle;
+		internal string name;
+		internal int buildIndex;
+		internal bool loaded = true;
+	}
+
+	public struct Scene {
+		readonly SceneData data;
+		internal Scene(SceneData data) { this.data = data; }
+		internal SceneData Data => data;
+
+		public string name => data?.name;
+		public int buildIndex => data?.buildIndex ?? -1;
+		public bool isLoaded => data != null && data.loaded;
+		public int handle => data?.handle ?? 0;
+		public bool IsValid() { return data != null; }
+
+		public GameObject[] GetRootGameObjects() {
+			var list = new List<GameObject>();
+			foreach (GameObject go in GameObject.all) {
+				if (!go.destroyed && go.transform.parent == null && go.sceneData == data) list.Add(go);
+			}
+			return list.ToArray();
+		}
+
+		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
+		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
+		public override bool Equals(object other) { return other is Scene s && s.data == data; }
+		public override int GetHashCode() { return handle; }
+	}
+
+	public static class SceneManager {
+		// Host API: the scene names of the build, in build-index order. A scene loaded by an unknown name is appended.
+		public static List<string> buildScenes = new List<string>();
+
+		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+		static readonly List<SceneData> loaded = new List<SceneData>();
+		static SceneData active;
+		static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> pendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
+		static readonly List<(SceneData scene, AsyncOperation op)> pendingUnloads = new List<(SceneData, AsyncOperation)>();
+		internal static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1 };
+
+		// The scene that new objects go to; the first one is the build's first scene.
+		internal static SceneData activeScene {
+			get {
+				if (active == null) {
+					active = NewScene(buildScenes.Count > 0 ? buildScenes[0] : "Main");
+					loaded.Add(active);
+				}
+				return active;
+			}
+		}
+
+		static SceneData NewScene(string name) {
+			int index = buildScenes.IndexOf(name);
+			if (index < 0) {
+				buildScenes.Add(name);
+				index = buildScenes.Count - 1;
+			}
+			return new SceneData { name = name, buildIndex = index };
+		}
+
+		public static int sceneCount {
+			get { _ = activeScene; return loaded.Count; }
+		}
+
+		public static Scene GetActiveScene() { return new Scene(activeScene); }
+
+		public static Scene GetSceneAt(int index) {
+			_ = activeScene;
+			return new Scene(loaded[index]);
+		}
+
+		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode); }
+
+		public static AsyncOperation LoadSceneAsync(string sceneName) { return Queue(sceneName, LoadSceneMode.Single); }
+
+		public static AsyncOperation UnloadSceneAsync(Scene scene) {
+			var op = new AsyncOperation();
+			if (scene.Data == null || !scene.Data.loaded || loaded.Count <= 1) return null;
+			pendingUnloads.Add((scene.Data, op));
+			return op;
+		}
+
+		static AsyncOperation Queue(string name, LoadSceneMode mode) {
+			var op = new AsyncOperation();
+			pendingLoads.Add((name, mode, op));
+			return op;
+		}
+
+		// Called by EngineLoop.Step: finishes the loads and unloads asked for before this point.
+		internal static void ProcessPending() {
+			foreach (var u in pendingUnloads.ToArray()) {
+				pendingUnloads.Remove(u);
+				Unload(u.scene);
+				u.op.Complete();
+			}
+			foreach (var l in pendingLoads.ToArray()) {
+				if (!l.op.allowSceneActivation) {
+					l.op.progress = 0.9f;
+					continue;
+				}
+				pendingLoads.Remove(l);
+				SceneData scene = NewScene(l.name);
+				if (l.mode == LoadSceneMode.Single) {
+					foreach (SceneData s in loaded.ToArray()) Unload(s);
+					loaded.Clear();
+					active = scene;
+				}
+				loaded.Add(scene);
+				l.op.Complete();
+				sceneLoaded?.Invoke(new Scene(scene), l.mode);
+			}
+		}
+
+		static void Unload(SceneData scene) {
+			var roots = new List<GameObject>();
+			foreach (GameObject go in GameObject.all.ToArray()) {
+				if (!go.destroyed && go.transform.parent == null && go.sceneData == scene) roots.Add(go);
+			}
+			EngineLoop.DestroyTrees(roots);
+			scene.loaded = false;
+			loaded.Remove(scene);
+			if (active == scene) active = loaded.Count > 0 ? loaded[0] : null;
+		}
+
+		internal static void Reset() {
+			loaded.Clear();
+			active = null;
+			pendingLoads.Clear();
+			pendingUnloads.Clear();
+			sceneLoaded = null;
+		}
+	}
+}

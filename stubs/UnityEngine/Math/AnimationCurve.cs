@@ -1,0 +1,76 @@
+// Stand-in for UnityEngine.AnimationCurve and Keyframe (engine math): keys evaluated by cubic Hermite interpolation over their tangents, held at the ends.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public struct Keyframe {
+		public float time;
+		public float value;
+		public float inTangent;
+		public float outTangent;
+
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	[Serializable]
+	public class AnimationCurve {
+		readonly List<Keyframe> m_Keys = new List<Keyframe>();
+
+		public AnimationCurve() { }
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+		public Keyframe[] keys {
+			get { return m_Keys.ToArray(); }
+			set {
+				m_Keys.Clear();
+				if (value != null) m_Keys.AddRange(value);
+				m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
+			}
+		}
+		public int length => m_Keys.Count;
+		public Keyframe this[int index] => m_Keys[index];
+
+		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
+		public int AddKey(Keyframe key) {
+			for (int i = 0; i < m_Keys.Count; i++) {
+				if (m_Keys[i].time == key.time) return -1;
+				if (m_Keys[i].time > key.time) { m_Keys.Insert(i, key); return i; }
+			}
+			m_Keys.Add(key);
+			return m_Keys.Count - 1;
+		}
+		public void RemoveKey(int index) => m_Keys.RemoveAt(index);
+
+		public float Evaluate(float time) {
+			int n = m_Keys.Count;
+			if (n == 0) return 0f;
+			if (time <= m_Keys[0].time) return m_Keys[0].value;
+			if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+			int i = 1;
+			while (m_Keys[i].time < time) i++;
+			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+			float dt = k1.time - k0.time;
+			if (dt <= 0f) return k1.value;
+			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
+			float s = (time - k0.time) / dt;
+			float s2 = s * s, s3 = s2 * s;
+			float h00 = 2f * s3 - 3f * s2 + 1f;
+			float h10 = s3 - 2f * s2 + s;
+			float h01 = -2f * s3 + 3f * s2;
+			float h11 = s3 - s2;
+			return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
+		}
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
+			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+		}
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) {
+			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+		}
+		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
+	}
+}

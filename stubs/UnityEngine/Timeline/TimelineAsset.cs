@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.Timeline.TimelineAsset: a list of output tracks and a fixed length; holds no clips.
+using System.Collections.Generic;
+using UnityEngine.Playables;
+
+namespace UnityEngine.Timeline {
+	public class TimelineAsset : PlayableAsset {
+		List<TrackAsset> m_Tracks = new List<TrackAsset>();
+		double m_FixedDuration;
+
+		public double fixedDuration {
+			get { return m_FixedDuration; }
+			set { m_FixedDuration = value; }
+		}
+
+		public override double duration {
+			get { return m_FixedDuration; }
+		}
+
+		public int outputTrackCount {
+			get { return m_Tracks.Count; }
+		}
+
+		public TrackAsset GetOutputTrack(int index) {
+			return m_Tracks[index];
+		}
+
+		public T CreateTrack<T>(string trackName) where T : TrackAsset {
+			T track = ScriptableObject.CreateInstance<T>();
+			track.name = trackName;
+			m_Tracks.Add(track);
+			return track;
+		}
+	}
+}

@@ -1,0 +1,19 @@
+// Stand-in for Wwise callback types (AkCallbackManager, AkCallbackType, AkMusicSyncCallbackInfo): the delegate shapes and flags the game passes to PostEvent.
+using System;
+
+[Flags]
+public enum AkCallbackType {
+	AK_EndOfEvent = 0x1,
+	AK_MusicSyncBeat = 0x100,
+	AK_MusicSyncBar = 0x200,
+	AK_MusicSyncUserCue = 0x2000
+}
+
+public class AkMusicSyncCallbackInfo {
+	public string userCueName { get; set; }
+}
+
+public static class AkCallbackManager {
+	public delegate void EventCallback(object in_cookie, AkCallbackType in_type, object in_info);
+	public delegate void BankCallback(uint in_bankID, IntPtr in_InMemoryBankPtr, AKRESULT in_eLoadResult, object in_Cookie);
+}
