@@ -98,10 +98,7 @@ public class GameSceneManager : MonoBehaviour {
 	}
 
 	public static string GetCurrentSceneName() {
-		if(SceneManager.sceneCount > 0) {
-			return SceneManager.GetSceneAt(0).name;
-		}
-		return "";
+		return SceneManager.GetActiveScene().name;
 	}
 
 	/// <summary>

@@ -65,11 +65,12 @@ public class GroundSensor : MonoBehaviour {
 
 		if(ground == null) {
 			surfaceNormal = Vector3.up;
-			// The sphere's lowest point travels down to groundDistance below the feet.
+			// The sphere's lowest point travels down to groundDistance below the feet. What the sphere
+			// already touches where it starts (a wall beside it) is not ground.
 			RaycastHit[] edge = Physics.SphereCastAll(origin, radius, Vector3.down, castHeight - radius + groundDistance, mask);
 			float nearest = float.MaxValue;
 			for(int i = 0; i < edge.Length; i++) {
-				if(edge[i].collider != null && !isOwn(edge[i].collider) && edge[i].distance < nearest) {
+				if(edge[i].collider != null && !ignored(edge[i].collider) && edge[i].distance > 0f && edge[i].distance < nearest) {
 					nearest = edge[i].distance;
 					ground = edge[i].collider;
 					ledgeNormal = transform.position - edge[i].point;
@@ -99,7 +100,7 @@ public class GroundSensor : MonoBehaviour {
 		bool found = false;
 		int count = Physics.RaycastNonAlloc(origin, Vector3.down, hits, distance, mask);
 		for(int i = 0; i < count; i++) {
-			if(hits[i].collider != null && !isOwn(hits[i].collider) && (!found || hits[i].distance < nearestHit.distance)) {
+			if(hits[i].collider != null && !ignored(hits[i].collider) && (!found || hits[i].distance < nearestHit.distance)) {
 				nearestHit = hits[i];
 				found = true;
 			}
@@ -107,8 +108,9 @@ public class GroundSensor : MonoBehaviour {
 		return found;
 	}
 
-	bool isOwn(Collider c) {
-		return c.GetComponentInParent<GroundSensor>() == this;
+	// Trigger volumes and the owner's own colliders are not ground.
+	bool ignored(Collider c) {
+		return c.isTrigger || c.GetComponentInParent<GroundSensor>() == this;
 	}
 
 	int groundMask() {

@@ -62,4 +62,5 @@ namespace Cinemachine {
 	}
 }
 
-namespace Cinemachine.PostFX { }
+// Imported by the game, nothing used; the internal marker makes the namespace exist in the library.
+namespace Cinemachine.PostFX { internal static class NamespaceMarker { } }

@@ -82,7 +82,7 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			if (routine == null) return null;
 			if (owner == null || !owner.activeInHierarchy || destroyed) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
 				return null;
 			}
 			return Coroutine.Start(this, routine);

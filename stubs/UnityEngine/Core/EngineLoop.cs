@@ -137,7 +137,7 @@ namespace UnityEngine {
 						Coroutine.StopAll(mb);
 					}
 					c.destroyed = true;
-					c.owner?.components.Remove(c);
+					if (c.owner != null) RemoveRef(c.owner.components, c);
 					break;
 				default:
 					obj.destroyed = true;
@@ -164,13 +164,19 @@ namespace UnityEngine {
 			}
 			foreach (GameObject g in tree) {
 				Transform p = g.transform.parentTransform;
-				if (p != null && !p.gameObject.dying) p.children.Remove(g.transform);
+				if (p != null && !p.gameObject.dying) RemoveRef(p.children, g.transform);
 				foreach (Component c in g.components) {
 					c.destroyed = true;
 					if (c is MonoBehaviour mb) Coroutine.StopAll(mb);
 				}
 				g.destroyed = true;
 			}
+		}
+
+		// Removes by reference: Object's == treats destroyed objects as equal.
+		internal static void RemoveRef<T>(List<T> list, T item) where T : class {
+			int i = list.FindIndex(x => ReferenceEquals(x, item));
+			if (i >= 0) list.RemoveAt(i);
 		}
 
 		static void Collect(GameObject go, List<GameObject> into) {

@@ -30,7 +30,6 @@ namespace UnityEngine {
 
 		public Transform transform => (Transform)components[0];
 		public GameObject gameObject => this;
-		public Scene scene => new Scene(transform.root.gameObject.sceneData);
 
 		public bool activeSelf => active;
 
@@ -83,7 +82,8 @@ namespace UnityEngine {
 		public Component AddComponent(Type componentType) {
 			if (componentType == typeof(Transform) || (componentType == typeof(RectTransform) && transform is RectTransform)) return transform;
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true)) {
-				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null && !req.m_Type0.IsAbstract) AddComponent(req.m_Type0);
+				Type need = req.m_Type0;
+				if (need != null && !need.IsAbstract && need != typeof(Collider) && GetComponent(need) == null) AddComponent(need);
 			}
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);

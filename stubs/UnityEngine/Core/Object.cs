@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class Object {
-		static int nextInstanceID;
+		static int nextInstanceID, pruneAt = 1024;
 		// Objects that are neither GameObjects nor components (materials, meshes...), held weakly.
 		internal static readonly List<WeakReference<Object>> assets = new List<WeakReference<Object>>();
 
@@ -15,7 +15,13 @@ namespace UnityEngine {
 		public Object() {
 			instanceID = ++nextInstanceID;
 			if (!(this is GameObject) && !(this is Component)) {
-				lock (assets) assets.Add(new WeakReference<Object>(this));
+				lock (assets) {
+					if (assets.Count >= pruneAt) {
+						assets.RemoveAll(w => !w.TryGetTarget(out Object o) || o.destroyed);
+						pruneAt = Math.Max(1024, assets.Count * 2);
+					}
+					assets.Add(new WeakReference<Object>(this));
+				}
 			}
 		}
 
@@ -25,10 +31,6 @@ namespace UnityEngine {
 		}
 
 		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID() { return instanceID; }
-
-		internal bool IsAlive => !destroyed;
 
 		public static implicit operator bool(Object o) { return o is not null && !o.destroyed; }
 
@@ -57,10 +59,6 @@ namespace UnityEngine {
 			return (T)ObjectCloner.Clone(original, parent, false, null, null);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object {
-			return (T)ObjectCloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
 			return (T)ObjectCloner.Clone(original, null, true, position, rotation);
 		}
@@ -85,11 +83,6 @@ namespace UnityEngine {
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (!go) return;
 			go.transform.root.gameObject.sceneData = SceneManagement.SceneManager.dontDestroyScene;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object {
-			foreach (T o in FindLive<T>(false)) return o;
-			return null;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object {

@@ -7,8 +7,6 @@ namespace UnityEngine.SceneManagement {
 	public enum LoadSceneMode { Single = 0, Additive = 1 }
 
 	internal sealed class SceneData {
-		static int nextHandle;
-		internal readonly int handle = ++nextHandle;
 		internal string name;
 		internal int buildIndex;
 		internal bool loaded = true;
@@ -22,21 +20,7 @@ namespace UnityEngine.SceneManagement {
 		public string name => data?.name;
 		public int buildIndex => data?.buildIndex ?? -1;
 		public bool isLoaded => data != null && data.loaded;
-		public int handle => data?.handle ?? 0;
 		public bool IsValid() { return data != null; }
-
-		public GameObject[] GetRootGameObjects() {
-			var list = new List<GameObject>();
-			foreach (GameObject go in GameObject.all) {
-				if (!go.destroyed && go.transform.parent == null && go.sceneData == data) list.Add(go);
-			}
-			return list.ToArray();
-		}
-
-		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
-		public override bool Equals(object other) { return other is Scene s && s.data == data; }
-		public override int GetHashCode() { return handle; }
 	}
 
 	public static class SceneManager {

@@ -17,7 +17,7 @@ namespace UnityEngine {
 			parentTransform = other.parentTransform;
 			children.AddRange(other.children);
 			foreach (Transform c in children) c.parentTransform = this;
-			if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(other)] = this;
+			if (parentTransform != null) parentTransform.children[parentTransform.children.FindIndex(x => ReferenceEquals(x, other))] = this;
 		}
 
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
@@ -37,11 +37,6 @@ namespace UnityEngine {
 		public Vector3 eulerAngles {
 			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles {
-			get { return localRot.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale => parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
@@ -81,9 +76,6 @@ namespace UnityEngine {
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
 		public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
@@ -120,7 +112,7 @@ namespace UnityEngine {
 			Vector3 scl = lossyScale;
 			bool wasActive = gameObject.activeInHierarchy;
 			if (parentTransform != null) {
-				parentTransform.children.Remove(this);
+				EngineLoop.RemoveRef(parentTransform.children, this);
 				if (p == null) gameObject.sceneData = parentTransform.root.gameObject.sceneData;
 			}
 			parentTransform = p;
@@ -132,20 +124,6 @@ namespace UnityEngine {
 				localScl = new Vector3(Div(scl.x, ps.x), Div(scl.y, ps.y), Div(scl.z, ps.z));
 			}
 			if (wasActive != gameObject.activeInHierarchy) gameObject.RefreshTree();
-		}
-
-		// Finds a child by name, or by a path of child names separated by '/'.
-		public Transform Find(string n) {
-			Transform t = this;
-			foreach (string part in n.Split('/')) {
-				Transform found = null;
-				foreach (Transform c in t.children) {
-					if (c.name == part) { found = c; break; }
-				}
-				if (found == null) return null;
-				t = found;
-			}
-			return t;
 		}
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }

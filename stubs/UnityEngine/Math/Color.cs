@@ -45,14 +45,10 @@ namespace UnityEngine {
 			}
 		}
 
-		public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-		public float maxColorComponent => Math.Max(r, Math.Max(g, b));
-		// sRGB to linear and back, per colour channel; alpha is kept.
+		// sRGB to linear, per colour channel; alpha is kept.
 		public Color linear => new Color(ToLinear(r), ToLinear(g), ToLinear(b), a);
-		public Color gamma => new Color(ToGamma(r), ToGamma(g), ToGamma(b), a);
 
 		static float ToLinear(float c) => c <= 0.04045f ? c / 12.92f : (float)Math.Pow((c + 0.055f) / 1.055f, 2.4f);
-		static float ToGamma(float c) => c <= 0.0031308f ? c * 12.92f : 1.055f * (float)Math.Pow(c, 1f / 2.4f) - 0.055f;
 
 		public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 		public static Color LerpUnclamped(Color a, Color b, float t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
@@ -75,22 +71,6 @@ namespace UnityEngine {
 			}
 			if (!hdr) { c.r = Mathf.Clamp01(c.r); c.g = Mathf.Clamp01(c.g); c.b = Mathf.Clamp01(c.b); }
 			return c;
-		}
-
-		public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V) {
-			float max = rgbColor.maxColorComponent;
-			float min = Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
-			float delta = max - min;
-			V = max;
-			S = max > 0f ? delta / max : 0f;
-			if (delta <= 0f) { H = 0f; return; }
-			float h;
-			if (max == rgbColor.r) h = (rgbColor.g - rgbColor.b) / delta;
-			else if (max == rgbColor.g) h = 2f + (rgbColor.b - rgbColor.r) / delta;
-			else h = 4f + (rgbColor.r - rgbColor.g) / delta;
-			h /= 6f;
-			if (h < 0f) h += 1f;
-			H = h;
 		}
 
 		public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
@@ -119,11 +99,6 @@ namespace UnityEngine {
 		public byte a;
 
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-		public static Color32 Lerp(Color32 a, Color32 b, float t) {
-			t = Mathf.Clamp01(t);
-			return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
-		}
 
 		public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
 		public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);

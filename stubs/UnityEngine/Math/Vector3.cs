@@ -51,8 +51,6 @@ namespace UnityEngine {
 			float mag = value.magnitude;
 			return mag > 1E-05f ? value / mag : zero;
 		}
-		public static float Magnitude(Vector3 v) => v.magnitude;
-		public static float SqrMagnitude(Vector3 v) => v.sqrMagnitude;
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -109,15 +107,6 @@ namespace UnityEngine {
 				axis = Cross(na, Math.Abs(na.x) < 0.9f ? right : up);
 			}
 			return Quaternion.AngleAxis(angle * t, axis) * na * (magA + (magB - magA) * t);
-		}
-
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta) {
-			float magC = current.magnitude, magT = target.magnitude;
-			if (magC < 1E-05f || magT < 1E-05f) return MoveTowards(current, target, maxMagnitudeDelta);
-			float angle = Angle(current, target) * Mathf.Deg2Rad;
-			float t = angle > 0f ? Math.Min(1f, maxRadiansDelta / angle) : 1f;
-			Vector3 dir = SlerpUnclamped(current / magC, target / magT, t).normalized;
-			return dir * Mathf.MoveTowards(magC, magT, maxMagnitudeDelta);
 		}
 
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) => SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
