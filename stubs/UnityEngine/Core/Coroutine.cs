@@ -135,7 +135,13 @@ namespace UnityEngine {
 				}
 				if (!moved) {
 					stack.Pop();
-					if (stack.Count == 0) { Stop(); return; }
+					if (stack.Count == 0) {
+						Stop();
+						foreach (Coroutine c in running.ToArray()) {
+							if (c.waitingFor == this && !c.done) c.Advance();
+						}
+						return;
+					}
 					continue;
 				}
 				object y = top.Current;

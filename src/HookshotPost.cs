@@ -1,0 +1,14 @@
+using UnityEngine;
+
+// Marks a hookshot target whose landing spot is moved: the hookshot pulls the player to the grab
+// point plus offset.
+public class HookshotPost : MonoBehaviour
+{
+	public Vector3 offset;
+
+	private void OnDrawGizmosSelected()
+	{
+		Gizmos.color = Color.green;
+		Gizmos.DrawWireSphere(transform.position + offset, 0.5f);
+	}
+}
