@@ -3,6 +3,7 @@
 // game's console. End of input quits the application.
 using System;
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 
 public static class Program {
@@ -38,6 +39,22 @@ public static class Boot {
 		SceneManager.buildScenes.Clear();
 		SceneManager.buildScenes.Add("_BOOT");
 
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.AddComponent<PostProcessLayer>();
+		cam.AddComponent<HBAO>();
+		PostProcessProfile profile = ScriptableObject.CreateInstance<PostProcessProfile>();
+		profile.AddSettings<DepthOfField>();
+		profile.AddSettings<ChromaticAberration>();
+		profile.AddSettings<Fog>();
+		profile.AddSettings<Vignette>();
+		profile.AddSettings<ColorGrading>();
+		profile.AddSettings<Bloom>();
+		profile.AddSettings<Grain>();
+		cam.AddComponent<PostProcessVolume>().sharedProfile = profile;
+		cam.AddComponent<PostprocessingControl>();
+
 		GameObject managers = new GameObject("Managers");
 		Globals globals = managers.AddComponent<Globals>();
 		globals.solidLayers = LayerMask.GetMask("Default", "World");
@@ -47,7 +64,6 @@ public static class Boot {
 		globals.waterLayers = LayerMask.GetMask("Water");
 		globals.enemyLayers = LayerMask.GetMask("Enemy");
 		globals.hittableLayers = LayerMask.GetMask("Default", "World", "Enemy");
-		managers.AddComponent<PostprocessingControl>();
 		managers.AddComponent<BootupMark>();
 		managers.AddComponent<GameSceneManager>();
 		managers.AddComponent<Buttons>();
@@ -62,10 +78,6 @@ public static class Boot {
 			item.AddComponent<InventoryItem>().id = id;
 		}
 		database.AddComponent<ItemDatabase>();
-
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
 
 		player = new GameObject("Player");
 		player.tag = "Player";

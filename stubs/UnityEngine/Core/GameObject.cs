@@ -86,6 +86,7 @@ namespace UnityEngine {
 				if (need != null && !need.IsAbstract && need != typeof(Collider) && GetComponent(need) == null) AddComponent(need);
 			}
 			var c = (Component)Activator.CreateInstance(componentType, true);
+			SerializedDefaults.Fill(c);
 			Attach(c);
 			if (c is MonoBehaviour mb) {
 				EngineLoop.Register(mb);
