@@ -127,7 +127,7 @@ public class AI_Pathfinder : Seeker
     {
         if (canMove)
         {
-            var dirVec = (transform.position + posOffset) - targetPoint;
+            var dirVec = targetPoint - (transform.position + posOffset);
             dirVec.y = 0;
             var forwardVec = dirVec.normalized;
             characterMovementControl.TakeMovementInput(forwardVec);

@@ -375,8 +375,7 @@ public class ButtonPromptArea : MonoBehaviour
                     }
                 } else if (soulRequirement > 0)
                 {
-                    // The soul cost is compared against playerCurrencyCount.
-                    if (Inventory.instance && Inventory.instance.playerCurrencyCount >= soulRequirement)
+                    if (Inventory.instance && Inventory.instance.GetSoulCount() >= soulRequirement)
                     {
                         Inventory.instance.ConsumeSouls(soulRequirement);
                         setTriggered();

@@ -206,6 +206,8 @@ public class GameSceneManager : MonoBehaviour {
 		}
 
 		DoorTrigger.spawnedAtDoor = false;
+		// The old scene's rooms go with it; the new scene's rooms add themselves as they wake.
+		GameRoomManager.Init();
 		fadeInPending = true;
 		SceneManager.LoadScene(sceneName);
 	}

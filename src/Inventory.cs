@@ -106,7 +106,7 @@ public class Inventory : MonoBehaviour {
 	}
 
     public void ConsumeSeeds(int count){
-        instance.ConsumeItem("seed", 1);
+        instance.ConsumeItem("seed", count);
     }
 
     public void ConsumeSouls(int count)

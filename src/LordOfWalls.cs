@@ -94,7 +94,7 @@ public class LordOfWalls : _BOSS
 
 
     /// <summary>
-    /// ci counts down once per physics step. The weapon bar mirrors health every step, and the
+    /// ci counts down once per physics step. The UI and weapon bars mirror health every step, and the
     /// phase is updated before the state logic runs. Roaming is skipped in Defend because there the
     /// portal carries the boss to a teleport point.
     /// </summary>
@@ -104,6 +104,7 @@ public class LordOfWalls : _BOSS
         {
             ci -= Time.fixedDeltaTime;
         }
+        healthBar.SetPercent(health.GetCurrentHealthPercent());
         hpBarWeapon.SetPercent(health.GetCurrentHealthPercent());
         checkPhase();
         if (phase == 2 && GetState() != AIState.Defend)

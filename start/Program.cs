@@ -2,6 +2,8 @@
 // with the game's own classes, steps the engine stand-in's loop, and enters each typed line into the
 // game's console. End of input quits the application.
 using System;
+using System.IO;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
@@ -30,14 +32,19 @@ public static class Boot {
 	public static readonly string[] itemIds = {
 		"sword", "upgrade_sword", "upgrade_roll", "upgrade_arrow", "upgrade_bomb", "upgrade_fire", "upgrade_hook",
 		"currency", "seed", "truth_keys", "heart_shard", "arrow_shard", "stat_melee", "stat_dexterity", "stat_haste",
-		"stat_magic", "truthtablet_7"
+		"stat_magic", "truthtablet_7", "arrow", "truth_sword"
 	};
 
 	public static GameObject player;
+	// Holds the prefabs that the boot scene's fields point at; inactive, so only their copies run.
+	public static GameObject prefabs;
 
 	public static void Build() {
 		SceneManager.buildScenes.Clear();
 		SceneManager.buildScenes.Add("_BOOT");
+		prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		UnityEngine.Object.DontDestroyOnLoad(prefabs);
 
 		GameObject cam = new GameObject("Main Camera");
 		cam.tag = "MainCamera";
@@ -54,6 +61,29 @@ public static class Boot {
 		profile.AddSettings<Grain>();
 		cam.AddComponent<PostProcessVolume>().sharedProfile = profile;
 		cam.AddComponent<PostprocessingControl>();
+		GameObject rig = new GameObject("CameraRig");
+		cam.transform.SetParent(rig.transform);
+		CameraMovementControl camControl = rig.AddComponent<CameraMovementControl>();
+		cam.AddComponent<VignetteControl>();
+		cam.AddComponent<FovZoom>();
+		cam.AddComponent<ScreenShake>();
+		camControl.trackLerpSpeed = 5f;
+		new GameObject("CM vcam").AddComponent<Cinemachine.CinemachineVirtualCamera>().transform.SetParent(rig.transform);
+
+		// The dialogue table ships as a data file beside the program; fonts are one asset per language.
+		GameObject dialogue = new GameObject("DialogueManager");
+		dialogue.SetActive(false);
+		DialogueManager dialogueManager = dialogue.AddComponent<DialogueManager>();
+		dialogueManager.csvFile = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "dialogue.csv")));
+		int languages = (int)DialogueManager.Language.NoOfLanguages;
+		dialogueManager.fonts = new TMP_FontAsset[languages];
+		dialogueManager.bossFonts = new TMP_FontAsset[languages];
+		for (int i = 0; i < languages; i++) {
+			dialogueManager.fonts[i] = ScriptableObject.CreateInstance<TMP_FontAsset>();
+			dialogueManager.bossFonts[i] = ScriptableObject.CreateInstance<TMP_FontAsset>();
+		}
+		dialogue.SetActive(true);
+		UnityEngine.Object.DontDestroyOnLoad(dialogue);
 
 		GameObject managers = new GameObject("Managers");
 		Globals globals = managers.AddComponent<Globals>();
@@ -64,12 +94,41 @@ public static class Boot {
 		globals.waterLayers = LayerMask.GetMask("Water");
 		globals.enemyLayers = LayerMask.GetMask("Enemy");
 		globals.hittableLayers = LayerMask.GetMask("Default", "World", "Enemy");
+		// What a stat level costs and gives.
+		globals.upgradeCostPerLevel = new[] { 10, 25, 50, 100, 150 };
+		globals.meleeDamagePerUpgrade = 0.2f;
+		globals.meleeRangePerUpgrade = 0.1f;
+		globals.rangedDamagePerUpgrade = 0.2f;
+		globals.speedPerUpgrade = 0.1f;
+		globals.rollSpeedPerUpgrade = 0.1f;
+		globals.hastePerUpgrade = 0.05f;
 		managers.AddComponent<BootupMark>();
 		managers.AddComponent<GameSceneManager>();
 		managers.AddComponent<Buttons>();
 		managers.AddComponent<Inventory>();
-		managers.AddComponent<PlayerEquipment>();
-		managers.AddComponent<UI_Control>();
+		managers.AddComponent<GameTools>();
+		managers.AddComponent<GameTimeTracker>();
+		managers.AddComponent<CombatControl>();
+		GameObject hud = new GameObject("HUD");
+		hud.transform.SetParent(managers.transform);
+		GameObject fade = new GameObject("ScreenFade");
+		fade.transform.SetParent(hud.transform);
+		fade.AddComponent<UnityEngine.UI.Image>();
+		GameObject underUI = new GameObject("FadeUnderUI");
+		underUI.transform.SetParent(hud.transform);
+		fade.AddComponent<ScreenFade>().underUI = underUI.AddComponent<UnityEngine.UI.Image>();
+		GameObject topLeft = new GameObject("TopLeftUI");
+		topLeft.transform.SetParent(hud.transform);
+		managers.AddComponent<UI_Control>().topLeftUI = topLeft.AddComponent<RectTransform>();
+		// The health bar gives the player its maximum health; its blocks come from a prefab.
+		GameObject block = new GameObject("EnergyBlock");
+		block.transform.SetParent(prefabs.transform);
+		block.AddComponent<RectTransform>();
+		block.AddComponent<UnityEngine.UI.Image>();
+		block.AddComponent<UIEnergyBlock>();
+		GameObject healthBar = new GameObject("HealthBar");
+		healthBar.transform.SetParent(topLeft.transform);
+		healthBar.AddComponent<UIHealthEnergyBar>().energyBlockPrefab = block;
 
 		GameObject database = new GameObject("ItemDatabase");
 		foreach (string id in itemIds) {
@@ -78,24 +137,64 @@ public static class Boot {
 			item.AddComponent<InventoryItem>().id = id;
 		}
 		database.AddComponent<ItemDatabase>();
+		InventoryItem sword = ItemDatabase.instance.GetItem("sword");
+		sword.itemType = InventoryItem.Type.EquipRightHand;
+		sword.prefab = swordPrefab();
+		InventoryItem arrow = ItemDatabase.instance.GetItem("arrow");
+		arrow.itemType = InventoryItem.Type.EquipLeftHand;
+		arrow.prefab = arrowPrefab();
 
 		player = new GameObject("Player");
 		player.tag = "Player";
 		player.AddComponent<Rigidbody>();
-		player.AddComponent<CapsuleCollider>();
-		new GameObject("Model").transform.SetParent(player.transform);
-		player.transform.GetChild(0).gameObject.AddComponent<Animator>();
+		player.AddComponent<CapsuleCollider>().center = Vector3.up;
+		GameObject body = new GameObject("Body");
+		body.transform.SetParent(player.transform);
+		GameObject model = new GameObject("Model");
+		model.transform.SetParent(body.transform);
+		model.AddComponent<Animator>();
+		PlayerAnimation anim = model.AddComponent<PlayerAnimation>();
+		model.AddComponent<AILookAtIK>();
 		player.AddComponent<GroundSensor>();
 		player.AddComponent<PlayerInputControl>();
 		player.AddComponent<PlayerMovementControl>();
 		player.AddComponent<DamageablePlayer>();
+		player.AddComponent<CharacterKnockBack>();
 		player.AddComponent<InputLock>();
 		player.AddComponent<LadderClimber>();
 		player.AddComponent<MovingPlatformRider>();
-		player.AddComponent<DashPower>();
-		player.AddComponent<WeaponControl>();
-		player.AddComponent<WeaponOffhandControl>();
+		DashPower roll = player.AddComponent<DashPower>();
+		roll.maxDashTime = 0.4f;
+		roll.dashSpeed = 30f;
+		roll.speedTween = AnimationCurve.EaseInOut(0f, 1f, 1f, 0.2f);
+		roll.cooldownTime = 0.3f;
+		GameObject trail = new GameObject("DashParticles");
+		trail.transform.SetParent(player.transform);
+		player.AddComponent<ChargeDashPower>().particles = trail.AddComponent<ParticleSystem>();
+		player.AddComponent<PlungingAttack>();
+		GameObject feathers = new GameObject("Feathers");
+		feathers.transform.SetParent(player.transform);
+		feathers.AddComponent<ParticleSystem>();
+		feathers.AddComponent<FeatherParticleController>();
+		// The bow is spawned in the offhand's Start; the equipment then equips the saved choices, which
+		// the weapon control needs before its own Start.
+		WeaponOffhandControl offhand = player.AddComponent<WeaponOffhandControl>();
+		offhand.animationControl = anim;
+		offhand.weaponBoneOffhand = model.transform;
+		offhand.weaponPrefab = arrow.prefab;
+		offhand.crosshair = new GameObject("Crosshair");
+		offhand.crosshair.transform.SetParent(player.transform);
+		player.AddComponent<PlayerEquipment>();
+		WeaponControl weapons = player.AddComponent<WeaponControl>();
+		weapons.animationControl = anim;
+		weapons.weaponBone = weapons.weaponBoneOffhand = model.transform;
+		weapons.weaponPrefab = sword.prefab;
 		player.AddComponent<PlayerGlobal>();
+		anim.movement = player.GetComponent<CharacterMovementControl>();
+		PlayerCameraFocus focus = new GameObject("PlayerCameraFocus").AddComponent<PlayerCameraFocus>();
+		focus.realFocus = player.transform;
+		offhand.focus = focus;
+		camControl.trackTransform = focus.transform;
 
 		GameObject console = new GameObject("GameConsole");
 		GameObject log = new GameObject("Log");
@@ -105,5 +204,59 @@ public static class Boot {
 		GameConsole gameConsole = console.AddComponent<GameConsole>();
 		gameConsole.messageReceiver = console;
 		console.AddComponent<ConsoleCommands>();
+		gameConsole.child = log;
+		gameConsole.keyScreen = new GameObject("KeyScreen");
+		gameConsole.keyScreen.transform.SetParent(console.transform);
+		gameConsole.keyText = gameConsole.keyScreen.AddComponent<UnityEngine.UI.Text>();
+
+		// Scenes hold nothing here, so the boot scene's objects stand in for every scene's and stay.
+		foreach (GameObject root in new[] { rig, managers, database, player, focus.gameObject, console }) UnityEngine.Object.DontDestroyOnLoad(root);
+	}
+
+	// A prefab: built under the inactive holder, so it wakes only when instantiated.
+	static GameObject prefab(string name) {
+		GameObject g = new GameObject(name);
+		g.transform.SetParent(prefabs.transform);
+		return g;
+	}
+
+	// The sword: its model and its four attacks (light, charged heavy, roll, hookshot slash).
+	static GameObject swordPrefab() {
+		GameObject g = prefab("Sword");
+		WeaponAttackReferences refs = g.AddComponent<WeaponAttackReferences>();
+		refs.mainWeaponModel = new GameObject("Model");
+		refs.mainWeaponModel.transform.SetParent(g.transform);
+		refs.mainWeaponModel.AddComponent<MeshRenderer>();
+		refs.lightAttack = attack<Weapon_Sword>(g, "light attack", 1f, 0.35f);
+		refs.heavyAttack = attack<_ChargeWeapon>(g, "heavy attack", 2f, 0.5f);
+		refs.rollAttack = attack<Weapon_Sword>(g, "roll attack", 1f, 0.35f);
+		refs.rollAttack.rollSlash = true;
+		refs.hookshotAttack = attack<_ChargeWeapon>(g, "hookshot", 1f, 0.35f);
+		return g;
+	}
+
+	// One of a weapon's attacks: its damage, swing time and the lunge that eases out over the swing.
+	static T attack<T>(GameObject g, string id, float damage, float time) where T : _Weapon {
+		T a = g.AddComponent<T>();
+		a.debugId = id;
+		a.type = _Weapon.WeaponType.Sword;
+		a.baseDamage = damage;
+		a.poiseDamage = damage;
+		a.slashTime = time;
+		a.slashPower = 1f;
+		a.slashSpeedTween = AnimationCurve.EaseInOut(0f, 1f, 1f, 0f);
+		return a;
+	}
+
+	// The bow: a mesh that shows while aiming and the arrow it shoots.
+	static GameObject arrowPrefab() {
+		GameObject bullet = prefab("Arrow");
+		bullet.AddComponent<SphereCollider>().isTrigger = true;
+		bullet.AddComponent<Rigidbody>();
+		bullet.AddComponent<ArrowBullet>().arrowRenderer = bullet.AddComponent<MeshRenderer>();
+		GameObject g = prefab("Bow");
+		new GameObject("Mesh").AddComponent<MeshRenderer>().transform.SetParent(g.transform);
+		g.AddComponent<_ArrowPower>().arrowPrefab = bullet;
+		return g;
 	}
 }

@@ -51,6 +51,13 @@ namespace UnityEngine {
 
 		static Object CloneAsset(Object original) {
 			Object copy;
+			// An asset with a copy constructor (Material) is copied by it, collections included.
+			ConstructorInfo own = original.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { original.GetType() }, null);
+			if (own != null) {
+				copy = (Object)own.Invoke(new object[] { original });
+				copy.name = original.name + "(Clone)";
+				return copy;
+			}
 			try {
 				copy = (Object)Activator.CreateInstance(original.GetType(), true);
 			} catch (MissingMethodException) {

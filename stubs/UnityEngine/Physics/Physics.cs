@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics, RaycastHit, Collision, ContactPoint and QueryTriggerInteraction (engine physics queries and contact messages): rays and sphere casts test the collider shapes; the fixed step moves bodies and sends OnTrigger*/OnCollision* Enter/Stay/Exit to overlapping colliders. No forces, no collision response.
+// Stand-in for UnityEngine.Physics, RaycastHit, Collision, ContactPoint and QueryTriggerInteraction (engine physics queries and contact messages): rays and sphere casts test the collider shapes; the fixed step moves bodies and sends OnTrigger*/OnCollision* Enter/Stay/Exit to overlapping colliders. No forces; the only collision response keeps moving bodies out of the static world.
 using System;
 using System.Collections.Generic;
 
@@ -192,7 +192,10 @@ namespace UnityEngine {
 		internal static void Simulate(float dt) {
 			Rigidbody.all.RemoveAll(b => b.destroyed);
 			foreach (Rigidbody b in Rigidbody.all.ToArray()) {
-				if (!b.destroyed && b.gameObject.activeInHierarchy) b.Step(dt);
+				if (!b.destroyed && b.gameObject.activeInHierarchy) {
+					b.Step(dt);
+					Depenetrate(b);
+				}
 			}
 
 			Collider.all.RemoveAll(c => c.destroyed);
@@ -228,6 +231,32 @@ namespace UnityEngine {
 			foreach (var kv in now) {
 				bool stays = before.TryGetValue(kv.Key, out var p) && p.trigger == kv.Value.trigger;
 				Send(kv.Value.a, kv.Value.b, kv.Value.trigger, stays ? "Stay" : "Enter");
+			}
+		}
+
+		// A moving body's solid colliders are pushed out of solid colliders without a body (floors, walls) along the
+		// axis of least overlap, as bounds; its velocity into them stops.
+		static void Depenetrate(Rigidbody body) {
+			if (body.isKinematic) return;
+			foreach (Collider own in body.GetComponentsInChildren<Collider>()) {
+				if (!own.Live || own.isTrigger || own.attachedRigidbody != body) continue;
+				foreach (Collider w in Collider.all.ToArray()) {
+					if (!w.Live || w.isTrigger || w.attachedRigidbody) continue;
+					Bounds a = own.bounds, b = w.bounds;
+					if (!a.Intersects(b)) continue;
+					Vector3 depth = Vector3.Min(a.max, b.max) - Vector3.Max(a.min, b.min);
+					int axis = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
+					if (depth[axis] <= 1e-5f) continue;
+					float dir = a.center[axis] >= b.center[axis] ? 1f : -1f;
+					Vector3 push = Vector3.zero;
+					push[axis] = depth[axis] * dir;
+					body.transform.position += push;
+					Vector3 v = body.velocity;
+					if (v[axis] * dir < 0f) {
+						v[axis] = 0f;
+						body.velocity = v;
+					}
+				}
 			}
 		}
 

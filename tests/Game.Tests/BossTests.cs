@@ -1,0 +1,93 @@
+// J13: boss fights.
+using UnityEngine;
+using Xunit;
+
+public class BossTests : GameTest {
+	static Transform child(GameObject parent, string name, Vector3 local = default) {
+		GameObject g = new GameObject(name);
+		g.transform.SetParent(parent.transform, false);
+		g.transform.localPosition = local;
+		return g.transform;
+	}
+
+	// The boss bar as the HUD holds it.
+	static UIBossHealthBar bossBar() {
+		GameObject g = new GameObject("BossHealthBar");
+		g.transform.localPosition = new Vector3(0, 0, 10);
+		UIBossHealthBar bar = g.AddComponent<UIBossHealthBar>();
+		bar.bar = child(g, "Bar");
+		bar.changeBar = child(g, "ChangeBar");
+		bar.reductionSpeed = 1;
+		return bar;
+	}
+
+	// The Lord of Walls as its arena holds it: health, the arrows it shoots, its weapon bar, the portal and its minion spawner.
+	internal static LordOfWalls lordOfWalls(Vector3 pos) {
+		GameObject g = new GameObject("LordOfWalls");
+		g.SetActive(false);
+		g.transform.position = pos;
+		Rigidbody body = g.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		g.AddComponent<CapsuleCollider>().center = Vector3.up;
+		g.AddComponent<DamageableBoss>().maxHealth = 20;
+		g.AddComponent<Spawner>().prefabList = new[] { EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject };
+		g.AddComponent<Wall4HpGrabber>().bone = child(g, "GrabBone");
+		GameObject arrows = child(g, "Arrows", Vector3.up).gameObject;
+		child(arrows, "Mesh").gameObject.AddComponent<MeshRenderer>();
+		arrows.AddComponent<ArrowReturnPower>();
+		LordOfWalls boss = g.AddComponent<LordOfWalls>();
+		boss.visionDistance = 30;
+		boss.arrowHandBone = child(g, "Hand", Vector3.up);
+		boss.uiGrabHand = child(g, "UIGrabHand");
+		boss.grip = child(g, "Grip");
+		GameObject weaponBar = child(g, "WeaponBar").gameObject;
+		boss.hpBarWeapon = weaponBar.AddComponent<BossWeaponHPBar>();
+		boss.hpBarWeapon.bar = child(weaponBar, "Bar");
+		boss.hpBarWeapon.changeBar = child(weaponBar, "ChangeBar");
+		boss.portal = new GameObject("Portal").AddComponent<PortalMover>();
+		boss.teleportPoints = new[] { new GameObject("PointA").transform, new GameObject("PointB").transform };
+		boss.teleportPoints[0].position = pos + new Vector3(10, 0, 0);
+		boss.teleportPoints[1].position = pos + new Vector3(-10, 0, 0);
+		boss.dashCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		g.SetActive(true);
+		return boss;
+	}
+
+	static void hit(_BOSS boss, float dmg) {
+		boss.GetHealth().ReceiveDamage(dmg, 0, PlayerGlobal.instance.transform.position, boss.transform.position);
+		EngineLoop.RunFor(0.2f);
+	}
+
+	[Fact]
+	public void LordOfWallsShowsItsBarChangesPhaseAndUnlocksItsKey() {
+		EnemyTests.Floor();
+		UIBossHealthBar bar = bossBar();
+		Assert.False(bar.gameObject.activeSelf);
+		LordOfWalls boss = lordOfWalls(new Vector3(0, 0, -10));
+		KillKey key = new GameObject("BossKey").AddComponent<KillKey>();
+		key.uniqueId = "lord_of_walls_dead";
+		key.enemies = new AI_Brain[] { boss };
+		EngineLoop.Step(2);
+		Assert.True(bar.gameObject.activeSelf);
+
+		hit(boss, 5);
+		Assert.Equal(0.75f, bar.bar.localScale.x, 3);
+		// Below 80% health the second phase starts by tearing the bar off.
+		bool tore = false;
+		for (int i = 0; i < 100 && !tore; i++) {
+			EngineLoop.RunFor(0.1f);
+			tore = boss.GetState() == AI_Brain.AIState.GrabSword;
+		}
+		Assert.True(tore);
+		// Below 60% the player is handed the truth sword.
+		Assert.NotEqual("truth_sword", GameSave.GetSaveData().weaponId);
+		hit(boss, 4);
+		Assert.Equal("truth_sword", GameSave.GetSaveData().weaponId);
+		Assert.Equal("truth_sword", PlayerEquipment.instance.GetRightHandWeapon().id);
+
+		hit(boss, 20);
+		Assert.False(boss.IsAlive());
+		Assert.True(key.IsUnlocked());
+		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("lord_of_walls_dead"));
+	}
+}

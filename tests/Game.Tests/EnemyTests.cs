@@ -1,0 +1,95 @@
+// J12: enemies.
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests : GameTest {
+	internal static GameObject Floor() {
+		GameObject floor = new GameObject("Floor");
+		floor.AddComponent<BoxCollider>();
+		floor.transform.localScale = new Vector3(200f, 1f, 200f);
+		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		return floor;
+	}
+
+	// A grunt as its prefab holds it: body, sensors, pathfinder, brain, health and a soul drop.
+	internal static AI_Grunt Grunt(Vector3 pos, Transform parent = null) {
+		GameObject soul = new GameObject("Soul");
+		soul.transform.SetParent(Boot.prefabs.transform);
+		soul.AddComponent<DropSoul>().movementTween = AnimationCurve.Linear(0, 0, 1, 1);
+		GameObject e = new GameObject("Grunt");
+		e.SetActive(false);
+		e.transform.SetParent(parent);
+		e.layer = LayerMask.NameToLayer("Enemy");
+		e.transform.position = pos;
+		e.AddComponent<Rigidbody>();
+		e.AddComponent<CapsuleCollider>().center = Vector3.up;
+		e.AddComponent<GroundSensor>();
+		CharacterMovementControl move = e.AddComponent<CharacterMovementControl>();
+		move.maxSpeed = 6; move.acceleration = 2;
+		e.AddComponent<AI_Pathfinder>();
+		e.AddComponent<AI_Hunter>();
+		e.AddComponent<CombatEngager>();
+		e.AddComponent<CharacterKnockBack>().externalVelocityCurve = AnimationCurve.Linear(0, 1, 1, 0);
+		e.AddComponent<DamageableCharacter>().maxHealth = 3;
+		e.AddComponent<EnemyDrop>().soulDropPrefab = soul;
+		GameObject model = new GameObject("Model");
+		model.transform.SetParent(e.transform, false);
+		model.AddComponent<Animator>();
+		model.AddComponent<AI_Animation>();
+		model.AddComponent<AILookAtIK>();
+		GameObject hitbox = new GameObject("Hitbox");
+		hitbox.transform.SetParent(e.transform, false);
+		hitbox.transform.localPosition = new Vector3(0, 1, 2);
+		AI_Grunt grunt = e.AddComponent<AI_Grunt>();
+		grunt.weaponHitbox = hitbox.transform;
+		grunt.visionDistance = 15;
+		grunt.eyeLine = Vector3.up * 1.5f;
+		grunt.jumpAttackRange = 0;
+		grunt.hitRadius = 1.5f;
+		grunt.chanceToDoRunningAttack = 0;
+		e.SetActive(true);
+		return grunt;
+	}
+
+	// Stands in for the grunt's attack animation: wind-up, then its events.
+	static void playAttack(AI_Grunt g) {
+		GameObject model = g.GetComponentInChildren<AI_Animation>().gameObject;
+		EngineLoop.RunFor(0.5f);
+		model.SendMessage("StartAttack");
+		model.SendMessage("DoDamage");
+		EngineLoop.RunFor(0.25f);
+		model.SendMessage("EndAttack");
+	}
+
+	[Fact]
+	public void GruntWakesChasesHurtsDiesAndDropsASoul() {
+		Floor();
+		AI_Grunt g = Grunt(new Vector3(0, 0, -12));
+		Damageable playerHealth = player.GetComponent<Damageable>();
+		int souls = Inventory.instance.GetItemCount("currency");
+		for (int i = 0; i < 80 && g.GetState() != AI_Brain.AIState.Attack; i++) EngineLoop.RunFor(0.1f);
+		Assert.Equal(AI_Brain.AIState.Attack, g.GetState());
+		Assert.True(g.IsInCombat());
+		Assert.Equal("Battle", AkSoundEngine.states["BattleState"]);
+		Assert.True(Vector3.Distance(g.transform.position, player.transform.position) < 4);
+		playAttack(g);
+		Assert.Equal(2, playerHealth.GetCurrentHealth());
+
+		Damageable enemyHealth = g.GetComponent<Damageable>();
+		enemyHealth.ReceiveDamage(1, 0, player.transform.position, g.transform.position);
+		Assert.Equal(2, enemyHealth.GetCurrentHealth());
+		EngineLoop.RunFor(0.3f);
+		enemyHealth.ReceiveDamage(2, 0, player.transform.position, g.transform.position);
+		Assert.Equal(AI_Brain.AIState.Dead, g.GetState());
+		Assert.False(g.IsInCombat());
+		Assert.Equal("NoBattle", AkSoundEngine.states["BattleState"]);
+
+		EngineLoop.RunFor(1);
+		DropSoul soul = UnityEngine.Object.FindObjectsOfType<DropSoul>()[0];
+		Assert.NotNull(soul);
+		player.transform.position = soul.transform.position + Vector3.right * 2;
+		EngineLoop.RunFor(2);
+		Assert.Equal(souls + 1, Inventory.instance.GetItemCount("currency"));
+		Assert.True(soul == null);
+	}
+}

@@ -1,0 +1,113 @@
+// J6: input and key bindings through Buttons, the key-binding menu, ControllerIcons and GameText.
+using InControl;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class InputTests : GameTest {
+	// Frames are shorter than the fixed step, so two frames hold at least one FixedUpdate.
+	static void Press(KeyCode key, bool down = true) {
+		Input.SetKey(key, down);
+		EngineLoop.Step(2);
+	}
+
+	// Steps single frames until the fixed step has seen the key; true if it was a tap then.
+	static bool TapSeen(KeyCode key, string id) {
+		Input.SetKey(key, true);
+		for (int i = 0; i < 3 && !Buttons.Held(id); i++) EngineLoop.Step();
+		return Buttons.Tapped(id);
+	}
+
+	// A key-binding sub-menu with one keyboard item for the action id, as the options scene holds it.
+	static UIItemKeybind KeybindMenu(string bindId, out UIMenu_KeybindSubMenu menu) {
+		GameObject m = new GameObject("KeyboardSubMenu");
+		menu = m.AddComponent<UIMenu_KeybindSubMenu>();
+		GameObject i = new GameObject("Bind " + bindId);
+		i.SetActive(false);
+		i.transform.SetParent(m.transform);
+		UIItemKeybind item = i.AddComponent<UIItemKeybind>();
+		item.highlighter = new GameObject("Highlight");
+		item.bindId = bindId;
+		item.bindingType = BindingSourceType.KeyBindingSource;
+		item.parent = menu;
+		item.text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+		menu.column1 = new[] { item };
+		menu.column2 = new UIItemKeybind[0];
+		i.SetActive(true);
+		return item;
+	}
+
+	[Fact]
+	public void ActionsAnswerToTheirKeys() {
+		Assert.True(TapSeen(KeyCode.V, "Attack"));
+		EngineLoop.Step(2);
+		Assert.False(Buttons.Tapped("Attack"));
+		Assert.True(Buttons.Held("Attack"));
+		Press(KeyCode.V, false);
+		Assert.False(Buttons.Held("Attack"));
+
+		Press(KeyCode.D);
+		Assert.Equal(new Vector2(1, 0), Buttons.Axis());
+		Press(KeyCode.W);
+		Assert.Equal(new Vector2(1, 1), Buttons.Axis());
+		Assert.True(Buttons.Held("Up"));
+		Assert.Equal(InputDeviceStyle.Unknown, Buttons.GetDeviceType());
+	}
+
+	[Fact]
+	public void PausedInputKeepsTheLastState() {
+		Buttons.PauseInput(true);
+		Press(KeyCode.Space);
+		Assert.False(Buttons.Held("Dodge"));
+		Buttons.PauseInput(false);
+		EngineLoop.Step(2);
+		Assert.True(Buttons.Held("Dodge"));
+	}
+
+	[Fact]
+	public void ARebindingIsUsedAndSurvivesARestart() {
+		UIItemKeybind item = KeybindMenu("Attack", out UIMenu_KeybindSubMenu menu);
+		EngineLoop.Step(2);
+		Assert.Equal("V", item.text.text);
+
+		menu.GainFocus(true);
+		Press(KeyCode.Space);
+		Assert.True(Buttons.IsListeningForBind());
+		Press(KeyCode.Space, false);
+		Press(KeyCode.G);
+		Assert.False(Buttons.IsListeningForBind());
+		Assert.Equal("G", item.text.text);
+		Press(KeyCode.G, false);
+		Press(KeyCode.V);
+		Assert.False(Buttons.Held("Attack"));
+		Press(KeyCode.V, false);
+		Assert.True(TapSeen(KeyCode.G, "Attack"));
+
+		// The engine keeps PlayerPrefs across a restart.
+		string saved = PlayerPrefs.GetString("Bindings");
+		EngineLoop.Reset();
+		PlayerPrefs.SetString("Bindings", saved);
+		Boot.Build();
+		EngineLoop.Step(2);
+		Press(KeyCode.G);
+		Assert.True(Buttons.Held("Attack"));
+		Assert.Equal("G", Buttons.instance.GetBindingName("Attack"));
+	}
+
+	[Fact]
+	public void ButtonTokensBecomeTheDevicesIcons() {
+		GameObject g = new GameObject("Hint");
+		TMP_Text text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+		text.transform.SetParent(g.transform);
+		GameText gameText = g.AddComponent<GameText>();
+		gameText.textId = "Roll BUTTON:ROLL, hit BUTTON:ATTACK";
+		Press(KeyCode.Space);
+		Press(KeyCode.Space, false);
+		Assert.Equal("Roll ]Space[, hit <sprite=0>", text.text);
+
+		InputManager.ActiveDevice.SetControl(InputControlType.Action1, 1);
+		EngineLoop.Step(3);
+		Assert.Equal(InputDeviceStyle.XboxOne, Buttons.GetDeviceType());
+		Assert.Equal("Roll <sprite=0>, hit <sprite=2>", text.text);
+	}
+}

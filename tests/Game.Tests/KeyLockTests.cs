@@ -1,0 +1,160 @@
+// J15 keys and locks: keys unlock their locks; the state is kept in the save and restored on a scene load.
+using UnityEngine;
+using Xunit;
+
+public class KeyLockTests : GameTest {
+	public KeyLockTests() {
+		GameSave.CreateNewSave();
+	}
+
+	// A key as a scene holds it: its fields are set before it wakes.
+	static T MakeKey<T>(string id, string name = "Key") where T : BaseKey {
+		GameObject g = new GameObject(name);
+		g.SetActive(false);
+		T key = g.AddComponent<T>();
+		key.uniqueId = id;
+		g.SetActive(true);
+		return key;
+	}
+
+	static ActivationLock MakeGate(GameObject gate, params BaseKey[] keys) {
+		GameObject g = new GameObject("GateLock");
+		g.SetActive(false);
+		ActivationLock l = g.AddComponent<ActivationLock>();
+		l.key = keys;
+		l.objectList = new[] { gate };
+		g.SetActive(true);
+		return l;
+	}
+
+	static HitKey MakeHitKey(string id) {
+		GameObject g = new GameObject("HitKey");
+		g.SetActive(false);
+		g.AddComponent<MeshRenderer>();
+		g.AddComponent<BaseKey>().uniqueId = id;
+		HitKey hit = g.AddComponent<HitKey>();
+		g.SetActive(true);
+		return hit;
+	}
+
+	[Fact]
+	public void HitKeyOpensGateAndSceneLoadRestoresIt() {
+		HitKey hit = MakeHitKey("gate_key");
+		GameObject gate = new GameObject("Gate");
+		ActivationLock gateLock = MakeGate(gate, hit.GetComponent<BaseKey>());
+		EngineLoop.Step(3);
+		Assert.True(gate.activeSelf);
+
+		Assert.True(hit.ReceiveDamage(1f, 1f, Vector3.zero, Vector3.zero));
+		EngineLoop.Step(2);
+		Assert.True(gateLock.IsUnlocked());
+		Assert.False(gate.activeSelf);
+		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("gate_key"));
+
+		GameSceneManager.LoadScene("lvl_Gate");
+		EngineLoop.Step(3);
+		Assert.False(gate);
+		hit = MakeHitKey("gate_key");
+		gate = new GameObject("Gate");
+		MakeGate(gate, hit.GetComponent<BaseKey>());
+		Assert.True(hit.IsUnlocked());
+		EngineLoop.Step(1);
+		Assert.False(gate.activeSelf);
+	}
+
+	[Fact]
+	public void PlateAndTimedHitKeyHoldOnlyWhileTheirTermLasts() {
+		GameObject floor = new GameObject("Floor");
+		floor.AddComponent<BoxCollider>();
+		floor.transform.localScale = new Vector3(100f, 1f, 100f);
+		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		GameObject plateObj = new GameObject("Plate");
+		plateObj.SetActive(false);
+		new GameObject("PlateMesh").transform.SetParent(plateObj.transform);
+		plateObj.AddComponent<BoxCollider>().isTrigger = true;
+		PressurePlate plate = plateObj.AddComponent<PressurePlate>();
+		plate.uniqueId = "";
+		plate.resetTime = 0.5f;
+		plateObj.transform.position = new Vector3(20f, 0f, 0f);
+		plateObj.SetActive(true);
+
+		GameObject timedObj = new GameObject("TimedHitKey");
+		timedObj.SetActive(false);
+		timedObj.AddComponent<MeshRenderer>();
+		BaseKey timedKey = timedObj.AddComponent<BaseKey>();
+		HitKeyTimed timed = timedObj.AddComponent<HitKeyTimed>();
+		timed.resetTime = 1f;
+		timedObj.SetActive(true);
+
+		GameObject gate = new GameObject("Gate");
+		ActivationLock either = MakeGate(gate, plate, timedKey);
+		either.useOrSwitch = true;
+		EngineLoop.Step(3);
+		Assert.True(either.IsLocked());
+
+		// The player stands on the plate: unlocked while on it and for resetTime after the press.
+		player.transform.position = plateObj.transform.position;
+		EngineLoop.Step(3);
+		Assert.True(plate.IsUnlocked());
+		Assert.Equal(new Vector3(0f, -0.08f, 0f), plateObj.transform.GetChild(0).localPosition);
+		Assert.False(gate.activeSelf);
+		player.transform.position = Vector3.zero;
+		EngineLoop.Step(3);
+		Assert.True(plate.IsUnlocked());
+		EngineLoop.RunFor(0.6f);
+		Assert.True(plate.IsLocked());
+		Assert.Equal(Vector3.zero, plateObj.transform.GetChild(0).localPosition);
+		player.transform.position = plateObj.transform.position;
+		EngineLoop.RunFor(1f);
+		Assert.True(plate.IsUnlocked());
+		player.transform.position = Vector3.zero;
+		EngineLoop.Step(3);
+		Assert.True(plate.IsLocked());
+		Assert.True(either.IsLocked());
+
+		// A laser does not press a hit switch; a hit holds it for resetTime.
+		Assert.False(timed.ReceiveDamage(1f, 1f, Vector3.zero, Vector3.zero, Damageable.DamageType.Laser));
+		Assert.True(timed.ReceiveDamage(1f, 1f, Vector3.zero, Vector3.zero));
+		EngineLoop.Step(2);
+		Assert.True(either.IsUnlocked());
+		EngineLoop.RunFor(1.2f);
+		Assert.True(timed.IsLocked());
+		Assert.True(either.IsLocked());
+	}
+
+	[Fact]
+	public void CounterCombinedAndInvertedLocksFollowTheSave() {
+		GameSave save = GameSave.GetSaveData();
+		CounterKey counter = MakeKey<CounterKey>("souls_given");
+		counter.requiredCount = 3;
+		counter.otherKeys = new[] { "shrine_a", "" };
+		counter.updateEachFrame = true;
+		CombinedKey both = MakeKey<CombinedKey>("both_done");
+		both.keys = new[] { "boss_dead" };
+		both.realKeys = new BaseKey[] { counter };
+		GameObject wall = new GameObject("Wall");
+		ActivationLock inverted = MakeGate(wall, counter);
+		inverted.invertLock = true;
+		inverted.turnOn = true;
+		wall.SetActive(false);
+		EngineLoop.Step(2);
+		Assert.True(inverted.IsUnlocked());
+		Assert.True(wall.activeSelf);
+
+		counter.IncreaseAndWriteKey();
+		counter.IncreaseAndWriteKey();
+		EngineLoop.Step(2);
+		Assert.True(counter.IsLocked());
+		save.SetKeyState("shrine_a", true);
+		EngineLoop.Step(2);
+		Assert.True(counter.IsUnlocked());
+		Assert.False(save.IsKeyUnlocked("souls_given"));
+		Assert.True(inverted.IsLocked());
+		Assert.True(both.IsLocked());
+
+		save.SetKeyState("boss_dead", true);
+		EngineLoop.Step(2);
+		Assert.True(both.IsUnlocked());
+		Assert.True(save.IsKeyUnlocked("both_done"));
+	}
+}

@@ -1,0 +1,132 @@
+// J14: spawners and waves.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class SpawnerTests : GameTest {
+	// An arena as a scene holds it: a trigger key, the controller with its completion key, and waves of grunts.
+	static EnemyWaveController arena(BaseKey trigger, string doneId, params int[] wavesizes) {
+		GameObject prefab = EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject;
+		GameObject root = new GameObject("Arena");
+		root.SetActive(false);
+		BaseKey done = root.AddComponent<BaseKey>();
+		done.uniqueId = doneId;
+		EnemyWaveController controller = root.AddComponent<EnemyWaveController>();
+		controller.key = new[] { trigger };
+		controller.timeSlowdown = AnimationCurve.Linear(0, 0.2f, 1, 1);
+		for (int w = 0; w < wavesizes.Length; w++) {
+			GameObject wave = new GameObject("Wave" + w);
+			wave.transform.SetParent(root.transform);
+			wave.AddComponent<EnemyWave>();
+			for (int i = 0; i < wavesizes[w]; i++) {
+				GameObject spot = new GameObject("Enemy" + i);
+				spot.transform.SetParent(wave.transform);
+				spot.transform.position = new Vector3(i * 3 - 3, 0, -8);
+				spot.AddComponent<WaveEnemy>().prefab = prefab;
+			}
+		}
+		root.SetActive(true);
+		return controller;
+	}
+
+	static List<AI_Brain> living() {
+		List<AI_Brain> list = new List<AI_Brain>();
+		foreach (AI_Brain b in Object.FindObjectsOfType<AI_Brain>()) {
+			if (b.IsAlive() && b.transform.parent != Boot.prefabs.transform) list.Add(b);
+		}
+		return list;
+	}
+
+	static void killAll(List<AI_Brain> list) {
+		foreach (AI_Brain b in list) b.GetComponent<Damageable>().ReceiveDamage(99, 0, Vector3.zero, b.transform.position);
+	}
+
+	[Fact]
+	public void UnlockedArenaBringsItsWavesThenUnlocksItsKey() {
+		EnemyTests.Floor();
+		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
+		EnemyWaveController controller = arena(trigger, "arena_waves_done", 2, 1);
+		EngineLoop.RunFor(3);
+		Assert.Empty(living());
+
+		trigger.Unlock();
+		EngineLoop.RunFor(3);
+		List<AI_Brain> first = living();
+		Assert.Equal(2, first.Count);
+		Assert.True(first[0].alwaysKnowWherePlayerIs);
+		killAll(first);
+		EngineLoop.RunFor(3);
+		List<AI_Brain> second = living();
+		Assert.Single(second);
+		Assert.False(controller.IsBattleComplete());
+		killAll(second);
+		EngineLoop.RunFor(1);
+		Assert.True(controller.IsBattleComplete());
+		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("arena_waves_done"));
+		EngineLoop.RunFor(3);
+		Assert.Equal(1f, Time.timeScale, 3);
+	}
+
+	[Fact]
+	public void AFinishedArenaStaysDone() {
+		GameSave.GetSaveData().SetKeyState("arena_saved_done", true, false);
+		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
+		EnemyWaveController controller = arena(trigger, "arena_saved_done", 1);
+		trigger.Unlock();
+		EngineLoop.RunFor(3);
+		Assert.False(controller.gameObject.activeSelf);
+		Assert.Empty(living());
+	}
+
+	[Fact]
+	public void RepeatingSpawnerRefillsItsWaveUntilItsEndKey() {
+		EnemyTests.Floor();
+		GameObject prefab = EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject;
+		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
+		BaseKey end = new GameObject("End").AddComponent<BaseKey>();
+		GameObject root = new GameObject("Spawner");
+		root.SetActive(false);
+		BaseKey done = root.AddComponent<BaseKey>();
+		EnemySpawnerRepeat spawner = root.AddComponent<EnemySpawnerRepeat>();
+		spawner.key = new[] { trigger };
+		spawner.endKey = end;
+		GameObject wave = new GameObject("Wave");
+		wave.transform.SetParent(root.transform);
+		wave.AddComponent<EnemyWave>();
+		GameObject spot = new GameObject("Enemy");
+		spot.transform.SetParent(wave.transform);
+		spot.transform.position = new Vector3(0, 0, -8);
+		spot.AddComponent<WaveEnemy>().prefab = prefab;
+		root.SetActive(true);
+
+		trigger.Unlock();
+		EngineLoop.RunFor(3);
+		Assert.Single(living());
+		killAll(living());
+		EngineLoop.RunFor(3);
+		Assert.Single(living());
+		Assert.False(done.IsUnlocked());
+		end.Unlock();
+		killAll(living());
+		EngineLoop.RunFor(1);
+		Assert.True(done.IsUnlocked());
+		EngineLoop.RunFor(3);
+		Assert.Empty(living());
+	}
+
+	[Fact]
+	public void SpawnerCountsItsLivingEnemies() {
+		EnemyTests.Floor();
+		Spawner spawner = new GameObject("Spawner").AddComponent<Spawner>();
+		spawner.prefabList = new[] { EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject };
+		GameObject a = spawner.SpawnEnemyAt(0, new Vector3(0, 0, -6));
+		spawner.SpawnEnemyAt(0, new Vector3(3, 0, -6));
+		Assert.Null(spawner.SpawnEnemyAt(1, Vector3.zero));
+		Assert.Equal(2, spawner.GetEnemyCount());
+		Assert.Equal(360f, a.GetComponent<AI_Brain>().fov);
+		EngineLoop.Step(2);
+		a.GetComponent<Damageable>().ReceiveDamage(99, 0, Vector3.zero, a.transform.position);
+		EngineLoop.RunFor(0.5f);
+		Assert.Equal(1, spawner.GetEnemyCount());
+	}
+}

@@ -1,0 +1,189 @@
+// J16 traps and hazards: a trap fires on its timing or trigger and damages the player.
+using UnityEngine;
+using Xunit;
+
+public class TrapTests : GameTest {
+	public TrapTests() {
+		GameSave.CreateNewSave();
+		GameObject floor = new GameObject("Floor");
+		floor.AddComponent<BoxCollider>();
+		floor.transform.localScale = new Vector3(100f, 1f, 100f);
+		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+	}
+
+	float health => player.GetComponent<DamageablePlayer>().GetCurrentHealth();
+
+	static SingleSpike MakeSpike(Vector3 pos) {
+		GameObject g = new GameObject("Spike");
+		g.SetActive(false);
+		g.transform.position = pos;
+		g.AddComponent<BoxCollider>().isTrigger = true;
+		SingleSpike spike = g.AddComponent<SingleSpike>();
+		spike.tweenCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+		spike.timeToSpike = 1f;
+		g.SetActive(true);
+		return spike;
+	}
+
+	[Fact]
+	public void SpikeTrapFiresOnItsTimingAndHurtsThePlayer() {
+		player.transform.position = new Vector3(5f, 0f, 0f);
+		EngineLoop.Step(5);
+		float before = health;
+		// Below the player's feet; only the top of its rise reaches them.
+		float y = player.GetComponent<Collider>().bounds.min.y - 1.2f;
+		SingleSpike spike = MakeSpike(new Vector3(5f, y, 0f));
+		GameObject g = new GameObject("SpikeTrap");
+		g.SetActive(false);
+		SpikeTrap trap = g.AddComponent<SpikeTrap>();
+		trap.xSize = 1;
+		trap.zSize = 1;
+		trap.spikeList = new[] { new SpikeTrap.MultiDimensionalGameObject { array = new[] { spike } } };
+		trap.delay = 0.5f;
+		trap.repeatTime = 3f;
+		g.SetActive(true);
+
+		// Waits the delay, holds at 20% for half a second, then rises along the curve.
+		EngineLoop.RunFor(0.8f);
+		Assert.Equal(y + 0.2f, spike.transform.position.y, 3);
+		Assert.Equal(before, health);
+		EngineLoop.RunFor(0.8f);
+		Assert.Equal(before - 1f, health);
+	}
+
+	static BaseKey MakeKey(string name) {
+		return new GameObject(name).AddComponent<BaseKey>();
+	}
+
+	[Fact]
+	public void EyeLaserWakesOnItsKeyFiresAfterPrepAndStopsOnEndKey() {
+		EngineLoop.Step(5);
+		Vector3 target = player.GetComponent<Collider>().bounds.center;
+		BaseKey wakeKey = MakeKey("WakeKey");
+		BaseKey endKey = MakeKey("EndKey");
+
+		GameObject eye = new GameObject("Eye");
+		eye.SetActive(false);
+		eye.AddComponent<BaseKey>();
+		new GameObject("EyeMesh").AddComponent<SkinnedMeshRenderer>().transform.SetParent(eye.transform);
+		GameObject bone = new GameObject("EyeBone");
+		bone.transform.SetParent(eye.transform);
+		EyeLaser eyeLaser = eye.AddComponent<EyeLaser>();
+		eyeLaser.startKey = wakeKey;
+		eyeLaser.endKey = endKey;
+		eyeLaser.eyeBone = bone.transform;
+		eyeLaser.rotationTime = 1f;
+		GameObject beam = new GameObject("Laser");
+		beam.transform.SetParent(eye.transform);
+		beam.transform.position = target + new Vector3(-10f, 0f, 0f);
+		beam.transform.rotation = Quaternion.LookRotation(Vector3.right);
+		new GameObject("Scale").AddComponent<MeshRenderer>().transform.SetParent(beam.transform);
+		new GameObject("PrepSphere").transform.SetParent(beam.transform);
+		TrapLaser laser = beam.AddComponent<TrapLaser>();
+		laser.startKey = eye.GetComponent<BaseKey>();
+		laser.endKey = endKey;
+		laser.nonBurster = true;
+		laser.maxPrepTime = 0.5f;
+		eye.SetActive(true);
+		float before = health;
+
+		// Asleep: no beam. The wake key starts the wake animation, whose end unlocks the eye's key.
+		EngineLoop.RunFor(1f);
+		Assert.False(laser.IsActive());
+		wakeKey.Unlock();
+		EngineLoop.Step(2);
+		Assert.True(eye.GetComponent<Animator>().GetBool("wake"));
+		eyeLaser.Anim_WokeUp();
+		EngineLoop.Step(2);
+		Assert.True(laser.IsActive());
+		Assert.False(laser.IsLaserFiring());
+		Assert.Equal(before, health);
+		EngineLoop.RunFor(0.6f);
+		Assert.True(laser.IsLaserFiring());
+		Assert.Equal(before - 1f, health);
+		Assert.Equal(9.5f, beam.transform.GetChild(0).localScale.z, 2);
+
+		endKey.Unlock();
+		EngineLoop.Step(2);
+		Assert.False(laser.IsActive());
+		Assert.True(eye.GetComponent<BaseKey>().IsLocked());
+	}
+
+	[Fact]
+	public void DamagePlaneFadesHurtsAndReturnsPlayerToSafeGround() {
+		EngineLoop.RunFor(0.5f);
+		Vector3 safe = player.transform.position;
+		float before = health;
+		GameObject pit = new GameObject("Pit");
+		pit.transform.position = new Vector3(30f, -10f, 0f);
+		pit.transform.localScale = new Vector3(10f, 1f, 10f);
+		pit.AddComponent<BoxCollider>().isTrigger = true;
+		DamagePlane plane = pit.AddComponent<DamagePlane>();
+		plane.fadeOutTime = 0.5f;
+		plane.pauseTime = 0.3f;
+		plane.fadeInTime = 0.5f;
+		GameObject crate = new GameObject("Crate");
+		crate.transform.position = pit.transform.position;
+		crate.AddComponent<BoxCollider>();
+		crate.AddComponent<Rigidbody>().isKinematic = true;
+		DamageableCharacter crateHealth = crate.AddComponent<DamageableCharacter>();
+		crateHealth.maxHealth = 5f;
+
+		player.transform.position = new Vector3(30f, -10.5f, 0f);
+		EngineLoop.Step(2);
+		Assert.False(crateHealth.IsAlive());
+		Assert.True(DamagePlane.killPlaneActive);
+		Assert.False(PlayerGlobal.instance.CanCollide());
+		Assert.True(ScreenFade.instance.IsFadingOut());
+		Assert.Equal(before, health);
+		EngineLoop.RunFor(0.6f);
+		Assert.False(DamagePlane.killPlaneActive);
+		Assert.Equal(before - 1f, health);
+		Assert.True(Vector3.Distance(safe, player.transform.position) < 0.01f);
+		EngineLoop.RunFor(0.4f);
+		Assert.True(ScreenFade.instance.IsFading());
+		Assert.False(ScreenFade.instance.IsFadingOut());
+	}
+
+	[Fact]
+	public void FireLanternSpitsEmbersInRangeThatBurnThePlayer() {
+		EngineLoop.Step(5);
+		GameObject ember = new GameObject("Ember");
+		ember.transform.SetParent(Boot.prefabs.transform);
+		ember.AddComponent<SphereCollider>().radius = 0.3f;
+		ember.AddComponent<Rigidbody>();
+		FireEmber fe = ember.AddComponent<FireEmber>();
+		fe.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		fe.glow = new GameObject("Glow").AddComponent<MeshRenderer>();
+		fe.glow.transform.SetParent(ember.transform);
+		fe.groundParticles = ember.AddComponent<ParticleSystem>();
+		GameObject burn = new GameObject("Burn");
+		burn.transform.SetParent(Boot.prefabs.transform);
+		BurnDebuff debuff = burn.AddComponent<BurnDebuff>();
+		debuff.particles = burn.AddComponent<ParticleSystem>();
+		debuff.smokeParticles = debuff.particles;
+		fe.burnPrefab = burn;
+
+		GameObject g = new GameObject("Lantern");
+		g.SetActive(false);
+		g.transform.position = new Vector3(40f, 0f, 0f);
+		FireLantern lantern = g.AddComponent<FireLantern>();
+		lantern.spawnObject = ember;
+		lantern.spawnPoint = g.transform;
+		lantern.timeBetweenWaves = 1f;
+		lantern.popTimer = 0.2f;
+		lantern.activationRange = 10f;
+		g.SetActive(true);
+		float before = health;
+
+		// Out of range, nothing comes out.
+		EngineLoop.RunFor(1.5f);
+		Assert.Empty(Object.FindObjectsOfType<FireEmber>());
+		player.transform.position = new Vector3(40f, 0f, 0f);
+		EngineLoop.RunFor(1.1f);
+		Assert.Single(Object.FindObjectsOfType<FireEmber>());
+		EngineLoop.RunFor(1f);
+		Assert.Equal(before - 1f, health);
+		Assert.NotNull(player.GetComponentInChildren<BurnDebuff>());
+	}
+}

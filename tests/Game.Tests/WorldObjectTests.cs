@@ -1,0 +1,214 @@
+// J27 world objects: hit, they break, fall, move or regrow as their classes say, and unlock their keys.
+using UnityEngine;
+using Xunit;
+
+public class WorldObjectTests : GameTest {
+	public WorldObjectTests() {
+		GameSave.CreateNewSave();
+	}
+
+	static bool Hit(Damageable d, float dmg = 1f, Damageable.DamageType type = Damageable.DamageType.Standard, float poise = 1f) {
+		return d.ReceiveDamage(dmg, poise, Vector3.zero, d.transform.position, type);
+	}
+
+	static ChopTree MakeTree(string keyId) {
+		GameObject g = new GameObject("Tree");
+		g.SetActive(false);
+		g.transform.position = new Vector3(10f, 0f, 0f);
+		BaseKey key = g.AddComponent<BaseKey>();
+		key.uniqueId = keyId;
+		key.saveGameOnChange = true;
+		ChopTree tree = g.AddComponent<ChopTree>();
+		tree.maxHealth = 2f;
+		tree.key = key;
+		tree.fallLog = new GameObject("Log").transform;
+		tree.fallLog.SetParent(g.transform, false);
+		tree.fallCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		tree.endPos = new Vector3(0f, 0.5f, 4f);
+		g.SetActive(true);
+		return tree;
+	}
+
+	[Fact]
+	public void ChoppedTreeFallsUnlocksItsKeyAndStaysFallen() {
+		ChopTree tree = MakeTree("tree_bridge");
+		EngineLoop.Step(2);
+		Assert.True(Hit(tree));
+		Assert.Equal(4f, tree.fallLog.localRotation.eulerAngles.x, 2);
+		EngineLoop.RunFor(1.2f);
+		Assert.True(tree.IsAlive());
+		Assert.True(Hit(tree));
+		Assert.False(tree.IsAlive());
+		EngineLoop.RunFor(0.5f);
+		Assert.False(tree.key.IsUnlocked());
+		EngineLoop.RunFor(0.6f);
+		Assert.True(tree.key.IsUnlocked());
+		Assert.Equal(new Vector3(0f, 0.5f, 4f), tree.fallLog.localPosition);
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SAVEDATA/Save_.sav")));
+
+		// Loaded again, the tree lies fallen from the start.
+		GameSceneManager.LoadScene("lvl_Woods");
+		EngineLoop.Step(2);
+		tree = MakeTree("tree_bridge");
+		EngineLoop.Step(2);
+		Assert.True(tree.key.IsUnlocked());
+		Assert.Equal(new Vector3(0f, 0.5f, 4f), tree.fallLog.localPosition);
+		Assert.Equal(90f, tree.fallLog.localRotation.eulerAngles.x, 1);
+	}
+
+	[Fact]
+	public void BreakablesBreakOnlyAsTheirClassesSay() {
+		// A bush is cut by any hit, once.
+		GameObject b = new GameObject("Bush");
+		b.SetActive(false);
+		b.AddComponent<SphereCollider>();
+		Bush bush = b.AddComponent<Bush>();
+		bush.plantBase = b.AddComponent<MeshRenderer>();
+		bush.plantBase.enabled = false;
+		bush.plantTop = new GameObject("Top").AddComponent<MeshRenderer>();
+		bush.plantTop.transform.SetParent(b.transform);
+		GameObject leaves = new GameObject("Leaves");
+		leaves.transform.SetParent(b.transform);
+		ParticleSystem burst = leaves.AddComponent<ParticleSystem>();
+		b.SetActive(true);
+
+		// A cobweb burns only by fire, unlocks its key and is gone after its burn.
+		GameObject w = new GameObject("Cobweb");
+		w.SetActive(false);
+		w.AddComponent<BoxCollider>();
+		w.AddComponent<MeshRenderer>();
+		BaseKey webKey = w.AddComponent<BaseKey>();
+		webKey.uniqueId = "web_burnt";
+		Cobweb web = w.AddComponent<Cobweb>();
+		web.burnCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		w.SetActive(true);
+
+		// A crate shows one mesh per health point and breaks on the last.
+		GameObject c = new GameObject("Crate");
+		c.SetActive(false);
+		DamageableCrate crate = c.AddComponent<DamageableCrate>();
+		crate.mesh = new Renderer[] { new GameObject("Whole").AddComponent<MeshRenderer>(), new GameObject("Cracked").AddComponent<MeshRenderer>() };
+		c.SetActive(true);
+		EngineLoop.Step(2);
+
+		Assert.True(Hit(bush));
+		Assert.False(bush.IsAlive());
+		Assert.True(bush.plantBase.enabled);
+		Assert.False(bush.plantTop.gameObject.activeSelf);
+		Assert.True(burst.isPlaying);
+		Assert.False(bush.enabled);
+		Assert.False(b.GetComponent<SphereCollider>().enabled);
+
+		Hit(web);
+		Hit(web, 1f, Damageable.DamageType.Arrow);
+		EngineLoop.Step(2);
+		Assert.False(webKey.IsUnlocked());
+		Hit(web, 1f, Damageable.DamageType.Fire);
+		Assert.True(webKey.IsUnlocked());
+		EngineLoop.RunFor(0.5f);
+		Assert.False(w.GetComponent<Collider>().enabled);
+		EngineLoop.RunFor(5f);
+		Assert.False(w);
+
+		Assert.False(crate.mesh[1].enabled);
+		Assert.True(Hit(crate));
+		Assert.False(crate.mesh[0].enabled);
+		Assert.True(crate.mesh[1].enabled);
+		Assert.False(Hit(crate));
+		Assert.False(crate.mesh[1].enabled);
+		Assert.False(crate.IsAlive());
+	}
+
+	[Fact]
+	public void SmashCubeBreaksOnlyToAStrongExplosion() {
+		GameObject g = new GameObject("SmashCube");
+		g.SetActive(false);
+		g.AddComponent<BoxCollider>();
+		g.AddComponent<MeshRenderer>();
+		BaseKey key = g.AddComponent<BaseKey>();
+		key.uniqueId = "cube_smashed";
+		SmashCube cube = g.AddComponent<SmashCube>();
+		cube.key = key;
+		cube.solidSecret = new GameObject("Wall");
+		GameObject debris = new GameObject("Debris");
+		debris.transform.SetParent(g.transform);
+		Rigidbody piece = debris.AddComponent<Rigidbody>();
+		piece.isKinematic = true;
+		debris.AddComponent<MeshRenderer>();
+		g.SetActive(true);
+		EngineLoop.Step(2);
+
+		Hit(cube, 5f, Damageable.DamageType.Standard, 5f);
+		Hit(cube, 5f, Damageable.DamageType.Explosion, 1f);
+		Assert.True(key.IsLocked());
+		Assert.True(cube.solidSecret.activeSelf);
+		Hit(cube, 5f, Damageable.DamageType.Explosion, 2f);
+		Assert.True(key.IsUnlocked());
+		Assert.False(cube.solidSecret.activeSelf);
+		Assert.False(g.GetComponent<BoxCollider>().enabled);
+		Assert.False(piece.isKinematic);
+		Assert.True(piece.velocity.magnitude > 9f);
+		EngineLoop.RunFor(1f);
+		Assert.Equal(0.5f, debris.transform.localScale.x, 3);
+
+		// The smashed cube is gone when its scene loads again.
+		GameObject again = Object.Instantiate(g);
+		EngineLoop.Step(2);
+		Assert.False(again);
+	}
+
+	[Fact]
+	public void FallingPlatformDropsUnderThePlayerAndComesBack() {
+		GameObject g = new GameObject("FallingPlatform");
+		g.SetActive(false);
+		g.transform.position = new Vector3(0f, -0.5f, 30f);
+		g.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
+		Rigidbody body = g.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		new GameObject("Mesh").AddComponent<MeshRenderer>().transform.SetParent(g.transform);
+		g.AddComponent<ParticleSystem>();
+		g.AddComponent<TemporaryParticles>();
+		FallingPlatform platform = g.AddComponent<FallingPlatform>();
+		platform.shakeDelay = 0.2f;
+		platform.shakeTime = 0.5f;
+		platform.shakePower = 0.1f;
+		platform.respawnTime = 1f;
+		platform.maxFallDistance = 5f;
+		platform.respawnMaterial = new Material((Shader)null);
+		g.SetActive(true);
+		EngineLoop.Step(2);
+
+		player.transform.position = new Vector3(0f, 0f, 30f);
+		EngineLoop.Step(3);
+		Assert.True(body.isKinematic);
+		EngineLoop.RunFor(0.8f);
+		Assert.False(body.isKinematic);
+		EngineLoop.RunFor(1.2f);
+		Assert.True(body.isKinematic);
+		Assert.Equal(new Vector3(0f, -0.5f, 30f), g.transform.position);
+		Assert.Same(platform.respawnMaterial, g.GetComponentInChildren<MeshRenderer>().sharedMaterial);
+	}
+
+	[Fact]
+	public void BellSwingsAndTurnsDayToNightUnlessTheScreenFades() {
+		GameObject g = new GameObject("Bell");
+		g.SetActive(false);
+		g.transform.position = new Vector3(5f, 2f, 0f);
+		Rigidbody body = g.AddComponent<Rigidbody>();
+		Bell bell = g.AddComponent<Bell>();
+		bell.hitPower = 3f;
+		g.SetActive(true);
+		EngineLoop.Step(2);
+		bool night = LightNight.nightTime;
+
+		Assert.True(bell.ReceiveDamage(1f, 1f, new Vector3(0f, 2f, 0f), g.transform.position));
+		Assert.NotEqual(night, LightNight.nightTime);
+		Assert.True(body.angularVelocity.magnitude > 2.9f);
+		Assert.True(ScreenFade.instance.IsFadingIn());
+		bell.ReceiveDamage(1f, 1f, new Vector3(0f, 2f, 0f), g.transform.position);
+		Assert.NotEqual(night, LightNight.nightTime);
+		EngineLoop.RunFor(1f);
+		Assert.True(body.angularVelocity.magnitude < 0.1f);
+		LightNight.nightTime = false;
+	}
+}
