@@ -102,6 +102,7 @@ public static class Boot {
 		globals.speedPerUpgrade = 0.1f;
 		globals.rollSpeedPerUpgrade = 0.1f;
 		globals.hastePerUpgrade = 0.05f;
+		globals.whiteFlashMaterial = new Material((Shader)null) { name = "WhiteFlash" };
 		managers.AddComponent<BootupMark>();
 		managers.AddComponent<GameSceneManager>();
 		managers.AddComponent<Buttons>();
@@ -129,6 +130,17 @@ public static class Boot {
 		GameObject healthBar = new GameObject("HealthBar");
 		healthBar.transform.SetParent(topLeft.transform);
 		healthBar.AddComponent<UIHealthEnergyBar>().energyBlockPrefab = block;
+		// The arrow energy: one node per charge, built when the bow comes out.
+		GameObject node = prefab("ArrowChargeNode");
+		UIArrowChargeNode chargeNode = node.AddComponent<UIArrowChargeNode>();
+		node.AddComponent<RectTransform>();
+		chargeNode.icon = node.AddComponent<UnityEngine.UI.Image>();
+		chargeNode.highlightedIcon = new GameObject("Highlight").AddComponent<UnityEngine.UI.Image>();
+		chargeNode.highlightedIcon.transform.SetParent(node.transform);
+		chargeNode.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		GameObject chargeBar = new GameObject("ArrowChargeBar");
+		chargeBar.transform.SetParent(topLeft.transform);
+		chargeBar.AddComponent<UIArrowChargeBar>().arrowChargeNodePrefab = node;
 
 		GameObject database = new GameObject("ItemDatabase");
 		foreach (string id in itemIds) {
@@ -146,12 +158,17 @@ public static class Boot {
 
 		player = new GameObject("Player");
 		player.tag = "Player";
+		// The player's own bullets never touch it.
+		player.layer = LayerMask.NameToLayer("Player");
+		Physics.IgnoreLayerCollision(player.layer, LayerMask.NameToLayer("PlayerBullets"));
 		player.AddComponent<Rigidbody>();
 		player.AddComponent<CapsuleCollider>().center = Vector3.up;
 		GameObject body = new GameObject("Body");
 		body.transform.SetParent(player.transform);
 		GameObject model = new GameObject("Model");
 		model.transform.SetParent(body.transform);
+		// The character's root faces away from where it walks (its rotation is offset by 180); the model turns it back.
+		model.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 		model.AddComponent<Animator>();
 		PlayerAnimation anim = model.AddComponent<PlayerAnimation>();
 		model.AddComponent<AILookAtIK>();
@@ -171,7 +188,11 @@ public static class Boot {
 		GameObject trail = new GameObject("DashParticles");
 		trail.transform.SetParent(player.transform);
 		player.AddComponent<ChargeDashPower>().particles = trail.AddComponent<ParticleSystem>();
-		player.AddComponent<PlungingAttack>();
+		// The plunge lands with a slam that hurts what stands around it, once.
+		GameObject slam = prefab("PlungeImpact");
+		slam.AddComponent<SphereCollider>().radius = 2f;
+		slam.AddComponent<SlamImpact>().maxTime = 0f;
+		player.AddComponent<PlungingAttack>().impactPrefab = slam;
 		GameObject feathers = new GameObject("Feathers");
 		feathers.transform.SetParent(player.transform);
 		feathers.AddComponent<ParticleSystem>();
@@ -251,12 +272,21 @@ public static class Boot {
 	// The bow: a mesh that shows while aiming and the arrow it shoots.
 	static GameObject arrowPrefab() {
 		GameObject bullet = prefab("Arrow");
-		bullet.AddComponent<SphereCollider>().isTrigger = true;
+		bullet.layer = LayerMask.NameToLayer("PlayerBullets");
+		bullet.AddComponent<SphereCollider>().radius = 0.2f;
 		bullet.AddComponent<Rigidbody>();
-		bullet.AddComponent<ArrowBullet>().arrowRenderer = bullet.AddComponent<MeshRenderer>();
+		ArrowBullet shot = bullet.AddComponent<ArrowBullet>();
+		shot.arrowRenderer = bullet.AddComponent<MeshRenderer>();
+		shot.shootSpeed = 40f;
+		shot.damage = 1f;
+		shot.isFromPlayer = true;
+		shot.homingLayers = LayerMask.GetMask("Enemy");
 		GameObject g = prefab("Bow");
 		new GameObject("Mesh").AddComponent<MeshRenderer>().transform.SetParent(g.transform);
-		g.AddComponent<_ArrowPower>().arrowPrefab = bullet;
+		_ArrowPower bow = g.AddComponent<_ArrowPower>();
+		bow.arrowPrefab = bullet;
+		bow.timeForFullCharge = 0.5f;
+		bow.timeForSecondaryCharge = 0.5f;
 		return g;
 	}
 }

@@ -61,6 +61,10 @@ public class BossTests : GameTest {
 	[Fact]
 	public void LordOfWallsShowsItsBarChangesPhaseAndUnlocksItsKey() {
 		EnemyTests.Floor();
+		// The reward as the item database holds it: a right-hand weapon.
+		InventoryItem truthSword = ItemDatabase.instance.GetItem("truth_sword");
+		truthSword.itemType = InventoryItem.Type.EquipRightHand;
+		truthSword.prefab = ItemDatabase.instance.GetItem("sword").prefab;
 		UIBossHealthBar bar = bossBar();
 		Assert.False(bar.gameObject.activeSelf);
 		LordOfWalls boss = lordOfWalls(new Vector3(0, 0, -10));
@@ -89,5 +93,47 @@ public class BossTests : GameTest {
 		Assert.False(boss.IsAlive());
 		Assert.True(key.IsUnlocked());
 		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("lord_of_walls_dead"));
+	}
+
+	[Fact]
+	public void BossHealthIgnoresHitsWhileDisabledAndAfterDeath() {
+		GameObject g = new GameObject("Boss");
+		g.SetActive(false);
+		g.AddComponent<Rigidbody>();
+		DamageableBoss d = g.AddComponent<DamageableBoss>();
+		d.maxHealth = 10;
+		d.maxInvulTime = 0;
+		g.SetActive(true);
+		EngineLoop.Step(2);
+		d.enabled = false;
+		Assert.False(d.ReceiveDamage(3, 0, Vector3.zero, Vector3.forward));
+		Assert.Equal(10, d.GetCurrentHealth());
+		d.enabled = true;
+		Assert.True(d.ReceiveDamage(3, 0, Vector3.zero, Vector3.forward));
+		d.ReceiveDamage(8, 0, Vector3.zero, Vector3.forward);
+		Assert.False(d.IsAlive());
+		d.ReceiveDamage(8, 0, Vector3.zero, Vector3.forward);
+		Assert.Equal(0, d.GetCurrentHealth());
+		// A boss body stays in the arena.
+		EngineLoop.RunFor(1);
+		Assert.True(g != null);
+	}
+
+	[Fact]
+	public void BossBarTrailHoldsThenDrainsToTheHealth() {
+		UIBossHealthBar bar = bossBar();
+		bar.gameObject.SetActive(true);
+		EngineLoop.Step();
+		bar.SetPercent(0.5f);
+		EngineLoop.RunFor(0.3f);
+		Assert.Equal(0.5f, bar.bar.localScale.x, 3);
+		Assert.Equal(1f, bar.changeBar.localScale.x, 3);
+		EngineLoop.RunFor(0.5f);
+		Assert.True(bar.changeBar.localScale.x < 0.9f);
+		EngineLoop.RunFor(1);
+		Assert.Equal(0.5f, bar.changeBar.localScale.x, 3);
+		bar.SetPercent(0.8f);
+		EngineLoop.Step();
+		Assert.Equal(0.8f, bar.changeBar.localScale.x, 3);
 	}
 }

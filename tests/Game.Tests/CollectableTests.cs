@@ -3,10 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class CollectableTests : GameTest {
-	public CollectableTests() {
-		GameSave.CreateNewSave();
-	}
-
 	// A crow shrine as the scene holds it: eyes, shrine mesh, and its heart shard item with a key.
 	static CrowShrine MakeShrine(string keyId, out Item_HeartContainer item) {
 		GameObject g = new GameObject("CrowShrine");

@@ -57,6 +57,57 @@ public class DamageTests : GameTest {
 		Assert.Equal("door_a", LevelSpawn.currentSpawnID);
 	}
 
+	static UIButton button(string name, Transform parent) {
+		GameObject g = new GameObject(name);
+		g.SetActive(false);
+		g.transform.SetParent(parent);
+		UIButton b = g.AddComponent<UIButton>();
+		b.highlighter = new GameObject("Highlight");
+		g.SetActive(true);
+		return b;
+	}
+
+	[Fact]
+	public void ARetrySceneAsksThenReloadsAtItsRetryPoint() {
+		SceneManager.LoadScene("BossArena");
+		EngineLoop.Step(2);
+		new GameObject("World").AddComponent<EnvironmentMeshControl>();
+		new GameObject("Prompter").AddComponent<RespawnPrompter>().retrySpawnID = "arena_entrance";
+		DeathText death = new GameObject("DeathText").AddComponent<DeathText>();
+		death.textObj = new GameObject("Text");
+		death.delayDeathTime = 0.5f;
+		death.textTime = 0.5f;
+		GameObject promptObj = new GameObject("RetryPrompt");
+		promptObj.SetActive(false);
+		UIPrompt prompt = promptObj.AddComponent<UIPrompt>();
+		prompt.buttonYes = button("Yes", promptObj.transform);
+		prompt.buttonNo = button("No", promptObj.transform);
+		prompt.basicMaster = death.gameObject;
+		death.retryPrompt = prompt;
+		GameSave.GetSaveData().SetSpawnPoint("Village", "well");
+		AI_Grunt grunt = EnemyTests.Grunt(new Vector3(0, 0, -30));
+		EngineLoop.Step(2);
+
+		hp.ReceiveDamage(5, 0, Vector3.right, Vector3.zero, Damageable.DamageType.Drown);
+		hp.ReceiveDamage(5, 0, Vector3.right, Vector3.zero, Damageable.DamageType.Drown);
+		hp.ReceiveDamage(5, 0, Vector3.right, Vector3.zero, Damageable.DamageType.Drown);
+		Assert.False(hp.IsAlive());
+		EngineLoop.RunFor(3);
+		Assert.True(promptObj.activeSelf);
+		Assert.True(AI_Brain.brainsPaused);
+		Assert.False(grunt.enabled);
+		Assert.Equal("BossArena", SceneManager.GetActiveScene().name);
+
+		Input.SetKey(KeyCode.E, true);
+		EngineLoop.Step(2);
+		Input.SetKey(KeyCode.E, false);
+		EngineLoop.RunFor(1.5f);
+		Assert.False(AI_Brain.brainsPaused);
+		Assert.True(grunt == null); // the scene was loaded again
+		Assert.Equal("BossArena", SceneManager.GetActiveScene().name);
+		Assert.Equal("arena_entrance", LevelSpawn.currentSpawnID);
+	}
+
 	[Fact]
 	public void DrownAndHoleFollowTheirOwnRules() {
 		// Right after a respawn only drowning and holes get through.

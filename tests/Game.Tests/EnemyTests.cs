@@ -92,4 +92,118 @@ public class EnemyTests : GameTest {
 		Assert.Equal(souls + 1, Inventory.instance.GetItemCount("currency"));
 		Assert.True(soul == null);
 	}
+
+	[Fact]
+	public void PoiseBreakStaggersTheGruntUntilItRecovers() {
+		Floor();
+		AI_Grunt g = Grunt(new Vector3(0, 0, -12));
+		g.gameObject.SetActive(false);
+		PoiseControl poise = g.gameObject.AddComponent<PoiseControl>();
+		poise.maxPoise = 1;
+		poise.maxInvulTime = 1;
+		g.gameObject.SetActive(true);
+		EngineLoop.RunFor(1);
+		Damageable health = g.GetComponent<Damageable>();
+		health.ReceiveDamage(1, 1, player.transform.position, g.transform.position);
+		Assert.Equal(AI_Brain.AIState.Interrupt, g.GetState());
+		Assert.True(g.GetComponentInChildren<Animator>().GetBool("hit"));
+		EngineLoop.RunFor(1);
+		Assert.Equal(AI_Brain.AIState.Interrupt, g.GetState());
+		EngineLoop.RunFor(1);
+		Assert.NotEqual(AI_Brain.AIState.Interrupt, g.GetState());
+		Assert.False(g.GetComponentInChildren<Animator>().GetBool("hit"));
+		Assert.True(g.IsInCombat());
+	}
+
+	[Fact]
+	public void EnemyBulletHurtsThePlayerOnce() {
+		Floor();
+		GameObject prefab = new GameObject("Bullet");
+		prefab.transform.SetParent(Boot.prefabs.transform);
+		prefab.AddComponent<Rigidbody>();
+		prefab.AddComponent<SphereCollider>().radius = 0.3f;
+		Bullet b = prefab.AddComponent<Bullet>();
+		b.shootSpeed = 20;
+		b.radius = 1;
+		Bullet shot = Object.Instantiate(prefab, new Vector3(0, 1, -6), Quaternion.identity).GetComponent<Bullet>();
+		EngineLoop.Step();
+		shot.Shoot(Vector3.forward);
+		EngineLoop.RunFor(1);
+		Assert.Equal(2, player.GetComponent<Damageable>().GetCurrentHealth());
+		Assert.True(shot == null);
+		EngineLoop.RunFor(2);
+		Assert.Equal(2, player.GetComponent<Damageable>().GetCurrentHealth());
+	}
+
+	[Fact]
+	public void EnemiesSleepOutOfCameraRangeAndSenseThePlayer() {
+		AI_Grunt g = Grunt(new Vector3(0, 0, -40));
+		g.gameObject.SetActive(false);
+		RangedActivationCheck range = g.gameObject.AddComponent<RangedActivationCheck>();
+		range.range = 20;
+		range.scriptList = new MonoBehaviour[] { g };
+		GameObject sensorObj = new GameObject("Sensor");
+		sensorObj.AddComponent<BoxCollider>().isTrigger = true;
+		sensorObj.transform.localScale = new Vector3(4, 4, 4);
+		sensorObj.transform.position = new Vector3(0, 0, -40);
+		PlayerSensor sensor = sensorObj.AddComponent<PlayerSensor>();
+		g.gameObject.SetActive(true);
+		EngineLoop.Step(2);
+		Assert.False(g.enabled);
+		Assert.False(sensor.active);
+		player.transform.position = new Vector3(0, 0, -40);
+		CameraMovementControl.instance.SetPosition(player.transform.position);
+		EngineLoop.Step(2);
+		Assert.True(g.enabled);
+		Assert.True(sensor.active);
+		player.transform.position = Vector3.zero;
+		EngineLoop.Step(2);
+		Assert.False(sensor.active);
+	}
+
+	[Fact]
+	public void EnemyDropsItsItemOnDeath() {
+		GameObject seedPrefab = new GameObject("SeedDrop");
+		seedPrefab.transform.SetParent(Boot.prefabs.transform);
+		seedPrefab.AddComponent<SeedProbe>();
+		ItemDatabase.instance.GetItem("seed").prefab = seedPrefab;
+		AI_Grunt g = Grunt(new Vector3(0, 0, -12));
+		EnemyDrop drop = g.GetComponent<EnemyDrop>();
+		drop.drops = new[] { new EnemyDrop.ItemDrop { itemId = "seed", percentChance = 1 } };
+		EngineLoop.Step(2);
+		g.GetComponent<Damageable>().ReceiveDamage(99, 0, player.transform.position, g.transform.position);
+		Assert.Single(Object.FindObjectsOfType<SeedProbe>());
+	}
+
+	class SeedProbe : MonoBehaviour { }
+
+	[Fact]
+	public void KilledGruntLeavesARagdollAndADrownedOneSinksAway() {
+		Floor();
+		GameObject rag = new GameObject("GruntRagdoll");
+		rag.transform.SetParent(Boot.prefabs.transform);
+		rag.AddComponent<Rigidbody>();
+		rag.AddComponent<RagdollControl>();
+		rag.AddComponent<DamageableCharacter>().maxHealth = 3;
+		AI_Grunt g = Grunt(new Vector3(0, 0, -12));
+		DamageableCharacter health = g.GetComponent<DamageableCharacter>();
+		health.ragDollPrefab = rag;
+		EngineLoop.Step(2);
+		health.ReceiveDamage(5, 0, player.transform.position, g.transform.position);
+		EngineLoop.Step();
+		Assert.True(g == null);
+		RagdollControl corpse = Object.FindObjectsOfType<RagdollControl>()[0];
+		Assert.Equal(LayerMask.NameToLayer("Corpses"), corpse.gameObject.layer); // the copy took the killing hit
+
+		AI_Grunt d = Grunt(new Vector3(0, 0, -12));
+		EngineLoop.Step(2);
+		Damageable drowning = d.GetComponent<Damageable>();
+		drowning.ReceiveDamage(1, 0, d.transform.position, d.transform.position, Damageable.DamageType.Drown);
+		Assert.Equal(2, drowning.GetCurrentHealth());
+		Assert.False(d.enabled);
+		EngineLoop.RunFor(2);
+		Assert.True(d.transform.position.y < -1);
+		EngineLoop.RunFor(7);
+		Assert.True(d == null);
+	}
 }

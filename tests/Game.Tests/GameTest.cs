@@ -17,7 +17,20 @@ public abstract class GameTest : IDisposable {
 		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 		Directory.CreateDirectory(dataPath);
 		UnityEngine.Random.InitState(1);
+		// The game's static state starts as in a new process.
+		GameSave.currentSave = null;
+		DoorTrigger.currentTargetDoor = "";
+		DoorTrigger.spawnedAtDoor = false;
+		LevelSpawn.currentSpawnID = "";
+		GameRoomManager.Init();
+		GameRoom.overrideFadeTime = 0f;
+		GameRoom.startedFade = false;
+		DamagePlane.killPlaneActive = false;
+		LightNight.Reset();
+		PlayerGlobal.ResetStaticVars();
+		PlayerGlobal.ClearSpawn();
 		Boot.Build();
+		ScreenFade.instance.UnLockFade();
 		EngineLoop.Step(2);
 	}
 

@@ -3,10 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class KeyLockTests : GameTest {
-	public KeyLockTests() {
-		GameSave.CreateNewSave();
-	}
-
 	// A key as a scene holds it: its fields are set before it wakes.
 	static T MakeKey<T>(string id, string name = "Key") where T : BaseKey {
 		GameObject g = new GameObject(name);
@@ -156,5 +152,88 @@ public class KeyLockTests : GameTest {
 		EngineLoop.Step(2);
 		Assert.True(both.IsUnlocked());
 		Assert.True(save.IsKeyUnlocked("both_done"));
+	}
+
+	static AI_Brain MakeEnemy(Vector3 pos) {
+		GameObject e = new GameObject("Enemy");
+		e.transform.position = pos;
+		e.AddComponent<DamageableCharacter>().maxHealth = 1f;
+		return e.AddComponent<AI_Brain>();
+	}
+
+	static KillKey MakeKillKey(string id, AI_Brain[] enemies, GameObject lockIcon) {
+		GameObject g = new GameObject("KillKey");
+		g.SetActive(false);
+		KillKey kill = g.AddComponent<KillKey>();
+		kill.uniqueId = id;
+		kill.enemies = enemies;
+		kill.dontRespawnEnemies = true;
+		kill.lockPrefab = lockIcon;
+		kill.gridColumns = 2;
+		g.SetActive(true);
+		return kill;
+	}
+
+	[Fact]
+	public void KillKeyUnlocksWhenEveryEnemyIsDeadAndKeepsThemDead() {
+		GameObject icon = new GameObject("LockIcon");
+		icon.transform.SetParent(Boot.prefabs.transform);
+		icon.AddComponent<MeshRenderer>();
+		GameObject smashed = new GameObject("Smashed");
+		smashed.SetActive(false);
+		smashed.transform.SetParent(icon.transform);
+		AI_Brain[] enemies = { MakeEnemy(new Vector3(0f, 0f, 30f)), MakeEnemy(new Vector3(3f, 0f, 30f)) };
+		KillKey kill = MakeKillKey("arena_clear", enemies, icon);
+		EngineLoop.Step(2);
+		Assert.Equal(2, kill.transform.childCount);
+
+		enemies[0].GetComponent<Damageable>().ReceiveDamage(5f, 0f, Vector3.zero, enemies[0].transform.position);
+		EngineLoop.RunFor(0.5f);
+		Assert.True(kill.IsLocked());
+		Assert.True(kill.transform.GetChild(0).GetChild(0).gameObject.activeSelf);
+		Assert.False(kill.transform.GetChild(1).GetChild(0).gameObject.activeSelf);
+		enemies[1].GetComponent<Damageable>().ReceiveDamage(5f, 0f, Vector3.zero, enemies[1].transform.position);
+		EngineLoop.RunFor(0.5f);
+		Assert.True(kill.IsUnlocked());
+		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("arena_clear"));
+
+		// Back in the arena, its enemies stay away.
+		GameSceneManager.LoadScene("lvl_Arena");
+		EngineLoop.Step(2);
+		enemies = new[] { MakeEnemy(new Vector3(0f, 0f, 30f)) };
+		MakeKillKey("arena_clear", enemies, icon);
+		EngineLoop.Step(2);
+		Assert.False(enemies[0].gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void PlatformAppearsWhileItsKeyHoldsAndForGoodOnceItsUnlockKeyOpens() {
+		BaseKey lever = MakeKey<BaseKey>("");
+		BaseKey forGood = MakeKey<BaseKey>("");
+		GameObject g = new GameObject("Platform");
+		g.SetActive(false);
+		BoxCollider solid = g.AddComponent<BoxCollider>();
+		g.AddComponent<MeshRenderer>();
+		PlatformLock platform = g.AddComponent<PlatformLock>();
+		platform.key = new[] { lever };
+		platform.unlockKey = forGood;
+		platform.fadeOutOnLock = true;
+		g.SetActive(true);
+		EngineLoop.Step(2);
+		Assert.False(solid.enabled);
+
+		lever.Unlock();
+		EngineLoop.Step(2);
+		Assert.True(solid.enabled);
+		lever.Lock();
+		EngineLoop.Step(2);
+		Assert.False(solid.enabled);
+
+		forGood.Unlock();
+		EngineLoop.Step(2);
+		Assert.True(platform.IsUnlocked());
+		Assert.True(solid.enabled);
+		EngineLoop.Step(2);
+		Assert.True(solid.enabled);
 	}
 }

@@ -3,22 +3,18 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+// The game's static state as a fresh start has it: earlier tests in the same process may have changed it.
 public class SceneTests : GameTest {
-	public SceneTests() {
-		GameSave.CreateNewSave();
-		DoorTrigger.currentTargetDoor = "";
-		LevelSpawn.currentSpawnID = "";
-	}
-
 	// A door as a scene holds it: a trigger with its spawn point as first child.
-	static DoorTrigger MakeDoor(string id, Vector3 pos, string scene = "", string target = "") {
+	static DoorTrigger MakeDoor(string id, Vector3 pos, string scene = "", string target = "", Transform parent = null, float spawnZ = 3f) {
 		GameObject g = new GameObject("Door_" + id);
 		g.SetActive(false);
+		g.transform.SetParent(parent);
 		g.transform.position = pos;
 		g.AddComponent<BoxCollider>().isTrigger = true;
 		GameObject spawn = new GameObject("Spawn");
 		spawn.transform.SetParent(g.transform);
-		spawn.transform.localPosition = new Vector3(0f, 0f, 3f);
+		spawn.transform.localPosition = new Vector3(0f, 0f, spawnZ);
 		DoorTrigger door = g.AddComponent<DoorTrigger>();
 		door.doorId = id;
 		door.sceneToLoad = scene;
@@ -51,6 +47,8 @@ public class SceneTests : GameTest {
 		Assert.Equal("", DoorTrigger.currentTargetDoor);
 		EngineLoop.Step(3);
 		Assert.True(ScreenFade.instance.IsFadingIn());
+		EngineLoop.RunFor(0.6f);
+		Assert.False(ScreenFade.instance.IsFadeLocked());
 	}
 
 	// A shortcut door with the parts its prefab holds.
@@ -155,5 +153,142 @@ public class SceneTests : GameTest {
 		room.ambientLightColor = Color.gray;
 		g.SetActive(true);
 		return room;
+	}
+
+	// A crack in the wall: a solid, its door trigger (inactive until used) and the walk points.
+	static CrackUseDoor MakeCrack(string id, Vector3 pos, string scene, string target) {
+		GameObject g = new GameObject("Crack_" + id);
+		g.SetActive(false);
+		g.transform.position = pos;
+		CrackUseDoor crack = g.AddComponent<CrackUseDoor>();
+		crack.doorId = id;
+		crack.solid = new GameObject("Solid").AddComponent<BoxCollider>();
+		crack.solid.transform.SetParent(g.transform, false);
+		crack.walkIn = new GameObject("WalkIn").transform;
+		crack.walkIn.SetParent(g.transform, false);
+		crack.walkIn.localPosition = new Vector3(0f, 0f, 2f);
+		crack.walkOut = new GameObject("WalkOut").transform;
+		crack.walkOut.SetParent(g.transform, false);
+		crack.walkOut.localPosition = new Vector3(0f, 0f, -3f);
+		crack.doorTrigger = MakeDoor(id, pos + new Vector3(0f, 1f, 2f), scene, target, g.transform, -3f);
+		g.SetActive(true);
+		return crack;
+	}
+
+	[Fact]
+	public void CrackDoorWalksThePlayerThroughAndOutTheOtherSide() {
+		BoxCollider floor = new GameObject("Floor").AddComponent<BoxCollider>();
+		floor.size = new Vector3(200f, 1f, 200f);
+		floor.center = new Vector3(0f, -0.5f, 0f);
+		Object.DontDestroyOnLoad(floor.gameObject);
+		CrackUseDoor crack = MakeCrack("mine_crack", new Vector3(0f, 0f, 40f), "lvl_Crypt", "crypt_crack");
+		player.transform.position = new Vector3(0f, 0f, 30f);
+		EngineLoop.Step(3);
+		Assert.False(crack.doorTrigger.gameObject.activeSelf);
+		Assert.True(crack.solid.gameObject.activeSelf);
+
+		crack.Trigger();
+		Assert.True(PlayerGlobal.instance.IsInputPausedCutscene());
+		Assert.True(crack.doorTrigger.gameObject.activeSelf);
+		for (int i = 0; i < 100 && GameSceneManager.GetCurrentSceneName() != "lvl_Crypt"; i++) EngineLoop.RunFor(0.1f);
+		Assert.Equal("lvl_Crypt", GameSceneManager.GetCurrentSceneName());
+
+		crack = MakeCrack("crypt_crack", new Vector3(80f, 0f, 0f), "lvl_Mine", "mine_crack");
+		Assert.Equal(new Vector3(80f, 1f, -1f), player.transform.position);
+		EngineLoop.Step(2);
+		Assert.False(crack.solid.gameObject.activeSelf);
+		Assert.True(PlayerGlobal.instance.IsInputPausedCutscene());
+		EngineLoop.RunFor(1.2f);
+		Assert.False(PlayerGlobal.instance.IsInputPausedCutscene());
+		Assert.True(crack.solid.gameObject.activeSelf);
+		Assert.True(player.transform.position.z < -1.5f);
+	}
+
+	[Fact]
+	public void LinkedDoorTeleportsWithinTheSceneAfterTheFade() {
+		DoorTrigger far = MakeDoor("tower_top", new Vector3(-60f, 20f, 0f));
+		DoorTrigger near = MakeDoor("tower_base", new Vector3(0f, 1f, 50f));
+		near.linkedLocalDoor = far;
+		near.fadeOutTime = 0.3f;
+		EngineLoop.Step(2);
+		player.transform.position = new Vector3(0f, 0f, 50f);
+		EngineLoop.Step(2);
+		Assert.True(ScreenFade.instance.IsFadingOut());
+		Assert.Equal("_BOOT", GameSceneManager.GetCurrentSceneName());
+		EngineLoop.RunFor(0.5f);
+		Vector3 p = player.transform.position;
+		Assert.True(Vector2.Distance(new Vector2(-60f, 3f), new Vector2(p.x, p.z)) < 0.5f);
+		Assert.True(ScreenFade.instance.IsFadingIn());
+		Assert.Equal("_BOOT", GameSceneManager.GetCurrentSceneName());
+	}
+
+	[Fact]
+	public void ChunksAroundTheCameraStayOnAndTheRestSwitchOff() {
+		LevelChunk[] chunks = new LevelChunk[3];
+		for (int i = 0; i < 3; i++) {
+			GameObject g = new GameObject("Chunk" + i);
+			g.SetActive(false);
+			g.transform.position = new Vector3(200f + 100f * i, 0f, 0f);
+			g.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 100f);
+			chunks[i] = g.AddComponent<LevelChunk>();
+			chunks[i].contents = new GameObject("Contents" + i);
+			chunks[i].contents.transform.SetParent(g.transform, false);
+		}
+		chunks[0].connectingChunks = new[] { chunks[1] };
+		chunks[1].connectingChunks = new[] { chunks[0], chunks[2] };
+		chunks[2].connectingChunks = new[] { chunks[1] };
+		foreach (LevelChunk c in chunks) c.gameObject.SetActive(true);
+
+		CameraMovementControl.instance.SetPosition(new Vector3(200f, 0f, 0f), true);
+		EngineLoop.Step(2);
+		Assert.True(chunks[0].IsOn() && chunks[1].IsOn());
+		Assert.False(chunks[2].IsOn());
+		CameraMovementControl.instance.SetPosition(new Vector3(400f, 0f, 0f), true);
+		EngineLoop.Step(2);
+		Assert.True(chunks[2].IsOn() && chunks[1].IsOn());
+		Assert.False(chunks[0].IsOn());
+	}
+
+	static DoorOverrider MakeOverrider(string keyId) {
+		GameObject g = new GameObject("DoorOverrider");
+		g.SetActive(false);
+		g.AddComponent<BoxCollider>().isTrigger = true;
+		DoorOverrider o = g.AddComponent<DoorOverrider>();
+		o.keyId = keyId;
+		o.spawnPoint = new GameObject("Spawn").transform;
+		o.spawnPoint.SetParent(g.transform);
+		o.spawnPoint.position = new Vector3(-30f, 0f, 12f);
+		g.SetActive(true);
+		return o;
+	}
+
+	[Fact]
+	public void DoorOverriderTakesTheSpawnOnlyInItsFirstSecond() {
+		BoxCollider floor = new GameObject("Floor").AddComponent<BoxCollider>();
+		floor.size = new Vector3(200f, 1f, 200f);
+		floor.center = new Vector3(0f, -0.5f, 0f);
+		Object.DontDestroyOnLoad(floor.gameObject);
+		SceneManager.LoadScene("lvl_Garden");
+		EngineLoop.Step(2);
+		MakeOverrider("garden_gate");
+		EngineLoop.Step(3);
+		GameSave save = GameSave.GetSaveData();
+		Assert.Equal("lvl_Garden", save.GetSpawnScene());
+		Assert.Equal("garden_gate", save.GetSpawnID());
+
+		// Touched after its first second, another one leaves the spawn alone.
+		GameObject late = MakeOverrider("garden_late").gameObject;
+		late.transform.position = new Vector3(0f, 0f, 90f);
+		EngineLoop.RunFor(1.1f);
+		player.transform.position = new Vector3(0f, 0f, 90f);
+		EngineLoop.Step(3);
+		Assert.Equal("garden_gate", save.GetSpawnID());
+
+		// Respawning without a door, the player stands at the overrider's spawn point.
+		GameSceneManager.instance.Respawn();
+		EngineLoop.Step(3);
+		MakeOverrider("garden_gate");
+		EngineLoop.Step(2);
+		Assert.True(Vector3.Distance(new Vector3(-30f, 0f, 12f), player.transform.position) < 0.01f);
 	}
 }

@@ -79,7 +79,10 @@ public class SettingsTests : GameTest {
 		Screen.SetResolution(1920, 1080, true, 60);
 		GameConfig.SetResolution(Screen.currentResolution);
 		GameConfig.SetBool("fullscreen", true);
-		UIMenuOptions menu = OpenOptions();
+		UIMenuOptions menu = OptionsMenu();
+		menu.gameObject.SetActive(true);
+		menu.GainFocus(false);
+		EngineLoop.Step(2);
 		return menu;
 	}
 
@@ -130,6 +133,8 @@ public class SettingsTests : GameTest {
 		Assert.Equal(1600, Screen.width);
 		Assert.Equal("French", GameConfig.gameConfig.language);
 		Assert.Contains("<musicVolume>4</musicVolume>", File.ReadAllText(Path.Combine(dataPath, "config.xml")));
+		DialogueManager.SetLanguage(DialogueManager.Language.English);
+		Screen.SetResolution(1920, 1080, true, 60);
 	}
 
 	[Fact]

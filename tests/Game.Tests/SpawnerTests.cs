@@ -129,4 +129,51 @@ public class SpawnerTests : GameTest {
 		EngineLoop.RunFor(0.5f);
 		Assert.Equal(1, spawner.GetEnemyCount());
 	}
+
+	static GameObject slimePrefab(int amount) {
+		GameObject g = new GameObject("Slime" + amount);
+		g.transform.SetParent(Boot.prefabs.transform);
+		g.AddComponent<Rigidbody>();
+		g.AddComponent<SphereCollider>().center = Vector3.up * 0.5f;
+		g.AddComponent<GroundSensor>();
+		g.AddComponent<Animator>();
+		g.AddComponent<CharacterMovementControl>();
+		g.AddComponent<AI_Pathfinder>();
+		g.AddComponent<DamageableCharacter>().maxHealth = amount;
+		g.AddComponent<AI_Slime>().slimeAmount = amount;
+		return g;
+	}
+
+	[Fact]
+	public void SlimeSpawnerFillsItsRoomWhileUnlocked() {
+		EnemyTests.Floor();
+		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
+		GameObject pipe = new GameObject("SlimePipe");
+		pipe.SetActive(false);
+		pipe.transform.position = new Vector3(0, 0, -10);
+		SlimeSpawn spawn = pipe.AddComponent<SlimeSpawn>();
+		spawn.key = new[] { trigger };
+		spawn.slime1Prefab = slimePrefab(1);
+		spawn.slime2Prefab = slimePrefab(2);
+		spawn.slime4Prefab = slimePrefab(4);
+		spawn.maxSlimeCount = 3;
+		spawn.minTimeBetweenSpawn = 0.5f;
+		spawn.maxTimeBetweenSpawn = 0.5f;
+		pipe.SetActive(true);
+		EngineLoop.RunFor(2);
+		Assert.Empty(living());
+
+		trigger.Unlock();
+		EngineLoop.RunFor(4);
+		int total = 0;
+		foreach (AI_Brain b in living()) total += ((AI_Slime)b).slimeAmount;
+		Assert.Equal(3, total);
+		Assert.Equal(3, spawn.currentSlimeCount);
+		// Killed slimes free their room and are replaced.
+		killAll(living());
+		EngineLoop.RunFor(0.1f);
+		Assert.Empty(living());
+		EngineLoop.RunFor(4);
+		Assert.NotEmpty(living());
+	}
 }

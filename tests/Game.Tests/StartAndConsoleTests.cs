@@ -74,6 +74,7 @@ public class ConsoleTests : GameTest {
 
 	[Fact]
 	public void CommandsChangeTheRunningGame() {
+		bool night = LightNight.nightTime;
 		GameConsole.EnterText("AddSouls(5)");
 		GameConsole.EnterText("AddItem(upgrade_sword)");
 		GameConsole.EnterText("UnlockKey(door_a)");
@@ -87,11 +88,12 @@ public class ConsoleTests : GameTest {
 		Assert.Equal(1, Count("upgrade_sword"));
 		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("door_a"));
 		Assert.True(player.GetComponent<DamageablePlayer>().IsInvul());
-		Assert.True(LightNight.nightTime);
+		Assert.NotEqual(night, LightNight.nightTime);
 		Assert.StartsWith("Coords: ", GameConsoleLog.GetInput(2));
-		Assert.Equal("1", GameConsoleLog.GetInput(0));
+		Assert.Equal(player.GetComponent<DamageablePlayer>().maxHealth.ToString(), GameConsoleLog.GetInput(0));
 		Assert.Equal("AddSouls(5)", GameConsoleLog.GetInput(0, false));
 		Assert.Contains(" > UnlockKey(door_a)\n", GameConsole.instance.child.GetComponentInChildren<Text>(true).text);
+		LightNight.nightTime = night;
 	}
 
 	[Fact]
@@ -163,7 +165,7 @@ public class ConsoleTests : GameTest {
 	[Fact]
 	public void KeysToggleConsoleAndKeyViewer() {
 		GameConsole console = GameConsole.instance;
-		GameSave.GetSaveData().SetKeyState("door_a", true);
+		GameSave.CreateNewSave().SetKeyState("door_a", true);
 		Press(KeyCode.Alpha8);
 		Assert.True(console.show);
 		Assert.True(console.child.activeSelf);
@@ -196,7 +198,6 @@ public class ConsoleTests : GameTest {
 		Assert.True(player.transform.position.x > start.x + 1f);
 
 		Camera cam = Camera.main;
-		cam.transform.localPosition = new Vector3(0, 20, 0);
 		cam.transform.localRotation = Quaternion.LookRotation(Vector3.down);
 		Press(KeyCode.Alpha7);
 		Press(KeyCode.Alpha7, false);
@@ -204,10 +205,11 @@ public class ConsoleTests : GameTest {
 
 		GameObject floor = new GameObject("Floor");
 		floor.AddComponent<BoxCollider>().size = new Vector3(50, 1, 50);
+		floor.transform.position = new Vector3(0, -5, 0);
 		Press(KeyCode.Alpha7);
 		Press(KeyCode.Alpha7, false);
 		Assert.True(player.activeSelf);
-		Assert.Equal(0.5f, player.transform.position.y, 2);
+		Assert.Equal(-4.5f, player.transform.position.y, 2);
 	}
 
 	[Fact]

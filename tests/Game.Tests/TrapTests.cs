@@ -4,7 +4,6 @@ using Xunit;
 
 public class TrapTests : GameTest {
 	public TrapTests() {
-		GameSave.CreateNewSave();
 		GameObject floor = new GameObject("Floor");
 		floor.AddComponent<BoxCollider>();
 		floor.transform.localScale = new Vector3(100f, 1f, 100f);
@@ -180,10 +179,80 @@ public class TrapTests : GameTest {
 		EngineLoop.RunFor(1.5f);
 		Assert.Empty(Object.FindObjectsOfType<FireEmber>());
 		player.transform.position = new Vector3(40f, 0f, 0f);
-		EngineLoop.RunFor(1.1f);
+		EngineLoop.RunFor(1.15f);
 		Assert.Single(Object.FindObjectsOfType<FireEmber>());
-		EngineLoop.RunFor(1f);
+		Assert.Equal(before - 1f, health);
+		// The wave's other embers land where the player no longer is.
+		player.transform.position = new Vector3(36f, 0f, 0f);
+		EngineLoop.RunFor(0.6f);
+		Assert.Equal(3, Object.FindObjectsOfType<FireEmber>().Length);
 		Assert.Equal(before - 1f, health);
 		Assert.NotNull(player.GetComponentInChildren<BurnDebuff>());
+	}
+
+	[Fact]
+	public void LaserBurstTrapChargesFiresAndRestsInTurn() {
+		EngineLoop.Step(5);
+		Vector3 target = player.GetComponent<Collider>().bounds.center;
+		GameObject g = new GameObject("BurstTrap");
+		g.SetActive(false);
+		TrapLaserBurst burst = g.AddComponent<TrapLaserBurst>();
+		burst.laserChargeTime = 0.3f;
+		burst.laserActiveTime = 0.3f;
+		burst.laserRechargeTime = 0.9f;
+		GameObject beam = new GameObject("Laser");
+		beam.transform.SetParent(g.transform);
+		beam.transform.position = target + new Vector3(0f, 0f, -8f);
+		new GameObject("Scale").AddComponent<MeshRenderer>().transform.SetParent(beam.transform);
+		new GameObject("PrepSphere").transform.SetParent(beam.transform);
+		TrapLaser laser = beam.AddComponent<TrapLaser>();
+		g.SetActive(true);
+		float before = health;
+
+		// Nothing until the first cycle has passed, then a charge and a short burst.
+		EngineLoop.RunFor(1.4f);
+		Assert.True(laser.IsActive());
+		Assert.False(laser.IsLaserFiring());
+		Assert.Equal(before, health);
+		EngineLoop.RunFor(0.55f);
+		Assert.True(laser.IsLaserFiring());
+		Assert.Equal(before - 1f, health);
+		// At rest the beam is gone and hurts no more until the next cycle.
+		EngineLoop.RunFor(0.8f);
+		Assert.Equal(0f, beam.transform.GetChild(0).localScale.x);
+		Assert.Equal(before - 1f, health);
+	}
+
+	[Fact]
+	public void SpikeWaveWaitsForItsTriggerKeyAndEndsOnItsStopKey() {
+		SingleSpike first = MakeSpike(new Vector3(60f, -5f, 0f));
+		SingleSpike second = MakeSpike(new Vector3(61f, -5f, 0f));
+		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
+		BaseKey stop = new GameObject("Stop").AddComponent<BaseKey>();
+		GameObject g = new GameObject("SpikeWave");
+		g.SetActive(false);
+		SpikeTrap trap = g.AddComponent<SpikeTrap>();
+		trap.xSize = 2;
+		trap.zSize = 1;
+		trap.spikeList = new[] {
+			new SpikeTrap.MultiDimensionalGameObject { array = new[] { first } },
+			new SpikeTrap.MultiDimensionalGameObject { array = new[] { second } } };
+		trap.repeatTime = 5f;
+		trap.spikeSpeed = 1f;
+		trap.autoWaveX = true;
+		trap.triggerKey = trigger;
+		trap.stopKey = stop;
+		g.SetActive(true);
+
+		EngineLoop.RunFor(1f);
+		Assert.Equal(-5f, first.transform.position.y);
+		trigger.Unlock();
+		EngineLoop.RunFor(0.3f);
+		// The wave reaches the first column at once and the second a second later.
+		Assert.Equal(-4.8f, first.transform.position.y, 3);
+		Assert.Equal(-5f, second.transform.position.y);
+		stop.Unlock();
+		EngineLoop.RunFor(2f);
+		Assert.Equal(-5f, second.transform.position.y);
 	}
 }

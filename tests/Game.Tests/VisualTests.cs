@@ -7,6 +7,7 @@ using Xunit;
 public class VisualTests : GameTest {
 	[Fact]
 	public void NightSwitchesObjectsLightsAndState() {
+		LightNight.Reset();
 		GameObject g = new GameObject("LightNight");
 		g.SetActive(false);
 		LightNight night = g.AddComponent<LightNight>();

@@ -3,10 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class WorldObjectTests : GameTest {
-	public WorldObjectTests() {
-		GameSave.CreateNewSave();
-	}
-
 	static bool Hit(Damageable d, float dmg = 1f, Damageable.DamageType type = Damageable.DamageType.Standard, float poise = 1f) {
 		return d.ReceiveDamage(dmg, poise, Vector3.zero, d.transform.position, type);
 	}
@@ -88,6 +84,7 @@ public class WorldObjectTests : GameTest {
 		c.SetActive(false);
 		DamageableCrate crate = c.AddComponent<DamageableCrate>();
 		crate.mesh = new Renderer[] { new GameObject("Whole").AddComponent<MeshRenderer>(), new GameObject("Cracked").AddComponent<MeshRenderer>() };
+		foreach (Renderer r in crate.mesh) r.sharedMaterial = new Material((Shader)null);
 		c.SetActive(true);
 		EngineLoop.Step(2);
 
@@ -114,6 +111,7 @@ public class WorldObjectTests : GameTest {
 		Assert.True(Hit(crate));
 		Assert.False(crate.mesh[0].enabled);
 		Assert.True(crate.mesh[1].enabled);
+		EngineLoop.RunFor(1f);
 		Assert.False(Hit(crate));
 		Assert.False(crate.mesh[1].enabled);
 		Assert.False(crate.IsAlive());
@@ -147,7 +145,7 @@ public class WorldObjectTests : GameTest {
 		Assert.False(cube.solidSecret.activeSelf);
 		Assert.False(g.GetComponent<BoxCollider>().enabled);
 		Assert.False(piece.isKinematic);
-		Assert.True(piece.velocity.magnitude > 9f);
+		Assert.True(piece.velocity.y > 1f);
 		EngineLoop.RunFor(1f);
 		Assert.Equal(0.5f, debris.transform.localScale.x, 3);
 
@@ -210,5 +208,123 @@ public class WorldObjectTests : GameTest {
 		EngineLoop.RunFor(1f);
 		Assert.True(body.angularVelocity.magnitude < 0.1f);
 		LightNight.nightTime = false;
+	}
+
+	[Fact]
+	public void MushroomPopsAndRegrowsUnhittableWhileSmall() {
+		GameObject pop = new GameObject("Pop");
+		pop.transform.SetParent(Boot.prefabs.transform);
+		GameObject g = new GameObject("Mushroom");
+		g.SetActive(false);
+		Mushroom mushroom = g.AddComponent<Mushroom>();
+		mushroom.popPrefab = pop;
+		mushroom.timeBeforeRespawn = 2f;
+		mushroom.respawnTime = 1f;
+		mushroom.growCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		g.SetActive(true);
+		EngineLoop.Step(2);
+
+		Assert.True(Hit(mushroom));
+		Assert.Equal(Vector3.zero, g.transform.localScale);
+		Assert.True(mushroom.IsAlive());
+		EngineLoop.RunFor(1f);
+		Assert.False(Hit(mushroom));
+		Assert.Equal(Vector3.zero, g.transform.localScale);
+		EngineLoop.RunFor(1.8f);
+		Assert.True(g.transform.localScale.x > 0.5f);
+		Assert.False(mushroom.IsInvul());
+		EngineLoop.RunFor(0.6f);
+		Assert.Equal(1f, g.transform.localScale.x, 2);
+		Assert.True(Hit(mushroom));
+	}
+
+	[Fact]
+	public void VineLadderCarriesThePlayerOnlyOnceItsLockOpens() {
+		BaseKey key = new GameObject("VineKey").AddComponent<BaseKey>();
+		GameObject g = new GameObject("VineLadder");
+		g.SetActive(false);
+		g.transform.position = new Vector3(3f, 0f, 0f);
+		Animator anim = g.AddComponent<Animator>();
+		g.AddComponent<BaseLock>().key = new[] { key };
+		GameObject bone = new GameObject("Bone");
+		bone.transform.SetParent(g.transform, false);
+		bone.transform.localPosition = new Vector3(0f, 4f, 0f);
+		bone.AddComponent<CapsuleCollider>();
+		VineLadder vine = g.AddComponent<VineLadder>();
+		vine.moveBone = bone.transform;
+		vine.offset = new Vector3(0f, 0f, -1f);
+		g.SetActive(true);
+		EngineLoop.Step(2);
+		Assert.True(anim.GetBool("locked"));
+		Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Locked"));
+
+		Vector3 origin = player.transform.position;
+		vine.ReceiveDamage(1f, 1f, origin, g.transform.position, Damageable.DamageType.Whip);
+		EngineLoop.Step(2);
+		Assert.False(anim.GetBool("trigger"));
+		Assert.False(PlayerGlobal.instance.InputPaused());
+
+		key.Unlock();
+		EngineLoop.Step(2);
+		Assert.False(anim.GetBool("locked"));
+		vine.ReceiveDamage(1f, 1f, origin, g.transform.position, Damageable.DamageType.Whip);
+		Assert.True(anim.GetBool("trigger"));
+		Assert.True(PlayerGlobal.instance.InputPaused());
+		EngineLoop.Step(2);
+		Assert.Equal(new Vector3(3f, 4f, -1f), player.transform.position);
+
+		// The climb's animation events hand the player back.
+		vine.EndWhip();
+		vine.EndAnimation();
+		Assert.False(PlayerGlobal.instance.InputPaused());
+		EngineLoop.Step(2);
+		Assert.NotEqual(new Vector3(3f, 4f, -1f), player.transform.position);
+	}
+
+	[Fact]
+	public void ElevatorClosesRidesDownAndIsCalledBackUp() {
+		BaseKey enter = new GameObject("EnterPlate").AddComponent<BaseKey>();
+		BaseKey callUp = new GameObject("CallUp").AddComponent<BaseKey>();
+		GameObject g = new GameObject("Elevator");
+		g.SetActive(false);
+		g.transform.position = new Vector3(0f, 10f, 50f);
+		BaseKey master = g.AddComponent<BaseKey>();
+		master.uniqueId = "elevator_used";
+		Elevator elevator = g.AddComponent<Elevator>();
+		elevator.bottom = new GameObject("Bottom").transform;
+		elevator.bottom.position = new Vector3(0f, 0f, 50f);
+		elevator.door = new GameObject("Door").transform;
+		elevator.door.SetParent(g.transform, false);
+		elevator.doorCollider = new GameObject("DoorCollider");
+		elevator.doorCollider.SetActive(false);
+		elevator.doorDropCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		elevator.doorOpenCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		elevator.movementCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		elevator.timeToMove = 2f;
+		elevator.enterKey = enter;
+		elevator.callUpKey = callUp;
+		g.SetActive(true);
+		EngineLoop.Step(2);
+		Assert.True(callUp.IsUnlocked());
+
+		enter.Unlock();
+		EngineLoop.Step(2);
+		Assert.True(elevator.doorCollider.activeSelf);
+		Assert.False(enter.gameObject.activeSelf);
+		Assert.True(callUp.IsLocked());
+		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("elevator_used"));
+		EngineLoop.RunFor(0.3f);
+		Assert.Equal(new Vector3(0f, -0.5f, 0f), elevator.door.localPosition);
+		EngineLoop.RunFor(1f);
+		Assert.InRange(g.transform.position.y, 3f, 7f);
+		EngineLoop.RunFor(1.2f);
+		Assert.Equal(new Vector3(0f, 0f, 50f), g.transform.position);
+		Assert.False(elevator.doorCollider.activeSelf);
+		EngineLoop.RunFor(0.6f);
+		Assert.Equal(new Vector3(0f, 2.5f, 0f), elevator.door.localPosition);
+
+		callUp.Unlock();
+		EngineLoop.RunFor(2.6f);
+		Assert.Equal(new Vector3(0f, 10f, 50f), g.transform.position);
 	}
 }

@@ -8,7 +8,7 @@ namespace UnityEngine {
 		public static readonly string[] layerNames = {
 			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
 			"World", "Enemy", "Corpses", "EnemyBlocker", "PlayerBullets", "Hookshot", "NoArrows", "",
-			"", "", "", "", "", "", "", "",
+			"Player", "", "", "", "", "", "", "",
 			"", "", "", "", "", "", "", ""
 		};
 

@@ -56,6 +56,16 @@ namespace UnityEngine {
 		// Overlapping pairs of the last step, by instance ids (lower first), and whether each was a trigger contact.
 		static Dictionary<(int, int), (Collider a, Collider b, bool trigger)> contacts = new Dictionary<(int, int), (Collider a, Collider b, bool trigger)>();
 
+		// The project's layer collision matrix (set by the host, as the project settings hold it): for each layer, the layers its colliders never touch.
+		static readonly int[] ignoredLayers = new int[32];
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
+			if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
+			else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+		}
+
+		internal static bool GetIgnoreLayerCollision(int layer1, int layer2) => (ignoredLayers[layer1] & (1 << layer2)) != 0;
+
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) {
 			return Raycast(ray.origin, ray.direction, out hitInfo);
 		}
@@ -191,10 +201,11 @@ namespace UnityEngine {
 		// One fixed step: bodies move, then contact messages for the pairs that began, go on and ended.
 		internal static void Simulate(float dt) {
 			Rigidbody.all.RemoveAll(b => b.destroyed);
+			var pushed = new List<(Collider, Collider)>();
 			foreach (Rigidbody b in Rigidbody.all.ToArray()) {
 				if (!b.destroyed && b.gameObject.activeInHierarchy) {
 					b.Step(dt);
-					Depenetrate(b);
+					Depenetrate(b, pushed);
 				}
 			}
 
@@ -214,6 +225,7 @@ namespace UnityEngine {
 				for (int j = i + 1; j < shapes.Count; j++) {
 					var b = shapes[j];
 					if (b.rb == a.rb) continue;
+					if (GetIgnoreLayerCollision(a.c.gameObject.layer, b.c.gameObject.layer)) continue;
 					bool trigger = a.c.isTrigger || b.c.isTrigger;
 					// Solid contacts need a body that is not kinematic.
 					if (!trigger && a.rb.isKinematic && (!b.rb || b.rb.isKinematic)) continue;
@@ -223,6 +235,11 @@ namespace UnityEngine {
 				}
 			}
 
+			// A body pushed out of the world this step touched it.
+			foreach (var (own, w) in pushed) {
+				int ia = own.instanceID, ib = w.instanceID;
+				if (own.Live && w.Live) now[ia < ib ? (ia, ib) : (ib, ia)] = (own, w, false);
+			}
 			var before = contacts;
 			contacts = now;
 			foreach (var kv in before) {
@@ -235,18 +252,19 @@ namespace UnityEngine {
 		}
 
 		// A moving body's solid colliders are pushed out of solid colliders without a body (floors, walls) along the
-		// axis of least overlap, as bounds; its velocity into them stops.
-		static void Depenetrate(Rigidbody body) {
+		// axis of least overlap, as bounds; its velocity into them stops, and the pair counts as a contact.
+		static void Depenetrate(Rigidbody body, List<(Collider, Collider)> pushed) {
 			if (body.isKinematic) return;
 			foreach (Collider own in body.GetComponentsInChildren<Collider>()) {
 				if (!own.Live || own.isTrigger || own.attachedRigidbody != body) continue;
 				foreach (Collider w in Collider.all.ToArray()) {
-					if (!w.Live || w.isTrigger || w.attachedRigidbody) continue;
+					if (!w.Live || w.isTrigger || w.attachedRigidbody || GetIgnoreLayerCollision(own.gameObject.layer, w.gameObject.layer)) continue;
 					Bounds a = own.bounds, b = w.bounds;
 					if (!a.Intersects(b)) continue;
 					Vector3 depth = Vector3.Min(a.max, b.max) - Vector3.Max(a.min, b.min);
 					int axis = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
 					if (depth[axis] <= 1e-5f) continue;
+					pushed.Add((own, w));
 					float dir = a.center[axis] >= b.center[axis] ? 1f : -1f;
 					Vector3 push = Vector3.zero;
 					push[axis] = depth[axis] * dir;
