@@ -150,7 +150,7 @@ public class ArrowBullet : Bullet
 	{
 		if (!alive)
 			return false;
-		float d = (damage * Inventory.GetMagicDamageModifier());
+		float d = (damageValue * Inventory.GetMagicDamageModifier());
 		if (!dmg.gameObject.CompareTag("Player") && (onFire || (t == Damageable.DamageType.Fire && WeaponSwitcher.instance && WeaponSwitcher.instance.IsUpgraded("fire"))))
 		{
 			bool hasHit = false;

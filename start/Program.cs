@@ -201,11 +201,15 @@ public static class Boot {
 		// the weapon control needs before its own Start.
 		WeaponOffhandControl offhand = player.AddComponent<WeaponOffhandControl>();
 		offhand.animationControl = anim;
-		offhand.weaponBoneOffhand = model.transform;
+		// The left hand, at hand height: where arrows are drawn and fired from.
+		offhand.weaponBoneOffhand = new GameObject("HandL").transform;
+		offhand.weaponBoneOffhand.SetParent(model.transform);
+		offhand.weaponBoneOffhand.localPosition = Vector3.up;
 		offhand.weaponPrefab = arrow.prefab;
 		offhand.crosshair = new GameObject("Crosshair");
 		offhand.crosshair.transform.SetParent(player.transform);
 		player.AddComponent<PlayerEquipment>();
+		player.AddComponent<EnchantController>();
 		WeaponControl weapons = player.AddComponent<WeaponControl>();
 		weapons.animationControl = anim;
 		weapons.weaponBone = weapons.weaponBoneOffhand = model.transform;

@@ -27,6 +27,7 @@ public abstract class GameTest : IDisposable {
 		GameRoom.startedFade = false;
 		DamagePlane.killPlaneActive = false;
 		LightNight.Reset();
+		AI_Brain.brainsPaused = false;
 		PlayerGlobal.ResetStaticVars();
 		PlayerGlobal.ClearSpawn();
 		Boot.Build();

@@ -1,6 +1,4 @@
 // J8: melee attacks through WeaponControl, the sword prefab's _Weapon attacks and the animation events.
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -32,42 +30,144 @@ public class MeleeTests : GameTest {
 		EngineLoop.RunFor(0.6f);
 	}
 
+	// A light attack with the attack key, through its swing.
+	internal static void Slash() {
+		Tap(KeyCode.V);
+		SwingClip();
+	}
+
 	static void Tap(KeyCode key) {
 		Input.SetKey(key, true);
 		EngineLoop.Step(3);
 		Input.SetKey(key, false);
+		EngineLoop.Step();
 	}
 
 	[Fact]
-	public void Explore() {
-		var sw = new StringWriter(); var old = Console.Out; Console.SetOut(sw);
-		try {
-			DamageableCharacter d = Enemy(1f), far = Enemy(4f);
-			EngineLoop.Step(2);
-			WeaponControl wc = player.GetComponent<WeaponControl>();
-			Tap(KeyCode.V);
-			sw.WriteLine("attacking " + wc.IsAttacking());
-			SwingClip();
-			sw.WriteLine("hp " + d.GetCurrentHealth() + " far " + far.GetCurrentHealth() + " attacking " + wc.IsAttacking() + " pos " + player.transform.position);
-			Inventory.instance.AddItem("stat_melee", 2, true);
-			Tap(KeyCode.V);
-			SwingClip();
-			sw.WriteLine("hp " + d.GetCurrentHealth());
-			Input.SetKey(KeyCode.B, true);
-			EngineLoop.RunFor(1.5f);
-			sw.WriteLine("charging " + wc.IsChargingHeavy());
-			Input.SetKey(KeyCode.B, false);
-			EngineLoop.Step(3);
-			sw.WriteLine("heavy " + wc.IsAnyAttackActive());
-			SwingClip();
-			sw.WriteLine("hp " + d.GetCurrentHealth());
-			DamageableCharacter e = Enemy(1.5f, 10f);
-			player.transform.position += Vector3.up * 5;
-			EngineLoop.Step(2);
-			Tap(KeyCode.V);
-			sw.WriteLine("plunging " + player.GetComponent<PlungingAttack>().IsPlunging());
-			EngineLoop.RunFor(3f);
-			sw.WriteLine("e hp " + e.GetCurrentHealth() + " pos " + player.transform.position + " php " + player.GetComponent<Damageable>().GetCurrentHealth() + " paused " + PlayerGlobal.instance.InputPaused());
-		} finally { Console.SetOut(old); File.WriteAllText("/tmp/t3/out.txt", sw.ToString()); }
+	public void ALightAttackTakesHealthInReachByTheWeaponsDamageScaledByUpgrades() {
+		DamageableCharacter enemy = Enemy(1f), far = Enemy(4f);
+		Slash();
+		Assert.Equal(4f, enemy.GetCurrentHealth());
+		Assert.Equal(5f, far.GetCurrentHealth());
+		Inventory.instance.AddItem("stat_melee", 2, true);
+		Slash();
+		Assert.Equal(4f - 1.4f, enemy.GetCurrentHealth(), 3);
+		Assert.Equal(5f, far.GetCurrentHealth());
+	}
+
+	[Fact]
+	public void AFullyChargedHeavyAttackHitsHalfAgainHarder() {
+		DamageableCharacter enemy = Enemy(1f, 10f);
+		// A tap charges on up to the minimum charge, then swings.
+		Tap(KeyCode.B);
+		Assert.True(Boot.player.GetComponent<WeaponControl>().NeedToChargeHeavy());
+		EngineLoop.RunFor(1.2f);
+		Assert.True(Boot.player.GetComponent<WeaponControl>().IsHeavyAttackActive());
+		SwingClip();
+		Assert.Equal(8f, enemy.GetCurrentHealth());
+		Input.SetKey(KeyCode.B, true);
+		EngineLoop.RunFor(2.2f);
+		Assert.True(Boot.player.GetComponent<WeaponControl>().IsChargingHeavy());
+		Input.SetKey(KeyCode.B, false);
+		EngineLoop.Step(3);
+		SwingClip();
+		Assert.Equal(5f, enemy.GetCurrentHealth());
+	}
+
+	[Fact]
+	public void AWallOrAShieldInTheWayStopsTheSwing() {
+		DamageableCharacter enemy = Enemy(1.4f);
+		GameObject wall = new GameObject("Wall");
+		wall.layer = LayerMask.NameToLayer("World");
+		wall.transform.position = Boot.player.transform.position - Boot.player.transform.forward * 0.9f;
+		wall.AddComponent<BoxCollider>().size = new Vector3(3f, 4f, 0.2f);
+		Slash();
+		Assert.Equal(5f, enemy.GetCurrentHealth());
+		wall.layer = LayerMask.NameToLayer("Default");
+		wall.tag = "Shield";
+		Slash();
+		Assert.Equal(5f, enemy.GetCurrentHealth());
+		UnityEngine.Object.Destroy(wall);
+		Slash();
+		Assert.Equal(4f, enemy.GetCurrentHealth());
+	}
+
+	[Fact]
+	public void APlungeFromTheAirSlamsWhatStandsAroundTheLanding() {
+		DamageableCharacter enemy = Enemy(1.5f, 10f), far = Enemy(5f, 10f);
+		Boot.player.transform.position += Vector3.up * 5f;
+		EngineLoop.Step(2);
+		Tap(KeyCode.V);
+		Assert.True(Boot.player.GetComponent<PlungingAttack>().IsPlunging());
+		Assert.True(PlayerGlobal.instance.InputPaused());
+		EngineLoop.RunFor(3f);
+		// Twice the light attack's damage.
+		Assert.Equal(8f, enemy.GetCurrentHealth());
+		Assert.Equal(10f, far.GetCurrentHealth());
+		Assert.Equal(0f, Boot.player.transform.position.y, 2);
+		Assert.False(Boot.player.GetComponent<PlungingAttack>().IsPlunging());
+		Assert.False(PlayerGlobal.instance.InputPaused());
+	}
+
+	[Fact]
+	public void TheWeaponsSwitch() {
+		// The right hand takes another sword; its own damage hits.
+		GameObject big = UnityEngine.Object.Instantiate(ItemDatabase.instance.GetItem("sword").prefab, Boot.prefabs.transform);
+		big.GetComponent<WeaponAttackReferences>().lightAttack.baseDamage = 3f;
+		InventoryItem bigSword = new GameObject("big_sword").AddComponent<InventoryItem>();
+		bigSword.id = "big_sword";
+		bigSword.itemType = InventoryItem.Type.EquipRightHand;
+		bigSword.prefab = big;
+		PlayerEquipment.instance.SetWeapon(PlayerEquipment.PlayerEquipSlot.RightHand, bigSword);
+		Assert.Equal("big_sword", Boot.player.GetComponent<WeaponControl>().GetCurentWeaponId());
+		DamageableCharacter enemy = Enemy(1f);
+		Slash();
+		Assert.Equal(2f, enemy.GetCurrentHealth());
+
+		// The d-pad switches the offhand power; a locked slot stays out of reach.
+		RangedTests.Equip<ArrowBomb, BombArrow>("bombs");
+		GameObject hud = new GameObject("WeaponSwitcher");
+		hud.SetActive(false);
+		WeaponSwitcher switcher = hud.AddComponent<WeaponSwitcher>();
+		switcher.dpadIcons = new DpadSelectionIcon[4];
+		string[] ids = { "arrow", "bombs", "", "" };
+		for (int i = 0; i < 4; i++) {
+			GameObject g = new GameObject("Icon" + i);
+			g.transform.SetParent(hud.transform);
+			g.AddComponent<RectTransform>();
+			DpadSelectionIcon icon = g.AddComponent<DpadSelectionIcon>();
+			icon.weaponId = ids[i];
+			icon.icon = icon.dot = icon.border = g.AddComponent<UnityEngine.UI.Image>();
+			icon.curve = AnimationCurve.Linear(0, 0, 1, 1);
+			switcher.dpadIcons[i] = icon;
+		}
+		hud.SetActive(true);
+		EngineLoop.Step(2);
+		Tap(KeyCode.Alpha1);
+		Assert.Equal("arrow", PlayerEquipment.instance.GetLeftHandWeapon().id);
+		Tap(KeyCode.Alpha3);
+		Assert.Equal("arrow", PlayerEquipment.instance.GetLeftHandWeapon().id);
+		switcher.UnlockBombs();
+		Tap(KeyCode.Alpha3);
+		Assert.Equal("bombs", PlayerEquipment.instance.GetLeftHandWeapon().id);
+		Assert.Equal("bombs", GameSave.GetSaveData().arrowId);
+	}
+
+	[Fact]
+	public void AnEnemyWeaponHitboxHurtsOnlyThePlayerInItsRadius() {
+		GameObject blade = new GameObject("KnightBlade");
+		WeaponHitbox hitbox = blade.AddComponent<WeaponHitbox>();
+		DamageableCharacter enemy = Enemy(0.5f);
+		blade.transform.position = Boot.player.transform.position + Vector3.up;
+		EngineLoop.Step(2);
+		Damageable health = Boot.player.GetComponent<Damageable>();
+		float hp = health.GetCurrentHealth();
+		Assert.Equal(1, hitbox.CheckHitPlayer());
+		Assert.Equal(hp - 1f, health.GetCurrentHealth());
+		Assert.Equal(5f, enemy.GetCurrentHealth());
+		blade.transform.position += Vector3.right * 3f;
+		EngineLoop.RunFor(2f);
+		Assert.Equal(0, hitbox.CheckHitPlayer(blade.transform.position));
+		Assert.Equal(hp - 1f, health.GetCurrentHealth());
 	}
 }

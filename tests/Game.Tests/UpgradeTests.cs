@@ -1,0 +1,169 @@
+// J19: stat upgrades bought with souls through UIMenuStatUpgrades and its UI_StatUpgrade cells, at Globals' costs.
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class UpgradeTests : GameTest {
+	static T Ui<T>(string name, Transform parent) where T : Component {
+		GameObject g = new GameObject(name);
+		g.transform.SetParent(parent);
+		g.AddComponent<RectTransform>();
+		return g.AddComponent<T>();
+	}
+
+	static void Highlighter(UIButton b) {
+		b.highlighter = new GameObject("Highlight");
+		b.highlighter.transform.SetParent(b.transform);
+	}
+
+	// The upgrade menu as its scene holds it: one cell per stat, the cost, the sold-out text and the yes/no prompt.
+	static UIMenuStatUpgrades Menu(params string[] stats) {
+		GameObject m = new GameObject("UpgradeMenu");
+		m.SetActive(false);
+		m.AddComponent<RectTransform>();
+		UIMenuStatUpgrades menu = m.AddComponent<UIMenuStatUpgrades>();
+		menu.panels = Ui<RectTransform>("Panels", m.transform);
+		menu.scaleCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		menu.columnCount = 1;
+		menu.rowCount = stats.Length;
+		menu.soldOutText = Ui<TextMeshProUGUI>("SoldOut", m.transform);
+		TMP_Text info = Ui<TextMeshProUGUI>("Info", m.transform), title = Ui<TextMeshProUGUI>("Name", m.transform);
+		menu.currencyCost = Ui<UICollectableCell>("Cost", m.transform);
+		menu.currencyCost.itemId = "currency";
+		menu.currencyCost.counter = Ui<TextMeshProUGUI>("Counter", menu.currencyCost.transform);
+		Highlighter(menu.currencyCost);
+		menu.grid = new UI_StatUpgrade[stats.Length];
+		for (int i = 0; i < stats.Length; i++) {
+			UI_StatUpgrade cell = Ui<UI_StatUpgrade>(stats[i], menu.panels);
+			cell.itemId = stats[i];
+			cell.masterMenu = menu;
+			Highlighter(cell);
+			cell.mainIcon = Ui<Image>("Icon", cell.transform);
+			cell.purchaseCurve = AnimationCurve.Linear(0, 0, 1, 0);
+			cell.barNodes = new Image[3];
+			for (int n = 0; n < 3; n++) cell.barNodes[n] = Ui<Image>("Node" + n, cell.transform);
+			menu.grid[i] = cell;
+		}
+		foreach (UICollectableCell c in m.GetComponentsInChildren<UICollectableCell>()) {
+			c.itemInfoTextArea = info;
+			c.itemNameTextArea = title;
+		}
+		UIPrompt prompt = Ui<UIPrompt>("Prompt", m.transform);
+		prompt.gameObject.SetActive(false);
+		prompt.master = menu;
+		prompt.id = "confirm";
+		prompt.buttonYes = Ui<UIButton>("UI_YES", prompt.transform);
+		prompt.buttonNo = Ui<UIButton>("UI_NO", prompt.transform);
+		Highlighter(prompt.buttonYes);
+		Highlighter(prompt.buttonNo);
+		menu.promptConfirm = prompt;
+		return menu;
+	}
+
+	static void Tap(KeyCode key) {
+		Input.SetKey(key, true);
+		EngineLoop.Step(3);
+		Input.SetKey(key, false);
+		EngineLoop.Step(3);
+	}
+
+	static UIMenuStatUpgrades Open(params string[] stats) {
+		UIMenuStatUpgrades menu = Menu(stats);
+		menu.GainFocus();
+		EngineLoop.RunFor(0.5f);
+		return menu;
+	}
+
+	// Confirm on the highlighted cell, then yes on the prompt.
+	static void Buy() {
+		Tap(KeyCode.E);
+		EngineLoop.RunFor(0.3f);
+		Tap(KeyCode.E);
+		EngineLoop.RunFor(0.3f);
+	}
+
+	[Fact]
+	public void SoulsBuyAStatLevelAtItsCost() {
+		Inventory.instance.AddItem("currency", 40, true);
+		UIMenuStatUpgrades menu = Open("stat_melee", "stat_haste");
+		Assert.True(PlayerGlobal.instance.IsInputPausedCutscene());
+		Assert.Equal("10", menu.currencyCost.counter.text);
+		Buy();
+		Assert.Equal(30, Inventory.instance.GetSoulCount());
+		Assert.Equal(1, menu.grid[0].GetCurrentLevel());
+		Assert.Equal(1.2f, Inventory.GetMeleeDamageModifier(), 3);
+		Assert.Equal("25", menu.currencyCost.counter.text);
+		Assert.Equal(1, GameSave.GetSaveData().GetCountKey("total_player_level"));
+
+		// The next row: haste, bought at its own level's cost.
+		Tap(KeyCode.S);
+		Assert.Equal("10", menu.currencyCost.counter.text);
+		Buy();
+		Assert.Equal(20, Inventory.instance.GetSoulCount());
+		Assert.Equal(1.1f, Inventory.GetSpeedModifier(), 3);
+		Assert.Equal(3, Inventory.GetPlayerLevel());
+
+		// Melee's second level costs 25: more than is left, so no prompt and no sale.
+		Tap(KeyCode.W);
+		Buy();
+		Assert.False(menu.promptConfirm.gameObject.activeSelf);
+		Assert.Equal(20, Inventory.instance.GetSoulCount());
+		Assert.Equal(1, menu.grid[0].GetCurrentLevel());
+
+		Tap(KeyCode.Escape);
+		EngineLoop.RunFor(0.5f);
+		Assert.False(menu.gameObject.activeSelf);
+		Assert.False(PlayerGlobal.instance.IsInputPausedCutscene());
+	}
+
+	[Fact]
+	public void AMaxedStatIsSoldOut() {
+		Inventory.instance.AddItem("currency", 500, true);
+		Inventory.instance.AddItem("stat_magic", 3, true);
+		UIMenuStatUpgrades menu = Open("stat_magic");
+		Assert.True(menu.grid[0].IsMax());
+		Assert.True(menu.soldOutText.gameObject.activeSelf);
+		Assert.False(menu.currencyCost.gameObject.activeSelf);
+		Buy();
+		Assert.False(menu.promptConfirm.gameObject.activeSelf);
+		menu.grid[0].Purchase();
+		Assert.Equal(500, Inventory.instance.GetSoulCount());
+		Assert.Equal(3, Inventory.instance.GetItemCount("stat_magic"));
+	}
+
+	[Fact]
+	public void CostsFollowTheTableRepeatItsLastAndElseTheFormula() {
+		Assert.Equal(10, Inventory.GetCostPerLevel(0));
+		Assert.Equal(150, Inventory.GetCostPerLevel(4));
+		Assert.Equal(150, Inventory.GetCostPerLevel(9));
+		Globals.instance.upgradeCostPerLevel = new int[0];
+		Assert.Equal(10 + 50 * 3, Inventory.GetCostPerLevel(3));
+	}
+
+	[Fact]
+	public void TheUpgraderOpensItsMenuAfterItsSpeechAndWritesWhenItCloses() {
+		Inventory.instance.AddItem("currency", 40, true);
+		UIMenuStatUpgrades menu = Menu("stat_dexterity");
+		GameObject banker = new GameObject("Banker");
+		Animator anim = banker.AddComponent<Animator>();
+		AILookAtIK look = banker.AddComponent<AILookAtIK>();
+		NPC_Upgrader npc = banker.AddComponent<NPC_Upgrader>();
+		npc.menu = menu;
+		npc.bankerAnimator = anim;
+		EngineLoop.Step(2);
+		npc.SpeechStarted();
+		Assert.True(look.alwaysLookAtPlayer);
+		npc.SpeechComplete();
+		EngineLoop.RunFor(0.5f);
+		Assert.True(menu.gameObject.activeSelf);
+		Assert.True(PlayerGlobal.instance.IsInputPausedCutscene());
+		Buy();
+		Assert.Equal(0.95f, Inventory.GetDexterityModifier(), 3);
+		Tap(KeyCode.Escape);
+		EngineLoop.RunFor(0.5f);
+		Assert.False(menu.gameObject.activeSelf);
+		Assert.False(look.alwaysLookAtPlayer);
+		Assert.True(anim.GetBool("write"));
+	}
+}
