@@ -1,20 +1,12 @@
 using UnityEngine;
 
-// Ties an enemy to its siblings: the brains listed in siblings, or if none are listed, those under
-// the same parent. The first of them to engage wakes all the others, once.
+// Ties an enemy to its siblings, the brains listed in siblings. The first of them to engage wakes
+// all the others, once.
 public class AI_Sibling : MonoBehaviour
 {
 	public AI_Brain[] siblings;
 
 	bool awake;
-
-	void Start()
-	{
-		if ((siblings == null || siblings.Length == 0) && transform.parent)
-		{
-			siblings = transform.parent.GetComponentsInChildren<AI_Brain>();
-		}
-	}
 
 	public void WakeSiblings()
 	{

@@ -42,17 +42,8 @@ public class ChaserBullet : Bullet
 		Vector3 away = transform.position - origin;
 		away.y = 0f;
 
-		body = GetComponent<Rigidbody>();
-		speed = shootSpeed * power;
-		shootVector = (Vector3.up * 2f + away.normalized).normalized;
-		body.velocity = shootVector * speed;
-
-		alive = true;
+		base.Shoot((Vector3.up * 2f + away.normalized).normalized, power);
 		mode = Mode.Rise;
-
-		TimedDelete del = GetComponent<TimedDelete>();
-		if (del)
-			del.enabled = true;
 	}
 
 	// After time seconds in the air the bullet drops onto pos.
@@ -149,13 +140,6 @@ public class ChaserBullet : Bullet
 			SoundEngine.Event(soundHitEventId, gameObject);
 
 		alive = false;
-		if (particles)
-			particles.Stop();
-		if (df)
-			df.enabled = false;
-		if (lightSource)
-			lightSource.enabled = false;
-
 		Destroy(gameObject);
 	}
 

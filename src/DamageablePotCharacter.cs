@@ -45,7 +45,6 @@ public class DamageablePotCharacter : DamageableCharacter
 			chipper.Chip(originPos, HasPotHP() ? dmg * chipsPerDamage : 0f);
 		}
 
-		SoundEngine.Event("PotChip", gameObject);
 		ScreenShake.ShakeXY(4f, 4f, 4);
 
 		activateInvulFrames(type);

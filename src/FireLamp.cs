@@ -8,12 +8,11 @@ public class FireLamp : BaseKey
 	public Light lightSource;
 	public float lightIntensity = 2f;
 	public float igniteTime = 0.5f;
-	public string lightSoundId = "LampLight";
 
 	protected bool on;
 	float igniteTween;
 
-	protected virtual void Start()
+	void Start()
 	{
 		if (IsUnlocked())
 		{
@@ -97,9 +96,8 @@ public class FireLamp : BaseKey
 		}
 	}
 
+	// Subclasses add what happens when the lamp lights (silent: restored from the save).
 	protected virtual void didTurnOn(bool silent = false)
 	{
-		if (!silent && lightSoundId != "")
-			SoundEngine.Event(lightSoundId, gameObject);
 	}
 }

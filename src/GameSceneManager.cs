@@ -3,7 +3,9 @@
  * the static calls make it when none exists yet). LoadScene loads on this manager's next Update;
  * LoadSceneFadeOut first fades the screen out through ScreenFade (callers may start their own fade
  * instead) and loads once the fade has finished. With fadeSound the scene's sound is faded out by
- * the Wwise "SceneExit" event; cutscenes that carry their music over pass false. After a load the
+ * the Wwise "SceneExit" event, which the callers that end the scene's sound post themselves
+ * (DoorTrigger passes its callSceneExitWwiseEvent flag on as fadeSound), so the manager leaves
+ * the sound to them; cutscenes that carry their music over pass false. After a load the
  * screen fades back in over the fade-in time, which SetFadeInTime changes for the next load only.
  * Every load writes the save unless DontSaveNext was called; ReloadSaveOnLoad makes the next load
  * read the save back from its file instead and take its spawn point. A new scene starts with no
@@ -18,8 +20,8 @@ public class GameSceneManager : MonoBehaviour {
 
 	public float defaultFadeInTime = 0.5f;
 	/// <summary>
-	/// Scene that ReturnToTitle loads. When empty, the scene that was open when this manager woke
-	/// beside the title screen is used.
+	/// Scene that ReturnToTitle loads. When empty, the scene that was open when this manager woke is
+	/// used: the game starts in the title scene, which loads the manager's scene beside it.
 	/// </summary>
 	public string titleScene;
 
@@ -48,7 +50,7 @@ public class GameSceneManager : MonoBehaviour {
 		}
 		instance = this;
 		DontDestroyOnLoad(gameObject);
-		if(string.IsNullOrEmpty(titleScene) && TitleScreen.instance) {
+		if(string.IsNullOrEmpty(titleScene)) {
 			titleScene = GetCurrentSceneName();
 		}
 	}
@@ -133,15 +135,12 @@ public class GameSceneManager : MonoBehaviour {
 	}
 
 	void request(string sceneName, float time, bool fadeOut, bool fadeSound) {
-		Debug.Log("GameSceneManager load: " + sceneName + " fadeOut: " + fadeOut + " time: " + time);
+		Debug.Log("GameSceneManager load: " + sceneName + " fadeOut: " + fadeOut + " time: " + time + " fadeSound: " + fadeSound);
 		pendingScene = sceneName;
 		waitForFade = fadeOut;
 		fadeOutTime = time;
 		waitTimer = 0f;
 		toTitle = false;
-		if(fadeSound) {
-			SoundEngine.Event("SceneExit", gameObject);
-		}
 		if(fadeOut && ScreenFade.instance) {
 			ScreenFade.instance.FadeOut(time);
 		}

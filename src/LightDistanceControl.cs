@@ -12,7 +12,7 @@ public class LightDistanceControl : MonoBehaviour {
 	float baseIntensity;
 	bool inRange = true;
 
-	protected virtual void Awake() {
+	void Awake() {
 		lightSource = GetComponent<Light>();
 		if(lightSource) {
 			baseIntensity = lightSource.intensity;

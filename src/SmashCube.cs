@@ -83,9 +83,10 @@ public class SmashCube : Damageable
                     bodies[i].isKinematic = false;
                     Vector3 dirToDebris = bodies[i].position - hitPos;
                     bodies[i].velocity = (dirToDebris.normalized + Vector3.up * .2f) * 10f;
-                    if (i < mesh.Length)
+                    // mesh[0] is the cube's own mesh; the debris meshes follow it.
+                    if (i + 1 < mesh.Length)
                     {
-                        mesh[i].enabled = true;
+                        mesh[i + 1].enabled = true;
                     }
                 }              
             }

@@ -136,4 +136,44 @@ public class BossTests : GameTest {
 		EngineLoop.Step();
 		Assert.Equal(0.8f, bar.changeBar.localScale.x, 3);
 	}
+
+	// The witch as her arena holds her: her own damage relay, the pot party around the room's centre.
+	[Fact]
+	public void WitchSpeedsUpHerOrbitAtEachHealthPhaseAndUnlocksHerKeyAtDeath() {
+		EnemyTests.Floor();
+		Transform center = new GameObject("RoomCenter").transform;
+		center.position = new Vector3(0, 0, -20);
+		GameObject g = new GameObject("Witch");
+		g.SetActive(false);
+		g.transform.position = new Vector3(0, 0, -20);
+		g.AddComponent<Rigidbody>().useGravity = false;
+		g.AddComponent<CapsuleCollider>().center = Vector3.up;
+		DamageableWitch health = g.AddComponent<DamageableWitch>();
+		health.maxHealth = 20;
+		health.maxInvulTime = 0;
+		g.AddComponent<WitchPotParty>().roomCenter = center;
+		WitchBoss witch = g.AddComponent<WitchBoss>();
+		witch.roomCenter = center;
+		witch.roomWidth = 30;
+		witch.roomDepth = 40;
+		KillKey key = new GameObject("WitchKey").AddComponent<KillKey>();
+		key.uniqueId = "c_witchdead";
+		key.enemies = new AI_Brain[] { witch };
+		g.SetActive(true);
+		// Her first second holds every phase check back.
+		EngineLoop.RunFor(1.1f);
+		Assert.Equal(15f, witch.orbitSpeed);
+
+		hit(witch, 9);
+		Assert.Equal(22.5f, witch.orbitSpeed, 3);
+		hit(witch, 1);
+		Assert.Equal(22.5f, witch.orbitSpeed, 3);
+		hit(witch, 7);
+		Assert.Equal(33.75f, witch.orbitSpeed, 3);
+
+		hit(witch, 5);
+		Assert.False(witch.IsAlive());
+		Assert.True(key.IsUnlocked());
+		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("c_witchdead"));
+	}
 }

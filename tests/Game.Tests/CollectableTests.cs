@@ -165,4 +165,214 @@ public class CollectableTests : GameTest {
 		Assert.False(CollectableKey.UseKey(CollectableKey.KeyType.Forest));
 		Assert.Equal(0, CollectableKey.KeyCount(CollectableKey.KeyType.Forest));
 	}
+
+	[Fact]
+	public void FourthArrowShardAddsAChargeToTheBowAndItsBar() {
+		GameSave save = GameSave.GetSaveData();
+		save.SetCountKey("arrow_shard", 3);
+		// The HUD's d-pad as the scene holds it.
+		GameObject hud = new GameObject("WeaponSwitcher");
+		hud.SetActive(false);
+		WeaponSwitcher switcher = hud.AddComponent<WeaponSwitcher>();
+		switcher.dpadIcons = new DpadSelectionIcon[4];
+		for (int i = 0; i < 4; i++) {
+			GameObject g = new GameObject("Icon" + i);
+			g.transform.SetParent(hud.transform);
+			g.AddComponent<RectTransform>();
+			DpadSelectionIcon icon = g.AddComponent<DpadSelectionIcon>();
+			icon.weaponId = i == 0 ? "arrow" : "";
+			icon.icon = icon.dot = icon.border = g.AddComponent<UnityEngine.UI.Image>();
+			icon.curve = AnimationCurve.Linear(0, 0, 1, 1);
+			switcher.dpadIcons[i] = icon;
+		}
+		hud.SetActive(true);
+		MakeShrine("shrine_arrow", out Item_HeartContainer item);
+		item.shard_id = "arrow_shard";
+		item.giveHp = false;
+		item.giveArrow = true;
+		EngineLoop.Step(2);
+		UIArrowChargeBar.instance.LoseCharge(2);
+
+		item.Trigger();
+		item.SpeechComplete();
+		Assert.Equal(1, save.GetCountKey("extra_arrow_charges"));
+		Assert.Equal(1, save.GetCountKey("arrow_shard_complete"));
+		EngineLoop.Step(10);
+		Assert.Equal(5, UIArrowChargeBar.instance.GetComponentsInChildren<UIArrowChargeNode>(true).Length);
+		Assert.Equal(5f, UIArrowChargeBar.instance.GetChargeCount());
+
+		// Kept in the save file.
+		save.Save();
+		GameSave loaded = new GameSave(save.saveId);
+		Assert.True(loaded.LoadBinary(false));
+		Assert.Equal(1, loaded.GetCountKey("extra_arrow_charges"));
+		Assert.True(loaded.IsKeyUnlocked("shrine_arrow"));
+	}
+
+	// A truth tablet as the scene holds it: its prompt, its pickup words and its visuals.
+	static TruthTablet MakeTablet(string uniqueId, bool shard) {
+		GameObject g = new GameObject("TruthTablet");
+		g.SetActive(false);
+		TruthTablet tablet = g.AddComponent<TruthTablet>();
+		tablet.itemId = shard ? "truthshard" : uniqueId;
+		tablet.uniqueId = uniqueId;
+		tablet.isShard = shard;
+		tablet.zoomCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		tablet.fader = g.AddComponent<UnityEngine.UI.Image>();
+		tablet.visuals = new GameObject("Visuals").transform;
+		tablet.visuals.SetParent(g.transform);
+		new GameObject("Prompt").AddComponent<ButtonPromptArea>().transform.SetParent(g.transform);
+		tablet.pickupText = new GameObject("PickupText").AddComponent<NPCCharacter>();
+		tablet.pickupText.transform.SetParent(g.transform);
+		tablet.pickupText.speech_id = new[] { new NPCCharacter.SpeechKey { id = "truth_tablet", responseList = new string[0] } };
+		GameObject canvas = new GameObject("Canvas");
+		canvas.AddComponent<Canvas>();
+		canvas.transform.SetParent(tablet.pickupText.transform);
+		GameObject bubble = new GameObject("Bubble");
+		bubble.transform.SetParent(canvas.transform);
+		new GameObject("Box").transform.SetParent(bubble.transform);
+		NPCSpeechBubble speech = bubble.AddComponent<NPCSpeechBubble>();
+		speech.openCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		speech.text = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
+		speech.text.transform.SetParent(bubble.transform.GetChild(0));
+		g.SetActive(true);
+		return tablet;
+	}
+
+	static void pickUp(TruthTablet tablet) {
+		tablet.Trigger();
+		EngineLoop.Step(2);
+		Boot.player.GetComponentInChildren<PlayerAnimation>().Anim_PickupCanSpin();
+		EngineLoop.RunFor(1f);
+		Input.SetKey(KeyCode.E, true);
+		EngineLoop.Step(3);
+		Input.SetKey(KeyCode.E, false);
+		EngineLoop.RunFor(2.5f);
+	}
+
+	[Fact]
+	public void TruthTabletsCountAndTheThirdShardGivesTheSeventhTablet() {
+		GameSave save = GameSave.GetSaveData();
+		TruthTablet tablet = MakeTablet("truthtablet_1", false);
+		EngineLoop.Step(2);
+		pickUp(tablet);
+		Assert.False(tablet);
+		Assert.Equal(1, save.GetCountKey("truth_tablet_count"));
+		Assert.True(save.IsKeyUnlocked("drop_truthtablet_1"));
+		Assert.False(PlayerGlobal.instance.IsInputPausedCutscene());
+
+		// Shards: the words follow the count; the third also gives tablet 7 and the achievement.
+		for (int n = 1; n <= 3; n++) {
+			TruthTablet shard = MakeTablet("truthshard_" + n, true);
+			EngineLoop.Step(2);
+			Assert.Equal("truth_shard_pickup" + n, shard.pickupText.speech_id[0].id);
+			pickUp(shard);
+			Assert.Equal(n, save.GetCountKey("truth_shard"));
+		}
+		Assert.Equal(2, save.GetCountKey("truth_tablet_count"));
+		Assert.True(save.IsKeyUnlocked("drop_truthtablet_7"));
+		Assert.True(save.IsKeyUnlocked("ach_owls"));
+
+		// A collected tablet is gone when its scene loads again.
+		tablet = MakeTablet("truthtablet_1", false);
+		EngineLoop.Step(2);
+		Assert.False(tablet);
+	}
+
+	// The shrine's eyes for the tablets, its door and its prompt.
+	static TruthShrine MakeTruthShrine(int eyes) {
+		GameObject g = new GameObject("TruthShrine");
+		g.SetActive(false);
+		g.transform.position = new Vector3(0f, 0f, 10f);
+		TruthShrine shrine = g.AddComponent<TruthShrine>();
+		shrine.eyes = new GameObject[eyes];
+		shrine.keylist = new string[eyes];
+		shrine.colorList = new Color[eyes];
+		for (int i = 0; i < eyes; i++) {
+			shrine.eyes[i] = new GameObject("Eye" + i);
+			shrine.eyes[i].AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+			shrine.keylist[i] = "truthtablet_" + (i + 1);
+			shrine.colorList[i] = Color.white;
+		}
+		shrine.glowPower = 1f;
+		shrine.sineCurve = shrine.doorOpenCurve = shrine.rumblePower = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		shrine.movingDoor = new GameObject("Door").transform;
+		shrine.movingDoor.position = g.transform.position;
+		shrine.endDoorTransform = new[] { new GameObject("DoorDown").transform, new GameObject("DoorAside").transform };
+		shrine.endDoorTransform[0].position = new Vector3(0f, -3f, 10f);
+		shrine.endDoorTransform[1].position = new Vector3(4f, -3f, 10f);
+		shrine.doorOpenMaxTime = new[] { 1f, 1f };
+		shrine.promptArea = new GameObject("Prompt").AddComponent<ButtonPromptArea>();
+		g.SetActive(true);
+		return shrine;
+	}
+
+	[Fact]
+	public void TruthShrineShowsItsTabletsAndOpensOnlyWhenAllAreFound() {
+		GameSave save = GameSave.GetSaveData();
+		save.SetKeyState("drop_truthtablet_1", true);
+		TruthShrine shrine = MakeTruthShrine(2);
+		EngineLoop.Step(2);
+		Assert.True(shrine.eyes[0].activeSelf);
+		Assert.False(shrine.eyes[1].activeSelf);
+		Assert.False(shrine.promptArea.gameObject.activeSelf);
+		// The found tablet's eye glows once the player is near.
+		Assert.Equal(0f, shrine.eyes[0].GetComponent<MeshRenderer>().material.GetColor("_EmissionColor").r);
+		EngineLoop.RunFor(0.5f);
+		Assert.True(shrine.eyes[0].GetComponent<MeshRenderer>().material.GetColor("_EmissionColor").r > 0.9f);
+
+		// With every tablet found, the prompt opens it; the door moves through its two steps and the count is made whole.
+		// The three shards found in an older save are repaired into tablet 7 when the shrine starts.
+		save.SetKeyState("drop_truthtablet_2", true);
+		for (int i = 1; i <= 3; i++) save.SetKeyState("drop_truthshard_" + i, true);
+		GameSceneManager.LoadScene("lvl_Shrine");
+		EngineLoop.Step(2);
+		shrine = MakeTruthShrine(2);
+		EngineLoop.Step(2);
+		Assert.True(shrine.promptArea.gameObject.activeSelf);
+		Assert.Equal(3, save.GetCountKey("truth_shard"));
+		Assert.True(save.IsKeyUnlocked("drop_truthtablet_7"));
+		shrine.Trigger();
+		Assert.Equal(7, save.GetCountKey("truth_tablet_count"));
+		EngineLoop.RunFor(1.1f);
+		Assert.Equal(-3f, shrine.movingDoor.position.y, 2);
+		EngineLoop.RunFor(1.1f);
+		Assert.Equal(new Vector3(4f, -3f, 10f), shrine.movingDoor.position);
+	}
+
+	[Fact]
+	public void PotCounterMarksTheLastPotThenTheEndAndPointsToTheNextArea() {
+		GameSave save = GameSave.GetSaveData();
+		save.SetKeyState("pothead_nightgarden1", true);
+		save.SetCountKey("plant_count", 1);
+		save.SetKeyState("pot_forest_1", true);
+		GameObject g = new GameObject("Pothead");
+		g.SetActive(false);
+		PotCounter counter = g.AddComponent<PotCounter>();
+		counter.maxPlants = 3;
+		counter.finalId = "pots_one_left";
+		counter.lastLocationLine = new GameObject("Hint").AddComponent<NPCCharacter>();
+		counter.lastLocationLine.speech_id = new[] { new NPCCharacter.SpeechKey { id = "" } };
+		counter.ids_forest = new[] { "pot_forest_1" };
+		counter.ids_dungeon = new string[0];
+		counter.ids_swamp = new[] { "pot_swamp_1" };
+		counter.ids_connect_caves = counter.ids_fortress = counter.ids_fortress_outside = counter.ids_mountaintops = counter.ids_graveyard = new string[0];
+		counter.ids_crypt = counter.ids_gardens = counter.ids_mansion = counter.ids_basement_lab = new string[0];
+		g.SetActive(true);
+		EngineLoop.RunFor(1.1f);
+		Assert.False(save.IsKeyUnlocked("pots_one_left"));
+
+		// The pothead names the first area with a pot left.
+		counter.SpeechComplete();
+		Assert.Equal("pothead_pots_swamp", counter.lastLocationLine.speech_id[0].id);
+
+		save.IncreaseCountKey("plant_count", 1);
+		EngineLoop.RunFor(1.1f);
+		Assert.True(save.IsKeyUnlocked("pots_one_left"));
+		Assert.False(save.IsKeyUnlocked("allplants"));
+		save.IncreaseCountKey("plant_count", 1);
+		EngineLoop.RunFor(1.1f);
+		Assert.True(save.IsKeyUnlocked("allplants"));
+		Assert.False(counter.enabled);
+	}
 }

@@ -28,6 +28,7 @@ public abstract class GameTest : IDisposable {
 		DamagePlane.killPlaneActive = false;
 		LightNight.Reset();
 		AI_Brain.brainsPaused = false;
+		PotKey.ResetAll();
 		PlayerGlobal.ResetStaticVars();
 		PlayerGlobal.ClearSpawn();
 		Boot.Build();

@@ -291,4 +291,61 @@ public class SceneTests : GameTest {
 		EngineLoop.Step(2);
 		Assert.True(Vector3.Distance(new Vector3(-30f, 0f, 12f), player.transform.position) < 0.01f);
 	}
+
+	[Fact]
+	public void SceneLoaderLoadsAtOnceAndACutsceneReturnsToTheBootTitle() {
+		SceneLoader loader = new GameObject("Loader").AddComponent<SceneLoader>();
+		loader.sceneName = "lvl_Cellar";
+		loader.LoadScene();
+		Assert.Equal("_BOOT", GameSceneManager.GetCurrentSceneName());
+		EngineLoop.Step(2);
+		Assert.Equal("lvl_Cellar", GameSceneManager.GetCurrentSceneName());
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SAVEDATA/Save_.sav")));
+
+		// The game started in the title scene; a cutscene's return stops time, the load starts it again.
+		Cutscene cutscene = new GameObject("Ending").AddComponent<Cutscene>();
+		cutscene.ReturnToTitle();
+		Assert.Equal(0f, Time.timeScale);
+		EngineLoop.Step(2);
+		Assert.Equal("_BOOT", GameSceneManager.GetCurrentSceneName());
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	// A doorway between two rooms: stepped into facing against its forward, it walks the player on into the
+	// target room and, once that room's fade is done, puts the player at its first child.
+	[Fact]
+	public void DoorTransitionWalksThePlayerIntoTheTargetRoomAndTeleportsAfterTheFade() {
+		BoxCollider floor = new GameObject("Floor").AddComponent<BoxCollider>();
+		floor.size = new Vector3(400f, 1f, 400f);
+		floor.center = new Vector3(0f, -0.5f, 0f);
+		GameObject g = new GameObject("DoorTransition");
+		g.SetActive(false);
+		g.transform.position = new Vector3(0f, 0f, 8f);
+		g.AddComponent<BoxCollider>().isTrigger = true;
+		Transform up = new GameObject("Up").transform;
+		up.SetParent(g.transform, false);
+		up.localPosition = new Vector3(100f, 0f, 0f);
+		new GameObject("Down").transform.SetParent(g.transform, false);
+		// The scene's order: the doorway's checks run before the rooms' in each fixed step.
+		DoorTransitionTrigger door = g.AddComponent<DoorTransitionTrigger>();
+		GameRoom hall = MakeRoom("Hall", new Vector3(0f, 0f, 0f));
+		GameRoom stairs = MakeRoom("Stairs", new Vector3(0f, 0f, 21f));
+		door.targetRoom = stairs;
+		door.fadeTime = 0.5f;
+		g.SetActive(true);
+		player.transform.position = Vector3.zero;
+		EngineLoop.RunFor(0.3f);
+		Assert.Same(hall, GameRoom.currentRoom);
+
+		player.transform.rotation = Quaternion.LookRotation(Vector3.back);
+		player.transform.position = new Vector3(0f, 0f, 8f);
+		EngineLoop.Step(2);
+		Assert.True(PlayerGlobal.instance.IsInputPausedCutscene());
+		for (int i = 0; i < 100 && player.transform.position.x < 50f; i++) EngineLoop.RunFor(0.1f);
+		Assert.Same(stairs, GameRoom.currentRoom);
+		Assert.True(Vector3.Distance(new Vector3(100f, 0f, 8f), player.transform.position) < 1f);
+		EngineLoop.RunFor(1f);
+		Assert.False(PlayerGlobal.instance.IsInputPausedCutscene());
+		Assert.Equal(0f, GameRoom.overrideFadeTime);
+	}
 }

@@ -176,4 +176,49 @@ public class SpawnerTests : GameTest {
 		EngineLoop.RunFor(4);
 		Assert.NotEmpty(living());
 	}
+
+	[Fact]
+	public void SludgeSpawnerPushesSludgesThroughItsPipeUpToItsCount() {
+		EnemyTests.Floor();
+		GameObject sludge = new GameObject("Sludge");
+		sludge.transform.SetParent(Boot.prefabs.transform);
+		sludge.AddComponent<Rigidbody>();
+		sludge.AddComponent<SphereCollider>().center = Vector3.up * 0.5f;
+		sludge.AddComponent<GroundSensor>();
+		sludge.AddComponent<CharacterMovementControl>();
+		sludge.AddComponent<AI_Pathfinder>();
+		sludge.AddComponent<DamageableCharacter>().maxHealth = 1;
+		sludge.AddComponent<AI_SludgeBrain>().timeBetweenHops = 1f;
+		GameObject pipe = new GameObject("SludgePipe");
+		pipe.SetActive(false);
+		pipe.transform.position = new Vector3(0, 0, -10);
+		SludgeSpawner spawner = pipe.AddComponent<SludgeSpawner>();
+		spawner.sludgePrefab = sludge;
+		spawner.blob = new GameObject("Blob");
+		spawner.blob.SetActive(false);
+		spawner.scaleCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		spawner.pipeLength = 4;
+		spawner.maxSpawnCount = 2;
+		spawner.timeToWait = 0.5f;
+		pipe.SetActive(true);
+
+		// The blob slides along the pipe, swells, and becomes a sludge at its end.
+		EngineLoop.RunFor(1f);
+		Assert.True(spawner.blob.activeSelf);
+		Assert.InRange(spawner.blob.transform.position.z, -9.5f, -7f);
+		Assert.Empty(spawner.sludgeList);
+		EngineLoop.RunFor(1f);
+		Assert.False(spawner.blob.activeSelf);
+		Assert.Single(spawner.sludgeList);
+		Assert.Equal(-6f, spawner.sludgeList[0].transform.position.z, 0);
+
+		// It stops at its count; a killed sludge frees room for the next.
+		EngineLoop.RunFor(4f);
+		Assert.Equal(2, spawner.sludgeList.Count);
+		Assert.False(spawner.blob.activeSelf);
+		killAll(new List<AI_Brain>(spawner.sludgeList));
+		EngineLoop.RunFor(4f);
+		Assert.True(spawner.sludgeList.Count > 0);
+		Assert.All(spawner.sludgeList, s => Assert.True(s.IsAlive()));
+	}
 }

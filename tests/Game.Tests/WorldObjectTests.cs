@@ -1,4 +1,5 @@
 // J27 world objects: hit, they break, fall, move or regrow as their classes say, and unlock their keys.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -128,11 +129,16 @@ public class WorldObjectTests : GameTest {
 		SmashCube cube = g.AddComponent<SmashCube>();
 		cube.key = key;
 		cube.solidSecret = new GameObject("Wall");
-		GameObject debris = new GameObject("Debris");
-		debris.transform.SetParent(g.transform);
-		Rigidbody piece = debris.AddComponent<Rigidbody>();
-		piece.isKinematic = true;
-		debris.AddComponent<MeshRenderer>();
+		GameObject debris = null;
+		Rigidbody piece = null;
+		MeshRenderer[] pieceMesh = new MeshRenderer[2];
+		for (int i = 0; i < 2; i++) {
+			debris = new GameObject("Debris" + i);
+			debris.transform.SetParent(g.transform);
+			piece = debris.AddComponent<Rigidbody>();
+			piece.isKinematic = true;
+			pieceMesh[i] = debris.AddComponent<MeshRenderer>();
+		}
 		g.SetActive(true);
 		EngineLoop.Step(2);
 
@@ -146,6 +152,8 @@ public class WorldObjectTests : GameTest {
 		Assert.False(g.GetComponent<BoxCollider>().enabled);
 		Assert.False(piece.isKinematic);
 		Assert.True(piece.velocity.y > 1f);
+		Assert.True(pieceMesh[0].enabled && pieceMesh[1].enabled);
+		Assert.False(g.GetComponent<MeshRenderer>().enabled);
 		EngineLoop.RunFor(1f);
 		Assert.Equal(0.5f, debris.transform.localScale.x, 3);
 
@@ -326,5 +334,118 @@ public class WorldObjectTests : GameTest {
 		callUp.Unlock();
 		EngineLoop.RunFor(2.6f);
 		Assert.Equal(new Vector3(0f, 10f, 50f), g.transform.position);
+	}
+
+	// A pot prefab whose smashed version holds a BrokenHealPot and its shards.
+	static GameObject potPrefab(string keyId) {
+		GameObject pot = new GameObject("Pot");
+		pot.transform.SetParent(Boot.prefabs.transform);
+		PotKey potKey = pot.AddComponent<PotKey>();
+		potKey.keyId = keyId;
+		potKey.maxHealth = 2f;
+		GameObject smashed = new GameObject("PotSmashed");
+		smashed.transform.SetParent(Boot.prefabs.transform);
+		BrokenHealPot healer = smashed.AddComponent<BrokenHealPot>();
+		healer.fullPotPrefab = pot;
+		healer.tweenCurve = healer.glueCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		healer.deadTime = 1f;
+		healer.recoverTime = healer.glueTime = 0.5f;
+		for (int i = 0; i < 3; i++) {
+			GameObject shard = new GameObject("Shard" + i);
+			shard.transform.SetParent(smashed.transform);
+			shard.transform.localPosition = new Vector3(i - 1, 0.5f, 0f);
+			shard.AddComponent<Rigidbody>();
+			shard.AddComponent<PotShard>();
+		}
+		potKey.smashedPrefab = smashed;
+		return pot;
+	}
+
+	[Fact]
+	public void SmashedPotLeavesShardsThatPutThemselvesTogetherAgain() {
+		GameObject prefab = potPrefab("pots_hall");
+		PotKey pot = Object.Instantiate(prefab, new Vector3(5f, 0f, 0f), Quaternion.identity).GetComponent<PotKey>();
+		EngineLoop.Step(2);
+		Assert.True(Hit(pot));
+		Assert.True(pot.IsAlive());
+		EngineLoop.Step(2);
+		Assert.True(Hit(pot));
+		BrokenHealPot broken = Object.FindObjectsOfType<BrokenHealPot>().Single(p => p.transform.parent != Boot.prefabs.transform);
+		Assert.Equal(new Vector3(5f, 0f, 0f), broken.GetStartPos());
+		Assert.All(broken.GetComponentsInChildren<Rigidbody>(), r => Assert.True(r.velocity.x > 0f && r.velocity.y > 0f));
+		Assert.Equal(1, PotKey.GetSmashCount("pots_hall"));
+		EngineLoop.Step(2);
+		Assert.False(pot);
+
+		// After its dead time the shards fly back and glue; the pot stands again, briefly unhittable.
+		EngineLoop.RunFor(1.6f);
+		Assert.True(broken);
+		Assert.Empty(Object.FindObjectsOfType<PotKey>().Where(p => p.transform.parent != Boot.prefabs.transform));
+		EngineLoop.RunFor(0.5f);
+		Assert.False(broken);
+		PotKey again = Object.FindObjectsOfType<PotKey>().Single(p => p.transform.parent != Boot.prefabs.transform);
+		Assert.Equal(new Vector3(5f, 0f, 0f), again.transform.position);
+		Assert.Equal("pots_hall", again.keyId);
+		Assert.Equal(0, PotKey.GetSmashCount("pots_hall"));
+		Assert.False(Hit(again));
+		EngineLoop.RunFor(0.6f);
+		Assert.True(Hit(again));
+	}
+
+	[Fact]
+	public void CutGrassLosesItsColliderAndThrowsItsClippings() {
+		GameObject clippings = new GameObject("Clippings");
+		clippings.transform.SetParent(Boot.prefabs.transform);
+		new GameObject("Blade").AddComponent<Rigidbody>().transform.SetParent(clippings.transform);
+		GameObject g = new GameObject("Grass");
+		g.transform.position = new Vector3(0f, 0f, 3f);
+		g.AddComponent<BoxCollider>();
+		MeshFilter filter = g.AddComponent<MeshFilter>();
+		DamageableGrass grass = g.AddComponent<DamageableGrass>();
+		grass.replaceMesh = new Mesh();
+		grass.particles = clippings;
+		EngineLoop.Step(2);
+
+		Assert.True(grass.ReceiveDamage(Vector3.zero, g.transform.position));
+		Assert.Same(grass.replaceMesh, filter.mesh);
+		Rigidbody blade = Object.FindObjectsOfType<Rigidbody>().Single(r => r.name == "Blade" && r.transform.parent.parent != Boot.prefabs.transform);
+		Assert.True(blade.velocity.z > 0f && blade.velocity.y > 0f);
+		EngineLoop.Step(1);
+		Assert.Null(g.GetComponent<Collider>());
+		Assert.Null(g.GetComponent<DamageableGrass>());
+	}
+
+	static MushroomPlatform mushroomPlatform(bool type) {
+		GameObject g = new GameObject("MushroomPlatform");
+		g.SetActive(false);
+		MushroomPlatform m = g.AddComponent<MushroomPlatform>();
+		m.type = type;
+		m.speed = 5f;
+		m.minHeight = 0.25f;
+		m.maxHeight = 1f;
+		m.stem = new GameObject("Stem").transform;
+		m.stem.SetParent(g.transform);
+		m.platform = new GameObject("Cap").transform;
+		m.platform.SetParent(g.transform);
+		g.SetActive(true);
+		return m;
+	}
+
+	[Fact]
+	public void HitMushroomPlatformsSwapWhichKindStandsUp() {
+		MushroomPlatform a = mushroomPlatform(false);
+		MushroomPlatform b = mushroomPlatform(true);
+		EngineLoop.RunFor(2f);
+		MushroomPlatform up = a.stem.localScale.y > 0.5f ? a : b;
+		MushroomPlatform down = up == a ? b : a;
+		Assert.Equal(1f, up.stem.localScale.y, 2);
+		Assert.Equal(0.25f, down.stem.localScale.y, 2);
+		Assert.Equal(4f, up.platform.localPosition.y, 2);
+
+		Assert.True(Hit(down));
+		EngineLoop.RunFor(2f);
+		Assert.Equal(0.25f, up.stem.localScale.y, 2);
+		Assert.Equal(1f, down.stem.localScale.y, 2);
+		Assert.Equal(4f, down.platform.localPosition.y, 2);
 	}
 }
