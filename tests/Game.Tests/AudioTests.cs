@@ -63,10 +63,7 @@ public class AudioTests : GameTest {
 
 	[Fact]
 	public void AreasAndTriggersPostTheirEvents() {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(200f, 1f, 200f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		Floor();
 
 		GameObject box = new GameObject("SoundBox");
 		box.transform.position = new Vector3(10f, 0f, 0f);

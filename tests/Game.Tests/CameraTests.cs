@@ -8,10 +8,7 @@ public class CameraTests : GameTest {
 	float fov => rig.GetComponentInChildren<CinemachineVirtualCamera>().m_Lens.FieldOfView;
 
 	public CameraTests() {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(200f, 1f, 200f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		Floor();
 	}
 
 	void moveTo(float x) {

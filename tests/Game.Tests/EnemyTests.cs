@@ -3,14 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class EnemyTests : GameTest {
-	internal static GameObject Floor() {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(200f, 1f, 200f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
-		return floor;
-	}
-
 	// A grunt as its prefab holds it: body, sensors, pathfinder, brain, health and a soul drop.
 	internal static AI_Grunt Grunt(Vector3 pos, Transform parent = null) {
 		GameObject soul = new GameObject("Soul");

@@ -36,6 +36,31 @@ public abstract class GameTest : IDisposable {
 		EngineLoop.Step(2);
 	}
 
+	// The ground that a scene would hold under the player.
+	protected static GameObject Floor() {
+		GameObject floor = new GameObject("Floor");
+		floor.AddComponent<BoxCollider>();
+		floor.transform.localScale = new Vector3(200f, 1f, 200f);
+		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		return floor;
+	}
+
+	// The button prompt prefab that a ButtonPromptArea shows, on a game UI canvas.
+	protected static GameObject ButtonPromptPrefab() {
+		GameObject canvas = new GameObject("Canvas");
+		canvas.AddComponent<UI_Canvas>().gameUiRoot = canvas.transform;
+		GameObject prefab = new GameObject("ButtonPrompt");
+		prefab.transform.SetParent(Boot.prefabs.transform);
+		ButtonPrompt bp = prefab.AddComponent<ButtonPrompt>();
+		GameObject contents = new GameObject("Contents");
+		contents.transform.SetParent(prefab.transform);
+		bp.textPrompt = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
+		bp.textPrompt.transform.SetParent(contents.transform);
+		bp.bgTrans = contents.AddComponent<RectTransform>();
+		bp.tweenCurve = bp.tweenCurveX = AnimationCurve.Linear(0, 0, 1, 1);
+		return prefab;
+	}
+
 	public void Dispose() {
 		EngineLoop.Reset();
 	}

@@ -21,21 +21,8 @@ public class InventoryTests : GameTest {
 
 	// A prompt area at the player with its button prompt prefab, firing a shopkeeper.
 	ButtonPromptArea promptArea(out Shopkeeper shop) {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(100f, 1f, 100f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
-		GameObject canvas = new GameObject("Canvas");
-		canvas.AddComponent<UI_Canvas>().gameUiRoot = canvas.transform;
-		GameObject prefab = new GameObject("ButtonPrompt");
-		prefab.transform.SetParent(Boot.prefabs.transform);
-		ButtonPrompt bp = prefab.AddComponent<ButtonPrompt>();
-		GameObject contents = new GameObject("Contents");
-		contents.transform.SetParent(prefab.transform);
-		bp.textPrompt = new GameObject("Text").AddComponent<TextMeshProUGUI>();
-		bp.textPrompt.transform.SetParent(contents.transform);
-		bp.bgTrans = contents.AddComponent<RectTransform>();
-		bp.tweenCurve = bp.tweenCurveX = AnimationCurve.Linear(0, 0, 1, 1);
+		Floor();
+		GameObject prefab = ButtonPromptPrefab();
 		GameObject menu = new GameObject("ShopMenu");
 		menu.transform.SetParent(Boot.prefabs.transform);
 

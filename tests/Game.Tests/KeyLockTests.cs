@@ -60,10 +60,7 @@ public class KeyLockTests : GameTest {
 
 	[Fact]
 	public void PlateAndTimedHitKeyHoldOnlyWhileTheirTermLasts() {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(100f, 1f, 100f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		Floor();
 		GameObject plateObj = new GameObject("Plate");
 		plateObj.SetActive(false);
 		new GameObject("PlateMesh").transform.SetParent(plateObj.transform);

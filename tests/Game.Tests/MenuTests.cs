@@ -317,21 +317,8 @@ public class MenuTests : GameTest {
 
 	// A prompt area away from the player, with a place name beneath it and the button prompt prefab.
 	static ButtonPromptArea PromptArea(Vector3 at, out TMP_Text placeName) {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(100f, 1f, 100f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
-		GameObject canvas = new GameObject("Canvas");
-		canvas.AddComponent<UI_Canvas>().gameUiRoot = canvas.transform;
-		GameObject prefab = new GameObject("ButtonPrompt");
-		prefab.transform.SetParent(Boot.prefabs.transform);
-		ButtonPrompt bp = prefab.AddComponent<ButtonPrompt>();
-		GameObject contents = new GameObject("Contents");
-		contents.transform.SetParent(prefab.transform);
-		bp.textPrompt = new GameObject("Text").AddComponent<TextMeshProUGUI>();
-		bp.textPrompt.transform.SetParent(contents.transform);
-		bp.bgTrans = contents.AddComponent<RectTransform>();
-		bp.tweenCurve = bp.tweenCurveX = AnimationCurve.Linear(0, 0, 1, 1);
+		Floor();
+		GameObject prefab = ButtonPromptPrefab();
 		GameObject g = new GameObject("Prompt");
 		g.transform.position = at;
 		BoxCollider box = g.AddComponent<BoxCollider>();

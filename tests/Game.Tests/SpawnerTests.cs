@@ -43,7 +43,7 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void UnlockedArenaBringsItsWavesThenUnlocksItsKey() {
-		EnemyTests.Floor();
+		Floor();
 		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
 		EnemyWaveController controller = arena(trigger, "arena_waves_done", 2, 1);
 		EngineLoop.RunFor(3);
@@ -80,7 +80,7 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void RepeatingSpawnerRefillsItsWaveUntilItsEndKey() {
-		EnemyTests.Floor();
+		Floor();
 		GameObject prefab = EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject;
 		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
 		BaseKey end = new GameObject("End").AddComponent<BaseKey>();
@@ -116,7 +116,7 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void SpawnerCountsItsLivingEnemies() {
-		EnemyTests.Floor();
+		Floor();
 		Spawner spawner = new GameObject("Spawner").AddComponent<Spawner>();
 		spawner.prefabList = new[] { EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject };
 		GameObject a = spawner.SpawnEnemyAt(0, new Vector3(0, 0, -6));
@@ -146,7 +146,7 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void SlimeSpawnerFillsItsRoomWhileUnlocked() {
-		EnemyTests.Floor();
+		Floor();
 		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
 		GameObject pipe = new GameObject("SlimePipe");
 		pipe.SetActive(false);
@@ -179,7 +179,7 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void SludgeSpawnerPushesSludgesThroughItsPipeUpToItsCount() {
-		EnemyTests.Floor();
+		Floor();
 		GameObject sludge = new GameObject("Sludge");
 		sludge.transform.SetParent(Boot.prefabs.transform);
 		sludge.AddComponent<Rigidbody>();

@@ -4,10 +4,7 @@ using Xunit;
 
 public class TrapTests : GameTest {
 	public TrapTests() {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(100f, 1f, 100f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+		Floor();
 	}
 
 	float health => player.GetComponent<DamageablePlayer>().GetCurrentHealth();
