@@ -23,7 +23,6 @@ namespace Cinemachine {
 
 		public static CameraState Default => new CameraState { Lens = LensSettings.Default, RawOrientation = Quaternion.identity, OrientationCorrection = Quaternion.identity };
 
-		public Vector3 FinalPosition => RawPosition + PositionCorrection;
 		public Quaternion FinalOrientation => RawOrientation * OrientationCorrection;
 	}
 
@@ -54,11 +53,6 @@ namespace Cinemachine {
 	// Adds a step to a virtual camera's pipeline; the game's extensions override the callback.
 	public abstract class CinemachineExtension : MonoBehaviour {
 		protected abstract void PostPipelineStageCallback(CinemachineVirtualCameraBase vcam, CinemachineCore.Stage stage, ref CameraState state, float deltaTime);
-
-		// What the camera pipeline calls after each stage.
-		public virtual void InvokePostPipelineStageCallback(CinemachineVirtualCameraBase vcam, CinemachineCore.Stage stage, ref CameraState state, float deltaTime) {
-			if (enabled) PostPipelineStageCallback(vcam, stage, ref state, deltaTime);
-		}
 	}
 }
 

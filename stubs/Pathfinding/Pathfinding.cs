@@ -47,17 +47,12 @@ namespace Pathfinding {
 	}
 
 	public class Seeker : MonoBehaviour {
-		Path lastPath;
-
-		public Path GetCurrentPath() => lastPath;
-
 		public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback = null) {
 			return StartPath(ABPath.Construct(start, end), callback);
 		}
 
 		public Path StartPath(Path p, OnPathDelegate callback = null) {
 			if (callback != null) p.callback = callback;
-			lastPath = p;
 			p.Calculate();
 			if (!p.error && p.vectorPath.Count == 0) p.FailWithError("Path has no points");
 			p.callback?.Invoke(p);

@@ -76,7 +76,7 @@ namespace UnityEngine {
 				enableCalled = false;
 				Messages.CallMessage(this, "OnDisable");
 			}
-			if (!goActive) StopAllCoroutines();
+			if (!goActive) Coroutine.StopAll(this);
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine) {
@@ -88,13 +88,6 @@ namespace UnityEngine {
 			return Coroutine.Start(this, routine);
 		}
 
-		public void StopCoroutine(IEnumerator routine) { Coroutine.Stop(this, routine); }
-		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
-		public void StopAllCoroutines() { Coroutine.StopAll(this); }
-
 		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineLoop.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { EngineLoop.CancelInvoke(this, methodName); }
 	}
 }

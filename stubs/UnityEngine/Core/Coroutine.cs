@@ -55,7 +55,6 @@ namespace UnityEngine {
 
 		readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		readonly IEnumerator routine;
 		object waitingFor;
 		double resumeTime;
 		int resumeFrame;
@@ -63,7 +62,6 @@ namespace UnityEngine {
 
 		Coroutine(MonoBehaviour owner, IEnumerator routine) {
 			this.owner = owner;
-			this.routine = routine;
 			stack.Push(routine);
 		}
 
@@ -77,12 +75,6 @@ namespace UnityEngine {
 		internal void Stop() {
 			done = true;
 			running.Remove(this);
-		}
-
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine) {
-			foreach (Coroutine c in running.ToArray()) {
-				if (c.owner == (object)owner && c.routine == routine) c.Stop();
-			}
 		}
 
 		internal static void StopAll(MonoBehaviour owner) {

@@ -86,10 +86,6 @@ namespace UnityEngine {
 			invokes.Add((target, method, Time.timeAsDouble + time, repeat));
 		}
 
-		internal static void CancelInvoke(MonoBehaviour target, string method) {
-			invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-		}
-
 		static void RunInvokes() {
 			for (int n = 0; n < invokes.Count; n++) {
 				var inv = invokes[n];

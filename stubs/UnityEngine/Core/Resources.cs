@@ -21,15 +21,10 @@ namespace UnityEngine {
 	}
 
 	public class AsyncOperation : YieldInstruction {
-		public bool isDone { get; private set; }
-		public float progress { get; internal set; }
-		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
+		internal bool isDone;
 
 		internal void Complete() {
 			isDone = true;
-			progress = 1f;
-			completed?.Invoke(this);
 		}
 	}
 }

@@ -1,14 +1,11 @@
-// Stand-in for UnityEngine.SceneManagement (engine scenes): scenes hold nothing; loading one destroys the objects not kept by DontDestroyOnLoad and fires sceneLoaded. Loads finish in the next EngineLoop.Step.
-using System;
+// Stand-in for UnityEngine.SceneManagement (engine scenes): scenes hold nothing; loading one destroys the objects not kept by DontDestroyOnLoad. Loads finish in the next EngineLoop.Step.
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement {
 	public enum LoadSceneMode { Single = 0, Additive = 1 }
 
 	internal sealed class SceneData {
 		internal string name;
-		internal int buildIndex;
 		internal bool loaded = true;
 	}
 
@@ -18,8 +15,6 @@ namespace UnityEngine.SceneManagement {
 		internal SceneData Data => data;
 
 		public string name => data?.name;
-		public int buildIndex => data?.buildIndex ?? -1;
-		public bool isLoaded => data != null && data.loaded;
 		public bool IsValid() { return data != null; }
 	}
 
@@ -27,13 +22,12 @@ namespace UnityEngine.SceneManagement {
 		// Host API: the scene names of the build, in build-index order. A scene loaded by an unknown name is appended.
 		public static List<string> buildScenes = new List<string>();
 
-		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
 		static readonly List<SceneData> loaded = new List<SceneData>();
 		static SceneData active;
 		static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> pendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
 		static readonly List<(SceneData scene, AsyncOperation op)> pendingUnloads = new List<(SceneData, AsyncOperation)>();
-		internal static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1 };
+		internal static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad" };
 
 		// The scene that new objects go to; the first one is the build's first scene.
 		internal static SceneData activeScene {
@@ -47,12 +41,8 @@ namespace UnityEngine.SceneManagement {
 		}
 
 		static SceneData NewScene(string name) {
-			int index = buildScenes.IndexOf(name);
-			if (index < 0) {
-				buildScenes.Add(name);
-				index = buildScenes.Count - 1;
-			}
-			return new SceneData { name = name, buildIndex = index };
+			if (!buildScenes.Contains(name)) buildScenes.Add(name);
+			return new SceneData { name = name };
 		}
 
 		public static int sceneCount {
@@ -92,10 +82,6 @@ namespace UnityEngine.SceneManagement {
 				u.op.Complete();
 			}
 			foreach (var l in pendingLoads.ToArray()) {
-				if (!l.op.allowSceneActivation) {
-					l.op.progress = 0.9f;
-					continue;
-				}
 				pendingLoads.Remove(l);
 				SceneData scene = NewScene(l.name);
 				if (l.mode == LoadSceneMode.Single) {
@@ -105,7 +91,6 @@ namespace UnityEngine.SceneManagement {
 				}
 				loaded.Add(scene);
 				l.op.Complete();
-				sceneLoaded?.Invoke(new Scene(scene), l.mode);
 			}
 		}
 
@@ -125,7 +110,6 @@ namespace UnityEngine.SceneManagement {
 			active = null;
 			pendingLoads.Clear();
 			pendingUnloads.Clear();
-			sceneLoaded = null;
 		}
 	}
 }

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[System.Serializable]
 	public class UnityEvent {
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
 		public void Invoke() {
 			foreach (UnityAction call in listeners.ToArray()) call();

@@ -31,17 +31,6 @@ namespace UnityEngine {
 		public int length => m_Keys.Count;
 		public Keyframe this[int index] => m_Keys[index];
 
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe key) {
-			for (int i = 0; i < m_Keys.Count; i++) {
-				if (m_Keys[i].time == key.time) return -1;
-				if (m_Keys[i].time > key.time) { m_Keys.Insert(i, key); return i; }
-			}
-			m_Keys.Add(key);
-			return m_Keys.Count - 1;
-		}
-		public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-
 		public float Evaluate(float time) {
 			int n = m_Keys.Count;
 			if (n == 0) return 0f;
@@ -71,6 +60,5 @@ namespace UnityEngine {
 			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 	}
 }

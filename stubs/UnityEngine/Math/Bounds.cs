@@ -19,14 +19,6 @@ namespace UnityEngine {
 			m_Center = min + m_Extents;
 		}
 
-		public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		public void Encapsulate(Bounds bounds) {
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
-		}
-		public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-		public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
-
 		public bool Contains(Vector3 point) {
 			Vector3 lo = min, hi = max;
 			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
@@ -41,27 +33,6 @@ namespace UnityEngine {
 		public Vector3 ClosestPoint(Vector3 point) {
 			Vector3 lo = min, hi = max;
 			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-		}
-		public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out float _);
-		// Slab test; distance is where the ray enters the box (0 when it starts inside).
-		public bool IntersectRay(Ray ray, out float distance) {
-			Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-			float tmin = 0f, tmax = float.PositiveInfinity;
-			for (int i = 0; i < 3; i++) {
-				if (Math.Abs(d[i]) < 1E-08f) {
-					if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-					continue;
-				}
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tmin = Math.Max(tmin, t1);
-				tmax = Math.Min(tmax, t2);
-				if (tmin > tmax) { distance = 0f; return false; }
-			}
-			distance = tmin;
-			return true;
 		}
 
 		public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;

@@ -19,7 +19,6 @@ namespace UnityEngine {
 		}
 
 		public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
-		public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0f;
 		public Vector3 ClosestPointOnPlane(Vector3 point) => point - m_Normal * GetDistanceToPoint(point);
 
 		// True when the ray meets the plane in front of its origin; enter is the distance along the ray

@@ -35,22 +35,5 @@ namespace UnityEngine {
 			if (minInclusive < maxExclusive) return (int)(minInclusive + NextUInt() % (uint)((long)maxExclusive - minInclusive));
 			return (int)(minInclusive - NextUInt() % (uint)((long)minInclusive - maxExclusive));
 		}
-
-		public static Vector3 onUnitSphere {
-			get {
-				float z = Range(-1f, 1f);
-				float a = Range(0f, 2f * Mathf.PI);
-				float r = Mathf.Sqrt(1f - z * z);
-				return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z);
-			}
-		}
-		public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-		public static Vector2 insideUnitCircle {
-			get {
-				float a = Range(0f, 2f * Mathf.PI);
-				float r = Mathf.Sqrt(value);
-				return new Vector2(r * Mathf.Cos(a), r * Mathf.Sin(a));
-			}
-		}
 	}
 }

@@ -24,11 +24,5 @@ namespace UnityEngine.Timeline {
 			return m_Tracks[index];
 		}
 
-		public T CreateTrack<T>(string trackName) where T : TrackAsset {
-			T track = ScriptableObject.CreateInstance<T>();
-			track.name = trackName;
-			m_Tracks.Add(track);
-			return track;
-		}
 	}
 }

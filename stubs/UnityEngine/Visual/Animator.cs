@@ -47,10 +47,8 @@ namespace UnityEngine {
 		public void SetFloat(string name, float value) => Set(name, AnimatorControllerParameterType.Float, value);
 		public void SetInteger(string name, int value) => Set(name, AnimatorControllerParameterType.Int, value);
 		public void SetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 1f);
-		public void ResetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 0f);
 		public bool GetBool(string name) => Get(name) != 0f;
 		public float GetFloat(string name) => Get(name);
-		public int GetInteger(string name) => (int)Get(name);
 
 		public void SetLayerWeight(int layerIndex, float weight) => S.layerWeights[layerIndex] = weight;
 

@@ -56,7 +56,5 @@ namespace UnityEngine {
 		public static void SetGlobalColor(string name, Color value) => globals[name] = value;
 		public static void SetGlobalFloat(string name, float value) => globals[name] = value;
 		public static void SetGlobalVectorArray(string name, Vector4[] values) => globals[name] = (Vector4[])values.Clone();
-		public static Color GetGlobalColor(string name) => globals.TryGetValue(name, out object v) && v is Color c ? c : default(Color);
-		public static float GetGlobalFloat(string name) => globals.TryGetValue(name, out object v) && v is float f ? f : 0f;
 	}
 }
