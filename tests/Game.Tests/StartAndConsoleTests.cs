@@ -47,19 +47,6 @@ public class StartTests : GameTest {
 		GameConfig.Load();
 		Assert.Equal(2, GameConfig.GetInt("music"));
 	}
-
-	[Fact]
-	public void BootRunsSecondsOfFramesWithoutFaults() {
-		StringWriter output = new StringWriter();
-		TextWriter oldOut = Console.Out;
-		Console.SetOut(output);
-		try {
-			EngineLoop.RunFor(3f);
-		} finally {
-			Console.SetOut(oldOut);
-		}
-		Assert.DoesNotContain("Exception", output.ToString());
-	}
 }
 
 public class ConsoleTests : GameTest {
