@@ -121,8 +121,7 @@ public class CameraMovementControl : MonoBehaviour
 
     /// <summary>
     /// Teleports the tracked object and the rig together; with lockToPos the list ends up holding
-    /// only mainPoint at pos, otherwise earlier points remain. Without instant the rig stays and
-    /// Update glides it after the tracked object.
+    /// only mainPoint at pos, otherwise earlier points remain.
     /// </summary>
     public void SetPosition(Vector3 pos, bool lockToPos = true, bool instant = true)
     {
@@ -130,10 +129,7 @@ public class CameraMovementControl : MonoBehaviour
         {
             trackTransform.position = pos;
         }
-        if (instant)
-        {
-            transform.position = position = pos;
-        }
+        transform.position = position = pos;
         if (lockToPos)
         {
             ClearAllFocusPoints(false);

@@ -257,7 +257,6 @@ public class CharacterMovementControl : MonoBehaviour {
 		velocity=v;
 	}
 
-	// allowY: the body takes v at once, vertical part included.
 	public virtual void SetVelocity(Vector3 v, bool allowY) {
 		velocity=v;
 		if(allowY) {

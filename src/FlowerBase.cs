@@ -122,7 +122,6 @@ public class FlowerBase : MonoBehaviour
 	    ring.Open();
     }
 
-    // instant stops the spin at once and eases back to the rest angle; otherwise it slows along deAccelCurve.
     public void EndSpin(bool instant=true)
     {	
         Debug.Log("END SPIN");

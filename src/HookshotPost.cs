@@ -5,10 +5,4 @@ using UnityEngine;
 public class HookshotPost : MonoBehaviour
 {
 	public Vector3 offset;
-
-	private void OnDrawGizmosSelected()
-	{
-		Gizmos.color = Color.green;
-		Gizmos.DrawWireSphere(transform.position + offset, 0.5f);
-	}
 }

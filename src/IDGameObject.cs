@@ -1,8 +1,7 @@
 /*
- * A scene object known by a string id, such as a checkpoint passed to OnCheckpointChanged.
+ * A marked scene object, such as a checkpoint passed to OnCheckpointChanged.
  */
 using UnityEngine;
 
 public class IDGameObject : MonoBehaviour {
-	public string id;
 }

@@ -404,10 +404,6 @@ public class ScreenShake : MonoBehaviour
     }
 
 
-    /// <summary>
-    /// scale is the shake power, noiseScale the number of fixed frames it lasts and reduction the
-    /// power it fades to (negative holds it constant).
-    /// </summary>
     public static void ShakeVector(Vector2 dir, float scale, int noiseScale, float reduction = -1, GameObject source = null)
     {
         if (source)

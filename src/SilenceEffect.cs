@@ -1,16 +1,14 @@
 using UnityEngine;
 
 // The silence a servant's tuning slam casts on the player. It follows the player, tinted with the
-// caster's color, and stays locked until the caster unlocks it (or it breaks after maxLockTime);
-// unlocked, it fades away and removes itself.
+// caster's color, and stays locked until the caster unlocks it; unlocked, it fades away and
+// removes itself.
 public class SilenceEffect : MonoBehaviour
 {
 	public Color color = Color.white;
-	public float maxLockTime = 6f;
 	public float fadeTime = 0.5f;
 
 	bool locked = true;
-	float lockTimer;
 	float fadeTween;
 
 	Renderer[] renderers;
@@ -30,13 +28,7 @@ public class SilenceEffect : MonoBehaviour
 		if (PlayerGlobal.instance)
 			transform.position = PlayerGlobal.instance.transform.position;
 
-		if (locked)
-		{
-			lockTimer += Time.deltaTime;
-			if (lockTimer >= maxLockTime)
-				Unlock();
-		}
-		else
+		if (!locked)
 		{
 			fadeTween += Time.deltaTime / fadeTime;
 			applyColor(1f - fadeTween);

@@ -47,10 +47,4 @@ public class SphereHitbox : MonoBehaviour
 			}
 		}
 	}
-
-	private void OnDrawGizmosSelected()
-	{
-		Gizmos.color = Color.red;
-		Gizmos.DrawWireSphere(transform.position, radius);
-	}
 }
