@@ -1,7 +1,9 @@
+/*
+ * Ties an enemy to its siblings, the brains listed in siblings. The first of them to engage wakes
+ * all the others, once.
+ */
 using UnityEngine;
 
-// Ties an enemy to its siblings, the brains listed in siblings. The first of them to engage wakes
-// all the others, once.
 public class AI_Sibling : MonoBehaviour
 {
 	public AI_Brain[] siblings;

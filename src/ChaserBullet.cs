@@ -1,7 +1,9 @@
+/*
+ * A bullet that chases. Shot along a direction it turns towards the player for chaseTime seconds;
+ * shot up, it rises, hangs in the air and then drops onto the target point it was given.
+ */
 using UnityEngine;
 
-// A bullet that chases. Shot along a direction it turns towards the player for chaseTime seconds;
-// shot up, it rises, hangs in the air and then drops onto the target point it was given.
 public class ChaserBullet : Bullet
 {
 	public float turnSpeed = 2f;

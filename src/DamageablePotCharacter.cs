@@ -1,8 +1,10 @@
+/*
+ * A character inside a pot shell. Hits first chip the shell away (through its PotChipper) and only
+ * stagger the character; once potHealth is used up, the last of the shell falls off and hits hurt
+ * as on any character.
+ */
 using UnityEngine;
 
-// A character inside a pot shell. Hits first chip the shell away (through its PotChipper) and only
-// stagger the character; once potHealth is used up, the last of the shell falls off and hits hurt
-// as on any character.
 public class DamageablePotCharacter : DamageableCharacter
 {
 	public float potHealth = 4f;

@@ -1,7 +1,9 @@
+/*
+ * Dissolves a loose piece away: Trigger waits delay seconds, runs the renderers' _DissolveAmount
+ * from 0 to 1 over dissolveTime and then removes the object.
+ */
 using UnityEngine;
 
-// Dissolves a loose piece away: Trigger waits delay seconds, runs the renderers' _DissolveAmount
-// from 0 to 1 over dissolveTime and then removes the object.
 public class Dissolver : MonoBehaviour
 {
 	public float delay = 2f;

@@ -1,7 +1,9 @@
+/*
+ * The emotion icon over a character's head: SetState shows the icon of that state (e.g. "!" when
+ * an enemy notices the player) and hides it again after showTime seconds.
+ */
 using UnityEngine;
 
-// The emotion icon over a character's head: SetState shows the icon of that state (e.g. "!" when
-// an enemy notices the player) and hides it again after showTime seconds.
 public class Emotes : MonoBehaviour
 {
 	public enum State

@@ -1,7 +1,9 @@
+/*
+ * A lamp or brazier that fire arrows light. A lit lamp counts as an unlocked key, so LampLocks and
+ * doors can wait on it and the save keeps it burning; once fully lit it sets passing arrows on fire.
+ */
 using UnityEngine;
 
-// A lamp or brazier that fire arrows light. A lit lamp counts as an unlocked key, so LampLocks and
-// doors can wait on it and the save keeps it burning; once fully lit it sets passing arrows on fire.
 public class FireLamp : BaseKey
 {
 	public ParticleSystem[] fireParticles;

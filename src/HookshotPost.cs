@@ -1,7 +1,9 @@
+/*
+ * Marks a hookshot target whose landing spot is moved: the hookshot pulls the player to the grab
+ * point plus offset.
+ */
 using UnityEngine;
 
-// Marks a hookshot target whose landing spot is moved: the hookshot pulls the player to the grab
-// point plus offset.
 public class HookshotPost : MonoBehaviour
 {
 	public Vector3 offset;

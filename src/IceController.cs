@@ -1,8 +1,10 @@
+/*
+ * Slides a character on ice. It keeps a slide velocity of its own that carries on after steering,
+ * rolls and knocks, losing (1 - friction) of itself each physics step, and hands it to the
+ * character's movement control as slip, so steering only slowly bends the slide.
+ */
 using UnityEngine;
 
-// Slides a character on ice. It keeps a slide velocity of its own that carries on after steering,
-// rolls and knocks, losing (1 - friction) of itself each physics step, and hands it to the
-// character's movement control as slip, so steering only slowly bends the slide.
 public class IceController : MonoBehaviour
 {
 	public float friction = 0.985f;

@@ -1,7 +1,9 @@
+/*
+ * The egg the OldCrowBoss lays. It rides on the boss's egg bone until thrown, flies in an arc to the
+ * target and hatches there into hatchPrefab. An egg whose boss died breaks without hatching.
+ */
 using UnityEngine;
 
-// The egg the OldCrowBoss lays. It rides on the boss's egg bone until thrown, flies in an arc to the
-// target and hatches there into hatchPrefab. An egg whose boss died breaks without hatching.
 public class OldCrowEgg : HurlPot
 {
 	public GameObject hatchPrefab;

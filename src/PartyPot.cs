@@ -1,7 +1,9 @@
+/*
+ * One of the pots the PotParty ghost hides in and shuffles. It can only be smashed while the party
+ * allows it, and tells the party which pot was smashed.
+ */
 using UnityEngine;
 
-// One of the pots the PotParty ghost hides in and shuffles. It can only be smashed while the party
-// allows it, and tells the party which pot was smashed.
 public class PartyPot : Pot
 {
 	PotParty party;

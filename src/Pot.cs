@@ -1,8 +1,10 @@
+/*
+ * A breakable pot. It takes hits as any Damageable; the hit that empties its health smashes it:
+ * the smashed version is spawned in its place with the shards thrown away from the hit, and a
+ * BrokenHealPot among them is told where the pot stood so it can put itself together again.
+ */
 using UnityEngine;
 
-// A breakable pot. It takes hits as any Damageable; the hit that empties its health smashes it:
-// the smashed version is spawned in its place with the shards thrown away from the hit, and a
-// BrokenHealPot among them is told where the pot stood so it can put itself together again.
 public class Pot : Damageable
 {
 	public GameObject smashedPrefab;

@@ -1,8 +1,10 @@
+/*
+ * A board of pots. Every pot under it reports to it when smashed; once requiredCount of them lie
+ * smashed at the same time, the board unlocks and its smashed pots stay broken.
+ */
 using System.Collections.Generic;
 using UnityEngine;
 
-// A board of pots. Every pot under it reports to it when smashed; once requiredCount of them lie
-// smashed at the same time, the board unlocks and its smashed pots stay broken.
 public class PotChess : BaseKey
 {
 	public int requiredCount;

@@ -1,8 +1,10 @@
+/*
+ * The melee pot mimic: a grunt that sits still as a pot, blind to the player, until something
+ * outside (a BigPotActivator) engages it; from then on it fights as a grunt and always knows where
+ * the player is.
+ */
 using UnityEngine;
 
-// The melee pot mimic: a grunt that sits still as a pot, blind to the player, until something
-// outside (a BigPotActivator) engages it; from then on it fights as a grunt and always knows where
-// the player is.
 public class PotMimicMelee : AI_Grunt
 {
 	bool awake;

@@ -1,8 +1,10 @@
+/*
+ * The silence a servant's tuning slam casts on the player. It follows the player, tinted with the
+ * caster's color, and stays locked until the caster unlocks it; unlocked, it fades away and
+ * removes itself.
+ */
 using UnityEngine;
 
-// The silence a servant's tuning slam casts on the player. It follows the player, tinted with the
-// caster's color, and stays locked until the caster unlocks it; unlocked, it fades away and
-// removes itself.
 public class SilenceEffect : MonoBehaviour
 {
 	public Color color = Color.white;

@@ -1,8 +1,10 @@
+/*
+ * A fireball of the Silent Servant. Thrown in an arc to a point of its orbit, it then circles the
+ * orbit transform at orbitRadius, spaced by orbitAngle and turned by its master's fireballAngle,
+ * burning the player on contact. It goes out when its master dies.
+ */
 using UnityEngine;
 
-// A fireball of the Silent Servant. Thrown in an arc to a point of its orbit, it then circles the
-// orbit transform at orbitRadius, spaced by orbitAngle and turned by its master's fireballAngle,
-// burning the player on contact. It goes out when its master dies.
 public class SilentFireball : HurlPot
 {
 	public float orbitRadius = 4f;

@@ -1,7 +1,9 @@
+/*
+ * Counts the living sludges that report to it, split pieces included, and unlocks once none are
+ * left.
+ */
 using UnityEngine;
 
-// Counts the living sludges that report to it, split pieces included, and unlocks once none are
-// left.
 public class SludgeTracker : BaseKey
 {
 	int sludgeCount;

@@ -1,7 +1,9 @@
+/*
+ * A blob the OldCrowBoss spits when hit. It flies in an arc and, where it lands, hatches into a
+ * sperm (spawnPrefab) that chases the player, unless its master has died meanwhile.
+ */
 using UnityEngine;
 
-// A blob the OldCrowBoss spits when hit. It flies in an arc and, where it lands, hatches into a
-// sperm (spawnPrefab) that chases the player, unless its master has died meanwhile.
 public class SpermBullet : Bullet
 {
 	public GameObject spawnPrefab;

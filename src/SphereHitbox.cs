@@ -1,7 +1,9 @@
+/*
+ * A sphere of an attack. Check(time) makes it live for that many seconds, during which it hits the
+ * player once if the player comes within radius.
+ */
 using UnityEngine;
 
-// A sphere of an attack. Check(time) makes it live for that many seconds, during which it hits the
-// player once if the player comes within radius.
 public class SphereHitbox : MonoBehaviour
 {
 	public float radius = 1f;

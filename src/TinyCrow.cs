@@ -1,8 +1,10 @@
+/*
+ * A small paper crow the OldCrowBoss releases while it screams. It flies out along its spawn
+ * direction, then swoops at the player; a single hit tears it, and touching the player hurts the
+ * player and tears it too. Its master is told of every crow that goes.
+ */
 using UnityEngine;
 
-// A small paper crow the OldCrowBoss releases while it screams. It flies out along its spawn
-// direction, then swoops at the player; a single hit tears it, and touching the player hurts the
-// player and tears it too. Its master is told of every crow that goes.
 public class TinyCrow : Damageable
 {
 	public float speed = 12f;

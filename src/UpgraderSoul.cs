@@ -1,8 +1,10 @@
+/*
+ * The soul the Silent Servant leaves when it falls. Shown with a camera focus and the arena's mid
+ * point, it rises from where it was placed to above the mid point with the camera held on it,
+ * hovers there, then flies into the player and lets the camera go.
+ */
 using UnityEngine;
 
-// The soul the Silent Servant leaves when it falls. Shown with a camera focus and the arena's mid
-// point, it rises from where it was placed to above the mid point with the camera held on it,
-// hovers there, then flies into the player and lets the camera go.
 public class UpgraderSoul : MonoBehaviour
 {
 	public float riseHeight = 4f;

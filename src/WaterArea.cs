@@ -1,8 +1,10 @@
+/*
+ * Deep water. Whatever falls in drowns: the player sinks and is put back on safe ground, any other
+ * Damageable is killed by drowning. The scene's water is reachable through waterKillPlane, whose
+ * height splashes and ripples use as their collision plane.
+ */
 using UnityEngine;
 
-// Deep water. Whatever falls in drowns: the player sinks and is put back on safe ground, any other
-// Damageable is killed by drowning. The scene's water is reachable through waterKillPlane, whose
-// height splashes and ripples use as their collision plane.
 public class WaterArea : MonoBehaviour
 {
 	public static WaterArea waterKillPlane;

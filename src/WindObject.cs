@@ -1,8 +1,10 @@
+/*
+ * Base for things the scene's wind moves. Each frame it works out useWindStrength, its own
+ * windStrength scaled by the WindControl's, and can turn itself along the wind, offset by
+ * offsetAngle.
+ */
 using UnityEngine;
 
-// Base for things the scene's wind moves. Each frame it works out useWindStrength, its own
-// windStrength scaled by the WindControl's, and can turn itself along the wind, offset by
-// offsetAngle.
 public class WindObject : MonoBehaviour
 {
 	public float windStrength = 1f;
