@@ -6,43 +6,43 @@
 using UnityEngine;
 
 public class CombatEngager : MonoBehaviour {
-	bool inCombat;
-	Damageable damageable;
+    bool inCombat;
+    Damageable damageable;
 
-	void Awake() {
-		damageable = GetComponent<Damageable>();
-	}
+    void Awake() {
+        damageable = GetComponent<Damageable>();
+    }
 
-	void Update() {
-		// A dead enemy stops counting as a fighter even if its brain never disengaged.
-		if(inCombat && damageable && !damageable.IsAlive()) {
-			Disengage();
-		}
-	}
+    void Update() {
+        // A dead enemy stops counting as a fighter even if its brain never disengaged.
+        if(inCombat && damageable && !damageable.IsAlive()) {
+            Disengage();
+        }
+    }
 
-	void OnDisable() {
-		Disengage();
-	}
+    void OnDisable() {
+        Disengage();
+    }
 
-	public void Engage() {
-		if(!inCombat) {
-			inCombat = true;
-			if(CombatControl.instance) {
-				CombatControl.instance.EnterCombat(this);
-			}
-		}
-	}
+    public void Engage() {
+        if(!inCombat) {
+            inCombat = true;
+            if(CombatControl.instance) {
+                CombatControl.instance.EnterCombat(this);
+            }
+        }
+    }
 
-	public void Disengage() {
-		if(inCombat) {
-			inCombat = false;
-			if(CombatControl.instance) {
-				CombatControl.instance.LeaveCombat(this);
-			}
-		}
-	}
+    public void Disengage() {
+        if(inCombat) {
+            inCombat = false;
+            if(CombatControl.instance) {
+                CombatControl.instance.LeaveCombat(this);
+            }
+        }
+    }
 
-	public bool IsInCombat() {
-		return inCombat;
-	}
+    public bool IsInCombat() {
+        return inCombat;
+    }
 }

@@ -6,40 +6,40 @@ using UnityEngine;
 
 public class Emotes : MonoBehaviour
 {
-	public enum State
-	{
-		None,
-		Attention
-	}
+    public enum State
+    {
+        None,
+        Attention
+    }
 
-	public GameObject attentionIcon;
-	public float showTime = 1f;
+    public GameObject attentionIcon;
+    public float showTime = 1f;
 
-	State state = State.None;
-	float timer;
+    State state = State.None;
+    float timer;
 
-	void Awake()
-	{
-		if (attentionIcon)
-			attentionIcon.SetActive(false);
-	}
+    void Awake()
+    {
+        if (attentionIcon)
+            attentionIcon.SetActive(false);
+    }
 
-	public void SetState(State newState)
-	{
-		state = newState;
-		timer = 0f;
+    public void SetState(State newState)
+    {
+        state = newState;
+        timer = 0f;
 
-		if (attentionIcon)
-			attentionIcon.SetActive(state == State.Attention);
-	}
+        if (attentionIcon)
+            attentionIcon.SetActive(state == State.Attention);
+    }
 
-	void Update()
-	{
-		if (state == State.None)
-			return;
+    void Update()
+    {
+        if (state == State.None)
+            return;
 
-		timer += Time.deltaTime;
-		if (timer >= showTime)
-			SetState(State.None);
-	}
+        timer += Time.deltaTime;
+        if (timer >= showTime)
+            SetState(State.None);
+    }
 }

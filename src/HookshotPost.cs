@@ -6,5 +6,5 @@ using UnityEngine;
 
 public class HookshotPost : MonoBehaviour
 {
-	public Vector3 offset;
+    public Vector3 offset;
 }

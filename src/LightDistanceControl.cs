@@ -5,39 +5,49 @@
  */
 using UnityEngine;
 
-public class LightDistanceControl : MonoBehaviour {
-	public float maxDistance = 40f;
+public class LightDistanceControl : MonoBehaviour
+{
+    public float maxDistance = 40f;
 
-	protected Light lightSource;
-	float baseIntensity;
-	bool inRange = true;
+    protected Light lightSource;
+    float baseIntensity;
+    bool inRange = true;
 
-	void Awake() {
-		lightSource = GetComponent<Light>();
-		if(lightSource) {
-			baseIntensity = lightSource.intensity;
-		}
-	}
+    void Awake()
+    {
+        lightSource = GetComponent<Light>();
+        if (lightSource)
+        {
+            baseIntensity = lightSource.intensity;
+        }
+    }
 
-	protected virtual void Update() {
-		checkDistance();
-		applyIntensity(baseIntensity);
-	}
+    protected virtual void Update()
+    {
+        checkDistance();
+        applyIntensity(baseIntensity);
+    }
 
-	protected void checkDistance() {
-		// Without a camera controller there is nothing to measure from, so the light stays on.
-		if(CameraMovementControl.instance != null) {
-			Vector3 diff = transform.position - CameraMovementControl.instance.transform.position;
-			inRange = diff.sqrMagnitude < maxDistance * maxDistance;
-		} else {
-			inRange = true;
-		}
-	}
+    protected void checkDistance()
+    {
+        // Without a camera controller there is nothing to measure from, so the light stays on.
+        if (CameraMovementControl.instance != null)
+        {
+            Vector3 diff = transform.position - CameraMovementControl.instance.transform.position;
+            inRange = diff.sqrMagnitude < maxDistance * maxDistance;
+        }
+        else
+        {
+            inRange = true;
+        }
+    }
 
-	protected void applyIntensity(float intensity) {
-		if(lightSource) {
-			lightSource.intensity = intensity;
-			lightSource.enabled = inRange && intensity > 0f;
-		}
-	}
+    protected void applyIntensity(float intensity)
+    {
+        if (lightSource)
+        {
+            lightSource.intensity = intensity;
+            lightSource.enabled = inRange && intensity > 0f;
+        }
+    }
 }

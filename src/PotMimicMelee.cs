@@ -7,19 +7,19 @@ using UnityEngine;
 
 public class PotMimicMelee : AI_Grunt
 {
-	bool awake;
+    bool awake;
 
-	protected override void FixedUpdate()
-	{
-		if (awake)
-			base.FixedUpdate();
-	}
+    protected override void FixedUpdate()
+    {
+        if (awake)
+            base.FixedUpdate();
+    }
 
-	public void ExternalEngage()
-	{
-		awake = true;
-		SetAlwaysKnowWherePlayerIs(true);
-		EngageCombat();
-		BecomeHostile();
-	}
+    public void ExternalEngage()
+    {
+        awake = true;
+        SetAlwaysKnowWherePlayerIs(true);
+        EngageCombat();
+        BecomeHostile();
+    }
 }

@@ -6,36 +6,44 @@
  */
 using UnityEngine;
 
-public class RespawnPrompter : MonoBehaviour {
-	public static RespawnPrompter instance;
+public class RespawnPrompter : MonoBehaviour
+{
+    public static RespawnPrompter instance;
 
-	public string retrySpawnID = "";
+    public string retrySpawnID = "";
 
-	void Awake() {
-		instance = this;
-	}
+    void Awake()
+    {
+        instance = this;
+    }
 
-	void OnDestroy() {
-		if(instance == this) {
-			instance = null;
-		}
-	}
+    void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
 
-	public static bool RespawnPromptScene() {
-		return instance != null && instance.isActiveAndEnabled;
-	}
+    public static bool RespawnPromptScene()
+    {
+        return instance != null && instance.isActiveAndEnabled;
+    }
 
-	public void Retry() {
-		AI_Brain.Resume();
-		LevelSpawn.currentSpawnID = retrySpawnID;
-		DoorTrigger.currentTargetDoor = "";
-		GameSceneManager.LoadScene(GameSceneManager.GetCurrentSceneName());
-	}
+    public void Retry()
+    {
+        AI_Brain.Resume();
+        LevelSpawn.currentSpawnID = retrySpawnID;
+        DoorTrigger.currentTargetDoor = "";
+        GameSceneManager.LoadScene(GameSceneManager.GetCurrentSceneName());
+    }
 
-	public void Leave() {
-		AI_Brain.Resume();
-		if(GameSceneManager.instance) {
-			GameSceneManager.instance.Respawn();
-		}
-	}
+    public void Leave()
+    {
+        AI_Brain.Resume();
+        if (GameSceneManager.instance)
+        {
+            GameSceneManager.instance.Respawn();
+        }
+    }
 }

@@ -7,26 +7,26 @@ using UnityEngine;
 
 public class WindObject : MonoBehaviour
 {
-	public float windStrength = 1f;
-	public bool rotateToWind;
-	public float offsetAngle;
+    public float windStrength = 1f;
+    public bool rotateToWind;
+    public float offsetAngle;
 
-	protected float useWindStrength;
+    protected float useWindStrength;
 
-	protected virtual void Update()
-	{
-		if (WindControl.instance)
-		{
-			useWindStrength = windStrength * WindControl.instance.windStrength;
+    protected virtual void Update()
+    {
+        if (WindControl.instance)
+        {
+            useWindStrength = windStrength * WindControl.instance.windStrength;
 
-			if (rotateToWind)
-			{
-				transform.rotation = Quaternion.Euler(0f, WindControl.instance.transform.eulerAngles.y + offsetAngle, 0f);
-			}
-		}
-		else
-		{
-			useWindStrength = windStrength;
-		}
-	}
+            if (rotateToWind)
+            {
+                transform.rotation = Quaternion.Euler(0f, WindControl.instance.transform.eulerAngles.y + offsetAngle, 0f);
+            }
+        }
+        else
+        {
+            useWindStrength = windStrength;
+        }
+    }
 }
