@@ -4,29 +4,24 @@
  */
 using UnityEngine;
 
-public class OldCrowEgg : HurlPot
-{
+public class OldCrowEgg : HurlPot {
 	public GameObject hatchPrefab;
 
 	OldCrowBoss master;
 	bool thrown;
 
-	public void SetMaster(OldCrowBoss boss)
-	{
+	public void SetMaster(OldCrowBoss boss){
 		master = boss;
 	}
 
-	public override void ThrowAt(Vector3 pos)
-	{
+	public override void ThrowAt(Vector3 pos){
 		thrown = true;
 		transform.SetParent(GameRoom.GetCurrentContents());
 		base.ThrowAt(pos);
 	}
 
-	protected override void Update()
-	{
-		if (!thrown && master != null && !master.IsAlive())
-		{
+	protected override void Update(){
+		if (!thrown && master != null && !master.IsAlive()) {
 			Destroy(gameObject);
 			return;
 		}
@@ -34,10 +29,8 @@ public class OldCrowEgg : HurlPot
 		base.Update();
 	}
 
-	protected override void land()
-	{
-		if (hatchPrefab && master && master.IsAlive())
-		{
+	protected override void land(){
+		if (hatchPrefab && master && master.IsAlive()) {
 			GameObject child = Instantiate(hatchPrefab, transform.position, Quaternion.identity);
 			child.transform.SetParent(GameRoom.GetCurrentContents());
 		}

@@ -5,8 +5,7 @@
  */
 using UnityEngine;
 
-public class SilentFireball : HurlPot
-{
+public class SilentFireball : HurlPot {
 	public float orbitRadius = 4f;
 	public float orbitHeight = 1f;
 	public float hitRadius = 1f;
@@ -21,16 +20,13 @@ public class SilentFireball : HurlPot
 	bool orbiting;
 	float hitCooldown;
 
-	protected override void Update()
-	{
-		if (masterServant != null && !masterServant.IsAlive())
-		{
+	protected override void Update(){
+		if (masterServant != null && !masterServant.IsAlive()) {
 			Destroy(gameObject);
 			return;
 		}
 
-		if (orbiting)
-		{
+		if (orbiting) {
 			updateOrbit();
 			return;
 		}
@@ -38,8 +34,7 @@ public class SilentFireball : HurlPot
 		base.Update();
 	}
 
-	void updateOrbit()
-	{
+	void updateOrbit(){
 		if (orbit == null)
 			return;
 
@@ -47,20 +42,16 @@ public class SilentFireball : HurlPot
 		Vector3 target = orbit.position + Quaternion.Euler(0f, angle, 0f) * Vector3.forward * orbitRadius + Vector3.up * orbitHeight;
 		transform.position = Vector3.Lerp(transform.position, target, Time.deltaTime * 8f);
 
-		if (hitCooldown > 0f)
-		{
+		if (hitCooldown > 0f) {
 			hitCooldown -= Time.deltaTime;
 			return;
 		}
 
-		if (PlayerGlobal.instance)
-		{
+		if (PlayerGlobal.instance) {
 			Vector3 diff = PlayerGlobal.instance.transform.position + Vector3.up - transform.position;
-			if (diff.magnitude < hitRadius)
-			{
+			if (diff.magnitude < hitRadius) {
 				Damageable dmg = PlayerGlobal.instance.GetComponent<Damageable>();
-				if (dmg && !dmg.IsInvul())
-				{
+				if (dmg && !dmg.IsInvul()) {
 					dmg.ReceiveDamage(1f, 0.5f, transform.position, PlayerGlobal.instance.transform.position, Damageable.DamageType.Fire);
 					hitCooldown = 1f;
 				}
@@ -69,8 +60,7 @@ public class SilentFireball : HurlPot
 	}
 
 	// Reaching its point it joins the orbit instead of breaking.
-	protected override void land()
-	{
+	protected override void land(){
 		orbiting = true;
 	}
 }
