@@ -83,10 +83,8 @@ public class InputTests : GameTest {
 		Press(KeyCode.V, false);
 		Assert.True(TapSeen(KeyCode.G, "Attack"));
 
-		// The engine keeps PlayerPrefs across a restart.
-		string saved = PlayerPrefs.GetString("Bindings");
+		// A restart: the bindings come back from the PlayerPrefs file.
 		EngineLoop.Reset();
-		PlayerPrefs.SetString("Bindings", saved);
 		Boot.Build();
 		EngineLoop.Step(2);
 		Press(KeyCode.G);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (engine object model): component access, enabled state, messages, coroutines and Invoke.
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (engine object model): component access, enabled state, messages and coroutines.
 using System;
 using System.Collections;
 
@@ -25,15 +25,11 @@ namespace UnityEngine {
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
 
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component {
@@ -82,12 +78,10 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			if (routine == null) return null;
 			if (owner == null || !owner.activeInHierarchy || destroyed) {
-				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+				Debug.LogError("StartCoroutine: '" + name + "' is not active, so the coroutine does not run.");
 				return null;
 			}
 			return Coroutine.Start(this, routine);
 		}
-
-		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
 	}
 }

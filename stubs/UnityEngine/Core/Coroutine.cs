@@ -1,68 +1,20 @@
-// Stand-in for UnityEngine.Coroutine and the yield instructions (engine scheduling): coroutines resume in the player loop's phases.
+// Stand-in for UnityEngine.Coroutine (engine scheduling): the game yields only null, so a coroutine resumes in the Update phase of the next frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction {
-		internal readonly float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction {
-		float waitUntil = -1f;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-		public override bool keepWaiting {
-			get {
-				if (waitUntil < 0f) waitUntil = Time.realtimeSinceStartup + waitTime;
-				if (Time.realtimeSinceStartup < waitUntil) return true;
-				waitUntil = -1f;
-				return false;
-			}
-		}
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator {
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction {
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => !predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction {
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => predicate();
-	}
-
-	public sealed class Coroutine : YieldInstruction {
-		internal enum Phase { Update, Fixed, EndOfFrame }
-
+	public sealed class Coroutine {
 		static readonly List<Coroutine> running = new List<Coroutine>();
 
 		readonly MonoBehaviour owner;
-		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		object waitingFor;
-		double resumeTime;
+		readonly IEnumerator routine;
 		int resumeFrame;
-		internal bool done;
+		bool done;
 
 		Coroutine(MonoBehaviour owner, IEnumerator routine) {
 			this.owner = owner;
-			stack.Push(routine);
+			this.routine = routine;
 		}
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
@@ -72,7 +24,7 @@ namespace UnityEngine {
 			return c;
 		}
 
-		internal void Stop() {
+		void Stop() {
 			done = true;
 			running.Remove(this);
 		}
@@ -91,61 +43,25 @@ namespace UnityEngine {
 			running.Clear();
 		}
 
-		// Resumes every coroutine whose wait ends in this phase of the frame.
-		internal static void Run(Phase phase) {
+		// Resumes every coroutine that yielded in an earlier frame.
+		internal static void Run() {
 			foreach (Coroutine c in running.ToArray()) {
-				if (!c.done && c.IsReady(phase)) c.Advance();
-			}
-		}
-
-		bool IsReady(Phase phase) {
-			switch (waitingFor) {
-				case WaitForFixedUpdate _: return phase == Phase.Fixed;
-				case WaitForEndOfFrame _: return phase == Phase.EndOfFrame;
-			}
-			if (phase != Phase.Update || Time.frameCount < resumeFrame) return false;
-			switch (waitingFor) {
-				case WaitForSeconds _: return Time.timeAsDouble >= resumeTime;
-				case CustomYieldInstruction y: return !y.keepWaiting;
-				case Coroutine other: return other.done;
-				case AsyncOperation op: return op.isDone;
-				default: return true;
+				if (!c.done && Time.frameCount >= c.resumeFrame) c.Advance();
 			}
 		}
 
 		void Advance() {
-			while (!done) {
-				if (!owner || !owner.gameObject.activeInHierarchy) { Stop(); return; }
-				IEnumerator top = stack.Peek();
-				bool moved;
-				try {
-					moved = top.MoveNext();
-				} catch (Exception e) {
-					Messages.Report(e);
-					Stop();
-					return;
-				}
-				if (!moved) {
-					stack.Pop();
-					if (stack.Count == 0) {
-						Stop();
-						foreach (Coroutine c in running.ToArray()) {
-							if (c.waitingFor == this && !c.done) c.Advance();
-						}
-						return;
-					}
-					continue;
-				}
-				object y = top.Current;
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) {
-					stack.Push(nested);
-					continue;
-				}
-				waitingFor = y;
-				resumeFrame = Time.frameCount + 1;
-				if (y is WaitForSeconds w) resumeTime = Time.timeAsDouble + w.seconds;
+			if (!owner || !owner.gameObject.activeInHierarchy) { Stop(); return; }
+			bool moved;
+			try {
+				moved = routine.MoveNext();
+			} catch (Exception e) {
+				Messages.Report(e);
+				Stop();
 				return;
 			}
+			if (moved) resumeFrame = Time.frameCount + 1;
+			else Stop();
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop, driven by the host one frame at a time: fixed steps, Start, Update, Invoke, coroutines, LateUpdate, scene loads and end-of-frame Destroy.
+// Stand-in for the engine's player loop, driven by the host one frame at a time: fixed steps, Start, Update, coroutines, LateUpdate, scene loads and end-of-frame Destroy.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -9,7 +9,6 @@ namespace UnityEngine {
 		public static bool quitRequested;
 
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-		static readonly List<(MonoBehaviour target, string method, double time, float repeat)> invokes = new List<(MonoBehaviour, string, double, float)>();
 		static readonly List<(Object obj, double time)> pendingDestroys = new List<(Object, double)>();
 
 		internal static void Register(MonoBehaviour mb) { behaviours.Add(mb); }
@@ -39,7 +38,6 @@ namespace UnityEngine {
 					RunPendingStarts();
 					CallAll(b => b.fixedUpdateCall);
 					try { Physics.Simulate(Time.fixedDeltaTime); } catch (Exception e) { Messages.Report(e); }
-					Coroutine.Run(Coroutine.Phase.Fixed);
 				} finally {
 					Time.inFixedStep = false;
 				}
@@ -47,10 +45,8 @@ namespace UnityEngine {
 
 			RunPendingStarts();
 			CallAll(b => b.updateCall);
-			RunInvokes();
-			Coroutine.Run(Coroutine.Phase.Update);
+			Coroutine.Run();
 			CallAll(b => b.lateUpdateCall);
-			Coroutine.Run(Coroutine.Phase.EndOfFrame);
 			SceneManager.ProcessPending();
 			ProcessDestroys();
 		}
@@ -82,21 +78,6 @@ namespace UnityEngine {
 			}
 		}
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat) {
-			invokes.Add((target, method, Time.timeAsDouble + time, repeat));
-		}
-
-		static void RunInvokes() {
-			for (int n = 0; n < invokes.Count; n++) {
-				var inv = invokes[n];
-				if (inv.target.destroyed) { invokes.RemoveAt(n--); continue; }
-				if (Time.timeAsDouble < inv.time) continue;
-				if (inv.repeat > 0f) invokes[n] = (inv.target, inv.method, inv.time + inv.repeat, inv.repeat);
-				else invokes.RemoveAt(n--);
-				if (!Messages.Call(inv.target, inv.method, null, false)) Debug.LogError("Trying to Invoke method: " + inv.target.GetType().Name + "." + inv.method + " couldn't be called.");
-			}
-		}
-
 		internal static void ScheduleDestroy(Object obj, float t) {
 			pendingDestroys.Add((obj, Time.timeAsDouble + t));
 		}
@@ -124,7 +105,7 @@ namespace UnityEngine {
 					DestroyTrees(new[] { go });
 					break;
 				case Transform _:
-					Debug.LogError("Destroying the transform component is not allowed.");
+					Debug.LogError("Destroy: a Transform goes only with its game object.");
 					break;
 				case Component c:
 					if (c is MonoBehaviour mb) {
@@ -191,7 +172,6 @@ namespace UnityEngine {
 			Coroutine.StopEverything();
 			GameObject.all.Clear();
 			behaviours.Clear();
-			invokes.Clear();
 			pendingDestroys.Clear();
 			lock (Object.assets) {
 				foreach (var w in Object.assets) {
@@ -201,7 +181,7 @@ namespace UnityEngine {
 			}
 			Time.Reset();
 			SceneManager.Reset();
-			PlayerPrefs.Clear();
+			PlayerPrefs.Unload();
 			Input.ResetAll();
 			quitRequested = false;
 		}

@@ -17,8 +17,6 @@ namespace UnityEngine {
 		public int layer { get; set; }
 		public bool isStatic { get; set; }
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) : this(name, true) { }
 
 		internal GameObject(string name, bool withTransform) {
@@ -82,7 +80,7 @@ namespace UnityEngine {
 		public Component AddComponent(Type componentType) {
 			if (componentType == typeof(Transform) || (componentType == typeof(RectTransform) && transform is RectTransform)) return transform;
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true)) {
-				Type need = req.m_Type0;
+				Type need = req.type;
 				if (need != null && !need.IsAbstract && need != typeof(Collider) && GetComponent(need) == null) AddComponent(need);
 			}
 			var c = (Component)Activator.CreateInstance(componentType, true);

@@ -59,7 +59,7 @@ namespace UnityEngine {
 			foreach (Component c in go.components.ToArray()) {
 				if (c is MonoBehaviour mb && !mb.destroyed) any |= Call(mb, name, value, hasValue);
 			}
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage: no component takes " + name + ".");
 		}
 
 		internal static object Invoke(object target, MethodInfo m, object[] args) {

@@ -5,7 +5,6 @@ namespace UnityEngine {
 	public enum HideFlags { None = 0 }
 
 	public class TextAsset : Object {
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { this.text = text; }
 		public string text { get; }
 	}

@@ -15,7 +15,7 @@ namespace UnityEngine {
 		readonly Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 
 		internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation) {
-			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+			if (!original) throw new ArgumentException("Instantiate: the original is null or destroyed.");
 			GameObject sourceGo = original as GameObject ?? (original as Component)?.gameObject;
 			if (sourceGo == null) return CloneAsset(original);
 
@@ -142,8 +142,8 @@ namespace UnityEngine {
 				CopyFields(v, box);
 				return box;
 			}
-			// Delegates, coroutines, enumerators and other collections start fresh on the copy, as the engine does not copy them.
-			if (v is Delegate || v is IEnumerator || v is YieldInstruction || v is IEnumerable) return Skip;
+			// Delegates, enumerators and other collections start fresh on the copy, as the engine does not copy them.
+			if (v is Delegate || v is IEnumerator || v is IEnumerable) return Skip;
 			if (t.IsSerializable && t.Assembly != typeof(object).Assembly) {
 				object copy = RuntimeHelpers.GetUninitializedObject(t);
 				map[v] = copy;

@@ -14,13 +14,11 @@ namespace UnityEngine {
 		}
 
 		public static AsyncOperation UnloadUnusedAssets() {
-			var op = new AsyncOperation();
-			op.Complete();
-			return op;
+			return new AsyncOperation();
 		}
 	}
 
-	public class AsyncOperation : YieldInstruction {
+	public class AsyncOperation {
 		internal bool isDone;
 
 		internal void Complete() {
