@@ -137,7 +137,17 @@ public class BossTests : GameTest {
 		Assert.Equal(0.8f, bar.changeBar.localScale.x, 3);
 	}
 
-	// The witch as her arena holds her: her own damage relay, the pot party around the room's centre.
+	// A pot that the witch throws, as its prefab holds it.
+	static GameObject hurlPot(string name) {
+		GameObject g = new GameObject(name);
+		g.transform.SetParent(Boot.prefabs.transform);
+		HurlPot pot = g.AddComponent<HurlPot>();
+		pot.elevationCurve = AnimationCurve.Linear(0, 0, 1, 0);
+		pot.timeInAir = 1;
+		return g;
+	}
+
+	// The witch as her arena holds her: her own damage relay, the pot party around the room's centre, her pots, her two forms and the puff between them.
 	[Fact]
 	public void WitchSpeedsUpHerOrbitAtEachHealthPhaseAndUnlocksHerKeyAtDeath() {
 		Floor();
@@ -156,6 +166,11 @@ public class BossTests : GameTest {
 		witch.roomCenter = center;
 		witch.roomWidth = 30;
 		witch.roomDepth = 40;
+		witch.hurlPotPrefab = hurlPot("HurlPot");
+		witch.hurlPotPrefabAlt = hurlPot("HurlPotAlt");
+		witch.transformExplosionPrefab = child(Boot.prefabs, "TransformPuff").gameObject;
+		witch.normalModel = child(g, "WitchModel").gameObject;
+		witch.potFormModel = child(g, "PotModel").gameObject;
 		KillKey key = new GameObject("WitchKey").AddComponent<KillKey>();
 		key.uniqueId = "c_witchdead";
 		key.enemies = new AI_Brain[] { witch };

@@ -61,7 +61,11 @@ public abstract class GameTest : IDisposable {
 		return prefab;
 	}
 
+	// A test fails if the loop caught an exception from the game's code during it.
 	public void Dispose() {
 		EngineLoop.Reset();
+		Exception caught = Messages.caught;
+		Messages.caught = null;
+		Assert.True(caught == null, "The loop caught: " + caught);
 	}
 }

@@ -189,6 +189,9 @@ public class SpawnerTests : GameTest {
 		sludge.AddComponent<AI_Pathfinder>();
 		sludge.AddComponent<DamageableCharacter>().maxHealth = 1;
 		sludge.AddComponent<AI_SludgeBrain>().timeBetweenHops = 1f;
+		GameObject model = new GameObject("Model");
+		model.transform.SetParent(sludge.transform);
+		model.AddComponent<Jiggler>();
 		GameObject pipe = new GameObject("SludgePipe");
 		pipe.SetActive(false);
 		pipe.transform.position = new Vector3(0, 0, -10);

@@ -45,7 +45,7 @@ public class UpgradeTests : GameTest {
 			for (int n = 0; n < 3; n++) cell.barNodes[n] = Ui<Image>("Node" + n, cell.transform);
 			menu.grid[i] = cell;
 		}
-		foreach (UICollectableCell c in m.GetComponentsInChildren<UICollectableCell>()) {
+		foreach (UICollectableCell c in m.GetComponentsInChildren<UICollectableCell>(true)) {
 			c.itemInfoTextArea = info;
 			c.itemNameTextArea = title;
 		}

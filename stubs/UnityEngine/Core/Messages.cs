@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine {
-	internal static class Messages {
+	public static class Messages {
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Dictionary<(Type, string, Type, bool), MethodInfo> cache = new Dictionary<(Type, string, Type, bool), MethodInfo>();
 
@@ -73,7 +73,11 @@ namespace UnityEngine {
 			return null;
 		}
 
+		// The last exception caught from the game's code, for the host to read and clear.
+		public static Exception caught;
+
 		internal static void Report(Exception e) {
+			caught = e;
 			Console.WriteLine(e.GetType().FullName + ": " + e.Message + Environment.NewLine + e.StackTrace);
 		}
 	}
