@@ -226,7 +226,7 @@ public class ConsoleCommands : MonoBehaviour {
 		InventoryItem item = Inventory.instance.GetItem(id);
 		// Never consumes below zero.
 		if (item.stackCount <= 0){ return; }
-		Inventory.instance.ConsumeItem(item, 1);
+		Inventory.instance.ConsumeItem(item, 1, false);
 	}
 
 	public void LoadEmptyScene(){	

@@ -148,7 +148,7 @@ public class UI_UpgradeCell : UICollectableCell {
 	}
 
 	public void Purchase(){
-		Inventory.instance.ConsumeItem(Inventory.instance.GetItem("currency"), currencyCost);
+		Inventory.instance.ConsumeItem(Inventory.instance.GetItem("currency"), currencyCost, false);
 		setPurchased(true);
 		Inventory.instance.AddItem(itemId, 1, true);
 
