@@ -81,6 +81,6 @@ public class ChopTree : Damageable
         float percent = fallCurve.Evaluate(fallTween);
         fallLog.localRotation = Quaternion.Lerp(startRot, endRot, percent);
         fallLog.localPosition = Vector3.Lerp(startPos, endPos, percent);
-        applyHealthChange(maxHealth);
+        applyHealthChange(-maxHealth);
     }
 }

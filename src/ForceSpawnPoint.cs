@@ -85,7 +85,7 @@ public class ForceSpawnPoint : MonoBehaviour
     private void Start()
     {
         var room = getSpawnRoom();
-        if ((bool)room)
+        if (useThis && (bool)room)
         {
             Debug.Log("ROOM: " + room);
             room.ActivateRoom();
