@@ -113,6 +113,10 @@ public class ConsoleTests : GameTest {
 		Assert.Equal(5, Count("stat_melee"));
 		GameConsole.EnterText("StatDown(stat_melee)");
 		Assert.Equal(4, Count("stat_melee"));
+		// Taken down to 0, the stat stays listed and goes up again.
+		for (int i = 0; i < 4; i++) GameConsole.EnterText("StatDown(stat_melee)");
+		GameConsole.EnterText("StatUp(stat_melee)");
+		Assert.Equal(1, Count("stat_melee"));
 
 		GameConsole.EnterText("ToggleUI()");
 		Assert.True(UI_Control.instance.IsHiddenDebug());

@@ -28,11 +28,7 @@ public class UpgradeTests : GameTest {
 		menu.columnCount = 1;
 		menu.rowCount = stats.Length;
 		menu.soldOutText = Ui<TextMeshProUGUI>("SoldOut", m.transform);
-		TMP_Text info = Ui<TextMeshProUGUI>("Info", m.transform), title = Ui<TextMeshProUGUI>("Name", m.transform);
-		menu.currencyCost = Ui<UICollectableCell>("Cost", m.transform);
-		menu.currencyCost.itemId = "currency";
-		menu.currencyCost.counter = Ui<TextMeshProUGUI>("Counter", menu.currencyCost.transform);
-		Highlighter(menu.currencyCost);
+		menu.currencyCost = CostCell(m.transform);
 		menu.grid = new UI_StatUpgrade[stats.Length];
 		for (int i = 0; i < stats.Length; i++) {
 			UI_StatUpgrade cell = Ui<UI_StatUpgrade>(stats[i], menu.panels);
@@ -45,11 +41,58 @@ public class UpgradeTests : GameTest {
 			for (int n = 0; n < 3; n++) cell.barNodes[n] = Ui<Image>("Node" + n, cell.transform);
 			menu.grid[i] = cell;
 		}
+		TextAreas(m);
+		menu.promptConfirm = Prompt(menu);
+		return menu;
+	}
+
+	// The one-time upgrade shop as its scene holds it: a row of cells at their own prices, the cost and the yes/no prompt.
+	static UIMenuUpgrades Shop(params (string item, int cost)[] cells) {
+		GameObject m = new GameObject("UpgradeShop");
+		m.SetActive(false);
+		m.AddComponent<RectTransform>();
+		UIMenuUpgrades menu = m.AddComponent<UIMenuUpgrades>();
+		menu.panels = Ui<RectTransform>("Panels", m.transform);
+		menu.scaleCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		menu.columnCount = cells.Length;
+		menu.rowCount = 1;
+		menu.currencyCost = CostCell(m.transform);
+		menu.grid = new UI_UpgradeCell[cells.Length];
+		for (int i = 0; i < cells.Length; i++) {
+			UI_UpgradeCell cell = Ui<UI_UpgradeCell>(cells[i].item, menu.panels);
+			cell.itemId = cells[i].item;
+			cell.currencyCost = cells[i].cost;
+			cell.masterMenu = menu;
+			Highlighter(cell);
+			cell.iconUp = Ui<Image>("Up", cell.transform);
+			cell.iconTick = Ui<Image>("Tick", cell.transform);
+			cell.purchaseCurve = AnimationCurve.Linear(0, 0, 1, 0);
+			menu.grid[i] = cell;
+		}
+		TextAreas(m);
+		menu.promptConfirm = Prompt(menu);
+		return menu;
+	}
+
+	static UICollectableCell CostCell(Transform parent) {
+		UICollectableCell cost = Ui<UICollectableCell>("Cost", parent);
+		cost.itemId = "currency";
+		cost.counter = Ui<TextMeshProUGUI>("Counter", cost.transform);
+		Highlighter(cost);
+		return cost;
+	}
+
+	// The item name and info texts that every cell of a menu writes.
+	static void TextAreas(GameObject m) {
+		TMP_Text info = Ui<TextMeshProUGUI>("Info", m.transform), title = Ui<TextMeshProUGUI>("Name", m.transform);
 		foreach (UICollectableCell c in m.GetComponentsInChildren<UICollectableCell>(true)) {
 			c.itemInfoTextArea = info;
 			c.itemNameTextArea = title;
 		}
-		UIPrompt prompt = Ui<UIPrompt>("Prompt", m.transform);
+	}
+
+	static UIPrompt Prompt(UIMenu menu) {
+		UIPrompt prompt = Ui<UIPrompt>("Prompt", menu.transform);
 		prompt.gameObject.SetActive(false);
 		prompt.master = menu;
 		prompt.id = "confirm";
@@ -57,8 +100,7 @@ public class UpgradeTests : GameTest {
 		prompt.buttonNo = Ui<UIButton>("UI_NO", prompt.transform);
 		Highlighter(prompt.buttonYes);
 		Highlighter(prompt.buttonNo);
-		menu.promptConfirm = prompt;
-		return menu;
+		return prompt;
 	}
 
 	static void Tap(KeyCode key) {
@@ -115,6 +157,31 @@ public class UpgradeTests : GameTest {
 		EngineLoop.RunFor(0.5f);
 		Assert.False(menu.gameObject.activeSelf);
 		Assert.False(PlayerGlobal.instance.IsInputPausedCutscene());
+	}
+
+	[Fact]
+	public void TheUpgradeShopSellsEachUpgradeOnceForItsPriceAndSoulsCountAgainAfterZero() {
+		Inventory.instance.AddItem("currency", 30, true);
+		UIMenuUpgrades shop = Shop(("upgrade_roll", 30), ("upgrade_bomb", 50));
+		shop.GainFocus();
+		EngineLoop.RunFor(0.5f);
+		Assert.Equal("30", shop.currencyCost.counter.text);
+		Buy();
+		Assert.Equal(0, Inventory.instance.GetSoulCount());
+		Assert.Equal(1, Inventory.instance.GetItemCount("upgrade_roll"));
+		Assert.True(shop.grid[0].IsPurchased());
+		Assert.False(shop.currencyCost.gameObject.activeSelf);
+
+		// The bomb upgrade costs more than is left: the prompt's yes sells nothing.
+		Tap(KeyCode.D);
+		Assert.Equal("50", shop.currencyCost.counter.text);
+		Buy();
+		Assert.False(shop.grid[1].IsPurchased());
+		Assert.Equal(0, Inventory.instance.GetItemCount("upgrade_bomb"));
+
+		// Souls gained after spending the last one count again.
+		Inventory.GainSoul(5);
+		Assert.Equal(5, Inventory.instance.GetSoulCount());
 	}
 
 	[Fact]
