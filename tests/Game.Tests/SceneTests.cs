@@ -104,15 +104,17 @@ public class SceneTests : GameTest {
 	[Fact]
 	public void SpawnPointsTakeOnlyTheirIdAndRoomsSwitchAsThePlayerEnters() {
 		LevelSpawn.currentSpawnID = "cave_start";
+		GameRoom roomA = MakeRoom("RoomA", new Vector3(0f, 0f, 100f));
+		GameRoom roomB = MakeRoom("RoomB", new Vector3(30f, 0f, 100f));
+		// Another room's spawn point, for another id, neither moves the player nor wakes its room.
 		GameObject other = new GameObject("OtherSpawn");
 		other.SetActive(false);
-		other.transform.position = new Vector3(5f, 0f, 5f);
+		other.transform.SetParent(roomB.contents.transform);
+		other.transform.localPosition = new Vector3(5f, 0f, 5f);
 		other.AddComponent<ForceSpawnPoint>().spawnID = "cave_end";
 		other.SetActive(true);
 		Assert.NotEqual(other.transform.position, player.transform.position);
 
-		GameRoom roomA = MakeRoom("RoomA", new Vector3(0f, 0f, 100f));
-		GameRoom roomB = MakeRoom("RoomB", new Vector3(30f, 0f, 100f));
 		GameObject spawn = new GameObject("Spawn");
 		spawn.SetActive(false);
 		spawn.transform.SetParent(roomA.contents.transform);

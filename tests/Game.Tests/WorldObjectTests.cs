@@ -42,14 +42,18 @@ public class WorldObjectTests : GameTest {
 		Assert.True(tree.key.IsUnlocked());
 		Assert.Equal(new Vector3(0f, 0.5f, 4f), tree.fallLog.localPosition);
 		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SAVEDATA/Save_.sav")));
+	}
 
-		// Loaded again, the tree lies fallen from the start.
-		GameSceneManager.LoadScene("lvl_Woods");
+	[Fact]
+	public void ATreeWhoseKeyIsOpenLiesFallenAndAHitLeavesItDown() {
+		GameSave.GetSaveData().SetKeyState("tree_bridge", true);
+		ChopTree tree = MakeTree("tree_bridge");
 		EngineLoop.Step(2);
-		tree = MakeTree("tree_bridge");
-		EngineLoop.Step(2);
-		Assert.True(tree.key.IsUnlocked());
+		Assert.False(tree.IsAlive());
 		Assert.Equal(new Vector3(0f, 0.5f, 4f), tree.fallLog.localPosition);
+		Assert.Equal(90f, tree.fallLog.localRotation.eulerAngles.x, 1);
+		Hit(tree);
+		EngineLoop.RunFor(1.2f);
 		Assert.Equal(90f, tree.fallLog.localRotation.eulerAngles.x, 1);
 	}
 
@@ -79,14 +83,6 @@ public class WorldObjectTests : GameTest {
 		Cobweb web = w.AddComponent<Cobweb>();
 		web.burnCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		w.SetActive(true);
-
-		// A crate shows one mesh per health point and breaks on the last.
-		GameObject c = new GameObject("Crate");
-		c.SetActive(false);
-		DamageableCrate crate = c.AddComponent<DamageableCrate>();
-		crate.mesh = new Renderer[] { new GameObject("Whole").AddComponent<MeshRenderer>(), new GameObject("Cracked").AddComponent<MeshRenderer>() };
-		foreach (Renderer r in crate.mesh) r.sharedMaterial = new Material((Shader)null);
-		c.SetActive(true);
 		EngineLoop.Step(2);
 
 		Assert.True(Hit(bush));
@@ -107,10 +103,24 @@ public class WorldObjectTests : GameTest {
 		Assert.False(w.GetComponent<Collider>().enabled);
 		EngineLoop.RunFor(5f);
 		Assert.False(w);
+	}
+
+	[Fact]
+	public void CrateShowsOneMeshPerHitItTakesAndBreaksOnTheLast() {
+		GameObject c = new GameObject("Crate");
+		c.SetActive(false);
+		DamageableCrate crate = c.AddComponent<DamageableCrate>();
+		crate.mesh = new Renderer[] { new GameObject("Whole").AddComponent<MeshRenderer>(), new GameObject("Cracked").AddComponent<MeshRenderer>() };
+		foreach (Renderer r in crate.mesh) r.sharedMaterial = new Material((Shader)null);
+		c.SetActive(true);
+		EngineLoop.Step(2);
 
 		Assert.False(crate.mesh[1].enabled);
 		Assert.True(Hit(crate));
 		Assert.False(crate.mesh[0].enabled);
+		Assert.True(crate.mesh[1].enabled);
+		// A hit inside its invulnerable window is refused and leaves the cracked mesh shown.
+		Assert.False(Hit(crate));
 		Assert.True(crate.mesh[1].enabled);
 		EngineLoop.RunFor(1f);
 		Assert.False(Hit(crate));
