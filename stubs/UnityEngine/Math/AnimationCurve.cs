@@ -17,19 +17,10 @@ namespace UnityEngine {
 	public class AnimationCurve {
 		readonly List<Keyframe> m_Keys = new List<Keyframe>();
 
-		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys {
-			get { return m_Keys.ToArray(); }
-			set {
-				m_Keys.Clear();
-				if (value != null) m_Keys.AddRange(value);
-				m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
-			}
+		public AnimationCurve(params Keyframe[] keys) {
+			m_Keys.AddRange(keys);
+			m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
 		}
-		public int length => m_Keys.Count;
-		public Keyframe this[int index] => m_Keys[index];
 
 		public float Evaluate(float time) {
 			int n = m_Keys.Count;

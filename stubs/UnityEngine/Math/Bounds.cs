@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.Bounds (engine math): a real axis-aligned box with the engine's queries.
-using System;
-
 namespace UnityEngine {
-	public struct Bounds : IEquatable<Bounds> {
+	public struct Bounds {
 		Vector3 m_Center;
 		Vector3 m_Extents;
 
@@ -10,9 +8,8 @@ namespace UnityEngine {
 
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
-		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+		public Vector3 min => m_Center - m_Extents;
+		public Vector3 max => m_Center + m_Extents;
 
 		public void SetMinMax(Vector3 min, Vector3 max) {
 			m_Extents = (max - min) * 0.5f;
@@ -35,11 +32,6 @@ namespace UnityEngine {
 			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
 		}
 
-		public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
-		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
-		public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
-		public override bool Equals(object other) => other is Bounds b && Equals(b);
-		public override int GetHashCode() => HashCode.Combine(m_Center, m_Extents);
 		public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
 	}
 }

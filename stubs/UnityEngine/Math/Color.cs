@@ -24,27 +24,6 @@ namespace UnityEngine {
 		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
-		public float this[int index] {
-			get {
-				switch (index) {
-					case 0: return r;
-					case 1: return g;
-					case 2: return b;
-					case 3: return a;
-					default: throw new IndexOutOfRangeException("Invalid Color index!");
-				}
-			}
-			set {
-				switch (index) {
-					case 0: r = value; break;
-					case 1: g = value; break;
-					case 2: b = value; break;
-					case 3: a = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Color index!");
-				}
-			}
-		}
-
 		// sRGB to linear, per colour channel; alpha is kept.
 		public Color linear => new Color(ToLinear(r), ToLinear(g), ToLinear(b), a);
 
@@ -53,8 +32,7 @@ namespace UnityEngine {
 		public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 		public static Color LerpUnclamped(Color a, Color b, float t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 
-		public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
-		public static Color HSVToRGB(float H, float S, float V, bool hdr) {
+		public static Color HSVToRGB(float H, float S, float V) {
 			Color c = new Color(V, V, V, 1f);
 			if (S == 0f) return c;
 			float h = (H - (float)Math.Floor(H)) * 6f;
@@ -69,30 +47,22 @@ namespace UnityEngine {
 				case 4: c = new Color(t, p, V); break;
 				default: c = new Color(V, p, q); break;
 			}
-			if (!hdr) { c.r = Mathf.Clamp01(c.r); c.g = Mathf.Clamp01(c.g); c.b = Mathf.Clamp01(c.b); }
 			return c;
 		}
 
-		public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-		public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
 		public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
 		public static Color operator *(Color a, float d) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
 		public static Color operator *(float d, Color a) => a * d;
-		public static Color operator /(Color a, float d) => new Color(a.r / d, a.g / d, a.b / d, a.a / d);
-		public static bool operator ==(Color lhs, Color rhs) => (Vector4)lhs == (Vector4)rhs;
-		public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
 
 		public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-		public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
 
 		public bool Equals(Color other) => r == other.r && g == other.g && b == other.b && a == other.a;
 		public override bool Equals(object other) => other is Color c && Equals(c);
 		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-		public override string ToString() => ToString("F3");
-		public string ToString(string format) => "RGBA(" + r.ToString(format, CultureInfo.InvariantCulture) + ", " + g.ToString(format, CultureInfo.InvariantCulture) + ", " + b.ToString(format, CultureInfo.InvariantCulture) + ", " + a.ToString(format, CultureInfo.InvariantCulture) + ")";
+		public override string ToString() => "RGBA(" + r.ToString("F3", CultureInfo.InvariantCulture) + ", " + g.ToString("F3", CultureInfo.InvariantCulture) + ", " + b.ToString("F3", CultureInfo.InvariantCulture) + ", " + a.ToString("F3", CultureInfo.InvariantCulture) + ")";
 	}
 
-	public struct Color32 : IEquatable<Color32> {
+	public struct Color32 {
 		public byte r;
 		public byte g;
 		public byte b;
@@ -101,12 +71,6 @@ namespace UnityEngine {
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
 		public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-		public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 		static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-
-		public bool Equals(Color32 other) => r == other.r && g == other.g && b == other.b && a == other.a;
-		public override bool Equals(object other) => other is Color32 c && Equals(c);
-		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-		public override string ToString() => "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
 	}
 }

@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.Matrix4x4 (engine math): a real 4x4 transform matrix (column vectors, mRowCol fields).
-using System;
-
 namespace UnityEngine {
-	public struct Matrix4x4 : IEquatable<Matrix4x4> {
+	public struct Matrix4x4 {
 		public float m00, m10, m20, m30;
 		public float m01, m11, m21, m31;
 		public float m02, m12, m22, m32;
@@ -16,35 +14,6 @@ namespace UnityEngine {
 		}
 
 		public static Matrix4x4 identity => new Matrix4x4(new Vector4(1f, 0f, 0f, 0f), new Vector4(0f, 1f, 0f, 0f), new Vector4(0f, 0f, 1f, 0f), new Vector4(0f, 0f, 0f, 1f));
-
-		public float this[int row, int column] {
-			get { return this[row + column * 4]; }
-			set { this[row + column * 4] = value; }
-		}
-
-		public float this[int index] {
-			get {
-				switch (index) {
-					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
-					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
-					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
-					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
-					default: throw new IndexOutOfRangeException("Invalid matrix index!");
-				}
-			}
-			set {
-				switch (index) {
-					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
-					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
-					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
-					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
-					default: throw new IndexOutOfRangeException("Invalid matrix index!");
-				}
-			}
-		}
-
-		public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-		public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
 
 		public static Matrix4x4 Translate(Vector3 vector) {
 			Matrix4x4 m = identity;
@@ -68,22 +37,15 @@ namespace UnityEngine {
 			m10 * p.x + m11 * p.y + m12 * p.z + m13,
 			m20 * p.x + m21 * p.y + m22 * p.z + m23);
 
-		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {
-			Matrix4x4 m = new Matrix4x4();
-			for (int r = 0; r < 4; r++)
-				for (int c = 0; c < 4; c++)
-					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
-			return m;
-		}
+		// a applied to each column of b.
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => new Matrix4x4(
+			a.Times(b.m00, b.m10, b.m20, b.m30), a.Times(b.m01, b.m11, b.m21, b.m31),
+			a.Times(b.m02, b.m12, b.m22, b.m32), a.Times(b.m03, b.m13, b.m23, b.m33));
 
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
-		public bool Equals(Matrix4x4 other) {
-			for (int i = 0; i < 16; i++) if (this[i] != other[i]) return false;
-			return true;
-		}
-		public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
-		public override int GetHashCode() => HashCode.Combine(GetColumn(0), GetColumn(1), GetColumn(2), GetColumn(3));
-		public override string ToString() => GetRow(0).ToString("F5") + "\n" + GetRow(1).ToString("F5") + "\n" + GetRow(2).ToString("F5") + "\n" + GetRow(3).ToString("F5");
+		Vector4 Times(float x, float y, float z, float w) => new Vector4(
+			m00 * x + m01 * y + m02 * z + m03 * w,
+			m10 * x + m11 * y + m12 * z + m13 * w,
+			m20 * x + m21 * y + m22 * z + m23 * w,
+			m30 * x + m31 * y + m32 * z + m33 * w);
 	}
 }
