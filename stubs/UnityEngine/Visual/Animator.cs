@@ -48,7 +48,6 @@ namespace UnityEngine {
 		public void SetInteger(string name, int value) => Set(name, AnimatorControllerParameterType.Int, value);
 		public void SetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, 1f);
 		public bool GetBool(string name) => Get(name) != 0f;
-		public float GetFloat(string name) => Get(name);
 
 		public void SetLayerWeight(int layerIndex, float weight) => S.layerWeights[layerIndex] = weight;
 
@@ -77,7 +76,7 @@ namespace UnityEngine {
 		public AnimatorControllerParameterType type { get; set; }
 	}
 
-	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+	public enum AnimatorControllerParameterType { Float, Int, Bool, Trigger }
 
 	public class RuntimeAnimatorController : Object { }
 }

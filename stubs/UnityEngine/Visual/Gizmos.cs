@@ -26,5 +26,5 @@ namespace UnityEngine {
 		public Color textColor { get; set; }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { LowerLeft }
 }

@@ -10,5 +10,5 @@ namespace UnityEngine {
 		public Texture cookie { get; set; }
 	}
 
-	public enum LightShadows { None, Hard, Soft }
+	public enum LightShadows { None }
 }

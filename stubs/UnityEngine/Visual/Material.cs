@@ -25,7 +25,6 @@ namespace UnityEngine {
 		public void SetColor(string name, Color value) => values[name] = value;
 		public void SetFloat(string name, float value) => values[name] = value;
 		public void SetVector(string name, Vector4 value) => values[name] = value;
-		public void SetTexture(string name, Texture value) => values[name] = value;
 		public void SetTextureOffset(string name, Vector2 value) => values[name + "_ST.offset"] = value;
 		public void SetTextureScale(string name, Vector2 value) => values[name + "_ST.scale"] = value;
 		public Color GetColor(string name) => values.TryGetValue(name, out object v) && v is Color c ? c : default(Color);
@@ -39,9 +38,6 @@ namespace UnityEngine {
 		public void SetFloat(string name, float value) => values[name] = value;
 		public void SetVector(string name, Vector4 value) => values[name] = value;
 		public void SetTexture(string name, Texture value) => values[name] = value;
-		public Color GetColor(string name) => values.TryGetValue(name, out object v) && v is Color c ? c : default(Color);
-		public float GetFloat(string name) => values.TryGetValue(name, out object v) && v is float f ? f : 0f;
-		public Vector4 GetVector(string name) => values.TryGetValue(name, out object v) && v is Vector4 f ? f : default(Vector4);
 	}
 
 	public sealed class Shader : Object {

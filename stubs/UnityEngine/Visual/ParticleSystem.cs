@@ -80,7 +80,6 @@ namespace UnityEngine {
 		public struct MinMaxCurve {
 			public float constantMin { get; set; }
 			public float constantMax { get; set; }
-			public float constant { get => constantMax; set { constantMin = value; constantMax = value; } }
 			public MinMaxCurve(float constant) { constantMin = constant; constantMax = constant; }
 			public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
 			public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);

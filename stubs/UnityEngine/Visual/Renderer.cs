@@ -89,10 +89,9 @@ namespace UnityEngine {
 			System.Array.Copy(positions, p, System.Math.Min(positions.Length, p.Length));
 			this.positions = p;
 		}
-		public Vector3 GetPosition(int index) => positions[index];
 	}
 }
 
 namespace UnityEngine.Rendering {
-	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+	public enum ShadowCastingMode { On, TwoSided, ShadowsOnly }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Screen, Resolution, Cursor, ScreenCapture, QualitySettings and RenderSettings (engine display settings): keep what is set; no window.
+// Stand-in for UnityEngine.Screen, Resolution, Cursor, ScreenCapture, QualitySettings and RenderSettings (engine display settings): keep what is set; no window. The screen size and display modes are data the host's display would give; the values here are our own.
 namespace UnityEngine {
 	public static class Screen {
 		public static int width { get; private set; } = 1920;
@@ -32,7 +32,7 @@ namespace UnityEngine {
 		public int refreshRate { get; set; }
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { Confined }
 
 	public static class Cursor {
 		public static bool visible { get; set; } = true;
