@@ -4,12 +4,12 @@ namespace UnityEngine.Playables {
 	}
 
 	public struct Playable {
-		readonly PlayableGraph m_Graph;
-		readonly int m_InputCount;
+		readonly PlayableGraph graph;
+		readonly int inputCount;
 
 		internal Playable(PlayableGraph graph, int inputCount) {
-			m_Graph = graph;
-			m_InputCount = inputCount;
+			this.graph = graph;
+			this.inputCount = inputCount;
 		}
 	}
 }

@@ -4,24 +4,20 @@ using UnityEngine.Playables;
 
 namespace UnityEngine.Timeline {
 	public class TimelineAsset : PlayableAsset {
-		List<TrackAsset> m_Tracks = new List<TrackAsset>();
-		double m_FixedDuration;
+		List<TrackAsset> tracks = new List<TrackAsset>();
 
-		public double fixedDuration {
-			get { return m_FixedDuration; }
-			set { m_FixedDuration = value; }
-		}
+		public double fixedDuration { get; set; }
 
 		public override double duration {
-			get { return m_FixedDuration; }
+			get { return fixedDuration; }
 		}
 
 		public int outputTrackCount {
-			get { return m_Tracks.Count; }
+			get { return tracks.Count; }
 		}
 
 		public TrackAsset GetOutputTrack(int index) {
-			return m_Tracks[index];
+			return tracks[index];
 		}
 
 	}

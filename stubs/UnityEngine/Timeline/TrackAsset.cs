@@ -3,12 +3,7 @@ using UnityEngine.Playables;
 
 namespace UnityEngine.Timeline {
 	public abstract class TrackAsset : PlayableAsset {
-		bool m_Muted;
-
-		public bool muted {
-			get { return m_Muted; }
-			set { m_Muted = value; }
-		}
+		public bool muted { get; set; }
 
 		public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount) {
 			return new Playable(graph, inputCount);

@@ -5,11 +5,6 @@ namespace UnityEngine.UI {
 	public class Button : MonoBehaviour {
 		public class ButtonClickedEvent : UnityEvent { }
 
-		ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-		public ButtonClickedEvent onClick {
-			get { return m_OnClick; }
-			set { m_OnClick = value; }
-		}
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 	}
 }

@@ -1,10 +1,10 @@
 // Stand-in for UnityEngine.UI.Graphic (base of UI images and texts): keeps its color and material; nothing is drawn.
 namespace UnityEngine.UI {
 	public abstract class Graphic : MonoBehaviour {
-		static Material defaultGraphicMaterial;
+		static Material sharedDefault;
 
 		protected Color m_Color = Color.white;
-		protected Material m_Material;
+		Material own;
 
 		public virtual Color color {
 			get { return m_Color; }
@@ -14,11 +14,11 @@ namespace UnityEngine.UI {
 		// Without its own material a graphic answers with the shared default UI material, as the engine does.
 		public virtual Material material {
 			get {
-				if (m_Material != null) return m_Material;
-				if (defaultGraphicMaterial == null) defaultGraphicMaterial = new Material(Shader.Find("UI/Default"));
-				return defaultGraphicMaterial;
+				if (own != null) return own;
+				if (sharedDefault == null) sharedDefault = new Material(Shader.Find("UI/Default"));
+				return sharedDefault;
 			}
-			set { m_Material = value; }
+			set { own = value; }
 		}
 	}
 }

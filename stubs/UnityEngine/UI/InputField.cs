@@ -1,29 +1,29 @@
 // Stand-in for UnityEngine.UI.InputField: keeps its text, caret position and focus; no typing or drawing.
 namespace UnityEngine.UI {
 	public class InputField : MonoBehaviour {
-		protected string m_Text = "";
-		int m_CaretPosition;
-		bool m_Focused;
+		string content = "";
+		int caret;
+		bool focused;
 
 		public string text {
-			get { return m_Text; }
+			get { return content; }
 			set {
-				m_Text = value ?? "";
-				if (m_CaretPosition > m_Text.Length) m_CaretPosition = m_Text.Length;
+				content = value ?? "";
+				if (caret > content.Length) caret = content.Length;
 			}
 		}
 
 		public int caretPosition {
-			get { return m_CaretPosition; }
-			set { m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length); }
+			get { return caret; }
+			set { caret = Mathf.Clamp(value, 0, content.Length); }
 		}
 
 		public bool isFocused {
-			get { return m_Focused; }
+			get { return focused; }
 		}
 
 		public void ActivateInputField() {
-			m_Focused = true;
+			focused = true;
 		}
 
 		// Redraws the label in the engine; there is no label to redraw here.
