@@ -4,14 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class AudioTests : GameTest {
-	// Wwise's event component as a scene holds it: posts its event when one of its triggers fires.
-	class PostOnTrigger : AkTriggerHandler {
-		public string eventName;
-		public override void HandleEvent(GameObject in_gameObject) {
-			SoundEngine.Event(eventName, gameObject);
-		}
-	}
-
 	public AudioTests() {
 		AkSoundEngine.Reset();
 	}
@@ -73,7 +65,7 @@ public class AudioTests : GameTest {
 		sb.eventOnEnter = "EnterCave";
 		sb.eventOnExit = "ExitCave";
 		box.SetActive(false);
-		PostOnTrigger handler = box.AddComponent<PostOnTrigger>();
+		AkEvent handler = box.AddComponent<AkEvent>();
 		handler.eventName = "Drip";
 		handler.triggerList = new System.Collections.Generic.List<int> { (int)AkUtilities.ShortIDGenerator.Compute("AkTriggerEnter") };
 		box.SetActive(true);
