@@ -147,8 +147,9 @@ namespace InControl {
 				OnSetup?.Invoke();
 			}
 			foreach (InputDevice d in devices) d.Update();
+			// A pressed device becomes active even while passive: the game keeps a pad passive until the fixed step after its press.
 			foreach (InputDevice d in devices) {
-				if (d != ActiveDevice && !d.Passive && d.Moved) {
+				if (d != ActiveDevice && (d.AnyButtonWasPressed || !d.Passive && d.Moved)) {
 					SetActive(d);
 					break;
 				}

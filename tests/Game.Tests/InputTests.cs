@@ -110,4 +110,16 @@ public class InputTests : GameTest {
 		Assert.Equal(InputDeviceStyle.XboxOne, Buttons.GetDeviceType());
 		Assert.Equal("Roll <sprite=0>, hit <sprite=2>", text.text);
 	}
+
+	[Fact]
+	public void APressedSecondPadBecomesTheActiveDevice() {
+		InputDevice pad = new InputDevice("Pad 2", InputDeviceClass.Controller, InputDeviceStyle.NintendoSwitch);
+		InputManager.AttachDevice(pad);
+		EngineLoop.Step(2);
+		pad.SetControl(InputControlType.Action1, 1);
+		EngineLoop.Step(3);
+		Assert.Same(pad, InputManager.ActiveDevice);
+		Assert.True(Buttons.Held("Dodge"));
+		Assert.Equal("<sprite=1>", ControllerIcons.ParseString("BUTTON:ROLL"));
+	}
 }
