@@ -109,7 +109,7 @@ namespace InControl {
 		public override InputDeviceStyle DeviceStyle => InputDeviceStyle.Unknown;
 		public override BindingSourceType BindingSourceType => BindingSourceType.MouseBindingSource;
 
-		internal override float GetValue() { return button != Mouse.None && Input.GetMouseButton((int)button - 1) ? 1f : 0f; }
+		internal override float GetValue() { return Input.GetMouseButton((int)button) ? 1f : 0f; }
 		internal override string Save() { return "Mouse:" + button; }
 	}
 
@@ -118,8 +118,6 @@ namespace InControl {
 		readonly InputControlType control;
 
 		public DeviceBindingSource(InputControlType control) { this.control = control; }
-
-		internal InputControlType Control => control;
 
 		public override string Name {
 			get {

@@ -2,17 +2,16 @@
 namespace InControl {
 	public enum Key {
 		None,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Key0, Key1, Key2, Key3, Key4, Key5, Key6, Key7, Key8, Key9,
-		Space, Return, Escape, LeftShift, Minus, PadPeriod,
+		A, B, C, D, E, G, Q, R, S, V, W, X, Z,
+		Key1, Key2, Key3, Key4,
+		Space, Return, Escape, LeftShift, PadPeriod,
 		UpArrow, DownArrow, LeftArrow, RightArrow
 	}
 
-	// In the engine's order of mouse buttons (0 left, 1 right, 2 middle) after None.
-	public enum Mouse { None, LeftButton, RightButton, MiddleButton }
+	// In the engine's order of mouse buttons (0 left, 1 right, 2 middle).
+	public enum Mouse { LeftButton, RightButton, MiddleButton }
 
 	public enum InputControlType {
-		None,
 		LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight,
 		RightStickUp, RightStickDown, RightStickLeft, RightStickRight,
 		DPadUp, DPadDown, DPadLeft, DPadRight,
@@ -27,5 +26,5 @@ namespace InControl {
 
 	public enum BindingSourceType { None, DeviceBindingSource, KeyBindingSource, MouseBindingSource }
 
-	public enum BindingSourceRejectionType { None, DuplicateBindingOnAction }
+	public enum BindingSourceRejectionType { DuplicateBindingOnAction }
 }

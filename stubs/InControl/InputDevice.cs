@@ -5,21 +5,15 @@ using System.Collections.ObjectModel;
 using UnityEngine;
 
 namespace InControl {
-	public class OneAxisInputControl {
+	public class InputControl {
 		internal float value;
 
-		public bool IsPressed => value >= InputDevice.PressThreshold;
-
-		public static implicit operator float(OneAxisInputControl control) { return control.value; }
+		public static implicit operator float(InputControl control) { return control.value; }
 	}
-
-	public class InputControl : OneAxisInputControl { }
 
 	public class TwoAxisInputControl {
 		internal Vector2 value, lastValue;
 
-		public float X => value.x;
-		public float Y => value.y;
 		// Moved since the previous frame.
 		public bool HasChanged => value != lastValue;
 	}
@@ -29,9 +23,6 @@ namespace InControl {
 
 		readonly Dictionary<InputControlType, float> setValues = new Dictionary<InputControlType, float>();
 		Dictionary<InputControlType, float> current = new Dictionary<InputControlType, float>(), previous = new Dictionary<InputControlType, float>();
-		// What the game asked of the controller's motors and light.
-		internal float leftMotor, rightMotor;
-		internal Color lightColor;
 
 		public InputDevice(string name, InputDeviceClass deviceClass, InputDeviceStyle deviceStyle) {
 			Name = name;
@@ -55,12 +46,10 @@ namespace InControl {
 		// Host side: the control's value from the next frame on (0..1; stick directions are separate controls).
 		public void SetControl(InputControlType control, float value) { setValues[control] = value; }
 
-		public void Vibrate(float leftMotor, float rightMotor) {
-			this.leftMotor = leftMotor;
-			this.rightMotor = rightMotor;
-		}
+		// The controller's motors and light; no controller is there to show them.
+		public void Vibrate(float leftMotor, float rightMotor) { }
 
-		public void SetLightColor(float red, float green, float blue) { lightColor = new Color(red, green, blue); }
+		public void SetLightColor(float red, float green, float blue) { }
 
 		internal float GetControl(InputControlType control) { return current.TryGetValue(control, out float v) ? v : 0f; }
 
@@ -100,7 +89,6 @@ namespace InControl {
 
 	public static class InputManager {
 		static readonly List<InputDevice> devices = new List<InputDevice>();
-		static readonly InputDevice noDevice = new InputDevice("None", InputDeviceClass.Unknown, InputDeviceStyle.Unknown);
 		internal static readonly List<PlayerActionSet> actionSets = new List<PlayerActionSet>();
 		static bool setUp;
 
@@ -121,12 +109,6 @@ namespace InControl {
 			if (devices.Contains(device)) return;
 			devices.Add(device);
 			OnDeviceAttached?.Invoke(device);
-		}
-
-		public static void DetachDevice(InputDevice device) {
-			if (!devices.Remove(device)) return;
-			OnDeviceDetached?.Invoke(device);
-			if (ActiveDevice == device) SetActive(devices.Count > 0 ? devices[0] : noDevice);
 		}
 
 		static void SetActive(InputDevice device) {

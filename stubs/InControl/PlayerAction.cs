@@ -83,7 +83,7 @@ namespace InControl {
 			}
 			if (found == null && options.IncludeMouseButtons) {
 				for (int b = 0; b < 3 && found == null; b++) {
-					if (Input.MouseDown(b)) found = new MouseBindingSource((Mouse)(b + 1));
+					if (Input.MouseDown(b)) found = new MouseBindingSource((Mouse)b);
 				}
 			}
 			if (found == null && options.IncludeControllers) {

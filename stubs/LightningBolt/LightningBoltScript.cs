@@ -6,6 +6,5 @@ namespace DigitalRuby.LightningBolt {
 		public GameObject StartObject;
 		public Vector3 StartPosition;
 		public GameObject EndObject;
-		public Vector3 EndPosition;
 	}
 }

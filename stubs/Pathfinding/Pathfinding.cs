@@ -7,18 +7,11 @@ namespace Pathfinding {
 
 	public abstract class Path {
 		public List<Vector3> vectorPath = new List<Vector3>();
-		public OnPathDelegate callback;
-		public string errorLog = "";
 
-		public bool error { get; private set; }
+		public bool error { get; internal set; }
 
 		// Fills vectorPath; without a graph nothing but the given points can be walked.
 		internal abstract void Calculate();
-
-		internal void FailWithError(string msg) {
-			error = true;
-			errorLog += msg;
-		}
 
 		public float GetTotalLength() {
 			float total = 0f;
@@ -30,10 +23,6 @@ namespace Pathfinding {
 	public class ABPath : Path {
 		public Vector3 startPoint;
 		public Vector3 endPoint;
-
-		public static ABPath Construct(Vector3 start, Vector3 end, OnPathDelegate callback = null) {
-			return new ABPath { startPoint = start, endPoint = end, callback = callback };
-		}
 
 		internal override void Calculate() {
 			// A path handed over already walked keeps its points.
@@ -48,25 +37,21 @@ namespace Pathfinding {
 
 	public class Seeker : MonoBehaviour {
 		public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback = null) {
-			return StartPath(ABPath.Construct(start, end), callback);
+			return StartPath(new ABPath { startPoint = start, endPoint = end }, callback);
 		}
 
 		public Path StartPath(Path p, OnPathDelegate callback = null) {
-			if (callback != null) p.callback = callback;
 			p.Calculate();
-			if (!p.error && p.vectorPath.Count == 0) p.FailWithError("Path has no points");
-			p.callback?.Invoke(p);
+			if (p.vectorPath.Count == 0) p.error = true;
+			callback?.Invoke(p);
 			return p;
 		}
 	}
 
-	public abstract class MonoModifier : MonoBehaviour {
-	}
-
 	// Would shorten paths by raycasting past corners; a straight segment has none.
-	public class RaycastModifier : MonoModifier {
-		public bool useRaycasting = true;
-		public bool useGraphRaycasting = false;
+	public class RaycastModifier : MonoBehaviour {
+		public bool useRaycasting;
+		public bool useGraphRaycasting;
 	}
 
 	public class NavmeshCut : MonoBehaviour {

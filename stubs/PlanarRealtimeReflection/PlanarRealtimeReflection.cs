@@ -1,17 +1,15 @@
-// Stand-in for PlanarRealtimeReflection (planar reflection script, game-modified copy): keeps the game's reflection switch and the reflection strength; renders nothing.
+// Stand-in for PlanarRealtimeReflection (planar reflection script, game-modified copy): keeps the game's reflection switch; renders nothing.
 using UnityEngine;
 
 public class PlanarRealtimeReflection : MonoBehaviour {
 	// The game's options switch for reflections.
 	public static bool configReflections = true;
 
-	public float reflectionValue = 1f;
-
 	public static void SetGameConfigReflections(bool value) {
 		configReflections = value;
 	}
 
+	// The reflection's strength; with nothing rendered it changes nothing.
 	public void SetReflectionValue(float value) {
-		reflectionValue = value;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rendering.PostProcessing.ParameterOverride<T> and its Float/Color/Bool/Texture parameters: a value that converts to T and blends by Interp.
+// Stand-in for UnityEngine.Rendering.PostProcessing.ParameterOverride<T> and its Float/Color/Bool/Texture parameters: a value that converts to T; float and colour values blend by Interp.
 namespace UnityEngine.Rendering.PostProcessing {
 	public abstract class ParameterOverride {
 		internal ParameterOverride Copy() {
@@ -9,24 +9,19 @@ namespace UnityEngine.Rendering.PostProcessing {
 	public class ParameterOverride<T> : ParameterOverride {
 		public T value;
 
-		// Values without a blend switch to the target as soon as t is above zero.
-		public virtual void Interp(T from, T to, float t) {
-			value = t > 0f ? to : from;
-		}
-
 		public static implicit operator T(ParameterOverride<T> prop) {
 			return prop.value;
 		}
 	}
 
 	public sealed class FloatParameter : ParameterOverride<float> {
-		public override void Interp(float from, float to, float t) {
+		public void Interp(float from, float to, float t) {
 			value = from + (to - from) * t;
 		}
 	}
 
 	public sealed class ColorParameter : ParameterOverride<Color> {
-		public override void Interp(Color from, Color to, float t) {
+		public void Interp(Color from, Color to, float t) {
 			value = new Color(from.r + (to.r - from.r) * t, from.g + (to.g - from.g) * t, from.b + (to.b - from.b) * t, from.a + (to.a - from.a) * t);
 		}
 	}

@@ -4,21 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering.PostProcessing {
 	public enum PostProcessEvent {
-		AfterStack = 2
+		AfterStack
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
 	public sealed class PostProcessAttribute : Attribute {
-		public readonly Type renderer;
-		public readonly PostProcessEvent eventType;
-		public readonly string menuItem;
-		public readonly bool allowInSceneView;
-
 		public PostProcessAttribute(Type renderer, PostProcessEvent eventType, string menuItem, bool allowInSceneView = true) {
-			this.renderer = renderer;
-			this.eventType = eventType;
-			this.menuItem = menuItem;
-			this.allowInSceneView = allowInSceneView;
 		}
 	}
 
@@ -47,14 +38,14 @@ namespace UnityEngine.Rendering.PostProcessing {
 
 	// One sheet per shader, reused on every call.
 	public sealed class PropertySheetFactory {
-		readonly Dictionary<Shader, PropertySheet> m_Sheets = new Dictionary<Shader, PropertySheet>();
+		readonly Dictionary<Shader, PropertySheet> sheets = new Dictionary<Shader, PropertySheet>();
 
 		public PropertySheet Get(Shader shader) {
 			if (shader == null) throw new ArgumentException("Invalid shader (null)");
 			PropertySheet sheet;
-			if (!m_Sheets.TryGetValue(shader, out sheet)) {
+			if (!sheets.TryGetValue(shader, out sheet)) {
 				sheet = new PropertySheet();
-				m_Sheets.Add(shader, sheet);
+				sheets.Add(shader, sheet);
 			}
 			return sheet;
 		}

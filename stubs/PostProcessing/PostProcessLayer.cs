@@ -2,8 +2,8 @@
 namespace UnityEngine.Rendering.PostProcessing {
 	public sealed class PostProcessLayer : MonoBehaviour {
 		public enum Antialiasing {
-			None = 0,
-			TemporalAntialiasing = 3
+			None,
+			TemporalAntialiasing
 		}
 
 		public Antialiasing antialiasingMode = Antialiasing.None;

@@ -2,22 +2,22 @@
 namespace UnityEngine.Rendering.PostProcessing {
 	public sealed class PostProcessVolume : MonoBehaviour {
 		public PostProcessProfile sharedProfile;
-		PostProcessProfile m_InternalProfile;
+		PostProcessProfile ownProfile;
 
 		public PostProcessProfile profile {
 			get {
-				if (m_InternalProfile == null) {
-					m_InternalProfile = ScriptableObject.CreateInstance<PostProcessProfile>();
+				if (ownProfile == null) {
+					ownProfile = ScriptableObject.CreateInstance<PostProcessProfile>();
 					if (sharedProfile != null) {
-						m_InternalProfile.name = sharedProfile.name;
+						ownProfile.name = sharedProfile.name;
 						foreach (PostProcessEffectSettings item in sharedProfile.settings) {
-							if (item != null) m_InternalProfile.settings.Add(item.Copy());
+							if (item != null) ownProfile.settings.Add(item.Copy());
 						}
 					}
 				}
-				return m_InternalProfile;
+				return ownProfile;
 			}
-			set { m_InternalProfile = value; }
+			set { ownProfile = value; }
 		}
 	}
 }

@@ -5,8 +5,7 @@ using UnityEngine;
 namespace RootMotion.FinalIK {
 	[Serializable]
 	public class IKSolver {
-		public float IKPositionWeight = 1f;
-		public Vector3 IKPosition;
+		public float IKPositionWeight;
 	}
 
 	[Serializable]
@@ -15,45 +14,17 @@ namespace RootMotion.FinalIK {
 	}
 
 	[Serializable]
-	public class IKSolverAim : IKSolverHeuristic {
-	}
-
-	[Serializable]
-	public class IKSolverCCD : IKSolverHeuristic {
-	}
-
-	[Serializable]
-	public class IKSolverTrigonometric : IKSolver {
-		public Transform target;
-		public float IKRotationWeight = 1f;
-	}
-
-	[Serializable]
-	public class IKSolverLimb : IKSolverTrigonometric {
+	public class IKSolverLimb : IKSolver {
+		public float IKRotationWeight;
 	}
 
 	[Serializable]
 	public class IKSolverLookAt : IKSolver {
 		public Transform target;
-		public float bodyWeight = 0.5f;
-		public float headWeight = 0.5f;
-		public float eyesWeight = 1f;
-		public float clampWeight = 0.5f;
-		public float clampWeightHead = 0.5f;
-		public float clampWeightEyes = 0.5f;
+		public float bodyWeight;
 
 		public void SetLookAtWeight(float weight) {
 			IKPositionWeight = Mathf.Clamp01(weight);
-		}
-
-		public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight, float clampWeightHead, float clampWeightEyes) {
-			IKPositionWeight = Mathf.Clamp01(weight);
-			this.bodyWeight = Mathf.Clamp01(bodyWeight);
-			this.headWeight = Mathf.Clamp01(headWeight);
-			this.eyesWeight = Mathf.Clamp01(eyesWeight);
-			this.clampWeight = Mathf.Clamp01(clampWeight);
-			this.clampWeightHead = Mathf.Clamp01(clampWeightHead);
-			this.clampWeightEyes = Mathf.Clamp01(clampWeightEyes);
 		}
 	}
 
@@ -63,30 +34,29 @@ namespace RootMotion.FinalIK {
 		public IKSolverLookAt lookAt = new IKSolverLookAt();
 	}
 
-	public abstract class IK : MonoBehaviour {
+	public class AimIK : MonoBehaviour {
+		public IKSolverHeuristic solver = new IKSolverHeuristic();
 	}
 
-	public class AimIK : IK {
-		public IKSolverAim solver = new IKSolverAim();
+	public class CCDIK : MonoBehaviour {
+		public IKSolverHeuristic solver = new IKSolverHeuristic();
 	}
 
-	public class CCDIK : IK {
-		public IKSolverCCD solver = new IKSolverCCD();
-	}
-
-	public class LookAtIK : IK {
+	public class LookAtIK : MonoBehaviour {
 		public IKSolverLookAt solver = new IKSolverLookAt();
 	}
 
 	public class BipedIK : MonoBehaviour {
 		public BipedIKSolvers solvers = new BipedIKSolvers();
 
+		// The point to look at; with no bones solved it changes nothing.
 		public void SetLookAtPosition(Vector3 lookAtPosition) {
-			solvers.lookAt.IKPosition = lookAtPosition;
 		}
 
+		// Of the part weights only the body's is kept: it is the one the game reads back.
 		public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight, float clampWeightHead, float clampWeightEyes) {
-			solvers.lookAt.SetLookAtWeight(weight, bodyWeight, headWeight, eyesWeight, clampWeight, clampWeightHead, clampWeightEyes);
+			solvers.lookAt.SetLookAtWeight(weight);
+			solvers.lookAt.bodyWeight = Mathf.Clamp01(bodyWeight);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 // Stand-in for Steamworks.NET (SteamUserStats, SteamFriends): always initialised, no sign-in; achievements and stats are kept in memory.
+// The persona name is data that the host gives (personaName); without a host's name it is "Player".
 using System.Collections.Generic;
 
 namespace Steamworks {

@@ -1,16 +1,12 @@
-// Stand-in for TMPro.TextAlignmentOptions and TMPro.TMP_VertexDataUpdateFlags (the values the game uses, with the plug-in's numbers).
-using System;
-
+// Stand-in for TMPro.TextAlignmentOptions and TMPro.TMP_VertexDataUpdateFlags (the values the game uses).
 namespace TMPro {
 	public enum TextAlignmentOptions {
-		TopLeft = 257,
-		Right = 516,
-		BottomRight = 1028
+		Right,
+		BottomRight
 	}
 
-	[Flags]
 	public enum TMP_VertexDataUpdateFlags {
-		Vertices = 1,
-		Colors32 = 16
+		Vertices,
+		Colors32
 	}
 }

@@ -5,71 +5,48 @@ using UnityEngine.UI;
 
 namespace TMPro {
 	public abstract class TMP_Text : Graphic {
-		protected string m_text = "";
-		protected TMP_FontAsset m_fontAsset;
-		protected float m_fontSize = 36f;
-		protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
-		protected bool m_isRightToLeft;
-		protected TMP_SpriteAsset m_spriteAsset;
-		readonly TMP_TextInfo m_textInfo = new TMP_TextInfo();
-		Mesh m_mesh;
-		Vector2 m_renderedSize;
+		string content = "";
+		Mesh textMesh;
+		Vector2 renderedSize;
 
 		public virtual string text {
-			get { return m_text; }
-			set { m_text = value ?? ""; }
+			get { return content; }
+			set { content = value ?? ""; }
 		}
 
-		public TMP_FontAsset font {
-			get { return m_fontAsset; }
-			set { m_fontAsset = value; }
-		}
+		public TMP_FontAsset font { get; set; }
 
-		public float fontSize {
-			get { return m_fontSize; }
-			set { m_fontSize = value; }
-		}
+		public float fontSize { get; set; } = 36f;
 
 		public float alpha {
 			get { return m_Color.a; }
 			set { m_Color.a = value; }
 		}
 
-		public TextAlignmentOptions alignment {
-			get { return m_textAlignment; }
-			set { m_textAlignment = value; }
-		}
+		public TextAlignmentOptions alignment { get; set; }
 
-		public bool isRightToLeftText {
-			get { return m_isRightToLeft; }
-			set { m_isRightToLeft = value; }
-		}
+		public bool isRightToLeftText { get; set; }
 
-		public TMP_SpriteAsset spriteAsset {
-			get { return m_spriteAsset; }
-			set { m_spriteAsset = value; }
-		}
+		public TMP_SpriteAsset spriteAsset { get; set; }
 
-		public TMP_TextInfo textInfo {
-			get { return m_textInfo; }
-		}
+		public TMP_TextInfo textInfo { get; } = new TMP_TextInfo();
 
 		public Mesh mesh {
 			get {
-				if (m_mesh == null) m_mesh = new Mesh();
-				return m_mesh;
+				if (textMesh == null) textMesh = new Mesh();
+				return textMesh;
 			}
 		}
 
 		// Rebuilds textInfo and the mesh from the current text; skipped on an inactive object unless ignoreActiveState.
 		public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) {
 			if (!ignoreActiveState && !gameObject.activeInHierarchy) return;
-			List<char> chars = ParseCharacters(m_text);
+			List<char> chars = ParseCharacters(content);
 			int count = chars.Count;
-			float glyph = m_fontSize * LayoutUtility.glyphWidthPerSize;
-			float lineHeight = m_fontSize * LayoutUtility.lineHeightPerSize;
+			float glyph = fontSize * LayoutUtility.glyphWidthPerSize;
+			float lineHeight = fontSize * LayoutUtility.lineHeightPerSize;
 			int perLine = WrapCount(RectWidth());
-			TMP_TextInfo info = m_textInfo;
+			TMP_TextInfo info = textInfo;
 			info.characterCount = count;
 			info.characterInfo = new TMP_CharacterInfo[count];
 			Vector3[] vertices = new Vector3[count * 4];
@@ -108,22 +85,22 @@ namespace TMPro {
 			}
 			info.meshInfo[0].vertices = vertices;
 			info.meshInfo[0].colors32 = colors;
-			m_renderedSize = any ? new Vector2(maxX, -minY) : Vector2.zero;
+			renderedSize = any ? new Vector2(maxX, -minY) : Vector2.zero;
 			UpdateVertexData(TMP_VertexDataUpdateFlags.Vertices);
 		}
 
 		// Width and height of the visible characters as of the last ForceMeshUpdate.
 		public Vector2 GetRenderedValues() {
-			return m_renderedSize;
+			return renderedSize;
 		}
 
 		// Hands the (possibly edited) positions of textInfo to the mesh, whose bounds follow them; colours stay in textInfo, as the mesh keeps none.
 		public void UpdateVertexData(TMP_VertexDataUpdateFlags flags) {
-			if ((flags & TMP_VertexDataUpdateFlags.Vertices) != 0) mesh.vertices = m_textInfo.meshInfo[0].vertices;
+			if (flags == TMP_VertexDataUpdateFlags.Vertices) mesh.vertices = textInfo.meshInfo[0].vertices;
 		}
 
 		internal float PreferredHeight(float width) {
-			return LayoutUtility.TextHeight(new string(ParseCharacters(m_text).ToArray()), m_fontSize, width);
+			return LayoutUtility.TextHeight(new string(ParseCharacters(content).ToArray()), fontSize, width);
 		}
 
 		float RectWidth() {
@@ -132,7 +109,7 @@ namespace TMPro {
 		}
 
 		int WrapCount(float width) {
-			float glyph = m_fontSize * LayoutUtility.glyphWidthPerSize;
+			float glyph = fontSize * LayoutUtility.glyphWidthPerSize;
 			return width > 0f && glyph > 0f ? Mathf.Max(1, (int)(width / glyph)) : int.MaxValue;
 		}
 

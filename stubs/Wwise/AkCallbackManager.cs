@@ -3,10 +3,9 @@ using System;
 
 [Flags]
 public enum AkCallbackType {
-	AK_EndOfEvent = 0x1,
-	AK_MusicSyncBeat = 0x100,
-	AK_MusicSyncBar = 0x200,
-	AK_MusicSyncUserCue = 0x2000
+	AK_MusicSyncBeat = 1,
+	AK_MusicSyncBar = 2,
+	AK_MusicSyncUserCue = 4
 }
 
 public class AkMusicSyncCallbackInfo {

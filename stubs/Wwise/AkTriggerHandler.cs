@@ -10,7 +10,6 @@ public abstract class AkTriggerHandler : MonoBehaviour {
 	public static readonly int DESTROY_TRIGGER_ID = (int)AkUtilities.ShortIDGenerator.Compute("Destroy");
 
 	public List<int> triggerList = new List<int> { START_TRIGGER_ID };
-	public bool useOtherObject = false;
 
 	// Trigger components this handler subscribed to, so OnDestroy can unsubscribe.
 	readonly List<Component> hooked = new List<Component>();
