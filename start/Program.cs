@@ -17,12 +17,19 @@ public static class Program {
 		while (!EngineLoop.quitRequested && (line = Console.ReadLine()) != null) {
 			if (line.Trim() == "") continue;
 			GameConsole.EnterText(line);
-			EngineLoop.Step(2);
+			settle();
 			for (; shown < GameConsoleLog.MaxInputLines(); shown++) {
 				Console.WriteLine("> " + GameConsoleLog.GetInput(shown, false));
 			}
 		}
+		settle();
 		EngineLoop.Quit();
+	}
+
+	// Runs the loop until what a command started has finished: a second of game time, then any pending load or fade.
+	static void settle() {
+		EngineLoop.RunFor(1f);
+		for (int i = 0; i < 600 && ((GameSceneManager.instance && GameSceneManager.instance.IsLoading()) || (ScreenFade.instance && ScreenFade.instance.IsFading())); i++) EngineLoop.Step();
 	}
 }
 
@@ -38,6 +45,7 @@ public static class Boot {
 	public static GameObject player;
 	// Holds the prefabs that the boot scene's fields point at; inactive, so only their copies run.
 	public static GameObject prefabs;
+	static GameObject slamPrefab, energyBlock, chargeNode;
 
 	public static void Build() {
 		SceneManager.buildScenes.Clear();
@@ -45,30 +53,6 @@ public static class Boot {
 		prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
 		UnityEngine.Object.DontDestroyOnLoad(prefabs);
-
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		cam.AddComponent<PostProcessLayer>();
-		cam.AddComponent<HBAO>();
-		PostProcessProfile profile = ScriptableObject.CreateInstance<PostProcessProfile>();
-		profile.AddSettings<DepthOfField>();
-		profile.AddSettings<ChromaticAberration>();
-		profile.AddSettings<Fog>();
-		profile.AddSettings<Vignette>();
-		profile.AddSettings<ColorGrading>();
-		profile.AddSettings<Bloom>();
-		profile.AddSettings<Grain>();
-		cam.AddComponent<PostProcessVolume>().sharedProfile = profile;
-		cam.AddComponent<PostprocessingControl>();
-		GameObject rig = new GameObject("CameraRig");
-		cam.transform.SetParent(rig.transform);
-		CameraMovementControl camControl = rig.AddComponent<CameraMovementControl>();
-		cam.AddComponent<VignetteControl>();
-		cam.AddComponent<FovZoom>();
-		cam.AddComponent<ScreenShake>();
-		camControl.trackLerpSpeed = 5f;
-		new GameObject("CM vcam").AddComponent<Cinemachine.CinemachineVirtualCamera>().transform.SetParent(rig.transform);
 
 		// The dialogue table ships as a data file beside the program; fonts are one asset per language.
 		GameObject dialogue = new GameObject("DialogueManager");
@@ -110,37 +94,27 @@ public static class Boot {
 		managers.AddComponent<GameTools>();
 		managers.AddComponent<GameTimeTracker>();
 		managers.AddComponent<CombatControl>();
-		GameObject hud = new GameObject("HUD");
-		hud.transform.SetParent(managers.transform);
+		// The screen fade keeps itself across loads, with the managers; the HUD is each scene's.
 		GameObject fade = new GameObject("ScreenFade");
-		fade.transform.SetParent(hud.transform);
+		fade.transform.SetParent(managers.transform);
 		fade.AddComponent<UnityEngine.UI.Image>();
 		GameObject underUI = new GameObject("FadeUnderUI");
-		underUI.transform.SetParent(hud.transform);
+		underUI.transform.SetParent(managers.transform);
 		fade.AddComponent<ScreenFade>().underUI = underUI.AddComponent<UnityEngine.UI.Image>();
-		GameObject topLeft = new GameObject("TopLeftUI");
-		topLeft.transform.SetParent(hud.transform);
-		managers.AddComponent<UI_Control>().topLeftUI = topLeft.AddComponent<RectTransform>();
-		// The health bar gives the player its maximum health; its blocks come from a prefab.
-		GameObject block = new GameObject("EnergyBlock");
-		block.transform.SetParent(prefabs.transform);
-		block.AddComponent<RectTransform>();
-		block.AddComponent<UnityEngine.UI.Image>();
-		block.AddComponent<UIEnergyBlock>();
-		GameObject healthBar = new GameObject("HealthBar");
-		healthBar.transform.SetParent(topLeft.transform);
-		healthBar.AddComponent<UIHealthEnergyBar>().energyBlockPrefab = block;
+		// The health bar's blocks come from a prefab.
+		energyBlock = new GameObject("EnergyBlock");
+		energyBlock.transform.SetParent(prefabs.transform);
+		energyBlock.AddComponent<RectTransform>();
+		energyBlock.AddComponent<UnityEngine.UI.Image>();
+		energyBlock.AddComponent<UIEnergyBlock>();
 		// The arrow energy: one node per charge, built when the bow comes out.
-		GameObject node = prefab("ArrowChargeNode");
-		UIArrowChargeNode chargeNode = node.AddComponent<UIArrowChargeNode>();
-		node.AddComponent<RectTransform>();
-		chargeNode.icon = node.AddComponent<UnityEngine.UI.Image>();
-		chargeNode.highlightedIcon = new GameObject("Highlight").AddComponent<UnityEngine.UI.Image>();
-		chargeNode.highlightedIcon.transform.SetParent(node.transform);
-		chargeNode.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-		GameObject chargeBar = new GameObject("ArrowChargeBar");
-		chargeBar.transform.SetParent(topLeft.transform);
-		chargeBar.AddComponent<UIArrowChargeBar>().arrowChargeNodePrefab = node;
+		chargeNode = prefab("ArrowChargeNode");
+		UIArrowChargeNode node = chargeNode.AddComponent<UIArrowChargeNode>();
+		chargeNode.AddComponent<RectTransform>();
+		node.icon = chargeNode.AddComponent<UnityEngine.UI.Image>();
+		node.highlightedIcon = new GameObject("Highlight").AddComponent<UnityEngine.UI.Image>();
+		node.highlightedIcon.transform.SetParent(chargeNode.transform);
+		node.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
 		GameObject database = new GameObject("ItemDatabase");
 		foreach (string id in itemIds) {
@@ -155,7 +129,67 @@ public static class Boot {
 		InventoryItem arrow = ItemDatabase.instance.GetItem("arrow");
 		arrow.itemType = InventoryItem.Type.EquipLeftHand;
 		arrow.prefab = arrowPrefab();
+		// The plunge lands with a slam that hurts what stands around it, once.
+		slamPrefab = prefab("PlungeImpact");
+		slamPrefab.AddComponent<SphereCollider>().radius = 2f;
+		slamPrefab.AddComponent<SlamImpact>().maxTime = 0f;
 
+		GameObject console = new GameObject("GameConsole");
+		GameObject log = new GameObject("Log");
+		log.transform.SetParent(console.transform);
+		new GameObject("Text").AddComponent<UnityEngine.UI.Text>().transform.SetParent(log.transform);
+		log.AddComponent<GameConsoleLog>();
+		GameConsole gameConsole = console.AddComponent<GameConsole>();
+		gameConsole.messageReceiver = console;
+		console.AddComponent<ConsoleCommands>();
+		gameConsole.child = log;
+		gameConsole.keyScreen = new GameObject("KeyScreen");
+		gameConsole.keyScreen.transform.SetParent(console.transform);
+		gameConsole.keyText = gameConsole.keyScreen.AddComponent<UnityEngine.UI.Text>();
+
+		// The database and the console stay; the managers stay by GameSceneManager's own call.
+		foreach (GameObject root in new[] { database, console }) UnityEngine.Object.DontDestroyOnLoad(root);
+		SceneManager.buildSceneObjects = BuildScene;
+		BuildScene();
+	}
+
+	// What every scene holds, built in the boot scene and in each scene loaded after it: the ground, the camera rig,
+	// the player with its camera focus, and the HUD. They go with their scene.
+	public static void BuildScene() {
+		GameObject floor = new GameObject("Floor");
+		floor.AddComponent<BoxCollider>();
+		floor.transform.localScale = new Vector3(200f, 1f, 200f);
+		floor.transform.position = new Vector3(0f, -0.5f, 0f);
+
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.AddComponent<PostProcessLayer>();
+		cam.AddComponent<HBAO>();
+		PostProcessProfile profile = ScriptableObject.CreateInstance<PostProcessProfile>();
+		profile.AddSettings<DepthOfField>();
+		profile.AddSettings<ChromaticAberration>();
+		profile.AddSettings<Fog>();
+		profile.AddSettings<Vignette>();
+		profile.AddSettings<ColorGrading>();
+		profile.AddSettings<Bloom>();
+		profile.AddSettings<Grain>();
+		cam.AddComponent<PostProcessVolume>().sharedProfile = profile;
+		cam.AddComponent<PostprocessingControl>();
+		GameObject rig = new GameObject("CameraRig");
+		cam.transform.SetParent(rig.transform);
+		// Behind and above the rig, looking down at what it tracks.
+		cam.transform.localPosition = new Vector3(0f, 10f, -10f);
+		cam.transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
+		CameraMovementControl camControl = rig.AddComponent<CameraMovementControl>();
+		cam.AddComponent<VignetteControl>();
+		cam.AddComponent<FovZoom>();
+		cam.AddComponent<ScreenShake>();
+		camControl.trackLerpSpeed = 5f;
+		new GameObject("CM vcam").AddComponent<Cinemachine.CinemachineVirtualCamera>().transform.SetParent(rig.transform);
+
+		InventoryItem sword = ItemDatabase.instance.GetItem("sword");
+		InventoryItem arrow = ItemDatabase.instance.GetItem("arrow");
 		player = new GameObject("Player");
 		player.tag = "Player";
 		// The player's own bullets never touch it.
@@ -188,11 +222,7 @@ public static class Boot {
 		GameObject trail = new GameObject("DashParticles");
 		trail.transform.SetParent(player.transform);
 		player.AddComponent<ChargeDashPower>().particles = trail.AddComponent<ParticleSystem>();
-		// The plunge lands with a slam that hurts what stands around it, once.
-		GameObject slam = prefab("PlungeImpact");
-		slam.AddComponent<SphereCollider>().radius = 2f;
-		slam.AddComponent<SlamImpact>().maxTime = 0f;
-		player.AddComponent<PlungingAttack>().impactPrefab = slam;
+		player.AddComponent<PlungingAttack>().impactPrefab = slamPrefab;
 		GameObject feathers = new GameObject("Feathers");
 		feathers.transform.SetParent(player.transform);
 		feathers.AddComponent<ParticleSystem>();
@@ -221,21 +251,17 @@ public static class Boot {
 		offhand.focus = focus;
 		camControl.trackTransform = focus.transform;
 
-		GameObject console = new GameObject("GameConsole");
-		GameObject log = new GameObject("Log");
-		log.transform.SetParent(console.transform);
-		new GameObject("Text").AddComponent<UnityEngine.UI.Text>().transform.SetParent(log.transform);
-		log.AddComponent<GameConsoleLog>();
-		GameConsole gameConsole = console.AddComponent<GameConsole>();
-		gameConsole.messageReceiver = console;
-		console.AddComponent<ConsoleCommands>();
-		gameConsole.child = log;
-		gameConsole.keyScreen = new GameObject("KeyScreen");
-		gameConsole.keyScreen.transform.SetParent(console.transform);
-		gameConsole.keyText = gameConsole.keyScreen.AddComponent<UnityEngine.UI.Text>();
-
-		// Scenes hold nothing here, so the boot scene's objects stand in for every scene's and stay.
-		foreach (GameObject root in new[] { rig, managers, database, player, focus.gameObject, console }) UnityEngine.Object.DontDestroyOnLoad(root);
+		// The HUD: the health bar gives the scene's player its maximum health.
+		GameObject hud = new GameObject("HUD");
+		GameObject topLeft = new GameObject("TopLeftUI");
+		topLeft.transform.SetParent(hud.transform);
+		hud.AddComponent<UI_Control>().topLeftUI = topLeft.AddComponent<RectTransform>();
+		GameObject healthBar = new GameObject("HealthBar");
+		healthBar.transform.SetParent(topLeft.transform);
+		healthBar.AddComponent<UIHealthEnergyBar>().energyBlockPrefab = energyBlock;
+		GameObject chargeBar = new GameObject("ArrowChargeBar");
+		chargeBar.transform.SetParent(topLeft.transform);
+		chargeBar.AddComponent<UIArrowChargeBar>().arrowChargeNodePrefab = chargeNode;
 	}
 
 	// A prefab: built under the inactive holder, so it wakes only when instantiated.

@@ -63,8 +63,6 @@ public class AudioTests : GameTest {
 
 	[Fact]
 	public void AreasAndTriggersPostTheirEvents() {
-		Floor();
-
 		GameObject box = new GameObject("SoundBox");
 		box.transform.position = new Vector3(10f, 0f, 0f);
 		box.AddComponent<BoxCollider>().isTrigger = true;

@@ -60,7 +60,6 @@ public class BossTests : GameTest {
 
 	[Fact]
 	public void LordOfWallsShowsItsBarChangesPhaseAndUnlocksItsKey() {
-		Floor();
 		// The reward as the item database holds it: a right-hand weapon.
 		InventoryItem truthSword = ItemDatabase.instance.GetItem("truth_sword");
 		truthSword.itemType = InventoryItem.Type.EquipRightHand;
@@ -140,7 +139,6 @@ public class BossTests : GameTest {
 	// The witch as her arena holds her: her own damage relay, the pot party around the room's centre.
 	[Fact]
 	public void WitchSpeedsUpHerOrbitAtEachHealthPhaseAndUnlocksHerKeyAtDeath() {
-		Floor();
 		Transform center = new GameObject("RoomCenter").transform;
 		center.position = new Vector3(0, 0, -20);
 		GameObject g = new GameObject("Witch");

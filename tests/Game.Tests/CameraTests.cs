@@ -7,10 +7,6 @@ public class CameraTests : GameTest {
 	CameraMovementControl rig => CameraMovementControl.instance;
 	float fov => rig.GetComponentInChildren<CinemachineVirtualCamera>().m_Lens.FieldOfView;
 
-	public CameraTests() {
-		Floor();
-	}
-
 	void moveTo(float x) {
 		player.transform.position = new Vector3(x, player.transform.position.y, 0f);
 		EngineLoop.RunFor(3f);

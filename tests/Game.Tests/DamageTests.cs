@@ -55,6 +55,22 @@ public class DamageTests : GameTest {
 		EngineLoop.RunFor(2.5f);
 		Assert.Equal("Forest", SceneManager.GetActiveScene().name);
 		Assert.Equal("door_a", LevelSpawn.currentSpawnID);
+
+		// The scene's spawn point wakes as the engine loads it; the scene's own player stands there, alive and whole.
+		GameObject door = new GameObject("door_a");
+		door.SetActive(false);
+		door.transform.position = new Vector3(30f, 0f, -20f);
+		door.AddComponent<ForceSpawnPoint>().spawnID = "door_a";
+		door.SetActive(true);
+		EngineLoop.Step(2);
+		Assert.True(hp.IsAlive());
+		Assert.Equal(3, hp.GetCurrentHealth());
+		Assert.Equal(LayerMask.NameToLayer("Player"), player.layer);
+		Assert.True(Vector3.Distance(new Vector3(30f, 0f, -20f), player.transform.position) < 0.01f);
+		Input.SetKey(KeyCode.D, true);
+		EngineLoop.RunFor(1f);
+		Assert.InRange(player.transform.position.x, 31f, 33f);
+		Assert.Equal(0f, player.transform.position.y, 1);
 	}
 
 	static UIButton button(string name, Transform parent) {

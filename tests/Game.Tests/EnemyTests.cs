@@ -55,7 +55,6 @@ public class EnemyTests : GameTest {
 
 	[Fact]
 	public void GruntWakesChasesHurtsDiesAndDropsASoul() {
-		Floor();
 		AI_Grunt g = Grunt(new Vector3(0, 0, -12));
 		Damageable playerHealth = player.GetComponent<Damageable>();
 		int souls = Inventory.instance.GetItemCount("currency");
@@ -87,7 +86,6 @@ public class EnemyTests : GameTest {
 
 	[Fact]
 	public void PoiseBreakStaggersTheGruntUntilItRecovers() {
-		Floor();
 		AI_Grunt g = Grunt(new Vector3(0, 0, -12));
 		g.gameObject.SetActive(false);
 		PoiseControl poise = g.gameObject.AddComponent<PoiseControl>();
@@ -109,7 +107,6 @@ public class EnemyTests : GameTest {
 
 	[Fact]
 	public void EnemyBulletHurtsThePlayerOnce() {
-		Floor();
 		GameObject prefab = new GameObject("Bullet");
 		prefab.transform.SetParent(Boot.prefabs.transform);
 		prefab.AddComponent<Rigidbody>();
@@ -171,7 +168,6 @@ public class EnemyTests : GameTest {
 
 	[Fact]
 	public void KilledGruntLeavesARagdollAndADrownedOneSinksAway() {
-		Floor();
 		GameObject rag = new GameObject("GruntRagdoll");
 		rag.transform.SetParent(Boot.prefabs.transform);
 		rag.AddComponent<Rigidbody>();

@@ -36,15 +36,6 @@ public abstract class GameTest : IDisposable {
 		EngineLoop.Step(2);
 	}
 
-	// The ground that a scene would hold under the player.
-	protected static GameObject Floor() {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(200f, 1f, 200f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
-		return floor;
-	}
-
 	// The button prompt prefab that a ButtonPromptArea shows, on a game UI canvas.
 	protected static GameObject ButtonPromptPrefab() {
 		GameObject canvas = new GameObject("Canvas");

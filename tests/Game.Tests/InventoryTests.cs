@@ -21,7 +21,6 @@ public class InventoryTests : GameTest {
 
 	// A prompt area at the player with its button prompt prefab, firing a shopkeeper.
 	ButtonPromptArea promptArea(out Shopkeeper shop) {
-		Floor();
 		GameObject prefab = ButtonPromptPrefab();
 		GameObject menu = new GameObject("ShopMenu");
 		menu.transform.SetParent(Boot.prefabs.transform);

@@ -60,7 +60,6 @@ public class KeyLockTests : GameTest {
 
 	[Fact]
 	public void PlateAndTimedHitKeyHoldOnlyWhileTheirTermLasts() {
-		Floor();
 		GameObject plateObj = new GameObject("Plate");
 		plateObj.SetActive(false);
 		new GameObject("PlateMesh").transform.SetParent(plateObj.transform);

@@ -317,7 +317,6 @@ public class MenuTests : GameTest {
 
 	// A prompt area away from the player, with a place name beneath it and the button prompt prefab.
 	static ButtonPromptArea PromptArea(Vector3 at, out TMP_Text placeName) {
-		Floor();
 		GameObject prefab = ButtonPromptPrefab();
 		GameObject g = new GameObject("Prompt");
 		g.transform.position = at;

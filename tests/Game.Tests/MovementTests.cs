@@ -105,13 +105,16 @@ public class MovementTests : GameTest {
 		plane.fadeOutTime = 0.3f;
 		plane.pauseTime = 0.2f;
 		plane.fadeInTime = 0.3f;
+		// The spawn stays the safe position until the player first leaves the ground: it drops onto the floor.
+		player.transform.position = Vector3.up;
+		EngineLoop.RunFor(0.5f);
 		Input.SetKey(KeyCode.D, true);
 		EngineLoop.RunFor(1f);
 		Input.SetKey(KeyCode.D, false);
 		EngineLoop.RunFor(1f);
 		Vector3 safe = player.transform.position;
 		float hp = player.GetComponent<Damageable>().GetCurrentHealth();
-		player.transform.position = new Vector3(60, 0, 0);
+		player.transform.position = new Vector3(150, 0, 0);
 		EngineLoop.Step(5);
 		Assert.False(player.GetComponent<GroundSensor>().IsOnGround());
 		EngineLoop.RunFor(3f);

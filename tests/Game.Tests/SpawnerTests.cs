@@ -43,7 +43,6 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void UnlockedArenaBringsItsWavesThenUnlocksItsKey() {
-		Floor();
 		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
 		EnemyWaveController controller = arena(trigger, "arena_waves_done", 2, 1);
 		EngineLoop.RunFor(3);
@@ -80,7 +79,6 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void RepeatingSpawnerRefillsItsWaveUntilItsEndKey() {
-		Floor();
 		GameObject prefab = EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject;
 		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
 		BaseKey end = new GameObject("End").AddComponent<BaseKey>();
@@ -116,7 +114,6 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void SpawnerCountsItsLivingEnemies() {
-		Floor();
 		Spawner spawner = new GameObject("Spawner").AddComponent<Spawner>();
 		spawner.prefabList = new[] { EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject };
 		GameObject a = spawner.SpawnEnemyAt(0, new Vector3(0, 0, -6));
@@ -146,7 +143,6 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void SlimeSpawnerFillsItsRoomWhileUnlocked() {
-		Floor();
 		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
 		GameObject pipe = new GameObject("SlimePipe");
 		pipe.SetActive(false);
@@ -179,7 +175,6 @@ public class SpawnerTests : GameTest {
 
 	[Fact]
 	public void SludgeSpawnerPushesSludgesThroughItsPipeUpToItsCount() {
-		Floor();
 		GameObject sludge = new GameObject("Sludge");
 		sludge.transform.SetParent(Boot.prefabs.transform);
 		sludge.AddComponent<Rigidbody>();

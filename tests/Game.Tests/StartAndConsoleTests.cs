@@ -197,19 +197,18 @@ public class ConsoleTests : GameTest {
 		Press(KeyCode.D, false);
 		Assert.True(player.transform.position.x > start.x + 1f);
 
+		// Looking up there is no floor to land on; looking down there is the scene's ground.
 		Camera cam = Camera.main;
-		cam.transform.localRotation = Quaternion.LookRotation(Vector3.down);
+		cam.transform.localRotation = Quaternion.LookRotation(Vector3.up);
 		Press(KeyCode.Alpha7);
 		Press(KeyCode.Alpha7, false);
 		Assert.False(player.activeSelf);
 
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>().size = new Vector3(50, 1, 50);
-		floor.transform.position = new Vector3(0, -5, 0);
+		cam.transform.localRotation = Quaternion.LookRotation(Vector3.down);
 		Press(KeyCode.Alpha7);
 		Press(KeyCode.Alpha7, false);
 		Assert.True(player.activeSelf);
-		Assert.Equal(-4.5f, player.transform.position.y, 2);
+		Assert.Equal(0f, player.transform.position.y, 2);
 	}
 
 	[Fact]

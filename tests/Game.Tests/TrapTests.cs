@@ -3,10 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class TrapTests : GameTest {
-	public TrapTests() {
-		Floor();
-	}
-
 	float health => player.GetComponent<DamageablePlayer>().GetCurrentHealth();
 
 	static SingleSpike MakeSpike(Vector3 pos) {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement (engine scenes): scenes hold nothing; loading one destroys the objects not kept by DontDestroyOnLoad. Loads finish in the next EngineLoop.Step.
+// Stand-in for UnityEngine.SceneManagement (engine scenes): scenes hold nothing; loading one destroys the objects not kept by DontDestroyOnLoad. Loads finish in the next EngineLoop.Step; the host then builds what every scene holds.
 using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement {
@@ -21,6 +21,8 @@ namespace UnityEngine.SceneManagement {
 	public static class SceneManager {
 		// Host API: the scene names of the build, in build-index order. A scene loaded by an unknown name is appended.
 		public static List<string> buildScenes = new List<string>();
+		// Host API: builds the objects that every scene holds in a scene just loaded as the only one (scenes hold nothing of their own).
+		public static System.Action buildSceneObjects;
 
 
 		static readonly List<SceneData> loaded = new List<SceneData>();
@@ -90,6 +92,7 @@ namespace UnityEngine.SceneManagement {
 					active = scene;
 				}
 				loaded.Add(scene);
+				if (l.mode == LoadSceneMode.Single) buildSceneObjects?.Invoke();
 				l.op.Complete();
 			}
 		}
