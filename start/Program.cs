@@ -53,6 +53,7 @@ public static class Boot {
 		prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
 		UnityEngine.Object.DontDestroyOnLoad(prefabs);
+		CameraMovementControl camControl = cameraRig();
 
 		// The dialogue table ships as a data file beside the program; fonts are one asset per language.
 		GameObject dialogue = new GameObject("DialogueManager");
@@ -149,18 +150,12 @@ public static class Boot {
 
 		// The database and the console stay; the managers stay by GameSceneManager's own call.
 		foreach (GameObject root in new[] { database, console }) UnityEngine.Object.DontDestroyOnLoad(root);
-		SceneManager.buildSceneObjects = BuildScene;
-		BuildScene();
+		SceneManager.buildSceneObjects = () => BuildScene(cameraRig());
+		BuildScene(camControl);
 	}
 
-	// What every scene holds, built in the boot scene and in each scene loaded after it: the ground, the camera rig,
-	// the player with its camera focus, and the HUD. They go with their scene.
-	public static void BuildScene() {
-		GameObject floor = new GameObject("Floor");
-		floor.AddComponent<BoxCollider>();
-		floor.transform.localScale = new Vector3(200f, 1f, 200f);
-		floor.transform.position = new Vector3(0f, -0.5f, 0f);
-
+	// The camera rig that every scene holds; the boot scene's comes first, as the config's defaults read its post-processing.
+	static CameraMovementControl cameraRig() {
 		GameObject cam = new GameObject("Main Camera");
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
@@ -187,6 +182,16 @@ public static class Boot {
 		cam.AddComponent<ScreenShake>();
 		camControl.trackLerpSpeed = 5f;
 		new GameObject("CM vcam").AddComponent<Cinemachine.CinemachineVirtualCamera>().transform.SetParent(rig.transform);
+		return camControl;
+	}
+
+	// The rest of what every scene holds, built in the boot scene and in each scene loaded after it: the ground,
+	// the player with its camera focus, and the HUD. They go with their scene.
+	static void BuildScene(CameraMovementControl camControl) {
+		GameObject floor = new GameObject("Floor");
+		floor.AddComponent<BoxCollider>();
+		floor.transform.localScale = new Vector3(200f, 1f, 200f);
+		floor.transform.position = new Vector3(0f, -0.5f, 0f);
 
 		InventoryItem sword = ItemDatabase.instance.GetItem("sword");
 		InventoryItem arrow = ItemDatabase.instance.GetItem("arrow");
