@@ -45,7 +45,8 @@ public static class Boot {
 	public static GameObject player;
 	// Holds the prefabs that the boot scene's fields point at; inactive, so only their copies run.
 	public static GameObject prefabs;
-	static GameObject slamPrefab, energyBlock, chargeNode;
+	// The prefabs that every scene's player and HUD point at.
+	static GameObject slamPrefab, block, node;
 
 	public static void Build() {
 		SceneManager.buildScenes.Clear();
@@ -103,19 +104,19 @@ public static class Boot {
 		underUI.transform.SetParent(managers.transform);
 		fade.AddComponent<ScreenFade>().underUI = underUI.AddComponent<UnityEngine.UI.Image>();
 		// The health bar's blocks come from a prefab.
-		energyBlock = new GameObject("EnergyBlock");
-		energyBlock.transform.SetParent(prefabs.transform);
-		energyBlock.AddComponent<RectTransform>();
-		energyBlock.AddComponent<UnityEngine.UI.Image>();
-		energyBlock.AddComponent<UIEnergyBlock>();
+		block = new GameObject("EnergyBlock");
+		block.transform.SetParent(prefabs.transform);
+		block.AddComponent<RectTransform>();
+		block.AddComponent<UnityEngine.UI.Image>();
+		block.AddComponent<UIEnergyBlock>();
 		// The arrow energy: one node per charge, built when the bow comes out.
-		chargeNode = prefab("ArrowChargeNode");
-		UIArrowChargeNode node = chargeNode.AddComponent<UIArrowChargeNode>();
-		chargeNode.AddComponent<RectTransform>();
-		node.icon = chargeNode.AddComponent<UnityEngine.UI.Image>();
-		node.highlightedIcon = new GameObject("Highlight").AddComponent<UnityEngine.UI.Image>();
-		node.highlightedIcon.transform.SetParent(chargeNode.transform);
-		node.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		node = prefab("ArrowChargeNode");
+		UIArrowChargeNode chargeNode = node.AddComponent<UIArrowChargeNode>();
+		node.AddComponent<RectTransform>();
+		chargeNode.icon = node.AddComponent<UnityEngine.UI.Image>();
+		chargeNode.highlightedIcon = new GameObject("Highlight").AddComponent<UnityEngine.UI.Image>();
+		chargeNode.highlightedIcon.transform.SetParent(node.transform);
+		chargeNode.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
 		GameObject database = new GameObject("ItemDatabase");
 		foreach (string id in itemIds) {
@@ -263,10 +264,10 @@ public static class Boot {
 		hud.AddComponent<UI_Control>().topLeftUI = topLeft.AddComponent<RectTransform>();
 		GameObject healthBar = new GameObject("HealthBar");
 		healthBar.transform.SetParent(topLeft.transform);
-		healthBar.AddComponent<UIHealthEnergyBar>().energyBlockPrefab = energyBlock;
+		healthBar.AddComponent<UIHealthEnergyBar>().energyBlockPrefab = block;
 		GameObject chargeBar = new GameObject("ArrowChargeBar");
 		chargeBar.transform.SetParent(topLeft.transform);
-		chargeBar.AddComponent<UIArrowChargeBar>().arrowChargeNodePrefab = chargeNode;
+		chargeBar.AddComponent<UIArrowChargeBar>().arrowChargeNodePrefab = node;
 	}
 
 	// A prefab: built under the inactive holder, so it wakes only when instantiated.
