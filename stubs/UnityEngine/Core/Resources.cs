@@ -19,10 +19,5 @@ namespace UnityEngine {
 	}
 
 	public class AsyncOperation {
-		internal bool isDone;
-
-		internal void Complete() {
-			isDone = true;
-		}
 	}
 }

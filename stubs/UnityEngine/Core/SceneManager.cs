@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement {
 		internal SceneData Data => data;
 
 		public string name => data?.name;
-		public bool IsValid() { return data != null; }
 	}
 
 	public static class SceneManager {
@@ -27,8 +26,8 @@ namespace UnityEngine.SceneManagement {
 
 		static readonly List<SceneData> loaded = new List<SceneData>();
 		static SceneData active;
-		static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> pendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
-		static readonly List<(SceneData scene, AsyncOperation op)> pendingUnloads = new List<(SceneData, AsyncOperation)>();
+		static readonly List<(string name, LoadSceneMode mode)> pendingLoads = new List<(string, LoadSceneMode)>();
+		static readonly List<SceneData> pendingUnloads = new List<SceneData>();
 		internal static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad" };
 
 		// The scene that new objects go to; the first one is the build's first scene.
@@ -64,24 +63,21 @@ namespace UnityEngine.SceneManagement {
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return Queue(sceneName, LoadSceneMode.Single); }
 
 		public static AsyncOperation UnloadSceneAsync(Scene scene) {
-			var op = new AsyncOperation();
 			if (scene.Data == null || !scene.Data.loaded || loaded.Count <= 1) return null;
-			pendingUnloads.Add((scene.Data, op));
-			return op;
+			pendingUnloads.Add(scene.Data);
+			return new AsyncOperation();
 		}
 
 		static AsyncOperation Queue(string name, LoadSceneMode mode) {
-			var op = new AsyncOperation();
-			pendingLoads.Add((name, mode, op));
-			return op;
+			pendingLoads.Add((name, mode));
+			return new AsyncOperation();
 		}
 
 		// Called by EngineLoop.Step: finishes the loads and unloads asked for before this point.
 		internal static void ProcessPending() {
 			foreach (var u in pendingUnloads.ToArray()) {
 				pendingUnloads.Remove(u);
-				Unload(u.scene);
-				u.op.Complete();
+				Unload(u);
 			}
 			foreach (var l in pendingLoads.ToArray()) {
 				pendingLoads.Remove(l);
@@ -93,7 +89,6 @@ namespace UnityEngine.SceneManagement {
 				}
 				loaded.Add(scene);
 				if (l.mode == LoadSceneMode.Single) buildSceneObjects?.Invoke();
-				l.op.Complete();
 			}
 		}
 

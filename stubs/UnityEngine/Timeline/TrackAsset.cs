@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Timeline.TrackAsset and AnimationTrack: tracks that can be muted and build a mixer playable with the given input count.
+// Stand-in for UnityEngine.Timeline.TrackAsset and AnimationTrack: tracks that can be muted and build a mixer playable.
 using UnityEngine.Playables;
 
 namespace UnityEngine.Timeline {
@@ -6,7 +6,7 @@ namespace UnityEngine.Timeline {
 		public bool muted { get; set; }
 
 		public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount) {
-			return new Playable(graph, inputCount);
+			return new Playable();
 		}
 	}
 

@@ -5,15 +5,12 @@ namespace UnityEngine {
 	public class Material : Object {
 		internal Dictionary<string, object> values = new Dictionary<string, object>();
 		internal Renderer owner; // the renderer this instance was made for by Renderer.material
-		public Shader shader;
 		public int renderQueue = -1;
 
 		public Material(Shader shader) {
-			this.shader = shader;
 			name = shader != null ? shader.name : "";
 		}
 		public Material(Material source) {
-			shader = source.shader;
 			name = source.name;
 			renderQueue = source.renderQueue;
 			values = new Dictionary<string, object>(source.values);
@@ -42,15 +39,15 @@ namespace UnityEngine {
 
 	public sealed class Shader : Object {
 		static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-		static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
 
 		// Every shader name is known: Find hands out one shader object per name.
 		public static Shader Find(string name) {
 			if (!shaders.TryGetValue(name, out Shader s)) shaders[name] = s = new Shader { name = name };
 			return s;
 		}
-		public static void SetGlobalColor(string name, Color value) => globals[name] = value;
-		public static void SetGlobalFloat(string name, float value) => globals[name] = value;
-		public static void SetGlobalVectorArray(string name, Vector4[] values) => globals[name] = (Vector4[])values.Clone();
+		// Global shader values reach no renderer here.
+		public static void SetGlobalColor(string name, Color value) { }
+		public static void SetGlobalFloat(string name, float value) { }
+		public static void SetGlobalVectorArray(string name, Vector4[] values) { }
 	}
 }

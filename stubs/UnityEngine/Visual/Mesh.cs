@@ -4,9 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public sealed class Mesh : Object {
 		Vector3[] verts = new Vector3[0];
-		Vector3[] normals = new Vector3[0];
-		Color[] colors = new Color[0];
-		readonly Dictionary<int, Vector2[]> uvs = new Dictionary<int, Vector2[]>();
 		readonly List<int[]> subMeshes = new List<int[]>();
 
 		public Vector3[] vertices {
@@ -18,9 +15,10 @@ namespace UnityEngine {
 		public Bounds bounds { get; set; }
 
 		public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
-		public void SetNormals(List<Vector3> inNormals) => normals = inNormals.ToArray();
-		public void SetColors(List<Color> inColors) => colors = inColors.ToArray();
-		public void SetUVs(int channel, List<Vector2> uvList) => uvs[channel] = uvList.ToArray();
+		// Normals, colours and UVs only shade a mesh; nothing is drawn here.
+		public void SetNormals(List<Vector3> inNormals) { }
+		public void SetColors(List<Color> inColors) { }
+		public void SetUVs(int channel, List<Vector2> uvList) { }
 		public void SetTriangles(List<int> triangles, int submesh) {
 			while (subMeshes.Count <= submesh) subMeshes.Add(new int[0]);
 			subMeshes[submesh] = triangles.ToArray();
@@ -47,9 +45,6 @@ namespace UnityEngine {
 					foreach (int i in ci.mesh.subMeshes[ci.subMeshIndex]) t.Add(first + i);
 			}
 			verts = v.ToArray();
-			normals = new Vector3[0];
-			colors = new Color[0];
-			uvs.Clear();
 			subMeshes.Clear();
 			subMeshes.Add(t.ToArray());
 			RecalculateBounds();

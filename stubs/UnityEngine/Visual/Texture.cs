@@ -6,11 +6,9 @@ namespace UnityEngine {
 	}
 
 	public class RenderTexture : Texture {
-		public int depth { get; set; }
 		public RenderTexture(int width, int height, int depth) {
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
 		}
 		public void Release() { }
 	}
