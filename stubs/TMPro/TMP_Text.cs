@@ -19,8 +19,8 @@ namespace TMPro {
 		public float fontSize { get; set; } = 36f;
 
 		public float alpha {
-			get { return m_Color.a; }
-			set { m_Color.a = value; }
+			get { return color.a; }
+			set { Color c = color; c.a = value; color = c; }
 		}
 
 		public TextAlignmentOptions alignment { get; set; }
@@ -51,7 +51,7 @@ namespace TMPro {
 			info.characterInfo = new TMP_CharacterInfo[count];
 			Vector3[] vertices = new Vector3[count * 4];
 			Color32[] colors = new Color32[count * 4];
-			Color32 vertexColor = m_Color;
+			Color32 vertexColor = color;
 			int line = 0, column = 0;
 			bool any = false;
 			float maxX = 0f, minY = 0f;

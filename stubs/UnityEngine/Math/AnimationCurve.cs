@@ -15,21 +15,21 @@ namespace UnityEngine {
 
 	[Serializable]
 	public class AnimationCurve {
-		readonly List<Keyframe> m_Keys = new List<Keyframe>();
+		readonly List<Keyframe> points = new List<Keyframe>();
 
 		public AnimationCurve(params Keyframe[] keys) {
-			m_Keys.AddRange(keys);
-			m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
+			points.AddRange(keys);
+			points.Sort((a, b) => a.time.CompareTo(b.time));
 		}
 
 		public float Evaluate(float time) {
-			int n = m_Keys.Count;
+			int n = points.Count;
 			if (n == 0) return 0f;
-			if (time <= m_Keys[0].time) return m_Keys[0].value;
-			if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+			if (time <= points[0].time) return points[0].value;
+			if (time >= points[n - 1].time) return points[n - 1].value;
 			int i = 1;
-			while (m_Keys[i].time < time) i++;
-			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+			while (points[i].time < time) i++;
+			Keyframe k0 = points[i - 1], k1 = points[i];
 			float dt = k1.time - k0.time;
 			if (dt <= 0f) return k1.value;
 			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;

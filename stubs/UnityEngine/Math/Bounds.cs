@@ -1,19 +1,19 @@
 // Stand-in for UnityEngine.Bounds (engine math): a real axis-aligned box with the engine's queries.
 namespace UnityEngine {
 	public struct Bounds {
-		Vector3 m_Center;
-		Vector3 m_Extents;
+		Vector3 mid;
+		Vector3 half;
 
-		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+		public Bounds(Vector3 center, Vector3 size) { mid = center; half = size * 0.5f; }
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-		public Vector3 min => m_Center - m_Extents;
-		public Vector3 max => m_Center + m_Extents;
+		public Vector3 center { get { return mid; } set { mid = value; } }
+		public Vector3 size { get { return half * 2f; } set { half = value * 0.5f; } }
+		public Vector3 min => mid - half;
+		public Vector3 max => mid + half;
 
 		public void SetMinMax(Vector3 min, Vector3 max) {
-			m_Extents = (max - min) * 0.5f;
-			m_Center = min + m_Extents;
+			half = (max - min) * 0.5f;
+			mid = min + half;
 		}
 
 		public bool Contains(Vector3 point) {
@@ -32,6 +32,6 @@ namespace UnityEngine {
 			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
 		}
 
-		public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
+		public override string ToString() => "Center: " + mid + ", Extents: " + half;
 	}
 }

@@ -12,10 +12,10 @@ namespace UnityEngine {
 			"", "", "", "", "", "", "", ""
 		};
 
-		int m_Mask;
+		int bits;
 
-		public static implicit operator int(LayerMask mask) => mask.m_Mask;
-		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+		public static implicit operator int(LayerMask mask) => mask.bits;
+		public static implicit operator LayerMask(int intVal) => new LayerMask { bits = intVal };
 
 		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layerNames[layer] : "";
 

@@ -3,23 +3,23 @@ using System;
 
 namespace UnityEngine {
 	public struct Plane {
-		Vector3 m_Normal;
-		float m_Distance;
+		Vector3 facing;
+		float offset;
 
-		public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
+		public Plane(Vector3 inNormal, float d) { facing = inNormal.normalized; offset = d; }
 
 		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) {
-			m_Normal = inNormal.normalized;
-			m_Distance = -Vector3.Dot(m_Normal, inPoint);
+			facing = inNormal.normalized;
+			offset = -Vector3.Dot(facing, inPoint);
 		}
 
-		public Vector3 ClosestPointOnPlane(Vector3 point) => point - m_Normal * (Vector3.Dot(m_Normal, point) + m_Distance);
+		public Vector3 ClosestPointOnPlane(Vector3 point) => point - facing * (Vector3.Dot(facing, point) + offset);
 
 		// True when the ray meets the plane in front of its origin; enter is the distance along the ray
 		// (negative when the plane lies behind, 0 when parallel).
 		public bool Raycast(Ray ray, out float enter) {
-			float vdot = Vector3.Dot(ray.direction, m_Normal);
-			float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
+			float vdot = Vector3.Dot(ray.direction, facing);
+			float ndot = -Vector3.Dot(ray.origin, facing) - offset;
 			if (Math.Abs(vdot) < 1E-06f) {
 				enter = 0f;
 				return false;
@@ -28,6 +28,6 @@ namespace UnityEngine {
 			return enter > 0f;
 		}
 
-		public override string ToString() => "(normal:" + m_Normal + ", distance:" + m_Distance.ToString("F1") + ")";
+		public override string ToString() => "(normal:" + facing + ", distance:" + offset.ToString("F1") + ")";
 	}
 }

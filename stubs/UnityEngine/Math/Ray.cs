@@ -1,15 +1,15 @@
 // Stand-in for UnityEngine.Ray (engine math): an origin and a unit direction.
 namespace UnityEngine {
 	public struct Ray {
-		Vector3 m_Origin;
-		Vector3 m_Direction;
+		Vector3 start;
+		Vector3 dir;
 
-		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+		public Ray(Vector3 origin, Vector3 direction) { start = origin; dir = direction.normalized; }
 
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+		public Vector3 origin { get { return start; } set { start = value; } }
+		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
 
-		public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-		public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
+		public Vector3 GetPoint(float distance) => start + dir * distance;
+		public override string ToString() => "Origin: " + start + ", Dir: " + dir;
 	}
 }

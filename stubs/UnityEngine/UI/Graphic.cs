@@ -3,12 +3,12 @@ namespace UnityEngine.UI {
 	public abstract class Graphic : MonoBehaviour {
 		static Material sharedDefault;
 
-		protected Color m_Color = Color.white;
+		Color tint = Color.white;
 		Material own;
 
 		public virtual Color color {
-			get { return m_Color; }
-			set { m_Color = value; }
+			get { return tint; }
+			set { tint = value; }
 		}
 
 		// Without its own material a graphic answers with the shared default UI material, as the engine does.
