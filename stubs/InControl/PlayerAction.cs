@@ -71,7 +71,7 @@ namespace InControl {
 			foreach (PlayerAction a in actions) a.Update();
 		}
 
-		// The first key, mouse button or control pressed this frame that the options include becomes the listening action's binding.
+		// The first key or control pressed this frame that the options include becomes the listening action's binding (the host presses no mouse button).
 		void FindBinding() {
 			BindingListenOptions options = ListenOptions;
 			BindingSource found = null;
@@ -79,11 +79,6 @@ namespace InControl {
 				foreach (KeyCode code in Input.KeysDown) {
 					Key key = KeyBindingSource.FromKeyCode(code);
 					if (key != Key.None) { found = new KeyBindingSource(key); break; }
-				}
-			}
-			if (found == null && options.IncludeMouseButtons) {
-				for (int b = 0; b < 3 && found == null; b++) {
-					if (Input.MouseDown(b)) found = new MouseBindingSource((Mouse)b);
 				}
 			}
 			if (found == null && options.IncludeControllers) {

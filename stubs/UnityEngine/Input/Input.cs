@@ -28,9 +28,8 @@ namespace UnityEngine {
 		public static bool GetButton(string buttonName) { return false; }
 		public static bool anyKey => held.Count > 0;
 
-		// Keys pressed since the previous frame, for this frame only; no mouse button is ever pressed.
+		// Keys pressed since the previous frame, for this frame only.
 		internal static KeyCode[] KeysDown => keysDown;
-		internal static bool MouseDown(int button) { return false; }
 
 		internal static void BeginFrame() {
 			keysDown = pressedSince.ToArray();
