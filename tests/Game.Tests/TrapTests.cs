@@ -248,4 +248,39 @@ public class TrapTests : GameTest {
 		EngineLoop.RunFor(2f);
 		Assert.Equal(-5f, second.transform.position.y);
 	}
+
+	// The pool as a fire room holds it, with a column prefab whose flames are on the column itself.
+	[Fact]
+	public void FireColumnPoolPutsOutItsColumnsAndALitColumnBurnsThePlayer() {
+		EngineLoop.Step(5);
+		GameObject column = new GameObject("FireColumn");
+		column.transform.SetParent(Boot.prefabs.transform);
+		column.AddComponent<BoxCollider>().isTrigger = true;
+		column.AddComponent<ParticleSystem>();
+		FireColumn prefab = column.AddComponent<FireColumn>();
+		prefab.maxActiveTime = 1f;
+		prefab.curveXZ = prefab.curveY = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+		prefab.maxWidth = 1f;
+		prefab.maxHeight = 3f;
+		GameObject g = new GameObject("FireColumnPool");
+		g.SetActive(false);
+		FireColumnPool pool = g.AddComponent<FireColumnPool>();
+		pool.baseCount = 3;
+		pool.fireColumnPrefab = column;
+		g.SetActive(true);
+		EngineLoop.Step(2);
+		FireColumn[] columns = g.GetComponentsInChildren<FireColumn>(true);
+		Assert.Equal(3, columns.Length);
+		Assert.All(columns, c => Assert.False(c.gameObject.activeSelf));
+		float before = health;
+
+		FireColumn lit = FireColumnPool.pool.GetFireColumn();
+		lit.SpawnAt(player.transform.position);
+		EngineLoop.Step(2);
+		Assert.True(lit.GetComponent<ParticleSystem>().isPlaying);
+		Assert.Equal(before - 1f, health);
+		// Its time over, it goes out again.
+		EngineLoop.RunFor(1.1f);
+		Assert.False(lit.gameObject.activeSelf);
+	}
 }

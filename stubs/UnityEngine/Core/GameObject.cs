@@ -124,11 +124,12 @@ namespace UnityEngine {
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
+		// The object itself is always searched; includeInactive decides only which children are.
 		public T GetComponentInChildren<T>(bool includeInactive) {
-			if (!includeInactive && !activeInHierarchy) return default;
 			T found = GetComponent<T>();
 			if (found != null) return found;
 			foreach (Transform child in transform.children) {
+				if (!includeInactive && !child.gameObject.activeInHierarchy) continue;
 				found = child.gameObject.GetComponentInChildren<T>(includeInactive);
 				if (found != null) return found;
 			}
@@ -144,9 +145,10 @@ namespace UnityEngine {
 		}
 
 		void CollectInChildren<T>(List<T> list, bool includeInactive) {
-			if (!includeInactive && !activeInHierarchy) return;
 			list.AddRange(GetComponents<T>());
-			foreach (Transform child in transform.children) child.gameObject.CollectInChildren(list, includeInactive);
+			foreach (Transform child in transform.children) {
+				if (includeInactive || child.gameObject.activeInHierarchy) child.gameObject.CollectInChildren(list, includeInactive);
+			}
 		}
 
 		public T GetComponentInParent<T>() {
