@@ -189,4 +189,29 @@ public class BossTests : GameTest {
 		Assert.True(key.IsUnlocked());
 		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("c_witchdead"));
 	}
+
+	// The cube as its arena holds it: a falling body on the floor, its turning mesh a child.
+	[Fact]
+	public void CubeBossHopsAtThePlayerAndLands() {
+		GameObject g = new GameObject("CubeBoss");
+		g.SetActive(false);
+		g.transform.position = new Vector3(0, 0, -10);
+		g.AddComponent<Rigidbody>();
+		g.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+		child(g, "Cube");
+		CubeBoss boss = g.AddComponent<CubeBoss>();
+		boss.target = player.transform;
+		boss.jumpPower = 6;
+		boss.rotateSpeed = 2;
+		g.SetActive(true);
+
+		EngineLoop.RunFor(0.5f);
+		Assert.True(g.transform.position.y > 1);
+		EngineLoop.RunFor(1);
+		Assert.Equal(0, g.transform.position.y, 2);
+		Assert.True(g.transform.position.z > -5);
+		// Landed, it hops again soon after.
+		EngineLoop.RunFor(0.5f);
+		Assert.True(g.transform.position.y > 0.5f);
+	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints, Joint and FixedJoint (engine physics bodies): no dynamics; in each fixed step a non-kinematic body's velocity and angular velocity move its transform, and MovePosition/MoveRotation land.
+// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints, Joint and FixedJoint (engine physics bodies): no dynamics but gravity; in each fixed step a non-kinematic body with useGravity gains the engine's gravity in its velocity, its velocity and angular velocity move its transform, and MovePosition/MoveRotation land.
 using System;
 using System.Collections.Generic;
 
@@ -21,6 +21,8 @@ namespace UnityEngine {
 		internal static readonly List<Rigidbody> all = new List<Rigidbody>();
 		// The engine's default cap on angular speed, in radians per second.
 		const float MaxAngularVelocity = 7f;
+		// The engine's default gravity, in metres per second squared.
+		static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
 
 		Vector3? movePosition;
 		Quaternion? moveRotation;
@@ -61,6 +63,7 @@ namespace UnityEngine {
 			movePosition = null;
 			moveRotation = null;
 			if (isKinematic || moved) return;
+			if (useGravity && (constraints & RigidbodyConstraints.FreezePositionY) == 0) velocity += Gravity * dt;
 			Vector3 v = velocity * dt;
 			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
 			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
