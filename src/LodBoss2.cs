@@ -717,7 +717,7 @@ public class LodBoss2 : AI_Brain
 			}else{
 				if(Random.Range(0, 100) <= aoeChance && !yetiPhase && !forestPhase && !potPhase)
 				{
-					SetState(AIState.Scream);
+					return SetState(AIState.Scream);
 				}else
 				{
 					return SetState(AIState.Melee);

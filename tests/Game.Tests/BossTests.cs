@@ -214,4 +214,54 @@ public class BossTests : GameTest {
 		EngineLoop.RunFor(0.5f);
 		Assert.True(g.transform.position.y > 0.5f);
 	}
+
+	// The Lord of Doors in a later phase, wounded below half, with its tracking camera, look IK, laser point and clap sphere.
+	[Fact]
+	public void LordOfDoorsBelowHalfHealthClapsAndItsSphereHurtsThePlayer() {
+		EngineLoop.Step(5);
+		DamageablePlayer hp = player.GetComponent<DamageablePlayer>();
+		float before = hp.GetCurrentHealth();
+		GameObject sphere = new GameObject("ClapSphere");
+		sphere.transform.position = new Vector3(0, 1, -5);
+		sphere.AddComponent<SphereCollider>().isTrigger = true;
+		sphere.AddComponent<MeshRenderer>();
+		sphere.AddComponent<Light>();
+		MegaSphere clap = sphere.AddComponent<MegaSphere>();
+		clap.maxRadius = 20;
+		clap.dissapationCurve = AnimationCurve.Linear(0, 1, 1, 1);
+		GameObject cam = new GameObject("LodCamera");
+		cam.AddComponent<CameraFocusObjectLimited>().maxRange = 100;
+		GameObject g = new GameObject("LordOfDoors");
+		g.SetActive(false);
+		g.transform.position = new Vector3(0, 0, -5);
+		g.AddComponent<Rigidbody>();
+		g.AddComponent<CapsuleCollider>().center = Vector3.up;
+		g.AddComponent<GroundSensor>();
+		g.AddComponent<Animator>();
+		g.AddComponent<CharacterMovementControl>();
+		g.AddComponent<AILookAtIK>();
+		DamageableLordOfDoors health = g.AddComponent<DamageableLordOfDoors>();
+		health.maxHealth = 40;
+		health.startHp = 15;
+		health.glowCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		LodBoss2 boss = g.AddComponent<LodBoss2>();
+		boss.trackingCam = cam.AddComponent<LodCamera>();
+		boss.laserTransform = child(g, "Laser");
+		boss.bullKnockerSpawns = new Transform[0];
+		boss.aoeClapSphere = clap;
+		g.SetActive(true);
+
+		// A second in, it decides; below half health the clap is one draw in two, seeded here to come up.
+		while (boss.GetState() != AI_Brain.AIState.DecideAttack) EngineLoop.Step();
+		Random.InitState(4);
+		EngineLoop.Step(2);
+		Assert.Equal(AI_Brain.AIState.Scream, boss.GetState());
+		// Its animation charges the sphere, then claps.
+		boss.Anim_StartAoECharge();
+		EngineLoop.RunFor(0.5f);
+		Assert.Equal(before, hp.GetCurrentHealth());
+		boss.Anim_AoEClap();
+		EngineLoop.RunFor(0.5f);
+		Assert.Equal(before - 1, hp.GetCurrentHealth());
+	}
 }
