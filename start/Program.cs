@@ -131,10 +131,13 @@ public static class Boot {
 		InventoryItem arrow = ItemDatabase.instance.GetItem("arrow");
 		arrow.itemType = InventoryItem.Type.EquipLeftHand;
 		arrow.prefab = arrowPrefab();
-		// The plunge lands with a slam that hurts what stands around it, once.
+		// The plunge lands with a slam that hurts what stands around it, once: an effect that nothing bumps into, gone after its time.
 		slamPrefab = prefab("PlungeImpact");
-		slamPrefab.AddComponent<SphereCollider>().radius = 2f;
+		SphereCollider slamSphere = slamPrefab.AddComponent<SphereCollider>();
+		slamSphere.radius = 2f;
+		slamSphere.isTrigger = true;
 		slamPrefab.AddComponent<SlamImpact>().maxTime = 0f;
+		slamPrefab.AddComponent<TimedDelete>().timer = 1f;
 
 		GameObject console = new GameObject("GameConsole");
 		GameObject log = new GameObject("Log");
@@ -172,6 +175,7 @@ public static class Boot {
 		profile.AddSettings<Grain>();
 		cam.AddComponent<PostProcessVolume>().sharedProfile = profile;
 		cam.AddComponent<PostprocessingControl>();
+		cam.AddComponent<Cinemachine.CinemachineBrain>();
 		GameObject rig = new GameObject("CameraRig");
 		cam.transform.SetParent(rig.transform);
 		// Behind and above the rig, looking down at what it tracks.
@@ -181,6 +185,8 @@ public static class Boot {
 		cam.AddComponent<VignetteControl>();
 		cam.AddComponent<FovZoom>();
 		cam.AddComponent<ScreenShake>();
+		// Photo mode frees the rig from the camera control.
+		rig.AddComponent<Screenshotter>().mainCam = rig.transform;
 		camControl.trackLerpSpeed = 5f;
 		new GameObject("CM vcam").AddComponent<Cinemachine.CinemachineVirtualCamera>().transform.SetParent(rig.transform);
 		return camControl;
@@ -310,7 +316,8 @@ public static class Boot {
 		GameObject bullet = prefab("Arrow");
 		bullet.layer = LayerMask.NameToLayer("PlayerBullets");
 		bullet.AddComponent<SphereCollider>().radius = 0.2f;
-		bullet.AddComponent<Rigidbody>();
+		// Arrows fly straight.
+		bullet.AddComponent<Rigidbody>().useGravity = false;
 		ArrowBullet shot = bullet.AddComponent<ArrowBullet>();
 		shot.arrowRenderer = bullet.AddComponent<MeshRenderer>();
 		shot.shootSpeed = 40f;

@@ -2,8 +2,8 @@
 namespace InControl {
 	public enum Key {
 		None,
-		A, B, C, D, E, G, Q, R, S, V, W, X, Z,
-		Key1, Key2, Key3, Key4,
+		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Key0, Key1, Key2, Key3, Key4, Key5, Key6, Key7, Key8, Key9,
 		Space, Return, Escape, LeftShift, PadPeriod,
 		UpArrow, DownArrow, LeftArrow, RightArrow
 	}

@@ -40,8 +40,9 @@ namespace InControl {
 		public TwoAxisInputControl LeftStick { get; } = new TwoAxisInputControl();
 		public TwoAxisInputControl RightStick { get; } = new TwoAxisInputControl();
 		public TwoAxisInputControl DPad { get; } = new TwoAxisInputControl();
-		// A button (not a stick direction) went down this frame.
+		// A button (not a stick direction) went down this frame; one is held.
 		public bool AnyButtonWasPressed { get; private set; }
+		internal bool AnyButtonHeld { get; private set; }
 
 		// Host side: the control's value from the next frame on (0..1; stick directions are separate controls).
 		public void SetControl(InputControlType control, float value) { setValues[control] = value; }
@@ -73,9 +74,12 @@ namespace InControl {
 			Axis(LeftStick, InputControlType.LeftStickLeft, InputControlType.LeftStickRight, InputControlType.LeftStickDown, InputControlType.LeftStickUp);
 			Axis(RightStick, InputControlType.RightStickLeft, InputControlType.RightStickRight, InputControlType.RightStickDown, InputControlType.RightStickUp);
 			Axis(DPad, InputControlType.DPadLeft, InputControlType.DPadRight, InputControlType.DPadDown, InputControlType.DPadUp);
-			AnyButtonWasPressed = false;
+			AnyButtonWasPressed = AnyButtonHeld = false;
 			foreach (InputControlType c in PressedThisFrame()) {
 				if (!IsStick(c)) AnyButtonWasPressed = true;
+			}
+			foreach (KeyValuePair<InputControlType, float> c in current) {
+				if (!IsStick(c.Key) && c.Value >= PressThreshold) AnyButtonHeld = true;
 			}
 		}
 
@@ -97,6 +101,9 @@ namespace InControl {
 		public static ReadOnlyCollection<InputDevice> Devices { get; } = devices.AsReadOnly();
 		// The device that last had input; at first a controller named "Controller" that the host can press.
 		public static InputDevice ActiveDevice { get; private set; }
+
+		// A button of any device is held.
+		internal static bool AnyButtonHeld => devices.Exists(d => d.AnyButtonHeld);
 
 		public static event Action<InputDevice> OnDeviceAttached;
 		public static event Action<InputDevice> OnDeviceDetached;

@@ -71,7 +71,7 @@ namespace InControl {
 			foreach (PlayerAction a in actions) a.Update();
 		}
 
-		// The first key or control pressed this frame that the options include becomes the listening action's binding (the host presses no mouse button).
+		// The first key, mouse button or control pressed this frame that the options include becomes the listening action's binding.
 		void FindBinding() {
 			BindingListenOptions options = ListenOptions;
 			BindingSource found = null;
@@ -79,6 +79,11 @@ namespace InControl {
 				foreach (KeyCode code in Input.KeysDown) {
 					Key key = KeyBindingSource.FromKeyCode(code);
 					if (key != Key.None) { found = new KeyBindingSource(key); break; }
+				}
+			}
+			if (found == null && options.IncludeMouseButtons) {
+				foreach (int button in Input.MouseButtonsDown) {
+					if (button <= (int)Mouse.MiddleButton) { found = new MouseBindingSource((Mouse)button); break; }
 				}
 			}
 			if (found == null && options.IncludeControllers) {

@@ -191,20 +191,25 @@ public class BossTests : GameTest {
 	}
 
 	// The cube as its arena holds it: a falling body on the floor, its turning mesh a child.
-	[Fact]
-	public void CubeBossHopsAtThePlayerAndLands() {
+	// The cube boss as its arena holds it, hopping at the player.
+	internal static CubeBoss cubeBoss(Vector3 pos) {
 		GameObject g = new GameObject("CubeBoss");
 		g.SetActive(false);
-		g.transform.position = new Vector3(0, 0, -10);
+		g.transform.position = pos;
 		g.AddComponent<Rigidbody>();
 		g.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
 		child(g, "Cube");
 		CubeBoss boss = g.AddComponent<CubeBoss>();
-		boss.target = player.transform;
+		boss.target = Boot.player.transform;
 		boss.jumpPower = 6;
 		boss.rotateSpeed = 2;
 		g.SetActive(true);
+		return boss;
+	}
 
+	[Fact]
+	public void CubeBossHopsAtThePlayerAndLands() {
+		GameObject g = cubeBoss(new Vector3(0, 0, -10)).gameObject;
 		EngineLoop.RunFor(0.5f);
 		Assert.True(g.transform.position.y > 1);
 		EngineLoop.RunFor(1);

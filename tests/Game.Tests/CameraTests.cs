@@ -90,4 +90,27 @@ public class CameraTests : GameTest {
 		Assert.False(obj.enabled);
 		Assert.Equal(0f, rig.transform.position.x, 1);
 	}
+
+	[Fact]
+	public void TheConsoleButtonStartsAndEndsPhotoMode() {
+		Camera cam = Camera.main;
+		float fov0 = cam.fieldOfView;
+		Input.SetButton("Console", true);
+		EngineLoop.RunFor(0.5f);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(rig.enabled);
+		Assert.Equal(100f, UI_Control.instance.topLeftUI.anchoredPosition.y, 1);
+		// The wheel zooms while the game stands still.
+		Input.Scroll(new Vector2(0f, 5f));
+		EngineLoop.Step();
+		Assert.Equal(fov0 - 5f, cam.fieldOfView, 3);
+
+		Input.SetButton("Console", false);
+		EngineLoop.Step();
+		Input.SetButton("Console", true);
+		EngineLoop.RunFor(0.5f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(rig.enabled);
+		Assert.Equal(-50f, UI_Control.instance.topLeftUI.anchoredPosition.y, 1);
+	}
 }

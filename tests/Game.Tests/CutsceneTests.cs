@@ -1,4 +1,5 @@
 // J22: cutscenes lock input, run on their timeline, can be skipped and hand control back; staged objects follow the keys.
+using InControl;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
@@ -112,5 +113,28 @@ public class CutsceneTests : GameTest {
 		EngineLoop.Step(2);
 		Assert.True(b.activeSelf);
 		Assert.False(a.activeSelf);
+	}
+
+	[Fact]
+	public void APadButtonSkipsABossIntro() {
+		CubeBoss boss = BossTests.cubeBoss(new Vector3(0f, 0f, 10f));
+		GameObject g = new GameObject("IntroCamera");
+		CutSceneCamera intro = g.AddComponent<CutSceneCamera>();
+		intro.boss = boss;
+		intro.modelAnim = intro.thisAnimator = g.AddComponent<Animator>();
+		intro.thisCamera = g.AddComponent<Camera>();
+		intro.playerSpawnPoint = g.transform;
+		intro.disableOnStartFight = new GameObject[0];
+		EngineLoop.Step(2);
+		intro.StartCutscene();
+		EngineLoop.RunFor(0.5f);
+		Assert.True(PlayerGlobal.instance.InputPaused());
+
+		InputManager.ActiveDevice.SetControl(InputControlType.Action1, 1);
+		EngineLoop.Step(2);
+		Assert.True(intro == null);
+		Assert.False(PlayerGlobal.instance.InputPaused());
+		Assert.False(g.activeSelf);
+		Assert.True(boss.HasFightStarted());
 	}
 }

@@ -18,8 +18,8 @@ public class InputTests : GameTest {
 		return Buttons.Tapped(id);
 	}
 
-	// A key-binding sub-menu with one keyboard item for the action id, as the options scene holds it.
-	static UIItemKeybind KeybindMenu(string bindId, out UIMenu_KeybindSubMenu menu) {
+	// A key-binding sub-menu with one item for the action id in the column of that kind of binding, as the options scene holds it.
+	static UIItemKeybind KeybindMenu(string bindId, out UIMenu_KeybindSubMenu menu, BindingSourceType bindingType = BindingSourceType.KeyBindingSource) {
 		GameObject m = new GameObject("KeyboardSubMenu");
 		menu = m.AddComponent<UIMenu_KeybindSubMenu>();
 		GameObject i = new GameObject("Bind " + bindId);
@@ -28,7 +28,7 @@ public class InputTests : GameTest {
 		UIItemKeybind item = i.AddComponent<UIItemKeybind>();
 		item.highlighter = new GameObject("Highlight");
 		item.bindId = bindId;
-		item.bindingType = BindingSourceType.KeyBindingSource;
+		item.bindingType = bindingType;
 		item.parent = menu;
 		item.text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
 		menu.column1 = new[] { item };
@@ -74,22 +74,41 @@ public class InputTests : GameTest {
 		Press(KeyCode.Space);
 		Assert.True(Buttons.IsListeningForBind());
 		Press(KeyCode.Space, false);
-		Press(KeyCode.G);
+		Press(KeyCode.H);
 		Assert.False(Buttons.IsListeningForBind());
-		Assert.Equal("G", item.text.text);
-		Press(KeyCode.G, false);
+		Assert.Equal("H", item.text.text);
+		Press(KeyCode.H, false);
 		Press(KeyCode.V);
 		Assert.False(Buttons.Held("Attack"));
 		Press(KeyCode.V, false);
-		Assert.True(TapSeen(KeyCode.G, "Attack"));
+		Assert.True(TapSeen(KeyCode.H, "Attack"));
 
 		// A restart: the bindings come back from the PlayerPrefs file.
 		EngineLoop.Reset();
 		Boot.Build();
 		EngineLoop.Step(2);
-		Press(KeyCode.G);
+		Press(KeyCode.H);
 		Assert.True(Buttons.Held("Attack"));
-		Assert.Equal("G", Buttons.instance.GetBindingName("Attack"));
+		Assert.Equal("H", Buttons.instance.GetBindingName("Attack"));
+	}
+
+	[Fact]
+	public void TheMouseColumnRebindsToThePressedMouseButton() {
+		UIItemKeybind item = KeybindMenu("MouseSlash", out UIMenu_KeybindSubMenu menu, BindingSourceType.MouseBindingSource);
+		EngineLoop.Step(2);
+		Assert.Equal("LeftButton", item.text.text);
+		menu.GainFocus(true);
+		Press(KeyCode.Space);
+		Press(KeyCode.Space, false);
+		Input.SetMouseButton(2, true);
+		EngineLoop.Step(2);
+		Assert.False(Buttons.IsListeningForBind());
+		Assert.Equal("MiddleButton", item.text.text);
+		Assert.True(Buttons.Held("MouseSlash"));
+		Input.SetMouseButton(2, false);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step(2);
+		Assert.False(Buttons.Held("MouseSlash"));
 	}
 
 	[Fact]

@@ -107,6 +107,31 @@ public class MeleeTests : GameTest {
 		Assert.Equal(0f, Boot.player.transform.position.y, 2);
 		Assert.False(Boot.player.GetComponent<PlungingAttack>().IsPlunging());
 		Assert.False(PlayerGlobal.instance.InputPaused());
+
+		// The slam leaves nothing in the way and is soon gone: a swing still reaches, and the player walks on over the spot.
+		Assert.Null(GameObject.Find("PlungeImpact(Clone)"));
+		Slash();
+		Assert.Equal(7f, enemy.GetCurrentHealth());
+		Vector3 landing = Boot.player.transform.position;
+		Input.SetKey(KeyCode.D, true);
+		EngineLoop.RunFor(2f);
+		Input.SetKey(KeyCode.D, false);
+		Assert.True(Vector3.Distance(landing, Boot.player.transform.position) > 3f);
+	}
+
+	[Fact]
+	public void AMouseClickSwingsTowardTheCursor() {
+		DamageableCharacter right = Enemy(0f), left = Enemy(0f);
+		right.transform.position = Boot.player.transform.position + Vector3.right;
+		left.transform.position = Boot.player.transform.position + Vector3.left;
+		Input.SetMousePosition(Camera.main.WorldToScreenPoint(right.transform.position));
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step(3);
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+		SwingClip();
+		Assert.Equal(4f, right.GetCurrentHealth());
+		Assert.Equal(5f, left.GetCurrentHealth());
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics, RaycastHit, Collision, ContactPoint and QueryTriggerInteraction (engine physics queries and contact messages): rays and sphere casts test the collider shapes; the fixed step moves bodies and sends OnTrigger*/OnCollision* Enter/Stay/Exit to overlapping colliders. No forces; the only collision response keeps moving bodies out of the static world.
+// Stand-in for UnityEngine.Physics, RaycastHit, Collision, ContactPoint and QueryTriggerInteraction (engine physics queries and contact messages): rays and sphere casts test the collider shapes; the fixed step moves bodies and sends OnTrigger*/OnCollision* Enter/Stay/Exit to overlapping colliders. No forces but gravity (Rigidbody); the only collision response keeps moving bodies out of the static world.
 using System;
 using System.Collections.Generic;
 
