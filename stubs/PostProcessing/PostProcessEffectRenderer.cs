@@ -41,7 +41,7 @@ namespace UnityEngine.Rendering.PostProcessing {
 		readonly Dictionary<Shader, PropertySheet> sheets = new Dictionary<Shader, PropertySheet>();
 
 		public PropertySheet Get(Shader shader) {
-			if (shader == null) throw new ArgumentException("Invalid shader (null)");
+			if (shader == null) throw new ArgumentException("A property sheet needs a shader.");
 			PropertySheet sheet;
 			if (!sheets.TryGetValue(shader, out sheet)) {
 				sheet = new PropertySheet();

@@ -243,6 +243,7 @@ public class MenuTests : GameTest {
 		Press(KeyCode.D);
 		Assert.True(cells[1].highlighter.activeSelf);
 		Assert.False(cells[0].highlighter.activeSelf);
+		Assert.StartsWith("truth_sword_desc", menu.itemInfoTextArea.text);
 		Press(KeyCode.E);
 		Assert.Equal("truth_sword", PlayerEquipment.instance.GetRightHandWeapon().id);
 		Assert.Equal("truth_sword", GameSave.GetSaveData().GetWeaponId());

@@ -16,7 +16,7 @@ namespace UnityEngine {
 					case 0: return x;
 					case 1: return y;
 					case 2: return z;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
+					default: throw new IndexOutOfRangeException("A Vector3 has components 0 to 2 only.");
 				}
 			}
 			set {
@@ -24,7 +24,7 @@ namespace UnityEngine {
 					case 0: x = value; break;
 					case 1: y = value; break;
 					case 2: z = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
+					default: throw new IndexOutOfRangeException("A Vector3 has components 0 to 2 only.");
 				}
 			}
 		}
