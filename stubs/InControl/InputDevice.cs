@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using UnityEngine;
 
 namespace InControl {
@@ -42,7 +43,7 @@ namespace InControl {
 		public TwoAxisInputControl DPad { get; } = new TwoAxisInputControl();
 		// A button (not a stick direction) went down this frame; one is held.
 		public bool AnyButtonWasPressed { get; private set; }
-		internal bool AnyButtonHeld { get; private set; }
+		internal bool AnyButtonHeld => current.Any(c => !IsStick(c.Key) && c.Value >= PressThreshold);
 
 		// Host side: the control's value from the next frame on (0..1; stick directions are separate controls).
 		public void SetControl(InputControlType control, float value) { setValues[control] = value; }
@@ -74,12 +75,9 @@ namespace InControl {
 			Axis(LeftStick, InputControlType.LeftStickLeft, InputControlType.LeftStickRight, InputControlType.LeftStickDown, InputControlType.LeftStickUp);
 			Axis(RightStick, InputControlType.RightStickLeft, InputControlType.RightStickRight, InputControlType.RightStickDown, InputControlType.RightStickUp);
 			Axis(DPad, InputControlType.DPadLeft, InputControlType.DPadRight, InputControlType.DPadDown, InputControlType.DPadUp);
-			AnyButtonWasPressed = AnyButtonHeld = false;
+			AnyButtonWasPressed = false;
 			foreach (InputControlType c in PressedThisFrame()) {
 				if (!IsStick(c)) AnyButtonWasPressed = true;
-			}
-			foreach (KeyValuePair<InputControlType, float> c in current) {
-				if (!IsStick(c.Key) && c.Value >= PressThreshold) AnyButtonHeld = true;
 			}
 		}
 
