@@ -65,6 +65,8 @@ namespace InControl {
 			}
 		}
 
+		internal IEnumerable<InputControlType> Held() { return current.Where(c => c.Value >= PressThreshold).Select(c => c.Key); }
+
 		internal static bool IsStick(InputControlType c) { return c >= InputControlType.LeftStickUp && c <= InputControlType.RightStickRight; }
 
 		internal void Update() {

@@ -1,6 +1,7 @@
 // Stand-in for InControl's PlayerActionSet, PlayerAction and PlayerTwoAxisAction (input plug-in): named actions read their bindings once a frame, can listen for a new binding, and save/load their bindings as text.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -8,7 +9,8 @@ namespace InControl {
 	public class PlayerActionSet {
 		readonly List<PlayerAction> actions = new List<PlayerAction>();
 		PlayerAction listening;
-		BindingSource replacing;
+		BindingSource replacing, pressed;
+		bool ready;
 
 		public PlayerActionSet() { InputManager.actionSets.Add(this); }
 
@@ -60,6 +62,8 @@ namespace InControl {
 		internal void Listen(PlayerAction action, BindingSource binding) {
 			listening = action;
 			replacing = binding;
+			ready = false;
+			pressed = null;
 		}
 
 		internal void StopListening(PlayerAction action) {
@@ -71,25 +75,36 @@ namespace InControl {
 			foreach (PlayerAction a in actions) a.Update();
 		}
 
-		// The first key, mouse button or control pressed this frame that the options include becomes the listening action's binding.
+		// The keys, mouse buttons and controls held now, of the kinds that the options include.
+		static IEnumerable<BindingSource> Held(BindingListenOptions options) {
+			if (options.IncludeKeys) {
+				foreach (KeyCode code in Input.KeysHeld) {
+					Key key = KeyBindingSource.FromKeyCode(code);
+					if (key != Key.None) yield return new KeyBindingSource(key);
+				}
+			}
+			if (options.IncludeMouseButtons) {
+				foreach (int button in Input.MouseButtonsHeld) {
+					if (button <= (int)Mouse.MiddleButton) yield return new MouseBindingSource((Mouse)button);
+				}
+			}
+			if (options.IncludeControllers) {
+				foreach (InputControlType c in InputManager.ActiveDevice.Held()) yield return new DeviceBindingSource(c);
+			}
+		}
+
+		// Once nothing that the options include is held, the first key, mouse button or control pressed becomes the listening action's binding when it is let go.
 		void FindBinding() {
 			BindingListenOptions options = ListenOptions;
-			BindingSource found = null;
-			if (options.IncludeKeys) {
-				foreach (KeyCode code in Input.KeysDown) {
-					Key key = KeyBindingSource.FromKeyCode(code);
-					if (key != Key.None) { found = new KeyBindingSource(key); break; }
-				}
+			if (pressed == null) {
+				BindingSource held = Held(options).FirstOrDefault();
+				if (!ready) ready = held == null;
+				else pressed = held;
+				return;
 			}
-			if (found == null && options.IncludeMouseButtons) {
-				foreach (int button in Input.MouseButtonsDown) {
-					if (button <= (int)Mouse.MiddleButton) { found = new MouseBindingSource((Mouse)button); break; }
-				}
-			}
-			if (found == null && options.IncludeControllers) {
-				foreach (InputControlType c in InputManager.ActiveDevice.PressedThisFrame()) { found = new DeviceBindingSource(c); break; }
-			}
-			if (found == null) return;
+			if (pressed.GetValue() >= InputDevice.PressThreshold) return;
+			BindingSource found = pressed;
+			pressed = null;
 
 			PlayerAction action = listening;
 			if (options.OnBindingFound != null && !options.OnBindingFound(action, found)) return;

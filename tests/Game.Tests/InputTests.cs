@@ -75,9 +75,9 @@ public class InputTests : GameTest {
 		Assert.True(Buttons.IsListeningForBind());
 		Press(KeyCode.Space, false);
 		Press(KeyCode.H);
+		Press(KeyCode.H, false);
 		Assert.False(Buttons.IsListeningForBind());
 		Assert.Equal("H", item.text.text);
-		Press(KeyCode.H, false);
 		Press(KeyCode.V);
 		Assert.False(Buttons.Held("Attack"));
 		Press(KeyCode.V, false);
@@ -92,6 +92,38 @@ public class InputTests : GameTest {
 		Assert.Equal("H", Buttons.instance.GetBindingName("Attack"));
 	}
 
+	// The action that works the menu takes a new key; the press that sets it does not click the menu again.
+	[Fact]
+	public void RebindingActionFromTheMenuEndsListening() {
+		UIItemKeybind item = KeybindMenu("Action", out UIMenu_KeybindSubMenu menu);
+		EngineLoop.Step(2);
+		Buttons.instance.SaveBindings();
+		string before = PlayerPrefs.GetString("Bindings");
+
+		menu.GainFocus(true);
+		Press(KeyCode.E);
+		Assert.True(Buttons.IsListeningForBind());
+		Press(KeyCode.E, false);
+		Press(KeyCode.H);
+		Press(KeyCode.H, false);
+		EngineLoop.Step(4);
+		Assert.False(Buttons.IsListeningForBind());
+		Assert.Equal("H", item.text.text);
+		menu.LoseFocus(true);
+		Assert.True(TapSeen(KeyCode.H, "Action"));
+		Press(KeyCode.H, false);
+		Press(KeyCode.E);
+		Assert.False(Buttons.Held("Action"));
+
+		Buttons.instance.SaveBindings();
+		string[] was = before.Split('\n'), now = PlayerPrefs.GetString("Bindings").Split('\n');
+		Assert.Equal(was.Length, now.Length);
+		for (int i = 0; i < was.Length; i++) {
+			if (was[i].StartsWith("Action=")) Assert.Equal(was[i].Replace("Key:E", "Key:H"), now[i]);
+			else Assert.Equal(was[i], now[i]);
+		}
+	}
+
 	[Fact]
 	public void TheMouseColumnRebindsToThePressedMouseButton() {
 		UIItemKeybind item = KeybindMenu("MouseSlash", out UIMenu_KeybindSubMenu menu, BindingSourceType.MouseBindingSource);
@@ -102,8 +134,12 @@ public class InputTests : GameTest {
 		Press(KeyCode.Space, false);
 		Input.SetMouseButton(2, true);
 		EngineLoop.Step(2);
+		Input.SetMouseButton(2, false);
+		EngineLoop.Step(2);
 		Assert.False(Buttons.IsListeningForBind());
 		Assert.Equal("MiddleButton", item.text.text);
+		Input.SetMouseButton(2, true);
+		EngineLoop.Step(2);
 		Assert.True(Buttons.Held("MouseSlash"));
 		Input.SetMouseButton(2, false);
 		Input.SetMouseButton(0, true);

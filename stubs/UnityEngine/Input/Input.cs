@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input and KeyCode (engine input): the keyboard, mouse and named-button state that the host sets; each frame starts by finding the keys and mouse buttons pressed since the last one, taking the scroll since then, and updating the InControl stand-in.
+// Stand-in for UnityEngine.Input and KeyCode (engine input): the keyboard, mouse and named-button state that the host sets; each frame starts by taking the wheel's turn since the previous one and updating the InControl stand-in.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -11,23 +11,19 @@ namespace UnityEngine {
 
 	public static class Input {
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-		static readonly List<KeyCode> pressedSince = new List<KeyCode>();
-		static KeyCode[] keysDown = new KeyCode[0];
 		static readonly HashSet<int> mouseHeld = new HashSet<int>();
-		static readonly List<int> mousePressedSince = new List<int>();
-		static int[] mouseDown = new int[0];
 		static readonly HashSet<string> buttonsHeld = new HashSet<string>();
 		static Vector2 scrollSince, scroll;
 
 		// Host side: what the player holds, where the mouse is (in screen pixels), how far the wheel turns.
 		public static void SetKey(KeyCode key, bool down) {
-			if (down && held.Add(key)) pressedSince.Add(key);
-			else if (!down) held.Remove(key);
+			if (down) held.Add(key);
+			else held.Remove(key);
 		}
 
 		public static void SetMouseButton(int button, bool down) {
-			if (down && mouseHeld.Add(button)) mousePressedSince.Add(button);
-			else if (!down) mouseHeld.Remove(button);
+			if (down) mouseHeld.Add(button);
+			else mouseHeld.Remove(button);
 		}
 
 		public static void SetButton(string buttonName, bool down) {
@@ -47,15 +43,11 @@ namespace UnityEngine {
 		public static bool GetButton(string buttonName) { return buttonsHeld.Contains(buttonName); }
 		public static bool anyKey => held.Count > 0 || mouseHeld.Count > 0 || InControl.InputManager.AnyButtonHeld;
 
-		// Keys and mouse buttons pressed since the previous frame, for this frame only.
-		internal static KeyCode[] KeysDown => keysDown;
-		internal static int[] MouseButtonsDown => mouseDown;
+		// Keys and mouse buttons held now.
+		internal static IEnumerable<KeyCode> KeysHeld => held;
+		internal static IEnumerable<int> MouseButtonsHeld => mouseHeld;
 
 		internal static void BeginFrame() {
-			keysDown = pressedSince.ToArray();
-			pressedSince.Clear();
-			mouseDown = mousePressedSince.ToArray();
-			mousePressedSince.Clear();
 			scroll = scrollSince;
 			scrollSince = Vector2.zero;
 			InControl.InputManager.Update();
@@ -63,11 +55,7 @@ namespace UnityEngine {
 
 		internal static void ResetAll() {
 			held.Clear();
-			pressedSince.Clear();
-			keysDown = new KeyCode[0];
 			mouseHeld.Clear();
-			mousePressedSince.Clear();
-			mouseDown = new int[0];
 			buttonsHeld.Clear();
 			mousePosition = Vector3.zero;
 			scroll = scrollSince = Vector2.zero;
