@@ -43,7 +43,7 @@ namespace InControl {
 		public TwoAxisInputControl DPad { get; } = new TwoAxisInputControl();
 		// A button (not a stick direction) went down this frame; one is held.
 		public bool AnyButtonWasPressed { get; private set; }
-		internal bool AnyButtonHeld => current.Any(c => !IsStick(c.Key) && c.Value >= PressThreshold);
+		internal bool AnyButtonHeld => Held().Any(c => !IsStick(c));
 
 		// Host side: the control's value from the next frame on (0..1; stick directions are separate controls).
 		public void SetControl(InputControlType control, float value) { setValues[control] = value; }
