@@ -143,8 +143,14 @@ public class AILookAtIK : MonoBehaviour
             ikScript = GetComponent<RootMotion.FinalIK.LookAtIK>();
         }
 
-        lookTarget = new GameObject("_PLAYER_look_target");
-        lookTarget.transform.position = ikScript.solver.target.position;
+        if (lookTarget == null)
+        {
+            lookTarget = new GameObject("_PLAYER_look_target");
+        }
+        if (ikScript && ikScript.solver.target != null)
+        {
+            lookTarget.transform.position = ikScript.solver.target.position;
+        }
         lookWeight = 1f;
         targetMasterWeight = 1f;
         targetWeight = 1f;
@@ -283,6 +289,11 @@ public class AILookAtIK : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (lookTarget)
+        {
+            Destroy(lookTarget);
+        }
+
         if (bipedScript)
         {
             Destroy(bipedScript);
