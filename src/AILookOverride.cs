@@ -53,6 +53,7 @@ public class AILookOverride : BaseLock
                         baseRange = currentIk.range;
                         currentIk.range = 50;
                         timer = lookTime;
+                        break;
 
                     }
                 }
