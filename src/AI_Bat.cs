@@ -31,6 +31,7 @@ public class AI_Bat : AI_Brain
         base.Start();
 
         angle = transform.rotation.eulerAngles.y;
+        wanderPoint = transform.position;
         realTurnSpeed = UnityEngine.Random.Range(-turnSpeed, turnSpeed);
         if (UnityEngine.Random.Range(0, 100) > 50) moveToggle = true;
 
