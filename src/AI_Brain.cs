@@ -355,8 +355,8 @@ public class AI_Brain : MonoBehaviour
         {
             diff.y = 0;
             diff.Normalize();
-            float ang = (Dot(look.forward, diff) + 1) * 0.5f * 360;
-            if (ang < 360 - fov)
+            float ang = Vector3.Angle(look.forward, diff);
+            if (ang > fov * 0.5f)
             {
                 return false;
             }

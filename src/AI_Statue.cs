@@ -108,11 +108,8 @@ public class AI_Statue : MonoBehaviour
             check1.y = 0;
             check1.Normalize();
 
-            float dot = Vector3.Dot(-pForward, check1);
-            dot += 1;
-            dot *= 0.5f;
-            dot *= 360;
-            if (dot < (360 - fov))
+            float ang = Vector3.Angle(-pForward, check1);
+            if (ang > fov * 0.5f)
             {
                 return false;
             }
