@@ -79,6 +79,7 @@ public class AI_Dash : MonoBehaviour
     {
         Debug.Log("Do Dash");
         resetTimer();
+        dashVector = transform.forward;
         dashVector.Normalize();
         control.SetLastInput(dashVector);
         dashPower.Dash();
