@@ -245,7 +245,7 @@ public class AI_Dodger : AI_Brain
                     //Made it to end without a hit
                     //check for a floor before returning true!
 
-                    if (Physics.RaycastNonAlloc(transform.position + Vector3.up * 0.25f + dashVector, Vector3.down, raycastHits, 3, Globals.instance.solidLayers) > 0)
+                    if (Physics.RaycastNonAlloc(transform.position + Vector3.up * 0.25f + newVec, Vector3.down, raycastHits, 3, Globals.instance.solidLayers) > 0)
                     {
                         dashVector = newVec;
                         return true;
@@ -427,7 +427,7 @@ public class AI_Dodger : AI_Brain
             transform.position = airPos;
             if (!didLand)
             {
-                movement.UpdateRotation(Time.fixedDeltaTime * 10, -dashVector.normalized, 180);
+                movement.UpdateRotation(Time.deltaTime * 10, -dashVector.normalized, 180);
             }
 
             if (jumpTween >= 1)
