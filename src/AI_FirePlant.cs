@@ -149,7 +149,7 @@ public class AI_FirePlant : AI_Brain
     {
         if (decay < 2)
         {
-            decay += Time.fixedDeltaTime / 1.2f;
+            decay += Time.deltaTime / 1.2f;
             for (int i = 0; i < meshes.Length; i++)
             {
                 meshes[i].GetPropertyBlock(_propBlock);
