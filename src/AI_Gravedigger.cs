@@ -668,7 +668,7 @@ public class AI_Gravedigger : AI_Brain
 
 	void spawnZombie(){
 		if(zombiePrefab){
-			int spawnPoint = Random.Range(0, zombiePoints.Length);
+			int spawnPoint = zombiePoints != null ? Random.Range(0, zombiePoints.Length) : 0;
 			GameNode pointNode = GameNode.GrabFurthestNode(transform.position, 20);
 			if(pointNode){
 				pointNode.PlayParticles();
@@ -736,7 +736,7 @@ public class AI_Gravedigger : AI_Brain
 			spawnZombie();
 			zCount ++;
 			zTimer = 0;
-			if(zCount > maxZombies){
+			if(zCount >= maxZombies){
 				isSpawningZombies = false;
 				pulser.SetPulse(false);
 			}
