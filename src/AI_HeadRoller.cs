@@ -411,8 +411,6 @@ public class AI_HeadRoller : AI_Wanderer
         Vector3 pos = bestPosCheck(testpos);
         dist = Vector3.Distance(pos, transform.position);
 
-        pos = bestPosCheck(playerdir);
-
         Vector3 dir = Quaternion.Euler(0.0f, 90.0f, 0.0f) * playerdir;
 
         Vector3 testpos2 = transform.position - dir;
