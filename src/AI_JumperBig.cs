@@ -172,7 +172,7 @@ public class AI_JumperBig : AI_Brain
 
         Debug.Log("JumpTo: " + v + " From: " + transform.position);
 
-        jumpVector = v - target;
+        jumpVector = v - transform.position;
 
         if(jumpVector.magnitude < 1.0f)
         {
@@ -238,7 +238,7 @@ public class AI_JumperBig : AI_Brain
         else
         {
            
-            jumpAttack = true;
+            jumpAttack = false;
             
         }
     }
@@ -395,7 +395,7 @@ public class AI_JumperBig : AI_Brain
         {
             if(lookIk.GetWeight() < 0.5f)
             {
-                lookIk.SetWeight(lookIk.GetWeight() + Time.fixedDeltaTime );
+                lookIk.SetWeight(lookIk.GetWeight() + Time.deltaTime );
             }
            
             lastKnownTargetPos = PlayerGlobal.instance.transform.position;
@@ -404,7 +404,7 @@ public class AI_JumperBig : AI_Brain
         }
         else 
         {
-           lookIk.SetWeight(lookIk.GetWeight() - Time.fixedDeltaTime / 0.5f);
+           lookIk.SetWeight(lookIk.GetWeight() - Time.deltaTime / 0.5f);
         }
     }
 
