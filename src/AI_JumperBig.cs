@@ -222,6 +222,7 @@ public class AI_JumperBig : AI_Brain
             anim.SetBool("falling", true);
         }
 
+        bool wasInAir = jumpTween < 1.0f;
         jumpTween += Time.fixedDeltaTime / jumpTime;
         
 
@@ -231,7 +232,7 @@ public class AI_JumperBig : AI_Brain
         transform.position = jumpStart + jumpCurve.Evaluate(jumpTween) * jumpVector 
             + jumpHeight.Evaluate(jumpTween) * jumpScale * Vector3.up;
 
-        if(jumpTween >= 1.0f)
+        if(wasInAir && jumpTween >= 1.0f)
         {
             land();
         }
@@ -252,6 +253,7 @@ public class AI_JumperBig : AI_Brain
             anim.SetBool("falling", true);
         }
 
+        bool wasInAir = jumpTween < 1.0f;
         jumpTween += Time.fixedDeltaTime / slamTime;
         
 
@@ -261,7 +263,7 @@ public class AI_JumperBig : AI_Brain
         transform.position = jumpStart + jumpCurve.Evaluate(jumpTween) * jumpVector 
             + jumpHeight.Evaluate(jumpTween) * slamHeightScale * Vector3.up;
 
-        if(jumpTween >= 1.0f)
+        if(wasInAir && jumpTween >= 1.0f)
         {
             land();
         }

@@ -202,6 +202,7 @@ public class AI_Jumperold : AI_Brain
             ck.SetBool("falling", true);
         }
 
+        bool wasInAir = jumpTween < 1;
         jumpTween += Time.fixedDeltaTime / jumpTime;
         if (jumpTween > 1)
         {
@@ -210,7 +211,7 @@ public class AI_Jumperold : AI_Brain
 
         transform.position = jumpStart + jumpCurve.Evaluate(jumpTween) * jumpVector + jumpHeight.Evaluate(jumpTween) * jumpScale * Vector3.up;
 
-        if (jumpTween >= 1)
+        if (wasInAir && jumpTween >= 1)
         {
             land();
         }
@@ -225,6 +226,7 @@ public class AI_Jumperold : AI_Brain
             ck.SetBool("falling", true);
         }
 
+        bool wasInAir = jumpTween < 1;
         jumpTween += Time.fixedDeltaTime / slamTime;
         if (jumpTween > 1)
         {
@@ -233,7 +235,7 @@ public class AI_Jumperold : AI_Brain
 
         transform.position = jumpStart + jumpCurve.Evaluate(jumpTween) * jumpVector + jumpHeight.Evaluate(jumpTween) * slamHeightScale * Vector3.up;
 
-        if (jumpTween >= 1)
+        if (wasInAir && jumpTween >= 1)
         {
             land();
         }
@@ -347,14 +349,14 @@ public class AI_Jumperold : AI_Brain
         {
             if (lookIk.GetWeight()<.5f)
             {
-                lookIk.SetWeight(lookIk.GetWeight() + Time.fixedDeltaTime);
+                lookIk.SetWeight(lookIk.GetWeight() + Time.deltaTime);
             }
             lastKnownTargetPos = PlayerGlobal.instance.transform.position;
             lookIk.LookAt(lastKnownTargetPos);
         }
         else
         {
-            lookIk.SetWeight(lookIk.GetWeight() - Time.fixedDeltaTime / .5f);
+            lookIk.SetWeight(lookIk.GetWeight() - Time.deltaTime / .5f);
         }
     }
 
