@@ -75,9 +75,10 @@ public class AI_MageBrain : AI_Brain
         Vector3 d = pos - transform.position;
         Vector3 l = Vector3.zero;
         d.y = 0;
+        float dist = d.magnitude;
         d.Normalize();
 
-        if (d.magnitude < attackRange - 4)
+        if (dist < attackRange - 4)
         {
             l = -d;
         }
@@ -224,7 +225,7 @@ public class AI_MageBrain : AI_Brain
     float decay;
     public override bool SetState(AIState newState)
     {
-        if (GetState() == AIState.Interrupt && ci >= 0)
+        if (GetState() == AIState.Interrupt && ci >= 0 && newState != AIState.Dead)
         {
             return false;
         }
@@ -342,7 +343,7 @@ public class AI_MageBrain : AI_Brain
         Debug.Log("Shoot");
         Vector3 direction = PlayerGlobal.instance.transform.position - shootBone.position;
         float angle = -spreadAngle * 0.5f;
-        float angleStep = (spreadAngle / (float)spreadMaxBullets) * 2;
+        float angleStep = spreadAngle / Mathf.Max(1.0f, spreadMaxBullets - 1);
         for (int i = 0; i < spreadMaxBullets; i++)
         {
             GameObject g = (GameObject)Instantiate(bulletPrefab, shootBone.position, Quaternion.identity);
