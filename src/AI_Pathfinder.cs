@@ -142,11 +142,11 @@ public class AI_Pathfinder : Seeker
 
     void createPathToPoint(Vector3 p)
     {
-        creatingPath = true;
         currentDestinationPoint = p;
 
         if (PlayerGlobal.instance != null)
         {
+            creatingPath = true;
             StartPath(transform.position + posOffset, currentDestinationPoint, onPathCreated);
         }
     }
@@ -223,7 +223,7 @@ public class AI_Pathfinder : Seeker
         if (thePath != null && wayPointCount < thePath.vectorPath.Count)
         {
             var nextCorner = thePath.vectorPath[wayPointCount];
-            var dirVec = nextCorner - transform.position + posOffset;
+            var dirVec = nextCorner - (transform.position + posOffset);
 
             dirVec.y = 0;
 
