@@ -55,7 +55,7 @@ public class AI_Patrol : MonoBehaviour
 
     private void nextNode()
     {
-        if (waitTimes[currentNode] > 0f)
+        if (currentNode < waitTimes.Length && waitTimes[currentNode] > 0f)
         {
             timer = waitTimes[currentNode];
             pathfinder.StopMovement();
@@ -81,8 +81,8 @@ public class AI_Patrol : MonoBehaviour
                 }
                 else
                 {
-                    currentNode = useNodes.Length - 2;
-                    reverse = true;
+                    currentNode = Mathf.Max(0, useNodes.Length - 2);
+                    reverse = useNodes.Length > 1;
                 }
             }
         }
