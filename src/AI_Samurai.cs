@@ -136,6 +136,8 @@ public class AI_Samurai : AI_Wanderer
                     {
                         leftSword.localRotation = slam_left;
                         rightSword.localRotation = slam_right;
+                        doDamageLeft();
+                        doDamageRight();
                         ci = 1f;
                     }
                     attackCount++;
