@@ -539,7 +539,10 @@ public class AI_SilentServant : AI_Brain
 		ck.SetBool("dead", true);
 		movement.Stop();
 		pathfinder.StopMovement();
-		headFireParticles.Stop();
+		if (headFireParticles)
+		{
+			headFireParticles.Stop();
+		}
 		if (weaponParticles)
 		{
 			weaponParticles.Stop();
