@@ -162,8 +162,8 @@ public class AI_Bat : AI_Brain
     {
         wanderPoint.x = UnityEngine.Random.Range(-1f, 1f);
         wanderPoint.z = UnityEngine.Random.Range(-1f, 1f);
-        wanderPoint = wanderPoint.normalized * UnityEngine.Random.Range(0f, maxWanderRange);
         wanderPoint.y = 0;
+        wanderPoint = wanderPoint.normalized * UnityEngine.Random.Range(0f, maxWanderRange);
         wanderPoint = spawnPoint + wanderPoint;
     }
 

@@ -133,6 +133,7 @@ public class AI_Slime : AI_Brain
     {
         wanderPoint.x = Random.Range(-1f, 1f);
         wanderPoint.z = Random.Range(-1f, 1f);
+        wanderPoint.y = 0;
         wanderPoint = spawnPoint + wanderPoint.normalized * Random.Range(0, maxWanderRange);
     }
     public float minHopWait, maxHopWait;
