@@ -53,6 +53,7 @@ public class AI_SludgeBrain : AI_Brain {
     /// Cleared at takeoff and set again by land, so land runs once per hop.
     /// </summary>
     bool wasOnGround;
+    bool spawned;
     bool hasTarget;
     Vector3 wanderTarget;
     bool wandering;
@@ -68,7 +69,7 @@ public class AI_SludgeBrain : AI_Brain {
         movement.SetRotationSpeed(10f);
         // Initial countdown, so the first Chase hop waits about one second.
         ci = 1f;
-        wasOnGround = true;
+        wasOnGround = !spawned;
         startPos = transform.position;
     }
 
@@ -366,6 +367,7 @@ public class AI_SludgeBrain : AI_Brain {
     public void Spawn (Vector3 velocity, bool doJump = true)
     {
         wasOnGround = false;
+        spawned = true;
         spawnTimer = Random.Range(0f, timeBetweenHops * 0.5f);
 
         movement = GetComponent<CharacterMovementControl>();
