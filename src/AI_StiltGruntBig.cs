@@ -27,10 +27,10 @@ public class AI_StiltGruntBig : AI_Wanderer
         movement.SetDefaultRotationOffset(180.0f);
         movement.SetShouldUpdateRotation(true);
         Transform[] pt = patrolTransforms.GetComponentsInChildren<Transform>();
-        patrolPoints = new Vector3[pt.Length];
+        patrolPoints = new Vector3[pt.Length - 1];
         for (int i = 0; i < patrolPoints.Length; i++)
         {
-            patrolPoints[i] = pt[i].position;
+            patrolPoints[i] = pt[i + 1].position;
         }
 
         SetState(AIState.Patrol);
