@@ -52,7 +52,7 @@ public class AOArea : MonoBehaviour
    private void Update()
    {
       //Set the AmbientOcclusion effect's color
-      if (timer > 0f)
+      if (timer > 0f && currentArea == this)
       {
          timer -= Time.deltaTime / fadeTime;
          if (timer < 0f)
