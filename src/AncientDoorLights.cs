@@ -28,6 +28,7 @@ public class AncientDoorLights : MonoBehaviour
     {
         if(initTimeWindow > 0)
         {
+            initTimeWindow--;
             if(key == null || key.IsUnlocked(true))
             {
                 initTimeWindow = 0;
