@@ -28,6 +28,10 @@ public class ArrowReturnPower : _ArrowPower
                     Destroy(arrowReturnInstance.gameObject);
                 }
             }
+            else
+            {
+                shotArrow = false;
+            }
         }
         else
         {
