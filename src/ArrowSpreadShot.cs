@@ -100,6 +100,7 @@ public class ArrowSpreadShot : _ArrowPower
         // =================================
         // SECOND ARROW ON THE NEGATIVE ANGLE
         // =================================
+        if (arrowCount >= arrows.Length) return;
         angle = (arrowCount / 2 + 1) * spreadAngle * flipper;
         angles[arrowCount] = angle;
         q = Quaternion.Euler(0f, angle, 0f);
