@@ -41,6 +41,7 @@ public class AvariceGlow : MonoBehaviour
         }
 
         active=false;
+        tween = 0.0f;
     }
 
     void Update()
