@@ -142,7 +142,7 @@ public class BaseLock : MonoBehaviour
 	{
 		if (!cs)
 		{
-			if (ct < baseUnlockDelay)
+			if (!force && ct < baseUnlockDelay)
 			{
 				ct += Time.deltaTime;
 				return;
