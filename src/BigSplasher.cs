@@ -36,6 +36,7 @@ public class BigSplasher : MonoBehaviour
         // The first ring starts at -0.5, so it runs half a unit of progress before it begins to
         // grow. Until Play is called its progress does not move, so cap stays 0.
         tweens[0] = -0.5f;
+        yScaler[0] = Random.Range(1 - randomHeightRange, 1 + randomHeightRange);
         for (int i = 0; i < rings.Length; i++)
         {
             // tempScale still holds its default zero vector here, so all rings start invisible.
