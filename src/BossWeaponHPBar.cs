@@ -14,6 +14,7 @@ public class BossWeaponHPBar : MonoBehaviour
 
     public float hitPauseTime = 0.5f;
     float waitTimer;
+    [SerializeField] bool debugDrainKey = false;
 
     float oldPercent = 1f;
     float currentPercent = 1f;
@@ -54,7 +55,7 @@ public class BossWeaponHPBar : MonoBehaviour
      
         if (active)
         {
-            if (Input.GetKey(KeyCode.A))
+            if (debugDrainKey && Input.GetKey(KeyCode.A))
             {
                 SetPercent(currentPercent - Time.deltaTime * 0.5f);
             }
