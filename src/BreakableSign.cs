@@ -21,7 +21,7 @@ public class BreakableSign : DamageableCharacter {
             {
                 initialMesh.enabled = false;
                 mainNpc.SetActive(false);
-                ButtonPromptArea bp = mainNpc.GetComponentInChildren<ButtonPromptArea>();
+                ButtonPromptArea bp = mainNpc.GetComponentInChildren<ButtonPromptArea>(true);
                 if (bp != null && bp.IsTriggered())
                     PlayerGlobal.instance.UnPauseInput();
                 bottomHalf.SetActive(true);
