@@ -181,7 +181,7 @@ public class Bullet : MonoBehaviour
 
 	protected virtual void OnCollisionEnter(Collision col)
 	{
-		if (alive)
+		if (alive && !col.collider.gameObject.GetComponent<Bumper>())
 			destroySelf(col);
 	}
 
