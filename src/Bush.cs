@@ -20,7 +20,7 @@ public class Bush : Damageable
     {
         base.Start();
         sparkOnHit = false;
-        particles = GetComponentInChildren<ParticleSystem>();
+        particles = GetComponentInChildren<ParticleSystem>(true);
 
         currentHealth = 1f;
 
