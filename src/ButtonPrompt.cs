@@ -75,7 +75,7 @@ public class ButtonPrompt : MonoBehaviour
 
 	void check() {
 		// With no text component, an empty key or no DialogueManager, the text is left as it is
-		// and done stays false, but the box is still resized.
+		// and done stays false, but the box is still resized when a text component exists.
 		if(textPrompt == null || prompt == "" || DialogueManager.instance == null) {
         } else {
 			currentLanguage = DialogueManager.GetCurrentLanguage();
@@ -173,11 +173,13 @@ public class ButtonPrompt : MonoBehaviour
 	}
 
 	void doResize() {
-		textTrans = textPrompt.GetComponent<RectTransform>();
-		textPrompt.ForceMeshUpdate(true);
-		// Gives the width of the rendered text, which sets the background width.
-		Vector2 linesSize = textPrompt.GetRenderedValues();
-		setSize(linesSize.x);
+		if(textPrompt != null) {
+			textTrans = textPrompt.GetComponent<RectTransform>();
+			textPrompt.ForceMeshUpdate(true);
+			// Gives the width of the rendered text, which sets the background width.
+			Vector2 linesSize = textPrompt.GetRenderedValues();
+			setSize(linesSize.x);
+		}
 		SetVisible(false);
 		scale = Vector3.zero;
 		scale.z = 1;
