@@ -311,7 +311,7 @@ public class ButtonPromptArea : MonoBehaviour
             {
                 // After completion, the area re-arms only when the target reports it is no longer
                 // triggered, input is unpaused, and resetTimer has counted down here.
-                if (!target.IsTriggered() && !PlayerGlobal.instance.InputPaused())
+                if ((!target || !target.IsTriggered()) && !PlayerGlobal.instance.InputPaused())
                 {
                     if (resetTimer <= 0)
                     {
