@@ -60,6 +60,8 @@ public class CameraFocusObject_Unlock : BaseLock
         if (unlocked)
         {
             // Forcing timer to 1 stops the animation if the object is re-enabled.
+            if (timer < 1 && lockPlayerInput)
+                PlayerGlobal.instance.UnPauseInput_Cutscene();
             timer = 1;
             focus.strength = 0;
         }
