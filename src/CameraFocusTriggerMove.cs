@@ -38,6 +38,7 @@ public class CameraFocusTriggerMove : BaseLock
         if (timer > 0)
         {
             PlayerGlobal.instance.UnPauseInput_Cutscene();
+            CameraMovementControl.instance.enabled = true;
         }
 
         timer = 0;
