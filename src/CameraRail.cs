@@ -212,9 +212,9 @@ public class CameraRail : CameraFocusArea
 
         //Do projection from the point but clamp it
         Vector3 lhs = point - origin;
-        // The Vector2 casts drop z, so the projection uses only x and y, and the clamp keeps the
+        // The projection uses all three axes, and the clamp keeps the
         // result between origin and end.
-        float dotP = Vector2.Dot((Vector2)lhs, (Vector2)heading);
+        float dotP = Vector3.Dot(lhs, heading);
         dotP = Mathf.Clamp(dotP, 0f, magnitudeMax);
         return origin + heading * dotP;
     }
