@@ -108,7 +108,7 @@ public class CameraRotationControl : MonoBehaviour
                 {
                     tween = 1.0f;
                     // The rotation held when the yaw tween ends is what Reset returns to.
-                    storedRotation = transform.localRotation;
+                    storedRotation = Quaternion.Euler(45, startAngle + (endAngle - startAngle) * tweenCurve.Evaluate(1f), 0);
                 }
 
                 angle = startAngle + (endAngle - startAngle) * tweenCurve.Evaluate(tween);
