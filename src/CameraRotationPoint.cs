@@ -41,19 +41,19 @@ public class CameraRotationPoint : MonoBehaviour {
 
             // Sides are tested in the order East, West, North, South, so leaving through a corner
             // counts as East or West.
-            if(PlayerGlobal.instance.transform.position.x > transform.position.x + box.size.x * 0.5f)
+            if(PlayerGlobal.instance.transform.position.x > box.bounds.max.x)
             {
                 exit(ExitWall.East);
             }
-            else if (PlayerGlobal.instance.transform.position.x < transform.position.x - box.size.x * 0.5f)
+            else if (PlayerGlobal.instance.transform.position.x < box.bounds.min.x)
             {
                 exit(ExitWall.West);
             }
-            else if (PlayerGlobal.instance.transform.position.z > transform.position.z + box.size.z * 0.5f)
+            else if (PlayerGlobal.instance.transform.position.z > box.bounds.max.z)
             {
                 exit(ExitWall.North);
             }
-            else if (PlayerGlobal.instance.transform.position.z < transform.position.z - box.size.z * 0.5f)
+            else if (PlayerGlobal.instance.transform.position.z < box.bounds.min.z)
             {
                 exit(ExitWall.South);
             }
