@@ -83,6 +83,7 @@ public class CharacterLightning : MonoBehaviour
     //flash
     Material[] baseMaterial;
     Material flashInstance;
+    Material electrocuteInstance;
     public Renderer[] flashMesh;
     float flashTimer;
     int flashCount;
@@ -117,6 +118,12 @@ public class CharacterLightning : MonoBehaviour
             }
         }
         flashInstance = Globals.instance.whiteFlashMaterial;
+        electrocuteInstance = new Material(Globals.instance.electrocuteMaterial);
+    }
+    private void OnDestroy() {
+        if(electrocuteInstance) {
+            Destroy(electrocuteInstance);
+        }
     }
     void updateFlash() {
         if(flashTimer > 0f && flashCount > 0 || flashCount > 0) {
@@ -127,9 +134,9 @@ public class CharacterLightning : MonoBehaviour
             if(flashTimer <= 0f) {
                 for(int i = 0; i < flashMesh.Length; i++) {
                     if(flashMesh[i]) {
-                        flashMesh[i].material = Globals.instance.electrocuteMaterial;
-                        flashMesh[i].material.SetColor("_Color", 4f * (flashState ? Globals.instance.flashLightningColor : Globals.instance.flashColor2));
-                        flashMesh[i].material.SetColor("_Color2", 4f * (flashState ? Globals.instance.flashColor2 : Globals.instance.flashLightningColor));
+                        flashMesh[i].sharedMaterial = electrocuteInstance;
+                        electrocuteInstance.SetColor("_Color", 4f * (flashState ? Globals.instance.flashLightningColor : Globals.instance.flashColor2));
+                        electrocuteInstance.SetColor("_Color2", 4f * (flashState ? Globals.instance.flashColor2 : Globals.instance.flashLightningColor));
                     }
                 }
                 flashTimer += maxFlashTime;
