@@ -319,7 +319,7 @@ public class ControllerIcons : MonoBehaviour
 		{
 			return "<sprite=8>";
 		}
-		else if (button == "Right Bumper")
+		else if (button == "rb" || button == "Right Bumper")
 		{
 			return "<sprite=9>";
 		}
@@ -400,7 +400,7 @@ public class ControllerIcons : MonoBehaviour
 		{
 			return "<sprite=8>";
 		}
-		else if (button == "Right Bumper")
+		else if (button == "rb" || button == "Right Bumper")
 		{
 			return "<sprite=9>";
 		}
