@@ -50,9 +50,18 @@ public class CopyTransform : MonoBehaviour {
             		transform.rotation=PlayerGlobal.GetCamera().transform.rotation;
 				}
 			}
+			else if(trackCameraFocus) {
+				if(CameraMovementControl.instance) {
+            		transform.position=CameraMovementControl.instance.transform.position;
+				}
+			}
 			else {
-            	transform.position=target.position+offset;
-            	transform.rotation=target.rotation;
+				if(copyPos) {
+            		transform.position=target.position+offset;
+				}
+				if(copyRot) {
+            		transform.rotation=target.rotation;
+				}
 			}
 		}
 	}
@@ -66,7 +75,9 @@ public class CopyTransform : MonoBehaviour {
 				}
 			}
 			else {
-            	transform.position=target.position+offset;
+				if(copyPos) {
+            		transform.position=target.position+offset;
+				}
 				if(copyRot) {
             		transform.rotation=target.rotation;
             	}
