@@ -26,6 +26,9 @@ public class CrackDoor : MonoBehaviour {
     }
 	
 	void Update () {
+        if (!open) {
+            return;
+        }
         tween += Time.deltaTime / maxTime;
         if (!didBurst) {
             mRend.material.SetFloat("_Cutoff", openCurve.Evaluate(tween));
