@@ -58,8 +58,8 @@ public class CrossTeleporter : MonoBehaviour
     {
         if (timer < 1)
         {
-            var tweenValue = movementTween.Evaluate(timer);
             timer += Time.deltaTime * 2;
+            var tweenValue = movementTween.Evaluate(Mathf.Min(timer, 1));
             transform.position = Vector3.Lerp(startPos, targetPos, tweenValue);
             transform.rotation = Quaternion.Lerp(startRotation, targetRotation, tweenValue);
 
