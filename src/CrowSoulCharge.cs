@@ -41,7 +41,7 @@ public class CrowSoulCharge : BaseLock
             didInit = true;
             renderers = GetComponentsInChildren<SkinnedMeshRenderer>();
             _propBlock = new MaterialPropertyBlock();
-            lightKey = GetComponent<BaseKey>();
+            lightKey = GetComponentInChildren<BaseKey>();
             anim = GetComponent<Animator>();
             particles = GetComponentInChildren<ParticleSystem>();
             for (int i = 0; i < renderers.Length; i++)
@@ -70,6 +70,7 @@ public class CrowSoulCharge : BaseLock
             killTimer -= Time.unscaledDeltaTime;
             if(killTimer <= 0)
             {
+                lightKey.transform.SetParent(transform.parent);
                 Destroy(gameObject);
             }
             return;
