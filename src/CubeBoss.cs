@@ -82,7 +82,7 @@ public class CubeBoss : _BOSS
         float newAngle = Mathf.Atan2(vNorm.x, vNorm.z) * Mathf.Rad2Deg;
         endYRot = Quaternion.Euler(0, newAngle, 0);
         startYRot = transform.localRotation;
-        newAngle += 45;
+        newAngle = Mathf.Repeat(newAngle + 225, 360) - 135;
 
         if (newAngle < -45)
         {
