@@ -208,7 +208,11 @@ public class Cutscene : ButtonTarget
 				}
 			}
 			//if timeline has ended
-			if(timeline.state == PlayState.Paused && playing)
+			if(timeline == null)
+			{
+				EndCutscene();
+			}
+			else if(timeline.state == PlayState.Paused && playing)
 			{
 				if(timeline.time <= 0)
 				{
