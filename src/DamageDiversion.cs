@@ -13,7 +13,7 @@ public class DamageDiversion : Damageable {
     {
        if(target!=null&&!target.IsInvul()) {
 		   Debug.Log("Hit");
-			target.ReceiveDamage(dmg, poiseDmg, originPos, hitPos, type, 1f);
+			target.ReceiveDamage(dmg, poiseDmg, originPos, hitPos, type, hitForce);
 			return true;
 		}
 		return false;
