@@ -609,7 +609,12 @@ public class DamageableCharacter : Damageable
     {
         if (deathPrefab != null)
         {
-            Instantiate(deathPrefab, transform);
+            GameObject deathEffect = Instantiate(deathPrefab, transform);
+
+            if (ragDollPrefab && currentDamageType != DamageType.Drown)
+            {
+                deathEffect.transform.SetParent(GameRoom.GetCurrentContents(), true);
+            }
         }
 
         if (dropPrefab)
