@@ -44,6 +44,7 @@ public class DamageableCharacterDodge : DamageableCharacter
             gameObject.SendMessage("DoDodge", SendMessageOptions.DontRequireReceiver);
             SetInvul(0.1f);
             OnCooldown();
+            doubleDodgeTimer = maxCooldownTime;
             return false;
         }
 
