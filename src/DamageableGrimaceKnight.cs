@@ -70,6 +70,10 @@ public class DamageableGrimaceKnight : DamageSingle
 				base.ReceiveDamage(dmg, poiseDmg, originPos, hitPos, type, hitForce);
 			}
 		}
+		else
+		{
+			base.ReceiveDamage(dmg, poiseDmg, originPos, hitPos, type, hitForce);
+		}
 		return true;
 	}
 
