@@ -30,7 +30,8 @@ public class DeathDoorOpener : MonoBehaviour
             lights[i].enabled = false;
         }
 
-        thisLight.enabled = true;
+        if (thisLight)
+            thisLight.enabled = true;
 
         ScreenShake.ShakeXY(4f, 20f, 20);
         PostprocessingControl.instance.SetChromatic(true);
