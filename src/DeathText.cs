@@ -181,6 +181,7 @@ public class DeathText : MonoBehaviour
             v.y += Random.Range(-0.001f, 0.001f) * textShakeIntensity;
             v.x *= Screen.width;
             v.y *= Screen.height;
+            textObj.transform.position = v;
             if (!restarted)
             {                
                 restartTimer += Time.deltaTime;
