@@ -62,7 +62,7 @@ public class DialogueManager : MonoBehaviour {
 	public static bool IsLatin() {
 		// The first six languages, English through Portuguese, count as Latin script; Russian and
 		// everything after it do not.
-		return (int)instance.currentLanguage < 6;
+		return (int)GetCurrentLanguage() < 6;
 	}
 
 	/// <summary>
@@ -159,7 +159,7 @@ public class DialogueManager : MonoBehaviour {
 		}
 
 		if( speechData != null ) {
-			return speechData.block[(int)instance.currentLanguage].lines;
+			return speechData.block[(int)instance.currentLanguage] != null ? speechData.block[(int)instance.currentLanguage].lines : null;
 		}
 
 		Debug.Log( "Couldnt find speech chain: " + id );
