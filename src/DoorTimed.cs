@@ -93,6 +93,7 @@ public class DoorTimed : MonoBehaviour
 		doneUnlock = false;
 		doneLock = true;
 		locking = true;
+		unlocking = false;
 		tween = 0.0f;
 		if(blocker)
         {
@@ -106,6 +107,7 @@ public class DoorTimed : MonoBehaviour
 		doneUnlock = true;
 		doneLock = false;
 		unlocking = true;
+		locking = false;
 		tween = 0.0f;
 		if (blocker)
 		{
