@@ -293,7 +293,7 @@ public class Elevator : MonoBehaviour
                 {
                     goingUp = false;
                     elevatorTween = 0f;
-                    updateMovement();
+                    transform.position = startPos + (endPos - startPos) * (invertDownCurve ? 1f - movementCurve.Evaluate(1f - elevatorTween) : movementCurve.Evaluate(elevatorTween));
                 }
             }
             else
@@ -304,7 +304,7 @@ public class Elevator : MonoBehaviour
                     {
                         goingUp = true;
                         elevatorTween = 1f;
-                        updateMovement();
+                        transform.position = startPos + (endPos - startPos) * (invertDownCurve ? 1f - movementCurve.Evaluate(1f - elevatorTween) : movementCurve.Evaluate(elevatorTween));
                     }
                 }
             }
