@@ -19,8 +19,9 @@ public class EnchantController : MonoBehaviour
     public int maxEnchants = 4;
     private _Enchant[] enchants;
     /// <summary>
-    /// Static, so equipped ids survive this component being destroyed and recreated; its length is
-    /// fixed at four, while the per-instance enchants array is sized by maxEnchants.
+    /// Static, so equipped ids survive this component being destroyed and recreated; its length
+    /// starts at four and grows to maxEnchants when that is larger, while the per-instance enchants
+    /// array is sized by maxEnchants.
     /// </summary>
     private static string[] enchantIds = new string[4];
 
@@ -51,6 +52,9 @@ public class EnchantController : MonoBehaviour
         // The slot array must exist before load runs, because load calls SetEnchant, which writes
         // into it.
         enchants = new _Enchant[maxEnchants];
+        if(enchantIds.Length < maxEnchants) {
+            System.Array.Resize(ref enchantIds, maxEnchants);
+        }
 
         load();
     }
