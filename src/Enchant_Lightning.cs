@@ -218,6 +218,7 @@ public class Enchant_Lightning : _Enchant
         // while offset still adds two units for LateUpdate.
         offset = Vector3.up * 2;
         originPos = sourcePoint;
+        weaponBone = null;
 
         Debug.Log("Start shock");
         targetList.Clear();
