@@ -53,7 +53,9 @@ public class EnemySpawner : BaseLock {
 		spawn = true;
 	}
 	protected virtual void completeBattle() {
-		if (completeKey.IsLocked()) {
+		if (completeKey == null) {
+			spawn = false;
+		} else if (completeKey.IsLocked()) {
 			spawn = false;
 			completeKey.Unlock();
 		}
