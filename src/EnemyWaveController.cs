@@ -73,6 +73,7 @@ public class EnemyWaveController : BaseLock {
 					currentIndex++;
 					if (currentIndex >= waveList.Length) {
 						completeBattle();
+						spawn = false;
 					}
 				}
 			} else {
@@ -83,7 +84,7 @@ public class EnemyWaveController : BaseLock {
 
 	protected override void Update() {
 		base.Update();
-		if (completeKey.IsUnlocked()) {
+		if (completeKey != null && completeKey.IsUnlocked()) {
 			if (endTimer < 1f) {
 				GameTools.SetGameTimeScale(timeSlowdown.Evaluate(endTimer));
 				endTimer += Time.unscaledDeltaTime/2f;
@@ -128,11 +129,13 @@ public class EnemyWaveController : BaseLock {
 	public string wwiselastKill = "WaveBattleLastKill";
 
 	void completeBattle() {
-		if (completeKey.IsLocked()) {
+		if (completeKey == null || completeKey.IsLocked()) {
 			Debug.Log("BATTLETEST: Complete");
 			spawn = false;
 			SoundEngine.Event(wwiselastKill, gameObject);
-			completeKey.Unlock();
+			if (completeKey != null) {
+				completeKey.Unlock();
+			}
 			FovZoom.instance.Zoom(endZoomPower, 2f, zoomCurve);
 			if (dissolveCorpses) {
 				RagdollControl.dissolveCorpses = false;
