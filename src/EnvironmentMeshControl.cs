@@ -161,6 +161,7 @@ public class EnvironmentMeshControl : MonoBehaviour
                 MeshCollider newCol = newObject.AddComponent<MeshCollider>();
 
                 Mesh newMesh = new Mesh();
+                newMesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
                 CombineInstance[] combineInstances = listDictionary[entry.Key].ToArray();
                 newMesh.CombineMeshes(combineInstances);
 

@@ -13,6 +13,8 @@ namespace UnityEngine {
 		public int vertexCount => verts.Length;
 		public int subMeshCount => subMeshes.Count;
 		public Bounds bounds { get; set; }
+		// Kept only: indices here are plain ints, so no format limits a mesh's size.
+		public Rendering.IndexFormat indexFormat { get; set; }
 
 		public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
 		// Normals, colours and UVs only shade a mesh; nothing is drawn here.
@@ -61,4 +63,8 @@ namespace UnityEngine {
 		public Mesh sharedMesh { get; set; }
 		public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
 	}
+}
+
+namespace UnityEngine.Rendering {
+	public enum IndexFormat { UInt16, UInt32 }
 }
