@@ -41,10 +41,13 @@ public class Explosion : MonoBehaviour
         if (postProcess)
         {
             PostProcessCam_Explode.Explode(0.2f);
+            if (localLight != null) localLight.enabled = true;
             if (shadowCaster != null)
             {
+                shadowCaster.SetActive(true);
                 for (int i = 0; i < shadowCaster.transform.childCount; ++i)
                 {
+                    shadowCaster.transform.GetChild(i).gameObject.SetActive(true);
                     shadowCaster.transform.GetChild(i).localPosition += new Vector3(UnityEngine.Random.Range(-2f, 2f), UnityEngine.Random.Range(-2f, 2f), UnityEngine.Random.Range(-2f, 2f));
                     if (UnityEngine.Random.Range(0, 100) < 30) shadowCaster.transform.GetChild(i).gameObject.SetActive(false);
                 }
