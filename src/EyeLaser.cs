@@ -41,7 +41,15 @@ public class EyeLaser : MonoBehaviour
         sleepanim = true;
         rCheck = GetComponent<RangedActivationCheck>();
         renderers = GetComponentsInChildren<SkinnedMeshRenderer>();
-        baseMaterial = renderers[0].sharedMaterial;
+        Material sharedBase = renderers[0].sharedMaterial;
+        baseMaterial = new Material(sharedBase);
+        for (int i = 0; i < renderers.Length; i++)
+        {
+            if (renderers[i].sharedMaterial == sharedBase)
+            {
+                renderers[i].sharedMaterial = baseMaterial;
+            }
+        }
         baseMaterial.SetColor("_EmissionColor", glowColor * glowPower);
         bodies = GetComponentsInChildren<Rigidbody>();
         anim = GetComponent<Animator>();
@@ -135,12 +143,20 @@ public class EyeLaser : MonoBehaviour
             angle = Mathf.LerpAngle(angle, startAngle, Time.deltaTime / rotationTime*2);
             eyeBone.rotation = Quaternion.Euler(0, angle, elevationAngle);
 
-            if (angle <= startAngle+5 && angle >= startAngle-5)
+            if (Mathf.Abs(Mathf.DeltaAngle(angle, startAngle)) <= 5)
             {
                 restartSleepAnim();
             }
         }
         updateGlow();
+    }
+
+    void OnDestroy()
+    {
+        if (baseMaterial)
+        {
+            Destroy(baseMaterial);
+        }
     }
 
     void restartSleepAnim()

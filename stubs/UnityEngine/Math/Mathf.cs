@@ -29,10 +29,12 @@ namespace UnityEngine {
 		public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
 
 		// Lerp that takes the short way round when angles wrap at 360 degrees.
-		public static float LerpAngle(float a, float b, float t) {
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f) delta -= 360f;
-			return a + delta * Clamp01(t);
+		public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
+
+		// Shortest signed difference from current to target, in -180..180 degrees.
+		public static float DeltaAngle(float current, float target) {
+			float delta = Repeat(target - current, 360f);
+			return delta > 180f ? delta - 360f : delta;
 		}
 
 		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
