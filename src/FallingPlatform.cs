@@ -175,7 +175,7 @@ public class FallingPlatform : MonoBehaviour
     void updateMaterial()
     {
         float height = startPos.y - transform.position.y - minFallDistance;
-        height /= maxFallDistance;
+        height /= (maxFallDistance - minFallDistance);
         if (height < 0)
         {
             height = 0;
