@@ -49,7 +49,7 @@ public class FireColumnBullet : Bullet {
 		Debug.Log("FireColumnPool AddColumn");
 		lastSpawnPoint = p;
 		RaycastHit h;
-		if (FireColumnPool.pool && Physics.Raycast(transform.position, Vector3.down, out h, 6f, Globals.instance.solidLayers)) {
+		if (FireColumnPool.pool && Physics.Raycast(p, Vector3.down, out h, 6f, Globals.instance.solidLayers)) {
 			FireColumn col = FireColumnPool.pool.GetFireColumn();
 			if (col) {
 				if (sineOffset > 0f) {
@@ -63,8 +63,10 @@ public class FireColumnBullet : Bullet {
 	}
 	void checkSpawn() {
 		vTemp = transform.position - lastSpawnPoint;
-		if (vTemp.magnitude >= distPerColumn) {
+		while (vTemp.magnitude >= distPerColumn) {
 			addColumn(lastSpawnPoint + vTemp.normalized * distPerColumn);
+			vTemp = transform.position - lastSpawnPoint;
+			if (distPerColumn <= 0f) break;
 		}
 	}
 
