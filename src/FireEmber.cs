@@ -154,7 +154,7 @@ public class FireEmber : MonoBehaviour
 	private void OnTriggerEnter(Collider other)
 	{
         Damageable d = other.transform.GetComponent<Damageable>();
-		if (d != null && !d.IsInvul())
+		if (alive && d != null && !d.IsInvul())
 		{
             d.ReceiveDamage(1f, 0, transform.position, other.transform.position, Damageable.DamageType.Fire, 1f);
 
