@@ -42,7 +42,7 @@ public class FireFurnace : FireLamp
                 {
                     lidSpeed = maxLidSpeed;
                 }
-                lidAngle += lidSpeed;
+                lidAngle += lidSpeed * Time.deltaTime * 60;
                 lid.localRotation = Quaternion.Euler(0, 0, lidAngle);
             }
         }
