@@ -86,7 +86,7 @@ public class FireLantern : MonoBehaviour
         }
         else
         {
-            spawnTimer = popTimer;
+            spawnTimer = Mathf.Max(popTimer, Mathf.Epsilon);
         }
     }
 
