@@ -142,6 +142,7 @@ public class FlowerBoss : _BOSS
 
 				    control.slowDownMultiplier = 0.9f;
 				    currentTargetPos = getRoomEdgePosition();
+				    pathfinder.MoveToPoint(currentTargetPos, 2);
 				    break;
 			    case AIState.Dash:
 				    bigDashFailsafe = 10;
@@ -337,10 +338,12 @@ public class FlowerBoss : _BOSS
 	}
     private void spawnRootFinalStand()
     {
+	    rootList.RemoveAll(root => root == null);
 	    if (rootList.Count <= 4)
 	    {
 		    var r = Instantiate(rootPrefab, PlayerGlobal.instance.transform.position, Quaternion.identity);
 		    currentRootAttack = r.GetComponent<RootAttack>();
+		    rootList.Add(currentRootAttack);
 		    currentRootAttack.maxSpeed = 40f;
 		    currentRootAttack.acceleration = 0.2f;
 	    }
