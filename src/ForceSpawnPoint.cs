@@ -45,6 +45,7 @@ public class ForceSpawnPoint : MonoBehaviour
         }
 
         useThis = true;
+        justStarted = true;
 
         if ((bool)forceLock) forceLock.ForceCheck();
         if ((bool)CameraMovementControl.instance) CameraMovementControl.instance.BecomeActive();
