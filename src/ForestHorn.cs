@@ -17,7 +17,7 @@ public class ForestHorn : MonoBehaviour {
 
 	void FixedUpdate()
 	{
-		if (hornMesh && hornMesh.enabled)
+		if (hornMesh && hornMesh.enabled && GameSave.currentSave != null)
 		{
 			if (GameSave.currentSave.IsKeyUnlocked(keyId))
 			{
