@@ -42,6 +42,9 @@ public class ForestSpirit : MonoBehaviour {
     private void OnDestroy() {
         if (ForestSpiritController.instance) {
             ForestSpiritController.instance.RemoveSpirit(this);
+            if (state == SpiritState.Conga) {
+                ForestSpiritController.instance.RemoveConga(this);
+            }
         }
     }
     private void addToList() {
