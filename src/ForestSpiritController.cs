@@ -268,7 +268,7 @@ public class ForestSpiritController : MonoBehaviour
             index--;
             prevTotalDist = totalDist;
         }
-        return Vector3.zero;
+        return trackedPointList[index + 1] + (trackedPointList[index] - trackedPointList[index + 1]).normalized * (dist - prevTotalDist);
     }
 
     Vector3 lastQueued;
