@@ -93,8 +93,8 @@ public class FovZoom : MonoBehaviour
     }
 
     public void ZoomTemp(float f, float t) {
-        // A new zoom is dropped whenever timer is above zero.
-        if (timer > 0) {
+        // A new zoom is dropped while timer is above zero and below maxTime.
+        if (timer > 0 && timer < maxTime) {
             return; // ignore lower priority zoom
         }
 
