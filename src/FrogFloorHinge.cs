@@ -218,7 +218,7 @@ public class FrogFloorHinge : MonoBehaviour
                         Vector3 v = startPos - returnStartPos;
                         body.MovePosition(returnStartPos + v * returnCurve.Evaluate(returnTween));
 
-                        body.MoveRotation(Quaternion.Lerp(returnStartRotation, Quaternion.identity, returnCurve.Evaluate(returnTween)));
+                        body.MoveRotation(Quaternion.Lerp(returnStartRotation, Quaternion.Euler(startRotationEuler), returnCurve.Evaluate(returnTween)));
                     } 
                 }
             }
