@@ -128,6 +128,7 @@ public class FrogSeptre : DamageableCharacter
 
         pulseOrigin = transform.position;
         pulseOrigin.y = startHeight;
+        radius = 0;
 
         for (int i = 0; i < tileList.Length; i++)
         {
