@@ -120,7 +120,7 @@ public class GameRoom : MonoBehaviour
 
     void Update()
     {
-        if (fogColor.a > 0)
+        if (fogColor.a > 0 && IsCurrentRoom())
         {
             float l = CameraMovementControl.instance.transform.position.y;
             PostprocessingControl.instance.SetFogStartDistance(fogNear + l);
@@ -185,7 +185,9 @@ public class GameRoom : MonoBehaviour
             shortcutDoor.SetAsRespawnDoor();
         }
 
-        Debug.Log("Fade out and enter new room: " + ScreenFade.instance.IsFaderVisible() + " " + ScreenFade.instance.IsFading());
+        GameRoom previousRoom = currentRoom;
+        if (ScreenFade.instance != null)
+            Debug.Log("Fade out and enter new room: " + ScreenFade.instance.IsFaderVisible() + " " + ScreenFade.instance.IsFading());
         if (ScreenFade.instance != null && !ScreenFade.instance.overrideFade)
         {
             startedFade = true;
@@ -205,12 +207,12 @@ public class GameRoom : MonoBehaviour
             becomeActiveRoom();
         }
 
-        if (currentRoom != null)
-            if (currentRoom.outSideRoom && !outSideRoom)
+        if (previousRoom != null)
+            if (previousRoom.outSideRoom && !outSideRoom)
             {
                 SoundEngine.Switch("RoomState", "Inside", PlayerGlobal.instance.gameObject);
             }
-            else if (!currentRoom.outSideRoom && outSideRoom)
+            else if (!previousRoom.outSideRoom && outSideRoom)
             {
                 SoundEngine.Switch("RoomState", "Outside", PlayerGlobal.instance.gameObject);
             }
@@ -613,7 +615,7 @@ public class GameRoom : MonoBehaviour
         {
             for (int n = 0; n < mesh[i].sharedMesh.vertexCount; n++)
             {
-                v = (mesh[i].transform.rotation * mesh[i].sharedMesh.vertices[n]) + mesh[i].transform.position;
+                v = mesh[i].transform.TransformPoint(mesh[i].sharedMesh.vertices[n]);
                 if (v.x < lowest.x)
                     lowest.x = v.x;
                 if (v.y < lowest.y)
