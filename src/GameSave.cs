@@ -49,11 +49,11 @@ public class GameSave
 		{
 			string lines = "";
 			lines += "GAMESAVE: bool keys: \n";
-			for (int i = 0; i < boolKeys.Count; i++) {
+			for (int i = 0; boolKeys != null && i < boolKeys.Count; i++) {
 				lines += " - key[bool]: " + boolKeys[i] + "\n";
 			}
 			lines += "GAMESAVE: int keys: \n";
-			for (int i = 0; i < intKeys.Count; i++) {
+			for (int i = 0; intKeys != null && i < intKeys.Count; i++) {
 				lines += " - key[int]: " + intKeys[i].id + " Value: " + intKeys[i].value + "\n";
 			}
 			lines += "GAMESAVE: spawnScene: " + spawnScene + "\n";
@@ -271,8 +271,7 @@ public class GameSave
 			}
 
 			Debug.Log ("Temp spawn LevelSpawn.currentSpawnID: " + LevelSpawn.currentSpawnID + " spawnIdT: " + spawnIdT);
-		}
-		if (spawnId != "") {
+		} else if (spawnId != "") {
 			LevelSpawn.currentSpawnID = spawnId;
 			Debug.Log ("Override spawn LevelSpawn.currentSpawnID: " + LevelSpawn.currentSpawnID + " with: " + spawnId);
 		}
@@ -289,7 +288,7 @@ public class GameSave
 		System.TimeSpan t = System.TimeSpan.FromSeconds( saveData.gameTime );     
 
 		return string.Format("{0:D2}:{1:D2}:{2:D2}", 
-		                     t.Hours, 
+		                     (int)t.TotalHours, 
 		                     t.Minutes, 
 		                     t.Seconds, 
 		                     t.Milliseconds);
@@ -554,6 +553,7 @@ public class GameSave
 		}
 
 		data.weapon = weaponId;
+		data.arrows = arrowId;
 		if (PlayerEquipment.instance)
 		{
 			InventoryItem weapon = PlayerEquipment.instance.GetRightHandWeapon ();
