@@ -35,8 +35,8 @@ public class Globals : MonoBehaviour {
     public Color flashColor0 = new Color(1, 1, 1, 1);
     public Color flashColor1 = new Color(1, 0, 0, 0.8f);
     public Color flashColor2 = new Color(0, 0, 0, 1);
-    public Color glowColor = new Color(227f, 101f, 255f, 255f);
-    public Color pink = new Color(227f, 101f, 255f, 255f);
+    public Color glowColor = new Color(227f/255f, 101f/255f, 255f/255f, 255f/255f);
+    public Color pink = new Color(227f/255f, 101f/255f, 255f/255f, 255f/255f);
     public Color flashLightningColor = new Color(0.1f, 0.1f, 0.1f, 1);
     public Color flashBurnColor0 = new Color(0.1f, 0.1f, 0.1f, 1);
     public Color flashBurnColor1 = new Color(0.1f, 0.1f, 0.1f, 1);
