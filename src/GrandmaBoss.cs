@@ -132,6 +132,7 @@ public class GrandmaBoss : AI_Brain
 
         if ((enterTrigger==null)||enterTrigger.IsUnlocked())
         {
+			startMusic();
 			SetState(AIState.Teleport);
 		}
 	}
