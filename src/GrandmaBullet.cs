@@ -9,6 +9,7 @@ public class GrandmaBullet : Bullet
     override public void Shoot(Vector3 dir, float power = 1f)
     {
         base.Shoot(dir, power);
+        scale = 0f;
         vScale.x = vScale.y = vScale.z = scale;
         timedEnd = 10f;
         transform.localScale = vScale;
