@@ -110,7 +110,7 @@ public class HitKeyAB : Damageable {
 	
 	public override bool ReceiveDamage(float dmg, float poiseDmg, Vector3 originPos, Vector3 hitPos, DamageType type = DamageType.Standard, float hitForce = 1f){
 	
-		if(!IsInvul())
+		if(canBeHit && !IsInvul())
 		{
 			if(!key.active)		//Unlock the switch
 			{
