@@ -27,7 +27,7 @@ public class InputLock : MonoBehaviour
     {
         // Share of the lock already elapsed; e.g. Lock(0.5) with 0.2 s gone gives 1 - 0.3/0.5 =
         // 0.4.
-        float result = (1 - (timer / startTime));
+        float result = (startTime > 0) ? (1 - (timer / startTime)) : 1;
 
         return result;
     }
