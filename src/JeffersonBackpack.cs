@@ -228,7 +228,7 @@ public class JeffersonBackpack : MonoBehaviour
 
 	private void checkTextBuffer()
 	{
-		if (bufferText != "" && canShowText())
+		if (!string.IsNullOrEmpty(bufferText) && canShowText())
 		{
 			showText(bufferText);
 			bufferText = "";
