@@ -36,7 +36,7 @@ public class JeffersonBackpackJumper : MonoBehaviour
 	void turnOn()
 	{	
 		anim.enabled = true;
-		dBone.enabled = true;
+		if (dBone) dBone.enabled = true;
 		for (int i = 0; i < renderers.Length; i++)
 		{
 			renderers[i].enabled = true;
@@ -51,7 +51,6 @@ public class JeffersonBackpackJumper : MonoBehaviour
 			renderers[i].enabled = false;
 		}
 		dBone = GetComponent<DynamicBone>();
-		dBone.enabled = false;
 		if (dBone)
 		{
 			dBone.enabled = false;
