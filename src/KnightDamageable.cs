@@ -72,9 +72,15 @@ public class KnightDamageable : DamageableCharacter
             anim.Play("Flinch", 1);
         }
 
-        base.ReceiveDamage(dmg, poiseDmg, originPos, hitPos, type, hitForce);
+        if (!base.ReceiveDamage(dmg, poiseDmg, originPos, hitPos, type, hitForce))
+        {
+            return false;
+        }
 
-        particleDripper.Emit(5);
+        if (particleDripper)
+        {
+            particleDripper.Emit(5);
+        }
 
         flashTween += 0.15f;
 
