@@ -68,7 +68,7 @@ public class LadderLock : Ladder
                     timer += 0.05f;
                     SoundEngine.Switch("GroundMaterial", "Ladder", gameObject);
                     SoundEngine.Event("Step", gameObject);
-                    if (sectionCount <= 0)
+                    if (sectionCount < 0)
                     {
                         climbable = true;
                     }
