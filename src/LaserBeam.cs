@@ -49,7 +49,10 @@ public class LaserBeam : MonoBehaviour
     {
         Debug.Log("!!!!!!!!!!!!!! START LASER");
         doneDamage = false;
-        oldAmbientColor = RenderSettings.ambientLight;
+        if (tween <= 0)
+        {
+            oldAmbientColor = RenderSettings.ambientLight;
+        }
 
         shoot = true;
         mesh.enabled = true;
@@ -57,16 +60,19 @@ public class LaserBeam : MonoBehaviour
 
         position = startTransform.position;
 
-        room = GameRoom.currentRoom;
-        lights = room.GetComponentsInChildren<Light>();
-
-        lightIntensities = new float[lights.Length];
-        lightStates = new bool[lights.Length];
-
-        for (int i = 0; i < lights.Length; i++)
+        if (tween <= 0)
         {
-            lightIntensities[i] = lights[i].intensity;
-            lightStates[i] = lights[i].enabled;
+            room = GameRoom.currentRoom;
+            lights = room.GetComponentsInChildren<Light>();
+
+            lightIntensities = new float[lights.Length];
+            lightStates = new bool[lights.Length];
+
+            for (int i = 0; i < lights.Length; i++)
+            {
+                lightIntensities[i] = lights[i].intensity;
+                lightStates[i] = lights[i].enabled;
+            }
         }
 
         transform.LookAt(aimTarget.transform);
