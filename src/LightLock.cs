@@ -53,7 +53,9 @@ public class LightLock : BaseLock
 	{
 		if(mesh.materials.Length > 1)
 		{
-			mesh.materials[1] = unlockedMaterial;
+			Material[] mats = mesh.materials;
+			mats[1] = unlockedMaterial;
+			mesh.materials = mats;
 			
 			useMaterial = mesh.materials[1];
 		}
