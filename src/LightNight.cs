@@ -122,6 +122,8 @@ public class LightNight : MonoBehaviour
 				dayIntensity = daytimeLight.intensity;
 				dayShadowIntensity = daytimeLight.shadowStrength;
 				dayColor = daytimeLight.color;
+			}
+			if(nightLight != null) {
 				nightRotation = nightLight.transform.rotation;
 				nightIntensity = nightLight.intensity;
 				nightShadowIntensity = nightLight.shadowStrength;
