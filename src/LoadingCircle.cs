@@ -42,6 +42,10 @@ public class LoadingCircle : MonoBehaviour
                 // At five units per second, a full circle at 1 drains to zero in about 0.2
                 // seconds.
                 percent -= Time.deltaTime * 5;
+                if (percent <= 0)
+                {
+                    textObject.SetActive(false);
+                }
             }
             instance.meshRenderer.material.SetFloat("_Percent", percent);
         }
