@@ -120,7 +120,7 @@ public class LocTextTMP : MonoBehaviour {
 			if( forceOneLine ) {
 				// Walking backwards keeps the unvisited indices valid while characters are
 				// removed.
-				for(int i = text.text.Length - 1; i > 0; --i) {
+				for(int i = text.text.Length - 1; i >= 0; --i) {
 					if(text.text[i].Equals('\n')) {
 						text.text = text.text.Remove(i, 1);
 					}
