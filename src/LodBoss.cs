@@ -616,7 +616,7 @@ public class LodBoss : AI_Brain
         {
             if (fadeValue < 1f)
             {
-                fadeValue += Time.fixedDeltaTime * 2.5f;
+                fadeValue += Time.deltaTime * 2.5f;
                 if (fadeValue > 1f)
                 {
                     fadeValue = 1f;
@@ -628,7 +628,7 @@ public class LodBoss : AI_Brain
         {
             if (fadeValue > 0f)
             {
-                fadeValue -= Time.fixedDeltaTime * 2.5f;
+                fadeValue -= Time.deltaTime * 2.5f;
                 if (fadeValue < 0f)
                 {
                     fadeValue = 0f;
