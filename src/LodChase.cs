@@ -77,6 +77,8 @@ public class LodChase : MonoBehaviour
 
 	private bool drop;
 
+	private bool landed;
+
 	private float justHitCooldown;
 
 	private float introTween;
@@ -166,7 +168,7 @@ public class LodChase : MonoBehaviour
 		}
 		if (finishedChase)
 		{
-			if (drop)
+			if (drop && !landed)
 			{
 				// Within 0.25 units above the drop point, the boss snaps onto it, plays land and
 				// switches to the Enemy layer.
@@ -175,6 +177,7 @@ public class LodChase : MonoBehaviour
 					base.transform.position = endDropPoint.position;
 					anim.SetTrigger("land");
 					base.gameObject.layer = LayerMask.NameToLayer("Enemy");
+					landed = true;
 				}
 				else
 				{
