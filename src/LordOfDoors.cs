@@ -434,6 +434,7 @@ public class LordOfDoors : _BOSS
 		{
 			Vector3 diff = PlayerGlobal.instance.transform.position - transform.position;
 			GameObject obj = Instantiate(weaponThrowPrefab, transform.position + diff.normalized * 4 + Vector3.up * 2, Quaternion.identity);
+			currentBoomerang = obj.GetComponent<Boomerang>();
 		}
 	}
 
