@@ -418,7 +418,10 @@ public class LordOfWalls : _BOSS
                     SetState(AIState.Throw);
                     return;
                 }
-                attackCounter--;
+                if (attackCounter > 0)
+                {
+                    attackCounter--;
+                }
                 SetState(AIState.PrepAttack);
             }
             else if (phase == 1)
