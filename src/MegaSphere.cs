@@ -27,7 +27,7 @@ public class MegaSphere : MonoBehaviour
 	void Start()
 	{
 		gameObject.SetActive(false);
-		sphereLight = GetComponentInChildren<Light>();
+		sphereLight = GetComponentInChildren<Light>(true);
 		sphereLight.enabled = false;
 	}
 
@@ -40,7 +40,7 @@ public class MegaSphere : MonoBehaviour
 		didDmg = false;
 		scale = 0;
 		transform.localScale = Vector3.zero;
-		mRend = GetComponentInChildren<MeshRenderer>();
+		mRend = GetComponentInChildren<MeshRenderer>(true);
 		slice = 0;
 		mRend.material.SetFloat("_SliceAmount", slice);
 		gameObject.SetActive(true);
