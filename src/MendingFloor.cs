@@ -48,7 +48,11 @@ public class MendingFloor : MonoBehaviour
             }
         }
 
-        return points[closestId].transform.position + Vector3.up * 10 + Vector3.right * 2;
+        if (closestId == -1)
+            return safePoint;
+
+        safePoint = points[closestId].transform.position + Vector3.up * 10 + Vector3.right * 2;
+        return safePoint;
     }
 
     private void FixedUpdate()
