@@ -54,6 +54,12 @@ public class NPCIKControl : MonoBehaviour
             bipedScript.solvers.lookAt.target = lookTarget.transform;
     }
 
+    void OnDestroy()
+    {
+        if (lookTarget != null)
+            Destroy(lookTarget);
+    }
+
     public Transform GetLookTarget()
     {
         return lookTarget.transform;
@@ -96,7 +102,7 @@ public class NPCIKControl : MonoBehaviour
                     d = 1 - (d / range);
                     if (d < 0)
                         d = 0;
-                    LookAt(PlayerGlobal.instance.transform.position + lookOffset, d * weightMod * onTween);
+                    LookAt(PlayerGlobal.instance.transform.position, d * weightMod * onTween);
                 }
             }
         }
