@@ -111,6 +111,7 @@ public class NPCSecrets : NPCCharacter
                 {
                     tryRotation--;
                     tryId = 0;
+                    continue;
                 }
                 else
                 {
