@@ -228,6 +228,8 @@ public class Owl : ButtonTarget
         {
             vCam.Priority = 0;
         }
+
+        unfocusDof();
     }
 
     protected void unfocusDof()
