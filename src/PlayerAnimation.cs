@@ -50,7 +50,7 @@ public class PlayerAnimation : MonoBehaviour
         {
             return;
         }
-        Vector3 node = movement.GetVelocity();
+        Vector3 node = movement ? movement.GetVelocity() : body.velocity;
         // Vertical velocity is dropped so falling does not drive the run blend. For example,
         // velocity (3, -8, 4) gives magnitude 5 and a speed parameter of 0.5.
         node.y = 0;
