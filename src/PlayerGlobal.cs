@@ -857,7 +857,7 @@ public class PlayerGlobal : MonoBehaviour
 		if(pausedPauseMenu)
 		{
 			pausedPauseMenu = false;
-			if(input)
+			if(input && !cutsceneInputPaused && !talkInputPaused)
 			{
 				input.PauseInput(false);
 			}
