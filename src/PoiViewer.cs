@@ -52,6 +52,7 @@ public class PoiViewer : MonoBehaviour
             if (lookIk && lookingAtPower > 0)
             {
                 lookIk.LookAt(lookingAtPoint, lookingAtPower);
+                weight = lookingAtPower;
             }
         }
         else
