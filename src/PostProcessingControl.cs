@@ -282,6 +282,7 @@ public class PostprocessingControl : MonoBehaviour
     /// </summary>
     public void SetFogColor(Color c, float fadeTime = 0)
     {
+        init();
         
         
 
