@@ -90,6 +90,23 @@ public class RagdollControl : MonoBehaviour
         return body;
     }
 
+    private void OnDestroy()
+    {
+        // Only the renderers still under this object; survivingObjects moved out by end() keep theirs.
+        Renderer[] current = GetComponentsInChildren<Renderer>(true);
+        for (int i = 0; i < current.Length; i++)
+        {
+            Material[] mats = current[i].sharedMaterials;
+            for (int j = 0; j < mats.Length; j++)
+            {
+                if (materials.Contains(mats[j]))
+                {
+                    Destroy(mats[j]);
+                }
+            }
+        }
+    }
+
     private void removeJoints()
     {
         if(joints == null || joints.Length == 0)
