@@ -51,11 +51,11 @@ public class RagdollPlant : MonoBehaviour
 
     void updateDead()
     {
-        // decay grows by half the fixed step each frame. With a 0.02 step that is 0.01 per frame,
-        // so the object is destroyed after about 200 frames.
+        // decay grows by half the elapsed frame time each frame, so it rises by 0.5 per second
+        // and the object is destroyed after about four seconds.
         if (decay < 2)
         {
-            decay += Time.fixedDeltaTime / 2;
+            decay += Time.deltaTime / 2;
             for (int i = 0; i < meshes.Length; i++)
             {
                 meshes[i].GetPropertyBlock(_propBlock);
