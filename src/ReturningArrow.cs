@@ -32,7 +32,6 @@ public class ReturningArrow : PiercingArrow
                 createSpark((col.contacts[0].point), -shootVector, false);
                 SoundEngine.Switch("ArrowCollision", "Enemy", gameObject);
                 SoundEngine.Event("ArrowHit", gameObject);
-                transform.position += velocity.normalized;
                 body.velocity = velocity;
             }
             transform.position += velocity.normalized;
