@@ -71,4 +71,13 @@ public class Ripple : MonoBehaviour
             transform.localScale = Vector3.Lerp(startScale, fullScale, t);
         }
     }
+
+    void OnDestroy()
+    {
+        // Release the per-instance material copy made by accessing meshRenderer.material
+        if (meshRenderer != null)
+        {
+            Destroy(meshRenderer.material);
+        }
+    }
 }
