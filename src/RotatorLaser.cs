@@ -65,7 +65,7 @@ public class RotatorLaser : Rotator {
 			lasers[i].StopTrap();
 			lasers[i].gameObject.SetActive(false);
 		}
-		key.Unlock();
+		if (key != null) key.Unlock();
 	}
 
 	public bool IsFinished () {
