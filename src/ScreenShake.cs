@@ -445,10 +445,14 @@ public class ScreenShake : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs both ScreenShake.instance and CameraMovementControl.instance to be set.
+    /// Returns 1 while ScreenShake.instance or CameraMovementControl.instance is not set.
     /// </summary>
     public static float CalculateFalloffMultiplier(Vector3 sourcePoint)
     {
+        if (instance == null || CameraMovementControl.instance == null)
+        {
+            return 1;
+        }
         return instance.calculateFalloffMultiplier(CameraMovementControl.instance.transform.position, sourcePoint, maxShakeDistance, minShakeDistance);
     }
 
