@@ -20,7 +20,7 @@ public class Screenshotter : MonoBehaviour {
 	Quaternion camRot;
 	void FixedUpdate(){
 		if( Input.GetButton("Console") ){
-			if(! buttonDown ){
+			if(! buttonDown && !camModeOn ){
 				setCamMode( true );
 				buttonDown = true;
 			}
