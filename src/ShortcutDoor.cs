@@ -120,7 +120,7 @@ public class ShortcutDoor : ButtonTarget
 
         if (shadowCaster)
         {
-            shadowMeshes = shadowCaster.GetComponentsInChildren<MeshRenderer>();
+            shadowMeshes = shadowCaster.GetComponentsInChildren<MeshRenderer>(true);
         }
 
         materialQueue(2000);
@@ -179,8 +179,11 @@ public class ShortcutDoor : ButtonTarget
             if (doorTrigger) doorTrigger.Open();
             anim.SetBool("open", true);
 
-            theLight.enabled = true;
-            theLight.intensity = maxLightIntensity;
+            if (theLight)
+            {
+                theLight.enabled = true;
+                theLight.intensity = maxLightIntensity;
+            }
 
             open = unlocked = true;
 
@@ -377,7 +380,7 @@ public class ShortcutDoor : ButtonTarget
                     {
                         if (!automated)
                         {
-                            if (openPrompt != null && !openPrompt.gameObject.activeInHierarchy)
+                            if (openPrompt != null && !openPrompt.gameObject.activeInHierarchy && !open && emergeTimer <= 0)
                                 openPrompt.gameObject.SetActive(true);
                         }
                     }
@@ -466,6 +469,7 @@ public class ShortcutDoor : ButtonTarget
 
     void setDissolve(float value)
     {
+        bool hidden = value > 1;
         if (value < 0) value = 0;
         if (value > 1) value = 1;
 
@@ -476,9 +480,10 @@ public class ShortcutDoor : ButtonTarget
             doorMeshes[i].SetPropertyBlock(_propBlock);
         }
 
-        if (value <= 1)
+        if (!hidden)
         {
-            shadowCaster.SetActive(true);
+            if (shadowCaster)
+                shadowCaster.SetActive(true);
             if (shadowMeshes != null)
             {
                 for (int i = 0; i < shadowMeshes.Length; i++)
@@ -498,7 +503,8 @@ public class ShortcutDoor : ButtonTarget
         }
         else
         {
-            shadowCaster.SetActive(false);
+            if (shadowCaster)
+                shadowCaster.SetActive(false);
         }
     }
 
