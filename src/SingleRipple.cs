@@ -40,4 +40,12 @@ public class SingleRipple : MonoBehaviour
             Destroy(gameObject);
         }
     }
+
+    void OnDestroy()
+    {
+        if (mat != null)
+        {
+            Destroy(mat);
+        }
+    }
 }
