@@ -55,6 +55,7 @@ public class SingleSpike : MonoBehaviour
         {
             spiking = true;
             tween = 0f;
+            prepDelay = 0f;
             transform.position = startPos;
         }
 
