@@ -20,7 +20,6 @@ public class SlashBullet : Bullet
                 createSpark(col.contacts[0].point, -shootVector);
                 SoundEngine.Switch("ArrowCollision", "Enemy", gameObject);
                 SoundEngine.Event("ArrowHit", gameObject);
-                transform.position += velocity.normalized; body.velocity = velocity;
             }
             transform.position += velocity.normalized; body.velocity = velocity;
             return;
