@@ -87,7 +87,7 @@ public class SmashShell : Damageable
                 {
                     GameTools.Wait(0.1f);
                     ScreenShake.ShakeXY(12f, 12f, 12, 0f, null);
-                    shellBreakableTarget.ReceiveDamage(10f, 10, transform.position, transform.position);
+                    shellBreakableTarget.ReceiveDamage(10f, 10, transform.position, transform.position, DamageType.Explosion);
                 }
                 else
 				{
