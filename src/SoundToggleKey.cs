@@ -61,7 +61,7 @@ public class SoundToggleKey : BaseKey {
             firstDone = true;
             // If the first change is seen on an odd beat it is skipped, so the pattern always
             // begins on an even beat.
-            if((oldBeat % 2) > 0) return;
+            if((SoundBeatTracker.instance.GetBeat() % 2) > 0) return;
         }
         
         
