@@ -90,6 +90,7 @@ public class SpikeTrap : MonoBehaviour
         }
         else
         {
+            dead = false;
             if (triggerKey == null || triggerKey.IsUnlocked())
             {
                 if (delay > 0f)
