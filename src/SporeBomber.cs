@@ -87,6 +87,7 @@ public class SporeBomber : DamageableCharacter
     protected override void Update()
     {
         base.Update();
+        updateRotation();
         if (angry)
         {
             if (fade < 1)
