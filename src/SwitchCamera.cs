@@ -69,7 +69,7 @@ public class SwitchCamera : MonoBehaviour
             {
                 ScreenFade.instance.FadeOut(fadeTime, true, null);
             }
-            else
+            else if(waitTimer <= 0f)
             {
                 setActive(true);
             }
