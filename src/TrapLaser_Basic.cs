@@ -104,6 +104,7 @@ public class TrapLaser_Basic : Trap {
             burstTimer -= Time.fixedDeltaTime;
             if(burstTimer <= 0) {
                 StopTrap();
+                return;
             }
         }
 
@@ -114,6 +115,7 @@ public class TrapLaser_Basic : Trap {
         // step where the start key is locked the beam still hurts for that one step.
         if((endKey != null) && (endKey.IsUnlocked())) {
             StopTrap();
+            return;
         }
         updateLaserHit(maxThickness);
 
