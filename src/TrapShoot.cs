@@ -23,11 +23,15 @@ public class TrapShoot : Trap {
     /// again for 3 physics steps.
     /// </summary>
     static int bulletTrapFireSoundFlag = 0;
+    static float bulletTrapFireSoundStepTime = -1f;
 
     protected override void FixedUpdate() {
         
-        if(bulletTrapFireSoundFlag > 0) {
-            bulletTrapFireSoundFlag--;
+        if(Time.fixedTime != bulletTrapFireSoundStepTime) {
+            bulletTrapFireSoundStepTime = Time.fixedTime;
+            if(bulletTrapFireSoundFlag > 0) {
+                bulletTrapFireSoundFlag--;
+            }
         }
         
         base.FixedUpdate();

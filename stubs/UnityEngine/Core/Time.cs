@@ -9,6 +9,7 @@ namespace UnityEngine {
 		public static float time => (float)(inFixedStep ? fixedTimeD : timeAsDouble);
 		public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedTime => (float)fixedTimeD;
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup => (float)unscaledTimeD;
 		public static int frameCount { get; internal set; }
