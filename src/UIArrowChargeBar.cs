@@ -184,6 +184,8 @@ public class UIArrowChargeBar : MonoBehaviour
 
         halfCharges = half;
         currentCharge = factor * nodeList.Length;
+        if(nodeList.Length > 0)
+        hiddenStoredCharges = currentCharge;
         checkCharges();
     }
 }
