@@ -243,15 +243,20 @@ public class UICount : MonoBehaviour
             return;
         }
 
-        // Only showing counters at the base position count, and their timers are refreshed so they
-        // stay up together. Example: one such counter showing puts this one at -125.
+        // Showing counters keep their columns and this one takes the first free one; their timers
+        // are refreshed so they stay up together. Example: one such counter at 0 puts this one at -125.
         xOffset = 0;
         for (int i = 0; i < countList.Count; i++)
         {
-            if (countList[i] != this && countList[i].IsShowing() && !countList[i].IsOffset())
+            if (countList[i] != this && countList[i].IsShowing())
             {
-                xOffset += maxOffsetX;
                 countList[i].ResetShowTimer(t);
+                if (countList[i].xOffset == xOffset)
+                {
+                    // Column taken: step left and check every counter again.
+                    xOffset += maxOffsetX;
+                    i = -1;
+                }
             }
         }
 
