@@ -34,6 +34,7 @@ public class UIFader : MonoBehaviour {
 
     void Start () {
 		img = GetComponent<Image>();
+        if (timer > 0f) return;
         // The image starts disabled, so nothing shows before the first fade.
         img.color = fadeColor;
 		img.enabled = false;
