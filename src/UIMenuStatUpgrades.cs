@@ -5,7 +5,7 @@
  * this with tweens at double speed, then deactivates the object once the camera timer runs out. Up
  * and down move the highlight by one row, and confirming opens a prompt that ends in purchase or
  * cancel. The canMove flag is false while the prompt is open or the menu is closing, and back
- * input then closes the prompt instead of the menu.
+ * input then closes the prompt instead of the menu, or does nothing while it closes.
  */
 using UnityEngine;
 using InControl;
@@ -319,7 +319,7 @@ public class UIMenuStatUpgrades : UIMenu
             // Blocks navigation while the closing tween runs.
             canMove = false;
         }
-        else
+        else if (open)
         {
             ClosePrompt_Confirm(false);
         }
