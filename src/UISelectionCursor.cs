@@ -94,7 +94,7 @@ public class UISelectionCursor : MonoBehaviour {
 			}
 			return p;
 		}
-		return leftCursor.position;		
+		return leftCursor.anchoredPosition;		
 	}
 
 	Vector3 getRightTargetPos()
@@ -112,6 +112,6 @@ public class UISelectionCursor : MonoBehaviour {
 			}
 			return p;
 		}
-		return rightCursor.position;		
+		return rightCursor.anchoredPosition;		
 	}
 }
