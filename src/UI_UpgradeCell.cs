@@ -44,6 +44,15 @@ public class UI_UpgradeCell : UICollectableCell {
         if ((requiredKey == "") || GameSave.currentSave.IsKeyUnlocked(requiredKey))
         {
             Debug.Log("LOCKED checkItem SUCCESS");
+            isLocked = false;
+            if (lockedIcon)
+            {
+                lockedIcon.gameObject.SetActive(false);
+            }
+            if (mainIcon)
+            {
+                mainIcon.gameObject.SetActive(true);
+            }
             base.checkItem();
 
             InventoryItem item = Inventory.instance.GetItem(itemId);
