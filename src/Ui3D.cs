@@ -13,6 +13,8 @@ public class Ui3D : MonoBehaviour {
 
     int width, height;
 
+    private bool ownsTexture;
+
     private void Awake()
     {
         instance = this;
@@ -53,7 +55,10 @@ public class Ui3D : MonoBehaviour {
         height = Screen.height;
 
         rTexture.Release();
+        if (ownsTexture)
+            Destroy(rTexture);
         rTexture = new RenderTexture(width, height, 24);
+        ownsTexture = true;
         ui3dCam.targetTexture = rTexture;
 
         showTexture.texture = rTexture;
