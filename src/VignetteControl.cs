@@ -115,6 +115,7 @@ public class VignetteControl : MonoBehaviour {
                 // just got to one hp
 
                 baseLerp = 1;
+                healLerp = 0;
                 damageIntensitySine = 0.25f; // When we first start the lerp to full damage, set the oscillation to a good looking value
                 damageIntensity = coreIntensity + (weightedSineCurve.Evaluate(damageIntensitySine) * coreIntensity * damageSineStrength);
                 baseIntensity = damageIntensity;
