@@ -320,7 +320,7 @@ public class WeaponControl : MonoBehaviour {
 		lightAttack.SetSlashDirection(slashDirection);
 		if(stamina > 0 && !lightAttack.IsCharging() && weaponAttacks.CanFinishSlash()){
 			lightAttack.Attack(false,true);
-		}else if(timeBetweenAttacks > 0 && timeBetweenAttacks < 0.1f){
+		}else if(staminaTimer > 0 && staminaTimer < 0.1f){
 			lightAttack.Buffer();
 		}
 	}
