@@ -39,7 +39,7 @@ public class WindEffectSpawner : MonoBehaviour {
 
             if (point.magnitude > 0f)
             {
-                Instantiate(windPrefab, point - windVector * spawnOffset, Quaternion.Euler(windVector));
+                Instantiate(windPrefab, point - windVector * spawnOffset, Quaternion.LookRotation(windVector));
                 resetTimer();
             }
         }
@@ -62,6 +62,8 @@ public class WindEffectSpawner : MonoBehaviour {
             if (floorOnly && hit.normal.y < 0.8f)
                 return Vector3.zero;
         }
+        else
+            return Vector3.zero;
 
         return hit.point + Vector3.up * spawnHeight;
     }
