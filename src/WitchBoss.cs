@@ -194,11 +194,11 @@ public class WitchBoss : _BOSS
                     }
                     break;
                 case AIState.PrepDash:
+                    orbitArena();
                     if (wait <= 0)
                     {
-                        orbitArena();
+                        startDash();
                     }
-                    startDash();
                     body.velocity *= 0.5f;
                     break;
                 case AIState.Dash:
@@ -281,7 +281,7 @@ public class WitchBoss : _BOSS
             Debug.Log("choose state, dmg counter: " + damageCounter);
             // Priority order: a transform comes first, then throws until throwCount reaches 3,
             // then a dash run, which resets throwCount so the cycle repeats.
-            if (damageCounter > 5)
+            if (damageCounter >= 5)
             {
                 resetDamageCounter();
                 SetState(AIState.Transform);
@@ -427,9 +427,9 @@ public class WitchBoss : _BOSS
             arenaOrbitPos.z = roomDepth;
         if (arenaOrbitPos.z < -roomDepth)
             arenaOrbitPos.z = -roomDepth;
-        if (arenaOrbitPos.x > roomDepth)
+        if (arenaOrbitPos.x > roomWidth)
             arenaOrbitPos.x = roomWidth;
-        if (arenaOrbitPos.x < -roomDepth)
+        if (arenaOrbitPos.x < -roomWidth)
             arenaOrbitPos.x = -roomWidth;
 
         arenaOrbitPos *= 1.1f;
