@@ -64,9 +64,10 @@ public class WitchPotParty : MonoBehaviour {
     {
         // The int overload of Random.Range excludes the maximum, so r is a valid index; an empty
         // list would throw.
-        int r = Random.Range(0, potList.Count);
+        List<Pot> livePots = potList.FindAll(p => p != null);
+        int r = Random.Range(0, livePots.Count);
 
-        targetPot = potList[r];
+        targetPot = livePots[r];
 
         return targetPot.transform;
     }
