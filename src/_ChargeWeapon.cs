@@ -91,6 +91,7 @@ public class _ChargeWeapon : _Weapon
 			}
 			this.animRoot.SetInteger("weapon_type", (int)this.type);
 			this.chargedPower = 0f;
+			this.storedCharge = 0f;
 			this.startChargeAnim();
 			this.animationControl.SetBool("chargeattack", true);
 			this.animationControl.SetBool("slash", false);
@@ -102,7 +103,7 @@ public class _ChargeWeapon : _Weapon
 			this.fullyCharged = false;
 		}
 		base.setSlashActive();
-		if (this.chargedPower < this.chargeTime * 0.2f)
+		if (this.chargedPower < 0.2f)
 		{
 			this.control.RotateToDirection();
 		}
@@ -247,7 +248,6 @@ public class _ChargeWeapon : _Weapon
 		{
 			num = EnchantController.instance.DamageModifier(num);
 		}
-		this.storedCharge = 0f;
 		return dmg.ReceiveDamage(num, this.poiseDamage, base.transform.position, impactPos, Damageable.DamageType.Standard, 1f);
 	}
 
