@@ -554,7 +554,7 @@ public class _Weapon : BufferableInput
 		{
 			if (dmg)
 			{
-				this.hitAtLeastOne = dmg.ShouldRefuelArrowCharge();
+				this.hitAtLeastOne |= dmg.ShouldRefuelArrowCharge();
 			}
 			else
 			{
