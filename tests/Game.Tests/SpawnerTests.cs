@@ -9,8 +9,7 @@ public class SpawnerTests : GameTest {
 		GameObject prefab = EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject;
 		GameObject root = new GameObject("Arena");
 		root.SetActive(false);
-		BaseKey done = root.AddComponent<BaseKey>();
-		done.uniqueId = doneId;
+		if (doneId != null) root.AddComponent<BaseKey>().uniqueId = doneId;
 		EnemyWaveController controller = root.AddComponent<EnemyWaveController>();
 		controller.key = new[] { trigger };
 		controller.timeSlowdown = AnimationCurve.Linear(0, 0.2f, 1, 1);
@@ -74,6 +73,33 @@ public class SpawnerTests : GameTest {
 		trigger.Unlock();
 		EngineLoop.RunFor(3);
 		Assert.False(controller.gameObject.activeSelf);
+		Assert.Empty(living());
+	}
+
+	[Fact]
+	public void ArenasWithoutACompletionKeyOrAlreadyDoneEndAfterTheirLastWave() {
+		BaseKey trigger = new GameObject("Trigger").AddComponent<BaseKey>();
+		arena(trigger, null, 1);
+		GameSave.GetSaveData().SetKeyState("arena_again_done", true, false);
+		EnemyWaveController again = arena(trigger, "arena_again_done", 1);
+		again.repeatBattle = true;
+		GameObject root = new GameObject("Spawner");
+		root.SetActive(false);
+		root.AddComponent<EnemySpawner>().key = new[] { trigger };
+		GameObject wave = new GameObject("Wave");
+		wave.transform.SetParent(root.transform);
+		wave.AddComponent<EnemyWave>();
+		GameObject spot = new GameObject("Enemy");
+		spot.transform.SetParent(wave.transform);
+		spot.transform.position = new Vector3(6, 0, -8);
+		spot.AddComponent<WaveEnemy>().prefab = EnemyTests.Grunt(Vector3.zero, Boot.prefabs.transform).gameObject;
+		root.SetActive(true);
+
+		trigger.Unlock();
+		EngineLoop.RunFor(3);
+		Assert.Equal(3, living().Count);
+		killAll(living());
+		EngineLoop.RunFor(3);
 		Assert.Empty(living());
 	}
 
