@@ -137,9 +137,8 @@ public class TrapTests : GameTest {
 		Assert.False(ScreenFade.instance.IsFadingOut());
 	}
 
-	[Fact]
-	public void FireLanternSpitsEmbersInRangeThatBurnThePlayer() {
-		EngineLoop.Step(5);
+	// The ember a fire lantern spits, as its prefab holds it.
+	static GameObject emberPrefab() {
 		GameObject ember = new GameObject("Ember");
 		ember.transform.SetParent(Boot.prefabs.transform);
 		ember.AddComponent<SphereCollider>().radius = 0.3f;
@@ -149,12 +148,19 @@ public class TrapTests : GameTest {
 		fe.glow = new GameObject("Glow").AddComponent<MeshRenderer>();
 		fe.glow.transform.SetParent(ember.transform);
 		fe.groundParticles = ember.AddComponent<ParticleSystem>();
+		return ember;
+	}
+
+	[Fact]
+	public void FireLanternSpitsEmbersInRangeThatBurnThePlayer() {
+		EngineLoop.Step(5);
+		GameObject ember = emberPrefab();
 		GameObject burn = new GameObject("Burn");
 		burn.transform.SetParent(Boot.prefabs.transform);
 		BurnDebuff debuff = burn.AddComponent<BurnDebuff>();
 		debuff.particles = burn.AddComponent<ParticleSystem>();
 		debuff.smokeParticles = debuff.particles;
-		fe.burnPrefab = burn;
+		ember.GetComponent<FireEmber>().burnPrefab = burn;
 
 		GameObject g = new GameObject("Lantern");
 		g.SetActive(false);
@@ -181,6 +187,24 @@ public class TrapTests : GameTest {
 		Assert.Equal(3, Object.FindObjectsOfType<FireEmber>().Length);
 		Assert.Equal(before - 1f, health);
 		Assert.NotNull(player.GetComponentInChildren<BurnDebuff>());
+	}
+
+	[Fact]
+	public void FireLanternWithoutAPopDelaySpitsItsWholeWave() {
+		GameObject ember = emberPrefab();
+
+		GameObject g = new GameObject("Lantern");
+		g.SetActive(false);
+		g.transform.position = new Vector3(-40f, 0f, 0f);
+		FireLantern lantern = g.AddComponent<FireLantern>();
+		lantern.spawnObject = ember;
+		lantern.spawnPoint = g.transform;
+		lantern.timeBetweenWaves = 1f;
+		lantern.activationRange = 45f;
+		g.SetActive(true);
+
+		EngineLoop.RunFor(1.5f);
+		Assert.Equal(3, Object.FindObjectsOfType<FireEmber>().Length);
 	}
 
 	[Fact]
