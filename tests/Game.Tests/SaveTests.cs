@@ -57,6 +57,21 @@ public class SaveTests : GameTest {
 	}
 
 	[Fact]
+	public void ASaveWithoutThePlayersEquipmentKeepsTheLoadedWeaponAndArrows() {
+		new GameSave("5").Save();
+		GameSave loaded = new GameSave("5");
+		Assert.True(loaded.LoadBinary(false));
+		Object.Destroy(PlayerEquipment.instance);
+		EngineLoop.Step(1);
+		loaded.Save();
+
+		GameSave again = new GameSave("5");
+		Assert.True(again.LoadBinary(false));
+		Assert.Equal("sword", again.GetWeaponId());
+		Assert.Equal("arrow", again.GetArrowId());
+	}
+
+	[Fact]
 	public void BackupsRotateAfterTwentyOne() {
 		GameSave save = new GameSave("2");
 		for (int i = 0; i < 21; i++) save.Save();
