@@ -71,6 +71,16 @@ public class CameraTests : GameTest {
 	}
 
 	[Fact]
+	public void AHitZoomComesAgainAfterTheLastOneEnded() {
+		FovZoom.instance.ZoomTemp(0.2f, 0.5f);
+		EngineLoop.RunFor(1f);
+		Assert.Equal(7f, fov, 2);
+		FovZoom.instance.ZoomTemp(0.2f, 0.5f);
+		EngineLoop.Step(1);
+		Assert.Equal(5.6f, fov, 2);
+	}
+
+	[Fact]
 	public void CameraHoldsHeightInTheAirAndFocusObjectsFade() {
 		moveTo(0f);
 		float y = rig.transform.position.y;
