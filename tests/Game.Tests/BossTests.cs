@@ -190,6 +190,58 @@ public class BossTests : GameTest {
 		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("c_witchdead"));
 	}
 
+	// Out of her cannon form the witch dives into a pot of her party; pots broken before she picks one are passed over.
+	[Fact]
+	public void WitchDivesIntoAnUnbrokenPotOfHerParty() {
+		Transform center = new GameObject("RoomCenter").transform;
+		center.position = new Vector3(0, 0, -20);
+		GameObject g = new GameObject("Witch");
+		g.SetActive(false);
+		g.transform.position = new Vector3(0, 0, -20);
+		g.AddComponent<Rigidbody>().useGravity = false;
+		g.AddComponent<CapsuleCollider>().center = Vector3.up;
+		DamageableWitch health = g.AddComponent<DamageableWitch>();
+		health.maxHealth = 40;
+		health.maxInvulTime = 0;
+		WitchPotParty party = g.AddComponent<WitchPotParty>();
+		party.roomCenter = center;
+		party.maxPots = 8;
+		party.radius = 10;
+		party.potPrefab = new GameObject("PartyPot");
+		party.potPrefab.transform.SetParent(Boot.prefabs.transform);
+		party.potPrefab.AddComponent<Pot>();
+		WitchBoss witch = g.AddComponent<WitchBoss>();
+		witch.roomCenter = center;
+		witch.roomWidth = 30;
+		witch.roomDepth = 40;
+		witch.hurlPotPrefab = hurlPot("HurlPot");
+		witch.hurlPotPrefabAlt = hurlPot("HurlPotAlt");
+		witch.transformExplosionPrefab = child(Boot.prefabs, "TransformPuff").gameObject;
+		witch.normalModel = child(g, "WitchModel").gameObject;
+		witch.potFormModel = child(g, "PotModel").gameObject;
+		g.SetActive(true);
+		EngineLoop.RunFor(1.1f);
+
+		// Hurt in her cannon form, she changes back and rises above the arena while the party spawns its ring.
+		witch.SetState(AI_Brain.AIState.Transform);
+		EngineLoop.RunFor(1.1f);
+		Assert.Equal(AI_Brain.AIState.Attack, witch.GetState());
+		witch.TakeDmg(6);
+		EngineLoop.RunFor(1.2f);
+		Assert.Equal(AI_Brain.AIState.DecideAttack, witch.GetState());
+		EngineLoop.RunFor(1.5f);
+		Pot[] pots = Object.FindObjectsOfType<Pot>();
+		Assert.Equal(7, pots.Length);
+		for (int i = 1; i < pots.Length; i++) {
+			Object.Destroy(pots[i].gameObject);
+		}
+		EngineLoop.RunFor(0.5f);
+		Assert.Equal(AI_Brain.AIState.TeleportIn, witch.GetState());
+		EngineLoop.RunFor(1.1f);
+		Assert.Equal(AI_Brain.AIState.Teleport, witch.GetState());
+		Assert.True(Vector3.Distance(pots[0].transform.position, witch.transform.position) < 1f);
+	}
+
 	// The cube as its arena holds it: a falling body on the floor, its turning mesh a child.
 	// The cube boss as its arena holds it, hopping at the player.
 	internal static CubeBoss cubeBoss(Vector3 pos) {
