@@ -52,7 +52,7 @@ public class SceneTests : GameTest {
 	}
 
 	// A shortcut door with the parts its prefab holds.
-	static ShortcutDoor MakeShortcutDoor(string keyId, Vector3 pos) {
+	static ShortcutDoor MakeShortcutDoor(string keyId, Vector3 pos, bool startOpen = false) {
 		GameObject g = new GameObject("Shortcut_" + keyId);
 		g.SetActive(false);
 		g.transform.position = pos;
@@ -66,6 +66,7 @@ public class SceneTests : GameTest {
 		door.shadowCaster = new GameObject("Shadow");
 		door.shadowCasterBlocker = new GameObject("ShadowBlocker");
 		door.playerWalkEmerge = door.transform;
+		door.startOpen = startOpen;
 		foreach (Component c in new Component[] { door.keyholeMesh, door.unlockPrompt, door.openPrompt, door.shadowCaster.transform, door.shadowCasterBlocker.transform }) {
 			c.transform.SetParent(g.transform, false);
 		}
@@ -99,6 +100,15 @@ public class SceneTests : GameTest {
 		Assert.True(Vector3.Distance(new Vector3(60f, 0f, 0f), player.transform.position) < 0.01f);
 		Assert.True(door.IsUnlocked());
 		Assert.True(PlayerGlobal.instance.IsInputPausedCutscene());
+	}
+
+	// A door set to start open, without a light of its own, stands open from the start.
+	[Fact]
+	public void ShortcutDoorSetToStartOpenIsOpen() {
+		ShortcutDoor door = MakeShortcutDoor("sdoor_open", new Vector3(6f, 0f, 0f), true);
+		EngineLoop.Step(2);
+		Assert.True(door.IsOpen());
+		Assert.True(door.IsUnlocked());
 	}
 
 	[Fact]
