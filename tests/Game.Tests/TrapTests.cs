@@ -307,4 +307,23 @@ public class TrapTests : GameTest {
 		EngineLoop.RunFor(1.1f);
 		Assert.False(lit.gameObject.activeSelf);
 	}
+
+	// A laser rotator with no key of its own slows to a stop once all its switches are on.
+	[Fact]
+	public void LaserRotatorWithoutItsOwnKeyStopsWhenItsSwitchesAreOn() {
+		BaseKey a = new GameObject("SwitchA").AddComponent<BaseKey>();
+		BaseKey b = new GameObject("SwitchB").AddComponent<BaseKey>();
+		GameObject g = new GameObject("LaserRotator");
+		g.SetActive(false);
+		RotatorLaser rotator = g.AddComponent<RotatorLaser>();
+		rotator.linkedSwitches = new[] { a, b };
+		rotator.maxSpeed = 90f;
+		g.SetActive(true);
+		EngineLoop.Step(2);
+		a.Unlock();
+		b.Unlock();
+		EngineLoop.RunFor(3.5f);
+		Assert.True(rotator.IsFinished());
+		Assert.Equal(0f, rotator.speed);
+	}
 }
