@@ -157,4 +157,20 @@ public class RangedTests : GameTest {
 		Assert.False(hook.IsPullingPlayer());
 		Assert.False(PlayerGlobal.instance.InputPaused());
 	}
+
+	[Fact]
+	public void AFullyChargedSpreadShotWithAnEvenCountDrawsEveryArrow() {
+		Equip<ArrowSpreadShot, ArrowBullet>("spread", (s, a) => {
+			s.maxArrows = 4;
+			s.spreadAngle = 10f;
+		});
+		InputManager.ActiveDevice.SetControl(InputControlType.LeftTrigger, 1);
+		InputManager.ActiveDevice.SetControl(InputControlType.Action2, 1);
+		EngineLoop.RunFor(0.8f);
+		Assert.Equal(4, Arrows());
+		InputManager.ActiveDevice.SetControl(InputControlType.Action2, 0);
+		EngineLoop.Step(3);
+		InputManager.ActiveDevice.SetControl(InputControlType.LeftTrigger, 0);
+		Assert.Equal(3f, UIArrowChargeBar.instance.GetChargeCount());
+	}
 }
