@@ -71,6 +71,8 @@ public class WorldObjectTests : GameTest {
 		GameObject leaves = new GameObject("Leaves");
 		leaves.transform.SetParent(b.transform);
 		ParticleSystem burst = leaves.AddComponent<ParticleSystem>();
+		// Its burst is hidden until the cut shows it.
+		leaves.SetActive(false);
 		b.SetActive(true);
 
 		// A cobweb burns only by fire, unlocks its key and is gone after its burn.
@@ -89,6 +91,7 @@ public class WorldObjectTests : GameTest {
 		Assert.False(bush.IsAlive());
 		Assert.True(bush.plantBase.enabled);
 		Assert.False(bush.plantTop.gameObject.activeSelf);
+		Assert.True(leaves.activeSelf);
 		Assert.True(burst.isPlaying);
 		Assert.False(bush.enabled);
 		Assert.False(b.GetComponent<SphereCollider>().enabled);
