@@ -194,4 +194,37 @@ public class EnemyTests : GameTest {
 		EngineLoop.RunFor(7);
 		Assert.True(d == null);
 	}
+
+	[Fact]
+	public void AMageKilledByABlastRightAfterAHitDiesAndFadesAway() {
+		GameObject e = new GameObject("Mage");
+		e.SetActive(false);
+		e.layer = LayerMask.NameToLayer("Enemy");
+		e.transform.position = new Vector3(0, 0, -8);
+		e.AddComponent<Rigidbody>();
+		e.AddComponent<CapsuleCollider>().center = Vector3.up;
+		e.AddComponent<GroundSensor>();
+		e.AddComponent<CharacterMovementControl>();
+		e.AddComponent<AI_Pathfinder>();
+		e.AddComponent<CombatEngager>();
+		e.AddComponent<DamageableCharacter>().maxHealth = 2;
+		GameObject model = new GameObject("Model");
+		model.transform.SetParent(e.transform, false);
+		model.AddComponent<Animator>();
+		model.AddComponent<AILookAtIK>();
+		AI_MageBrain mage = e.AddComponent<AI_MageBrain>();
+		mage.shootBone = model.transform;
+		e.SetActive(true);
+		EngineLoop.Step(2);
+
+		// A bomb arrow's own hit, then its blast in the same step.
+		Damageable health = mage.GetComponent<Damageable>();
+		health.ReceiveDamage(1, 0, player.transform.position, mage.transform.position);
+		Assert.Equal(AI_Brain.AIState.Interrupt, mage.GetState());
+		health.ReceiveDamage(1, 0, player.transform.position, mage.transform.position, Damageable.DamageType.Explosion);
+		Assert.False(health.IsAlive());
+		Assert.Equal(AI_Brain.AIState.Dead, mage.GetState());
+		EngineLoop.RunFor(1.5f);
+		Assert.True(mage == null);
+	}
 }
