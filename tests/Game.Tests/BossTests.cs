@@ -321,4 +321,38 @@ public class BossTests : GameTest {
 		EngineLoop.RunFor(0.5f);
 		Assert.Equal(before - 1, hp.GetCurrentHealth());
 	}
+
+	// The knight's health with no dripper assigned, as KnightBoss uses it: a hit lands and is reported.
+	[Fact]
+	public void KnightTakesHitsWithoutADripper() {
+		GameObject g = new GameObject("Knight");
+		g.AddComponent<Animator>();
+		KnightDamageable health = g.AddComponent<KnightDamageable>();
+		health.maxHealth = 10;
+		health.curve = health.pulseCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		EngineLoop.Step(5);
+		Assert.True(health.ReceiveDamage(2, 0, PlayerGlobal.instance.transform.position, g.transform.position));
+		EngineLoop.RunFor(0.2f);
+		Assert.Equal(8, health.GetCurrentHealth());
+	}
+
+	// The clap sphere with its mesh and light on a child, as a prefab holds them: it hides at Start and shows on Begin.
+	[Fact]
+	public void ClapSphereWithItsMeshOnAChildBeginsAndGrows() {
+		GameObject sphere = new GameObject("ClapSphere");
+		GameObject mesh = new GameObject("Mesh");
+		mesh.transform.SetParent(sphere.transform);
+		mesh.AddComponent<MeshRenderer>();
+		mesh.AddComponent<Light>();
+		MegaSphere clap = sphere.AddComponent<MegaSphere>();
+		clap.maxRadius = 20;
+		clap.dissapationCurve = AnimationCurve.Linear(0, 1, 1, 1);
+		EngineLoop.Step(2);
+		Assert.False(sphere.activeSelf);
+		clap.Begin();
+		EngineLoop.RunFor(0.5f);
+		Assert.True(sphere.activeSelf);
+		Assert.True(mesh.GetComponent<Light>().range > 0);
+		Assert.True(sphere.transform.localScale.x > 0);
+	}
 }
