@@ -67,7 +67,7 @@ public class DamageablePlayer : DamageableCharacter
 	/// </summary>
 	public void SetHealthBonus(int newHp)
 	{
-		if ((bool)UIHealthEnergyBar.instance)
+		if (UIHealthEnergyBar.instance)
 		{
 			UIHealthEnergyBar.instance.SetHealthBonus(newHp);
 			maxHealth = UIHealthEnergyBar.instance.GetMaxHealth();
@@ -115,7 +115,7 @@ public class DamageablePlayer : DamageableCharacter
 				bool canKnockOver = true;
 				bool canTakeDamage = true;
 				// With no enchant controller, both flags stay true.
-				if ((bool)EnchantController.instance)
+				if (EnchantController.instance)
 				{
 					canKnockOver = EnchantController.instance.CanGetKnockedOver(type);
 					canTakeDamage = !EnchantController.instance.ImmuneTo(type);
@@ -132,7 +132,7 @@ public class DamageablePlayer : DamageableCharacter
 						base.ReceiveDamage(1f, poiseDamage, originPos, hitPos, type, hitForce);
 					}
 				}
-				if ((bool)PlayerGlobal.instance)
+				if (PlayerGlobal.instance)
 				{
 					if (type == Damageable.DamageType.Drown || type == Damageable.DamageType.Hole)
 					{
@@ -143,7 +143,7 @@ public class DamageablePlayer : DamageableCharacter
 				// an immune but knockable hit still flashes.
 				if (canTakeDamage || canKnockOver)
 				{
-					if ((bool)ForestSpiritController.instance)
+					if (ForestSpiritController.instance)
 					{
 						ForestSpiritController.instance.FearAll();
 					}
@@ -153,7 +153,7 @@ public class DamageablePlayer : DamageableCharacter
 					{
 						SoundEngine.Event("PlayerTakeDamage");
 					}
-					if ((bool)PlayerGlobal.instance)
+					if (PlayerGlobal.instance)
 					{
 						PlayerGlobal.instance.SetJustTookDamage();
 					}
@@ -201,7 +201,7 @@ public class DamageablePlayer : DamageableCharacter
 	/// </summary>
 	public void Stun(Vector3 originPos)
 	{
-		if ((bool)ForestSpiritController.instance)
+		if (ForestSpiritController.instance)
 		{
 			ForestSpiritController.instance.FearAll();
 		}
@@ -219,7 +219,7 @@ public class DamageablePlayer : DamageableCharacter
 	/// </summary>
 	public void GetSmacked(Vector3 originPos)
 	{
-		if ((bool)ForestSpiritController.instance)
+		if (ForestSpiritController.instance)
 		{
 			ForestSpiritController.instance.FearAll();
 		}
@@ -228,7 +228,7 @@ public class DamageablePlayer : DamageableCharacter
 
 	private void dropWeapon(Vector3 dir)
 	{
-		if ((bool)weaponControl)
+		if (weaponControl)
 		{
 			weaponControl.DropWeapon(dir);
 		}
@@ -294,7 +294,7 @@ public class DamageablePlayer : DamageableCharacter
 	protected override void Update()
 	{
 		base.Update();
-		if ((bool)VignetteControl.instance)
+		if (VignetteControl.instance)
 		{
 			VignetteControl.instance.SetPlayerHP((int)GetCurrentHealth());
 		}

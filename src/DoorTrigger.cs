@@ -63,7 +63,7 @@ public class DoorTrigger : MonoBehaviour
                     retryInStart = true;
                 }
 
-                if ((bool)EnvironmentMeshControl.instance) EnvironmentMeshControl.instance.GenerateMeshColliders();
+                if (EnvironmentMeshControl.instance) EnvironmentMeshControl.instance.GenerateMeshColliders();
             }
         }
 
@@ -128,7 +128,7 @@ public class DoorTrigger : MonoBehaviour
 
         ScreenFade.instance.FadeIn(fadeInTime);
 
-        if ((bool)parentDoor)
+        if (parentDoor)
         {
             parentDoor.StartOpen();
         }
@@ -171,7 +171,7 @@ public class DoorTrigger : MonoBehaviour
         {
             ScreenFade.instance.SetOverrideFade(true);
             siteToSiteActive = false;
-            if ((bool)linkedLocalDoor)
+            if (linkedLocalDoor)
             {
                 linkedLocalDoor.teleportThroughThisDoor();
             }
@@ -213,7 +213,7 @@ public class DoorTrigger : MonoBehaviour
                 Debug.Log("Hit door trigger - ID: " + doorId + " Move to Scene: " + sceneToLoad);
                 triggered = true;
 
-                if ((bool)linkedLocalDoor || sceneToLoad == "")
+                if (linkedLocalDoor || sceneToLoad == "")
                 {
                     siteToSite();
                 }

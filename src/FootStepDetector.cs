@@ -29,7 +29,7 @@ public class FootStepDetector : MonoBehaviour
         {
             string text = hitInfo.collider.gameObject.name;
             Renderer component = hitInfo.collider.gameObject.GetComponent<Renderer>();
-            if ((bool)component)
+            if (component)
             {
                 text = component.material.name;
             }

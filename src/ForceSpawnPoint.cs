@@ -47,8 +47,8 @@ public class ForceSpawnPoint : MonoBehaviour
         useThis = true;
         justStarted = true;
 
-        if ((bool)forceLock) forceLock.ForceCheck();
-        if ((bool)CameraMovementControl.instance) CameraMovementControl.instance.BecomeActive();
+        if (forceLock) forceLock.ForceCheck();
+        if (CameraMovementControl.instance) CameraMovementControl.instance.BecomeActive();
 
         if (PlayerGlobal.instance == null)
         {
@@ -86,7 +86,7 @@ public class ForceSpawnPoint : MonoBehaviour
     private void Start()
     {
         var room = getSpawnRoom();
-        if (useThis && (bool)room)
+        if (useThis && room)
         {
             Debug.Log("ROOM: " + room);
             room.ActivateRoom();

@@ -104,7 +104,7 @@ public class ForestMother : AI_Brain
 		if (GameSave.GetSaveData().IsKeyUnlocked("bosskill_forestmother"))
 		{
 			base.gameObject.SetActive(value: false);
-			if ((bool)endDoor)
+			if (endDoor)
 			{
 				endDoor.SetActive(value: true);
 			}
@@ -172,7 +172,7 @@ public class ForestMother : AI_Brain
 				SetState(AIState.SlamLeft);
 				engageFight();
 				cj.enabled = true;
-				if ((bool)engageKey)
+				if (engageKey)
 				{
 					engageKey.Unlock();
 				}
@@ -365,7 +365,7 @@ public class ForestMother : AI_Brain
 
 	private void updateDash()
 	{
-		if ((bool)PlayerGlobal.instance)
+		if (PlayerGlobal.instance)
 		{
 			if (dashVector.magnitude < 0.1f || Mathf.Abs(dashVector.y) > Mathf.Abs(dashVector.x) + Mathf.Abs(dashVector.z))
 			{
@@ -516,7 +516,7 @@ public class ForestMother : AI_Brain
 
 	public float GetCurrentHealthPercent()
 	{
-		if ((bool)cj)
+		if (cj)
 		{
 			return cj.GetCurrentHealthPercent();
 		}
@@ -593,7 +593,7 @@ public class ForestMother : AI_Brain
 		pDeathPoint = base.transform.position - PlayerGlobal.instance.transform.position;
 		ikLook.enabled = false;
 		LookAtIK componentInChildren = GetComponentInChildren<LookAtIK>();
-		if ((bool)componentInChildren)
+		if (componentInChildren)
 		{
 			componentInChildren.enabled = false;
 		}
@@ -729,7 +729,7 @@ public class ForestMother : AI_Brain
 			shotCount++;
 			ScreenShake.ShakeXY(4f, 10f, 8);
 			HurlPot component = Object.Instantiate(sporePrefab, shootPos + Vector3.up, Quaternion.identity).GetComponent<HurlPot>();
-			if ((bool)component)
+			if (component)
 			{
 				Vector3 vector = PlayerGlobal.instance.transform.position - base.transform.position;
 				vector.y = 0f;

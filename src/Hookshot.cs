@@ -493,7 +493,7 @@ public class Hookshot : _ArrowPower
         InventoryItem item = Inventory.instance.GetItem("upgrade_hook");
         // Sets the upgrade flag only when the inventory holds at least one upgrade_hook. This
         // method never clears the flag.
-        if((bool)item && item.stackCount > 0)
+        if(item && item.stackCount > 0)
         {
             hasUpgrade = true;
         }

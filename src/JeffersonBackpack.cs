@@ -93,7 +93,7 @@ public class JeffersonBackpack : MonoBehaviour
 
 	void updateMaterial()
 	{
-		if ((bool)PlayerGlobal.instance)
+		if (PlayerGlobal.instance)
 		{
 			for (int i = 0; i < squidRenderers.Length; i++)
 			{

@@ -118,7 +118,7 @@ public class LodChase : MonoBehaviour
 		anim = GetComponent<Animator>();
 		lookIk = GetComponent<AILookAtIK>();
 		bossComponent = GetComponent<LodBoss>();
-		if ((bool)bossComponent)
+		if (bossComponent)
 		{
 			bossComponent.enabled = false;
 		}

@@ -9,7 +9,7 @@ public class LodChaseNode : MonoBehaviour
 	private void OnTriggerEnter(Collider other)
 	{
 		LodChase component = other.GetComponent<LodChase>();
-		if ((bool)component)
+		if (component)
 		{
 			component.NextNode();
 			base.gameObject.SetActive(value: false);

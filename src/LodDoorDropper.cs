@@ -95,7 +95,7 @@ public class LodDoorDropper : MonoBehaviour
 		ScreenShake.ShakeXY(4f, 14f, 20);
 		ScreenFade.instance.SetColor(new Color(1f, 1f, 1f, 0.5f), useAdditive: false);
 		ScreenFade.instance.FadeIn(0.5f, startFaded: true);
-		if ((bool)doorTrigger)
+		if (doorTrigger)
 		{
 			doorTrigger.SetActive(value: true);
 		}

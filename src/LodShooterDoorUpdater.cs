@@ -27,7 +27,7 @@ public class LodShooterDoorUpdater : MonoBehaviour
 		}
 		for (int i = 0; i < deactivateThese.Length; i++)
 		{
-			if ((bool)deactivateThese[i])
+			if (deactivateThese[i])
 			{
 				deactivateThese[i].SetActive(value: false);
 			}

@@ -111,7 +111,7 @@ public class LordAttackDoor : MonoBehaviour
 				armScale.x = armTween;
 				arm.localScale = armScale;
 				// Clearing hitbox after a hit limits the arm to one hit.
-				if ((bool)hitbox && hitbox.CheckHitPlayer() > 0)
+				if (hitbox && hitbox.CheckHitPlayer() > 0)
 				{
 					hitbox = null;
 				}

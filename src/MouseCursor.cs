@@ -127,7 +127,7 @@ public class MouseCursor : MonoBehaviour
                 // Distance beyond minCameraDistance as a share of maxCameraDistance, clamped to
                 // 0–1; e.g. min 2, max 8 and distance 6 give 0.5.
                 float value = Mathf.Clamp((cameraDistance - minCameraDistance) / maxCameraDistance, 0, 1);
-                if ((bool)CamRightStickMove.instance)
+                if (CamRightStickMove.instance)
                 {
                     CamRightStickMove.instance.OverrideAxis(playerDiff.normalized * cameraFalloff.Evaluate(value));
                 }
