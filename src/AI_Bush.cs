@@ -167,7 +167,7 @@ public class AI_Bush : AI_Wanderer
     {
         if(canAim)
         {
-            angle = Mathf.LerpAngle(angle, Mathf.Atan2(pDiff.normalized.x, pDiff.normalized.z) * 57.29578f, Time.fixedDeltaTime * trackingSpeed);
+            angle = Mathf.LerpAngle(angle, Mathf.Atan2(pDiff.normalized.x, pDiff.normalized.z) * Mathf.Rad2Deg, Time.fixedDeltaTime * trackingSpeed);
 
             transform.rotation = Quaternion.Euler(0, angle, 0);
             movement.AbsorbCurrentAngle();

@@ -207,7 +207,7 @@ public class AI_HeadRoller : AI_Wanderer
             Vector3 dir = target - transform.position;
             angle = transform.rotation.eulerAngles.y;
 
-            playerAngle = Mathf.Atan2(dir.normalized.x, dir.normalized.z) * 57.29578f;
+            playerAngle = Mathf.Atan2(dir.normalized.x, dir.normalized.z) * Mathf.Rad2Deg;
 
             if(GetState() == AIState.Turn)
                 playerAngle += 180.0f;
@@ -223,7 +223,7 @@ public class AI_HeadRoller : AI_Wanderer
         dir.Normalize();
 
 
-        float angle = Mathf.Atan2(dir.x, dir.z) * 57.29578f;
+        float angle = Mathf.Atan2(dir.x, dir.z) * Mathf.Rad2Deg;
 
         transform.rotation = Quaternion.Euler(0.0f, Mathf.LerpAngle(transform.rotation.eulerAngles.y, angle, Time.fixedDeltaTime * turnSpeed), 0.0f);
             
@@ -481,7 +481,7 @@ public class AI_HeadRoller : AI_Wanderer
 
             angle = transform.rotation.eulerAngles.y;
 
-            playerAngle = Mathf.Atan2(dir.normalized.x, dir.normalized.z) * 57.29578f;
+            playerAngle = Mathf.Atan2(dir.normalized.x, dir.normalized.z) * Mathf.Rad2Deg;
 
             if(GetState() == AIState.Turn)
                 playerAngle += 180.0f;

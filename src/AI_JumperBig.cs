@@ -356,7 +356,7 @@ public class AI_JumperBig : AI_Brain
         dir.Normalize();
 
 
-        float angle = Mathf.Atan2(dir.x, dir.z) * 57.29578f;
+        float angle = Mathf.Atan2(dir.x, dir.z) * Mathf.Rad2Deg;
 
         transform.rotation = Quaternion.Euler(0.0f, Mathf.LerpAngle(jumpAngleStart, angle, tween), 0.0f);
             
@@ -365,7 +365,7 @@ public class AI_JumperBig : AI_Brain
 
     void rotateToVector(Vector3 dir, float tween)
     {
-        float angle = Mathf.Atan2(dir.x, dir.z) * 57.29578f;
+        float angle = Mathf.Atan2(dir.x, dir.z) * Mathf.Rad2Deg;
 
         transform.rotation = Quaternion.Euler(0.0f, Mathf.LerpAngle(transform.rotation.eulerAngles.y, angle, Time.fixedDeltaTime * tween), 0.0f);
             

@@ -200,7 +200,7 @@ public class AI_Plague : AI_Brain {
 		}
 
 		Vector3 diff = p - transform.position;
-		float targetAngle = Mathf.Atan2(diff.normalized.x, diff.normalized.z) * 57.29578f;
+		float targetAngle = Mathf.Atan2(diff.normalized.x, diff.normalized.z) * Mathf.Rad2Deg;
 		transform.rotation = Quaternion.Euler(0, Mathf.LerpAngle(transform.rotation.eulerAngles.y, targetAngle, Time.fixedDeltaTime * speed * (0.1f + turnCurve.Evaluate(turnCurveTween))), 0);
 		movement.AbsorbCurrentAngle();
 	}

@@ -70,7 +70,7 @@ public class ArmIKTarget : MonoBehaviour
 
 	void updateAngle(Vector3 diff)
 	{
-		float to = Mathf.Atan2(diff.z, -diff.x) * 57.29578f;
+		float to = Mathf.Atan2(diff.z, -diff.x) * Mathf.Rad2Deg;
 		angle = Mathf.LerpAngle(angle, to, 1);
 		transform.localRotation = Quaternion.Euler(0, angle - 30, 0);
 	}

@@ -256,7 +256,7 @@ public class DamageablePlayer : DamageableCharacter
 		}
 		// Yaw in degrees of that direction; e.g. a source on the player's -x side gives (1,0,0)
 		// and a yaw of 90.
-		float y = Mathf.Atan2(normalized.x, normalized.z) * 57.29578f;
+		float y = Mathf.Atan2(normalized.x, normalized.z) * Mathf.Rad2Deg;
 		PlayerGlobal.instance.SetRotation(Quaternion.Euler(0f, y, 0f));
 		invulTimer = stunTime;
 		anim.SetBool("recover", false);

@@ -417,7 +417,7 @@ public class ForestMother : AI_Brain
 
 	private void lookInDirection(Vector3 pn)
 	{
-		float target = Mathf.Atan2(pn.x, pn.z) * 57.29578f;
+		float target = Mathf.Atan2(pn.x, pn.z) * Mathf.Rad2Deg;
 		angle = Mathf.LerpAngle(angle, target, 1f * Time.deltaTime);
 		upperRoot.rotation = Quaternion.Euler(0f, 180f + angle, -90f);
 	}

@@ -103,7 +103,7 @@ public class GolemGhost : DamageableCharacter {
 	void lookAtPlayer() {
 		Vector3 diff = PlayerGlobal.instance.transform.position - transform.position;
 		diff.Normalize();
-		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0, Mathf.Atan2(diff.x, diff.z) * 57.29578f, 0), 0.05f);
+		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0, Mathf.Atan2(diff.x, diff.z) * Mathf.Rad2Deg, 0), 0.05f);
 	}
 
 	void idleWander() {

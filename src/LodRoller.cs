@@ -139,7 +139,7 @@ public class LodRoller : MonoBehaviour
 		this.pDistN = this.pDist.normalized;
 		if (!this.onGround)
 		{
-			float num = Mathf.Atan2(this.pDistN.x, this.pDistN.z) * 57.29578f;
+			float num = Mathf.Atan2(this.pDistN.x, this.pDistN.z) * Mathf.Rad2Deg;
 			base.transform.rotation = Quaternion.Lerp(this.startRot, Quaternion.Euler(0f, num, 0f), this.rotTween);
 			if (this.rotTween < 1f)
 			{
@@ -163,7 +163,7 @@ public class LodRoller : MonoBehaviour
 			}
 			this.emitParticles(1f);
 			this.body.velocity = this.velocity * this.speed;
-			float num2 = Mathf.Atan2(this.velocity.normalized.x, this.velocity.normalized.z) * 57.29578f;
+			float num2 = Mathf.Atan2(this.velocity.normalized.x, this.velocity.normalized.z) * Mathf.Rad2Deg;
 			base.transform.rotation = Quaternion.Lerp(base.transform.rotation, Quaternion.Euler(0f, num2, 0f), Time.fixedDeltaTime * 10f);
 			this.checkCollisions();
 		}

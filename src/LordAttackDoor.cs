@@ -157,7 +157,7 @@ public class LordAttackDoor : MonoBehaviour
 		vector.Normalize();
 		// Yaw toward the player plus 90 degrees turns the local -right axis, the bullet direction,
 		// onto the player. The turn rate shrinks as playerTrackTime runs out.
-		float num = Mathf.Atan2(vector.x, vector.z) * 57.29578f;
+		float num = Mathf.Atan2(vector.x, vector.z) * Mathf.Rad2Deg;
 		base.transform.rotation = Quaternion.Euler(0f, Mathf.LerpAngle(base.transform.rotation.eulerAngles.y, num + 90f, Time.fixedDeltaTime * rotSpeed * playerTrackTime), 0f);
 	}
 }

@@ -379,7 +379,7 @@ public class LordOfDoors : _BOSS
 	void rotateToPlayer(float multi = 1)
 	{
 		float from = transform.rotation.eulerAngles.y;
-        float to = Mathf.Atan2(pVector.x, pVector.z) * 57.29578f;
+        float to = Mathf.Atan2(pVector.x, pVector.z) * Mathf.Rad2Deg;
 		transform.rotation = Quaternion.Euler(0, Mathf.LerpAngle(from, to, Time.fixedDeltaTime * multi), 0);
 	}
 
