@@ -279,8 +279,8 @@ public class ForestMother : AI_Brain
 		{
 			return false;
 		}
-		bool num = base.SetState(newState);
-		if (num)
+		bool changed = base.SetState(newState);
+		if (changed)
 		{
 			if (oldState == AIState.JumpSlam)
 			{
@@ -343,7 +343,7 @@ public class ForestMother : AI_Brain
 				break;
 			}
 		}
-		return num;
+		return changed;
 	}
 
 	private void stopRotate()
@@ -454,12 +454,12 @@ public class ForestMother : AI_Brain
 		{
 			SoundEngine.Event("PlantBossAttackPrep4", base.gameObject);
 		}
-		int num = maxSlams;
+		int slamsBeforeRest = maxSlams;
 		if (bigSlamCount >= 2)
 		{
-			num++;
+			slamsBeforeRest++;
 		}
-		if (slamCount >= num)
+		if (slamCount >= slamsBeforeRest)
 		{
 			SetState(AIState.SlamRight);
 		}
@@ -467,8 +467,8 @@ public class ForestMother : AI_Brain
 
 	private void updatePrepAttack()
 	{
-		Vector3 vector = centre.position - base.transform.position;
-		if (vector.magnitude < 1f)
+		Vector3 toCentre = centre.position - base.transform.position;
+		if (toCentre.magnitude < 1f)
 		{
 			tempVel = body.velocity;
 			tempVel.y = 0f;
@@ -484,7 +484,7 @@ public class ForestMother : AI_Brain
 		}
 		else
 		{
-			body.velocity += vector.normalized;
+			body.velocity += toCentre.normalized;
 			control.SetVelocity(body.velocity);
 		}
 	}
@@ -731,20 +731,20 @@ public class ForestMother : AI_Brain
 			HurlPot component = Object.Instantiate(sporePrefab, shootPos + Vector3.up, Quaternion.identity).GetComponent<HurlPot>();
 			if (component)
 			{
-				Vector3 vector = PlayerGlobal.instance.transform.position - base.transform.position;
-				vector.y = 0f;
-				if (vector.magnitude >= 6f)
+				Vector3 toPlayer = PlayerGlobal.instance.transform.position - base.transform.position;
+				toPlayer.y = 0f;
+				if (toPlayer.magnitude >= 6f)
 				{
 					component.ThrowAt(PlayerGlobal.instance.transform.position);
 				}
-				else if (vector.magnitude > 0f)
+				else if (toPlayer.magnitude > 0f)
 				{
-					component.ThrowAt(base.transform.position + vector.normalized * 6f);
+					component.ThrowAt(base.transform.position + toPlayer.normalized * 6f);
 				}
 				else
 				{
-					vector = Quaternion.Euler(0f, Random.Range(0, 360), 0f) * Vector3.right * 6f;
-					component.ThrowAt(base.transform.position + vector);
+					toPlayer = Quaternion.Euler(0f, Random.Range(0, 360), 0f) * Vector3.right * 6f;
+					component.ThrowAt(base.transform.position + toPlayer);
 				}
 			}
 		}

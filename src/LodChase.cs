@@ -219,15 +219,15 @@ public class LodChase : MonoBehaviour
 			globalHasSubLoc = false;
 		}
 		playerPoint = getPointOnLine(PlayerGlobal.instance.transform.position);
-		bool flag = false;
-		// flag is true when the newly projected player point is closer to the next node than last
+		bool closerToNext = false;
+		// closerToNext is true when the newly projected player point is closer to the next node than last
 		// step's. If not, and the point moved toward the current node, the old point is kept, so
 		// the target never slides backward along the segment.
 		if (pathNodeIndex < pathPoints.Length - 1)
 		{
-			flag = Vector3.Distance(playerPoint, pathPoints[pathNodeIndex + 1].position) < Vector3.Distance(playerPointOld, pathPoints[pathNodeIndex + 1].position);
+			closerToNext = Vector3.Distance(playerPoint, pathPoints[pathNodeIndex + 1].position) < Vector3.Distance(playerPointOld, pathPoints[pathNodeIndex + 1].position);
 		}
-		if (!flag && Vector3.Distance(playerPoint, pathPoints[pathNodeIndex].position) < Vector3.Distance(playerPointOld, pathPoints[pathNodeIndex].position))
+		if (!closerToNext && Vector3.Distance(playerPoint, pathPoints[pathNodeIndex].position) < Vector3.Distance(playerPointOld, pathPoints[pathNodeIndex].position))
 		{
 			playerPoint = playerPointOld;
 		}
@@ -329,7 +329,7 @@ public class LodChase : MonoBehaviour
 			tween -= Time.deltaTime / 2f;
 		}
 		base.transform.rotation = Quaternion.Lerp(baseRot, subRotation, tweenCurve.Evaluate(tween));
-		float num = Vector3.Distance(base.transform.position, targetPoint);
+		float distance = Vector3.Distance(base.transform.position, targetPoint);
 		if (introTween < 1f)
 		{
 			introTween += Time.deltaTime;
@@ -341,7 +341,7 @@ public class LodChase : MonoBehaviour
 		// The lerp factor grows with distance to the target, so a far target closes faster. At 20
 		// units with dt 0.016, introTween 1 and modifier 1, the factor is 0.08. introTween ramps
 		// this from 0 over the first second.
-		body.MovePosition(Vector3.Lerp(base.transform.position, targetPoint + floatOffset * 5f + offset, Time.deltaTime * 0.25f * num * introTween * movementSpeedModifier));
+		body.MovePosition(Vector3.Lerp(base.transform.position, targetPoint + floatOffset * 5f + offset, Time.deltaTime * 0.25f * distance * introTween * movementSpeedModifier));
 	}
 
 	private void OnDrawGizmos()

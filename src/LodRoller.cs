@@ -139,8 +139,8 @@ public class LodRoller : MonoBehaviour
 		this.pDistN = this.pDist.normalized;
 		if (!this.onGround)
 		{
-			float num = Mathf.Atan2(this.pDistN.x, this.pDistN.z) * Mathf.Rad2Deg;
-			base.transform.rotation = Quaternion.Lerp(this.startRot, Quaternion.Euler(0f, num, 0f), this.rotTween);
+			float angle = Mathf.Atan2(this.pDistN.x, this.pDistN.z) * Mathf.Rad2Deg;
+			base.transform.rotation = Quaternion.Lerp(this.startRot, Quaternion.Euler(0f, angle, 0f), this.rotTween);
 			if (this.rotTween < 1f)
 			{
 				this.rotTween += Time.fixedDeltaTime / 1f;
@@ -163,8 +163,8 @@ public class LodRoller : MonoBehaviour
 			}
 			this.emitParticles(1f);
 			this.body.velocity = this.velocity * this.speed;
-			float num2 = Mathf.Atan2(this.velocity.normalized.x, this.velocity.normalized.z) * Mathf.Rad2Deg;
-			base.transform.rotation = Quaternion.Lerp(base.transform.rotation, Quaternion.Euler(0f, num2, 0f), Time.fixedDeltaTime * 10f);
+			float angle = Mathf.Atan2(this.velocity.normalized.x, this.velocity.normalized.z) * Mathf.Rad2Deg;
+			base.transform.rotation = Quaternion.Lerp(base.transform.rotation, Quaternion.Euler(0f, angle, 0f), Time.fixedDeltaTime * 10f);
 			this.checkCollisions();
 		}
 	}
@@ -183,8 +183,8 @@ public class LodRoller : MonoBehaviour
 
 	private void checkPlayerDamage()
 	{
-		int num = Physics.SphereCastNonAlloc(base.transform.position + Vector3.up + base.transform.forward, this.dmgRadius, base.transform.forward, this.hitData, 2f);
-		for (int i = 0; i < num; i++)
+		int hitCount = Physics.SphereCastNonAlloc(base.transform.position + Vector3.up + base.transform.forward, this.dmgRadius, base.transform.forward, this.hitData, 2f);
+		for (int i = 0; i < hitCount; i++)
 		{
 			if (this.hitData[i].collider.gameObject.CompareTag("Player"))
 			{

@@ -153,11 +153,11 @@ public class LordAttackDoor : MonoBehaviour
 
 	private void trackPlayer()
 	{
-		Vector3 vector = PlayerGlobal.instance.transform.position - base.transform.position;
-		vector.Normalize();
+		Vector3 toPlayer = PlayerGlobal.instance.transform.position - base.transform.position;
+		toPlayer.Normalize();
 		// Yaw toward the player plus 90 degrees turns the local -right axis, the bullet direction,
 		// onto the player. The turn rate shrinks as playerTrackTime runs out.
-		float num = Mathf.Atan2(vector.x, vector.z) * Mathf.Rad2Deg;
-		base.transform.rotation = Quaternion.Euler(0f, Mathf.LerpAngle(base.transform.rotation.eulerAngles.y, num + 90f, Time.fixedDeltaTime * rotSpeed * playerTrackTime), 0f);
+		float angle = Mathf.Atan2(toPlayer.x, toPlayer.z) * Mathf.Rad2Deg;
+		base.transform.rotation = Quaternion.Euler(0f, Mathf.LerpAngle(base.transform.rotation.eulerAngles.y, angle + 90f, Time.fixedDeltaTime * rotSpeed * playerTrackTime), 0f);
 	}
 }

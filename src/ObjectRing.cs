@@ -24,15 +24,15 @@ public class ObjectRing : MonoBehaviour
     private void generate()
     {
         animators = new Animator[count];
-        float num = 360f / (float)count;
-        float num2 = 0f;
+        float angleStep = 360f / (float)count;
+        float angle = 0f;
         for (int i = 0; i < count; i++)
         {
-            GameObject gameObject = Object.Instantiate(prefab, base.transform.position, Quaternion.identity);
-            gameObject.transform.SetParent(base.transform);
-            gameObject.transform.localRotation = Quaternion.Euler(num2, 0f, 90f);
-            animators[i] = gameObject.GetComponent<Animator>();
-            num2 += num;
+            GameObject segment = Object.Instantiate(prefab, base.transform.position, Quaternion.identity);
+            segment.transform.SetParent(base.transform);
+            segment.transform.localRotation = Quaternion.Euler(angle, 0f, 90f);
+            animators[i] = segment.GetComponent<Animator>();
+            angle += angleStep;
         }
     }
 

@@ -239,11 +239,11 @@ public class RedeemerLaser : MonoBehaviour
 		}
 
 		Vector3 fireDir = transform.position - laserPos;
-		int num = Physics.RaycastNonAlloc(transform.position, -fireDir.normalized, hitInfoOut, 200, (int)Globals.instance.solidLayers);
+		int hitCount = Physics.RaycastNonAlloc(transform.position, -fireDir.normalized, hitInfoOut, 200, (int)Globals.instance.solidLayers);
 		int minIndex = 0;
 		float dist = 9999f;
 		float fs;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < hitCount; i++)
 		{
 			if (i < hitInfoOut.Length)
 			{
@@ -267,8 +267,8 @@ public class RedeemerLaser : MonoBehaviour
 		// if charge is 100% then damage!
 		if (charge >= 1)
 		{
-			int num2 = Physics.OverlapSphereNonAlloc(laserPos, 0.5f, colliderList);
-			for (int i = 0; i < num2; i++)
+			int overlapCount = Physics.OverlapSphereNonAlloc(laserPos, 0.5f, colliderList);
+			for (int i = 0; i < overlapCount; i++)
 			{
 				if (colliderList[i].gameObject.CompareTag("Player"))
 				{

@@ -208,14 +208,14 @@ public class SaveSlot : MonoBehaviour
 
     private void populate()
     {
-        int num = this.saveFile.GetCountKey("max_hp");
-        if (num < 4)
+        int hearts = this.saveFile.GetCountKey("max_hp");
+        if (hearts < 4)
         {
-            num = 4;
+            hearts = 4;
         }
         for (int i = 0; i < this.hpNodes.Length; i++)
         {
-            if (i < num)
+            if (i < hearts)
             {
                 this.hpNodes[i].SetActive(true);
             }
@@ -224,14 +224,14 @@ public class SaveSlot : MonoBehaviour
                 this.hpNodes[i].SetActive(false);
             }
         }
-        int num2 = 4 + this.saveFile.GetCountKey("extra_arrow_charges");
-        if (num2 < 4)
+        int arrowCharges = 4 + this.saveFile.GetCountKey("extra_arrow_charges");
+        if (arrowCharges < 4)
         {
-            num2 = 4;
+            arrowCharges = 4;
         }
         for (int j = 0; j < this.apNodes.Length; j++)
         {
-            if (j < num2)
+            if (j < arrowCharges)
             {
                 this.apNodes[j].SetActive(true);
             }

@@ -120,10 +120,10 @@ public class _ChargeWeapon : _Weapon
 		{
 			this.mesh = this.weaponModel.GetComponentsInChildren<MeshRenderer>();
 		}
-		float num = this.chargedPower;
-		if (num >= 1f)
+		float power = this.chargedPower;
+		if (power >= 1f)
 		{
-			num = 2.5f;
+			power = 2.5f;
 			if (!this.fullyCharged)
 			{
 				this.fullyCharged = true;
@@ -136,7 +136,7 @@ public class _ChargeWeapon : _Weapon
 			{
 				if (this.mesh[j] != null && this.mesh[j].materials != null && this.mesh[j].materials.Length > 0 && this.mesh[j].materials[0] != null)
 				{
-					this.mesh[j].materials[0].SetFloat("_Glow", 5f + num * 15f);
+					this.mesh[j].materials[0].SetFloat("_Glow", 5f + power * 15f);
 				}
 			}
 		}
@@ -239,16 +239,16 @@ public class _ChargeWeapon : _Weapon
 	}
 	protected override bool applyDamage(Damageable dmg, Vector3 impactPos)
 	{
-		float num = this.baseDamage * Inventory.GetMeleeDamageModifier();
+		float damage = this.baseDamage * Inventory.GetMeleeDamageModifier();
 		if (this.storedCharge >= 1f)
 		{
-			num *= 1.5f;
+			damage *= 1.5f;
 		}
 		if (EnchantController.instance)
 		{
-			num = EnchantController.instance.DamageModifier(num);
+			damage = EnchantController.instance.DamageModifier(damage);
 		}
-		return dmg.ReceiveDamage(num, this.poiseDamage, base.transform.position, impactPos, Damageable.DamageType.Standard, 1f);
+		return dmg.ReceiveDamage(damage, this.poiseDamage, base.transform.position, impactPos, Damageable.DamageType.Standard, 1f);
 	}
 
 

@@ -20,8 +20,8 @@ public class _ChargeWeaponOverhead : _ChargeWeapon
 		ScreenShake.ShakeXY(2f, 20f * power, 10);
 		if (this.slamImpactPrefab && this.slamImpactPoint)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.slamImpactPrefab, this.slamImpactPoint.position, Quaternion.Euler(-90f, 0f, 0f));
-			this.slam = gameObject.GetComponent<SlamImpact>();
+			GameObject impactObject = UnityEngine.Object.Instantiate<GameObject>(this.slamImpactPrefab, this.slamImpactPoint.position, Quaternion.Euler(-90f, 0f, 0f));
+			this.slam = impactObject.GetComponent<SlamImpact>();
 			this.slam.AoeDamageCast(this.baseDamage, this.poiseDamage);
 			PlayerGlobal.instance.HeavyEnchantEffect(this.slamImpactPoint.position, 1f, 12f);
 		}

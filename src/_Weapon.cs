@@ -218,11 +218,11 @@ public class _Weapon : BufferableInput
 			this.timeModifier = 1f;
 		}
 		this.startPlayerAnimation();
-		float num = this.slashTime * Inventory.GetDexterityModifier();
-		this.inputLock.Lock(num * this.extraSlashPower / this.timeModifier - 0.1f);
+		float slashDuration = this.slashTime * Inventory.GetDexterityModifier();
+		this.inputLock.Lock(slashDuration * this.extraSlashPower / this.timeModifier - 0.1f);
 		this.clearBuffer();
 		this.updateDirectionVector();
-		this.slashTimer = num * this.extraSlashPower;
+		this.slashTimer = slashDuration * this.extraSlashPower;
 		this.attacking = true;
 		this.extraSlashPower = 1f;
 		this.didAttack = true;
@@ -249,15 +249,15 @@ public class _Weapon : BufferableInput
 		}
 		if (this.slashPrefab)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.slashPrefab, base.transform.position, base.transform.rotation);
-			this.swordSlash = gameObject.GetComponentInChildren<SlashRing>();
+			GameObject slash = UnityEngine.Object.Instantiate<GameObject>(this.slashPrefab, base.transform.position, base.transform.rotation);
+			this.swordSlash = slash.GetComponentInChildren<SlashRing>();
 			if (this.swordSlash)
 			{
 				this.slashRingLocalPos = this.swordSlash.transform.localPosition;
 				float meleeRangeModifier = Inventory.GetMeleeRangeModifier();
 				this.swordSlash.SetColor(this.color);
 				this.swordSlash.swingTime *= Inventory.GetDexterityModifier();
-				gameObject.transform.localScale = new Vector3(meleeRangeModifier, 1f, meleeRangeModifier);
+				slash.transform.localScale = new Vector3(meleeRangeModifier, 1f, meleeRangeModifier);
 			}
 		}
 		if (this.swordSlash)
@@ -361,12 +361,12 @@ public class _Weapon : BufferableInput
 				this.playerControl.SetCanLimitVelocity(false);
 			}
 			float t = 1f - this.slashTimer / this.slashTime;
-			float num = (this.extraSlashPower > 1f) ? (1f - t) : this.slashSpeedTween.Evaluate(t);
+			float speedFactor = (this.extraSlashPower > 1f) ? (1f - t) : this.slashSpeedTween.Evaluate(t);
 			if (!PlayerGlobal.instance.InputPaused())
 			{
-				float num2 = num * this.timeModifier;
+				float speed = speedFactor * this.timeModifier;
 				float dexterityLevel = Inventory.GetDexterityLevel();
-				this.playerControl.SetVelocity(this.slashVector * (num2 * (1f + dexterityLevel * 0.3f)));
+				this.playerControl.SetVelocity(this.slashVector * (speed * (1f + dexterityLevel * 0.3f)));
 			}
 		}
 	}
@@ -453,24 +453,24 @@ public class _Weapon : BufferableInput
 		this.attacking = false;
 		this.checkBulletDeflections = false;
 		this.playedHitSoundThisFrame = false;
-		float num = this.slashRadius;
+		float radius = this.slashRadius;
 		float meleeRangeModifier = Inventory.GetMeleeRangeModifier();
-		num = this.slashRadius * meleeRangeModifier;
-		Vector3 pos = base.transform.position + this.playerControl.GetCentrePoint() - base.transform.forward * num;
+		radius = this.slashRadius * meleeRangeModifier;
+		Vector3 pos = base.transform.position + this.playerControl.GetCentrePoint() - base.transform.forward * radius;
 		this.lastSingular = null;
-		RaycastHit[] array = Physics.SphereCastAll(base.transform.position + this.playerControl.GetCentrePoint() - base.transform.forward * num, num, -base.transform.forward, this.extraSlashPower, -1, QueryTriggerInteraction.Collide);
-		float num2 = 9999f;
+		RaycastHit[] array = Physics.SphereCastAll(base.transform.position + this.playerControl.GetCentrePoint() - base.transform.forward * radius, radius, -base.transform.forward, this.extraSlashPower, -1, QueryTriggerInteraction.Collide);
+		float shieldDistance = 9999f;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if (array[i].collider.gameObject.tag == "Shield")
 			{
-				num2 = array[i].distance;
+				shieldDistance = array[i].distance;
 				break;
 			}
 		}
 		for (int j = 0; j < array.Length; j++)
 		{
-			if (!(array[j].collider.gameObject == this.control.gameObject) && array[j].distance <= num2)
+			if (!(array[j].collider.gameObject == this.control.gameObject) && array[j].distance <= shieldDistance)
 			{
 				Damageable.DamageType damageType = this.damageType;
 				Damageable component = array[j].collider.gameObject.GetComponent<Damageable>();
@@ -484,12 +484,12 @@ public class _Weapon : BufferableInput
 					Physics.Raycast(this.targetCheckStartPos, this.targetDiff.normalized, out raycastHit, this.targetDiff.magnitude, -1);
 					RaycastHit raycastHit2;
 					Physics.Raycast(this.targetCheckStartPos, this.targetDiff.normalized, out raycastHit2, this.targetDiff.magnitude, Globals.instance.solidLayers, QueryTriggerInteraction.Ignore);
-					int num3 = 0;
+					int solidHit = 0;
 					if (raycastHit2.collider != null)
 					{
-						num3 = (int)Globals.instance.solidLayers & 1 << raycastHit2.collider.gameObject.layer;
+						solidHit = (int)Globals.instance.solidLayers & 1 << raycastHit2.collider.gameObject.layer;
 					}
-					if (raycastHit.collider == null || (raycastHit.collider.tag != "Shield" && num3 == 0))
+					if (raycastHit.collider == null || (raycastHit.collider.tag != "Shield" && solidHit == 0))
 					{
 						this.hitSomething(pos, component, array[j]);
 					}
@@ -516,11 +516,11 @@ public class _Weapon : BufferableInput
 		{
 			return;
 		}
-		float num = this.control.slashDirection ? -1f : 1f;
-		SlashLine component = UnityEngine.Object.Instantiate<GameObject>(this.slashLinePrefab, impactPos, base.transform.rotation * Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(this.minSlashRot, this.maxSlashRot) * num)).GetComponent<SlashLine>();
+		float side = this.control.slashDirection ? -1f : 1f;
+		SlashLine component = UnityEngine.Object.Instantiate<GameObject>(this.slashLinePrefab, impactPos, base.transform.rotation * Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(this.minSlashRot, this.maxSlashRot) * side)).GetComponent<SlashLine>();
 		if (component)
 		{
-			component.transform.localScale = new Vector3(num, 1f, 1f);
+			component.transform.localScale = new Vector3(side, 1f, 1f);
 		}
 	}
 
@@ -614,13 +614,13 @@ public class _Weapon : BufferableInput
 
 	protected virtual bool applyDamage(Damageable dmg, Vector3 impactPos)
 	{
-		float num = this.baseDamage * Inventory.GetMeleeDamageModifier();
+		float damage = this.baseDamage * Inventory.GetMeleeDamageModifier();
 		Damageable.DamageType damageType = this.damageType;
 		if (this.attackReference)
 		{
 			this.attackReference.DidDamageWithWeapon();
 		}
-		return dmg.ReceiveDamage(num, this.poiseDamage, base.transform.position, impactPos, damageType, 1f);
+		return dmg.ReceiveDamage(damage, this.poiseDamage, base.transform.position, impactPos, damageType, 1f);
 	}
 
 	private void createSpark(Vector3 pos)
@@ -669,8 +669,8 @@ public class _Weapon : BufferableInput
 	public void SetHolsterOverride(bool value)
 	{
 		this.holsterOverride = value;
-		bool flag = !this.holsterOverride && this.animIsHeavy;
-		this.animRoot.SetBool("heavy_weapon", flag);
-		this.animRoot.SetFloat("heavy_weapon_f", flag ? 1f : 0f);
+		bool heavy = !this.holsterOverride && this.animIsHeavy;
+		this.animRoot.SetBool("heavy_weapon", heavy);
+		this.animRoot.SetFloat("heavy_weapon_f", heavy ? 1f : 0f);
 	}
 }
