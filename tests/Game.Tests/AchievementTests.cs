@@ -1,4 +1,4 @@
-// J25: an unlock reaches the Steam stand-in and the save's keys; achievements in a loaded save are synced.
+// An unlock reaches the Steam stand-in and the save's keys; achievements in a loaded save are synced.
 using Steamworks;
 using UnityEngine;
 using UnityEngine.Playables;

@@ -1,4 +1,4 @@
-// J24: events, states and parameters reach the Wwise stand-in at the right moments.
+// Events, states and parameters reach the Wwise stand-in at the right moments.
 using System.Linq;
 using UnityEngine;
 using Xunit;

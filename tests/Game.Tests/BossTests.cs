@@ -1,4 +1,4 @@
-// J13: boss fights.
+// Boss fights.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J23: the camera follows the player and the focus points it enters; zoom and shake apply and end.
+// The camera follows the player and the focus points it enters; zoom and shake apply and end.
 using Cinemachine;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J26 collectables: collecting counts, grants its reward and is kept in the save.
+// Collectables: collecting counts, grants its reward and is kept in the save.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J22: cutscenes lock input, run on their timeline, can be skipped and hand control back; staged objects follow the keys.
+// Cutscenes lock input, run on their timeline, can be skipped and hand control back; staged objects follow the keys.
 using InControl;
 using UnityEngine;
 using UnityEngine.Playables;

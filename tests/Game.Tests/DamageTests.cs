@@ -1,4 +1,4 @@
-// J11: damage, healing, death and respawn.
+// Damage, healing, death and respawn.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

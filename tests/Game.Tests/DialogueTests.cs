@@ -1,4 +1,4 @@
-// J21: dialogue and languages, through the table file that the boot scene's DialogueManager loads.
+// Dialogue and languages, through the table file that the boot scene's DialogueManager loads.
 using System.IO;
 using TMPro;
 using UnityEngine;

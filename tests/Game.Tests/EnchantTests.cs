@@ -1,4 +1,4 @@
-// J10: enchants through EnchantController, _Enchant and its subclasses, equipped as the equipment menu does.
+// Enchants through EnchantController, _Enchant and its subclasses, equipped as the equipment menu does.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J12: enemies.
+// Enemies.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J6: input and key bindings through Buttons, the key-binding menu, ControllerIcons and GameText.
+// Input and key bindings through Buttons, the key-binding menu, ControllerIcons and GameText.
 using InControl;
 using TMPro;
 using UnityEngine;

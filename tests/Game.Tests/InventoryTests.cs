@@ -1,4 +1,4 @@
-// J18: inventory and souls: items and souls are added, counted, shown and spent; a paid prompt takes its price.
+// Inventory and souls: items and souls are added, counted, shown and spent; a paid prompt takes its price.
 using TMPro;
 using UnityEngine;
 using Xunit;

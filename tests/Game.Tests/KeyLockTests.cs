@@ -1,4 +1,4 @@
-// J15 keys and locks: keys unlock their locks; the state is kept in the save and restored on a scene load.
+// Keys and locks: keys unlock their locks; the state is kept in the save and restored on a scene load.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J8: melee attacks through WeaponControl, the sword prefab's _Weapon attacks and the animation events.
+// Melee attacks through WeaponControl, the sword prefab's _Weapon attacks and the animation events.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J20: the pause menu, exit to title, the menus' lists of the inventory, the HUD bars, prompts, boss text and area names.
+// The pause menu, exit to title, the menus' lists of the inventory, the HUD bars, prompts, boss text and area names.
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

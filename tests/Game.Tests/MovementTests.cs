@@ -1,4 +1,4 @@
-// J7: player movement through PlayerInputControl, the movement controls, the ground sensor, the roll, ladders and falls.
+// Player movement through PlayerInputControl, the movement controls, the ground sensor, the roll, ladders and falls.
 using UnityEngine;
 using Xunit;
 

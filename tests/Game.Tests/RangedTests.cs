@@ -1,4 +1,4 @@
-// J9: ranged powers through WeaponOffhandControl, the _ArrowPower family and their bullets.
+// Ranged powers through WeaponOffhandControl, the _ArrowPower family and their bullets.
 using System;
 using InControl;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J3: save and load (GameSave, GameTimeTracker, HodLodDoorBackup); J4: title screen and save slots (TitleScreen, SaveMenu, SaveSlot).
+// Save and load (GameSave, GameTimeTracker, HodLodDoorBackup); title screen and save slots (TitleScreen, SaveMenu, SaveSlot).
 using System.IO;
 using TheGameWithin;
 using TMPro;

@@ -1,4 +1,4 @@
-// J17 scenes, doors and rooms: a door loads its scene with the fade and the player appears at the matching door.
+// Scenes, doors and rooms: a door loads its scene with the fade and the player appears at the matching door.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

@@ -1,4 +1,4 @@
-// J5: settings (GameConfig, UIMenuOptions, UIOption, UIToggle, UIVolumeSlider, UIResolutionSelect).
+// Settings (GameConfig, UIMenuOptions, UIOption, UIToggle, UIVolumeSlider, UIResolutionSelect).
 using System.IO;
 using TheGameWithin;
 using TMPro;

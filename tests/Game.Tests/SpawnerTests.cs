@@ -1,4 +1,4 @@
-// J14: spawners and waves.
+// Spawners and waves.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

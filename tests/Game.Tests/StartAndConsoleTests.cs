@@ -1,4 +1,4 @@
-// J1: the start program; J2: the developer console (GameConsole, ConsoleCommands, GameConsoleLog, ConsoleController).
+// The start program; the developer console (GameConsole, ConsoleCommands, GameConsoleLog, ConsoleController).
 using System;
 using System.IO;
 using UnityEngine;

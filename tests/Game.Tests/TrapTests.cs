@@ -1,4 +1,4 @@
-// J16 traps and hazards: a trap fires on its timing or trigger and damages the player.
+// Traps and hazards: a trap fires on its timing or trigger and damages the player.
 using UnityEngine;
 using Xunit;
 

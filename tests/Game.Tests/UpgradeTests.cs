@@ -1,4 +1,4 @@
-// J19: stat upgrades bought with souls through UIMenuStatUpgrades and its UI_StatUpgrade cells, at Globals' costs.
+// Stat upgrades bought with souls through UIMenuStatUpgrades and its UI_StatUpgrade cells, at Globals' costs.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// J28: effects set their values on the plain stand-ins; night switches its objects and lights.
+// Effects set their values on the plain stand-ins; night switches its objects and lights.
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;

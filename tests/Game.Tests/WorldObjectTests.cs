@@ -1,4 +1,4 @@
-// J27 world objects: hit, they break, fall, move or regrow as their classes say, and unlock their keys.
+// World objects: hit, they break, fall, move or regrow as their classes say, and unlock their keys.
 using System.Linq;
 using UnityEngine;
 using Xunit;
