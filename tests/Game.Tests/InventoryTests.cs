@@ -101,6 +101,21 @@ public class InventoryTests : GameTest {
 	}
 
 	[Fact]
+	public void APaidPromptWithNoTargetUnlocksItsKeyAndRearms() {
+		ButtonPromptArea area = promptArea(out Shopkeeper shop);
+		area.target = null;
+		area.unlocksKey = "well_paid";
+		area.soulRequirement = 4;
+		EngineLoop.Step(3);
+		Inventory.GainSoul(10);
+		pressAction();
+		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("well_paid"));
+		Assert.Equal(6, inv.GetSoulCount());
+		EngineLoop.RunFor(1f);
+		Assert.False(area.IsTriggered());
+	}
+
+	[Fact]
 	public void ItemsAreAddedConsumedAndReloaded() {
 		InventoryItem seed = ItemDatabase.instance.GetItem("seed");
 		seed.stackCount = 7;
