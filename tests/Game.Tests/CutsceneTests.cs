@@ -94,6 +94,23 @@ public class CutsceneTests : GameTest {
 	}
 
 	[Fact]
+	public void ACutsceneWithNoTimelineEndsAndHandsBack() {
+		GameObject g = new GameObject("Cutscene");
+		g.SetActive(false);
+		BaseKey key = g.AddComponent<BaseKey>();
+		key.uniqueId = "bare_scene_seen";
+		Cutscene c = g.AddComponent<Cutscene>();
+		c.activateObjectList = new GameObject[0];
+		g.SetActive(true);
+		EngineLoop.Step(2);
+		c.Trigger();
+		EngineLoop.RunFor(0.5f);
+		Assert.False(Cutscene.InputLocked());
+		Assert.False(PlayerGlobal.instance.InputPaused());
+		Assert.True(key.IsUnlocked());
+	}
+
+	[Fact]
 	public void StagesFollowRealKeys() {
 		BaseKey first = new GameObject("KeyA").AddComponent<BaseKey>(), second = new GameObject("KeyB").AddComponent<BaseKey>();
 		GameObject a = new GameObject("A"), b = new GameObject("B");
