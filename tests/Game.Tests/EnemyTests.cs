@@ -227,4 +227,30 @@ public class EnemyTests : GameTest {
 		EngineLoop.RunFor(1.5f);
 		Assert.True(mage == null);
 	}
+
+	// A sword hit from its back, the side its shield does not cover, takes the knight's health.
+	[Fact]
+	public void AGrimaceKnightHitFromBehindLosesHealth() {
+		GameObject e = new GameObject("GrimaceKnight");
+		e.SetActive(false);
+		e.layer = LayerMask.NameToLayer("Enemy");
+		e.transform.position = new Vector3(0, 0, -30);
+		e.AddComponent<Rigidbody>();
+		e.AddComponent<CapsuleCollider>().center = Vector3.up;
+		e.AddComponent<BoxCollider>().enabled = false;
+		e.AddComponent<GroundSensor>();
+		e.AddComponent<CharacterMovementControl>();
+		e.AddComponent<AI_Pathfinder>();
+		e.AddComponent<Animator>();
+		e.AddComponent<AILookAtIK>();
+		DamageableGrimaceKnight health = e.AddComponent<DamageableGrimaceKnight>();
+		health.maxHealth = 10;
+		e.AddComponent<AI_GrimaceKnight>();
+		e.SetActive(true);
+		EngineLoop.Step(3);
+
+		float before = health.GetCurrentHealth();
+		health.ReceiveDamage(2, 0, e.transform.position - e.transform.forward * 2, e.transform.position + Vector3.up);
+		Assert.Equal(before - 2, health.GetCurrentHealth());
+	}
 }
