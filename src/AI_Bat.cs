@@ -36,19 +36,19 @@ public class AI_Bat : AI_Brain
         if (UnityEngine.Random.Range(0, 100) > 50) moveToggle = true;
 
         anim_speed = UnityEngine.Random.Range(0.8f, 1.1f);
-        ck.SetFloat("anim_speed", anim_speed);
+        anim.SetFloat("anim_speed", anim_speed);
     }
 
     protected override void OnDisable()
     {
         base.OnDisable();
-        if (ck) ck.speed = 0f;
+        if (anim) anim.speed = 0f;
     }
 
     protected override void OnEnable()
     {
         base.OnEnable();
-        if (ck) ck.speed = 1f;
+        if (anim) anim.speed = 1f;
     }
 
     void FixedUpdate()
@@ -58,12 +58,12 @@ public class AI_Bat : AI_Brain
             case AIState.Idle:
                 if (CanSeePlayer(fov, false) || alwaysKnowWherePlayerIs)
                 {
-                    if (cl) //wake my siblings
+                    if (siblingGroup) //wake my siblings
                     {
-                        cl.WakeSiblings();
+                        siblingGroup.WakeSiblings();
                     }
                     EngageCombat();
-                    ck.SetTrigger("shock");
+                    anim.SetTrigger("shock");
                     SetState(AIState.Chase);
                     return;
                 }
@@ -116,7 +116,7 @@ public class AI_Bat : AI_Brain
     public override void WakeSibling()
     {
         EngageCombat();
-        ck.SetTrigger("shock");
+        anim.SetTrigger("shock");
         SetState(AIState.Chase);
     }
 
@@ -133,7 +133,7 @@ public class AI_Bat : AI_Brain
 
                 case AIState.Attack:
                     backupAttackTimer = 0;
-                    ck.SetTrigger("bite");
+                    anim.SetTrigger("bite");
                     SoundEngine.Event("BatPrepAttack", gameObject);
                     aiming = true;
                     break;

@@ -14,7 +14,7 @@ public class AI_BigMoma : AI_Brain
 
     private void FixedUpdate()
     {
-        if (ci > 0) ci -= Time.fixedDeltaTime;
+        if (stateTimer > 0) stateTimer -= Time.fixedDeltaTime;
 
         switch (GetState())
         {
@@ -22,7 +22,7 @@ public class AI_BigMoma : AI_Brain
                 updateJump();
                 break;
             case AIState.BirthChild:
-                if (ci <= 0) SetState(AIState.Idle);
+                if (stateTimer <= 0) SetState(AIState.Idle);
                 break;
             case AIState.Idle:
                 break;
@@ -41,7 +41,7 @@ public class AI_BigMoma : AI_Brain
                     jumpStart = transform.position;
                     break;
                 case AIState.BirthChild:
-                    ci = 1f;
+                    stateTimer = 1f;
                     spawnChild();
                     break;
             }

@@ -13,7 +13,7 @@ public class AI_Brain : MonoBehaviour
     public bool cullAtRange = true;
     public Transform fovTransform;
 
-    protected GroundSensor ch;
+    protected GroundSensor groundSensor;
 
     public enum AIState
     {
@@ -121,22 +121,18 @@ public class AI_Brain : MonoBehaviour
     protected Vector3 spawnPoint;
     protected EnemyGroup enemyGroup;
 
-    protected float ci;
-    protected float recheckAttack { get => ci; set => ci = value; }
-    protected float stateTimer { get => ci; set => ci = value; }
+    protected float stateTimer;
+    protected float recheckAttack { get => stateTimer; set => stateTimer = value; }
     protected CombatEngager combatEngagement;
-    protected Damageable cj;
-    protected Damageable damageable { get => cj; set => cj = value; }
-    protected Damageable selfDamageable => cj;
-    protected Damageable dp => cj;
+    protected Damageable damageable;
+    protected Damageable selfDamageable => damageable;
+    protected Damageable dp => damageable;
     protected GameRoom currentRoom;
     Emotes emotionDisplay;
     public bool alwaysKnowWherePlayerIs;
 
-    protected Animator ck;
-    protected Animator anim { get => ck; set => ck = value; }
-    protected AI_Sibling cl;
-    protected AI_Sibling siblingGroup => cl;
+    protected Animator anim;
+    protected AI_Sibling siblingGroup;
     protected AI_Patrol patrol;
     public float cullRange;
 
@@ -151,15 +147,15 @@ public class AI_Brain : MonoBehaviour
             pathfinder = GetComponent<AI_Pathfinder>();
             control = GetComponent<CharacterMovementControl>();
             combatEngagement = GetComponent<CombatEngager>();
-            cj = GetComponent<Damageable>();
+            damageable = GetComponent<Damageable>();
             emotionDisplay = GetComponentInChildren<Emotes>();
-            ck = GetComponentInChildren<Animator>();
-            if (ck)
+            anim = GetComponentInChildren<Animator>();
+            if (anim)
             {
-                ck.keepAnimatorControllerStateOnDisable = true;
+                anim.keepAnimatorControllerStateOnDisable = true;
             }
-            cl = GetComponent<AI_Sibling>();
-            ch = GetComponent<GroundSensor>();
+            siblingGroup = GetComponent<AI_Sibling>();
+            groundSensor = GetComponent<GroundSensor>();
             patrol = GetComponent<AI_Patrol>();
             if (brainList != null)
             {
@@ -247,16 +243,15 @@ public class AI_Brain : MonoBehaviour
     {
     }
 
-    protected bool cm;
-    protected bool engaged => cm;
+    protected bool engaged;
     public virtual void EngageCombat()
     {
-        cm = true;
+        engaged = true;
         bool groupWide = false;
         init();
-        if (ck)
+        if (anim)
         {
-            ck.SetBool("engaged", true);
+            anim.SetBool("engaged", true);
         }
         if (emotionDisplay)
         {
@@ -276,7 +271,7 @@ public class AI_Brain : MonoBehaviour
     public void DisengageCombat()
     {
         combatEngagement.Disengage();
-        ck.SetBool("engaged", false);
+        anim.SetBool("engaged", false);
     }
 
     public bool IsInCombat()
@@ -380,7 +375,7 @@ public class AI_Brain : MonoBehaviour
 
     public bool IsAlive()
     {
-        return cj != null && cj.IsAlive();
+        return damageable != null && damageable.IsAlive();
     }
 
     public virtual void BecomeHostile()
@@ -572,10 +567,10 @@ public class AI_Brain : MonoBehaviour
         if (!paused)
         {
             paused = true;
-            if (ck)
+            if (anim)
             {
-                pauseAnimSpeed = ck.speed;
-                ck.speed = 0;
+                pauseAnimSpeed = anim.speed;
+                anim.speed = 0;
                 enabled = false;
             }
         }
@@ -586,9 +581,9 @@ public class AI_Brain : MonoBehaviour
         if (paused)
         {
             paused = false;
-            if (ck)
+            if (anim)
             {
-                ck.speed = pauseAnimSpeed;
+                anim.speed = pauseAnimSpeed;
                 enabled = true;
             }
         }

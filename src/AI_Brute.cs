@@ -86,7 +86,7 @@ public class AI_Brute : AI_Brain
 
         pDiff = PlayerGlobal.instance.transform.position - transform.position;
 
-        if (ci > 0) ci -= Time.fixedDeltaTime;
+        if (stateTimer > 0) stateTimer -= Time.fixedDeltaTime;
 
         checkHitPlayer();
 
@@ -125,11 +125,11 @@ public class AI_Brute : AI_Brain
                 }
                 break;
             case AIState.Attack:
-                if (ci <= 0) movement.UpdateRotation(Time.fixedDeltaTime * 5f, -pDiff.normalized, 180);
+                if (stateTimer <= 0) movement.UpdateRotation(Time.fixedDeltaTime * 5f, -pDiff.normalized, 180);
                 break;
             case AIState.Interrupt:
                 if (bomb) bomb.Drop();
-                if (ci <= 0) decideAttack(); 
+                if (stateTimer <= 0) decideAttack(); 
                 break;
             case AIState.Throw:
                 updateThrow();
@@ -172,7 +172,7 @@ public class AI_Brute : AI_Brain
 
     public override bool SetState(AIState newState)
     {
-        if (GetState() == AIState.Interrupt && ci > 0) return false;
+        if (GetState() == AIState.Interrupt && stateTimer > 0) return false;
 
         bool _result = base.SetState(newState);
         if (_result)
@@ -189,25 +189,25 @@ public class AI_Brute : AI_Brain
                     pathfinder.StopMovement();
                     break;
                 case AIState.Attack:
-                    ci = .15f;
+                    stateTimer = .15f;
                     useBodyIk = false;
                     attackCounter++;
                     if(attackCounter >= 2)
                     {
                         attackCounter = 0;
                         attackCooldown = Random.Range(3f, 6f);
-                        ck.SetBool("attack2", true);
+                        anim.SetBool("attack2", true);
 
                         SoundEngine.Event("BrutePrepSecondAttack", gameObject);
                     }
                     else
                     {
-                        ck.SetBool("attack", true);
+                        anim.SetBool("attack", true);
                     }
                     break;
                 case AIState.EndAttack:
-                    ck.SetBool("attack", false);
-                    ck.SetBool("attack2", false);
+                    anim.SetBool("attack", false);
+                    anim.SetBool("attack2", false);
                     break;
                 case AIState.Wait:
                     pathfinder.StopMovement();
@@ -215,13 +215,13 @@ public class AI_Brute : AI_Brain
                 case AIState.Interrupt:
                     attackCounter = 0;
                     attackCooldown = 0;
-                    ci = .25f;
-                    ck.SetTrigger("break");
+                    stateTimer = .25f;
+                    anim.SetTrigger("break");
                     break;
                 case AIState.Throw:
                     throwCooldown = Random.Range(2.5f, 3.5f);
-                    ci = 1.5f;
-                    ck.SetTrigger("throw");
+                    stateTimer = 1.5f;
+                    anim.SetTrigger("throw");
                     spawnBomb();
                     break;
             }
@@ -239,7 +239,7 @@ public class AI_Brute : AI_Brain
 
         movement.TakeMovementInput(_dir, 1f);
 
-        if(cj.JustGotHit())
+        if(damageable.JustGotHit())
         {
             attackCooldown = 0;
         }
@@ -279,10 +279,10 @@ public class AI_Brute : AI_Brain
         if(hasShield)
         {
             Debug.Log("Interupt");
-            ck.SetFloat("shield", 0);
-            ck.SetBool("attack", false);
-            ck.SetBool("attack2", false);
-            ck.SetFloat("speed", 0);
+            anim.SetFloat("shield", 0);
+            anim.SetBool("attack", false);
+            anim.SetBool("attack2", false);
+            anim.SetFloat("speed", 0);
             SetState(AIState.Interrupt);
 
             if(brokenShieldPrefab)
@@ -318,7 +318,7 @@ public class AI_Brute : AI_Brain
             {
                 Instantiate(slamImpactPrefab, slamPos, Quaternion.identity);
             }
-            ci = 0;
+            stateTimer = 0;
             Attack(3);
         }
         else

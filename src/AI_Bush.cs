@@ -34,8 +34,8 @@ public class AI_Bush : AI_Wanderer
         hunter = GetComponent<AI_Hunter>();
         control.SetDefaultRotationOffset(0);
 
-        initialHealth = cj.maxHealth;
-        ck = GetComponentInChildren<Animator>();
+        initialHealth = damageable.maxHealth;
+        anim = GetComponentInChildren<Animator>();
         knock = GetComponent<CharacterKnockBack>();
         movement = GetComponent<CharacterMovementControl>();
         _propBlock = new MaterialPropertyBlock();
@@ -65,16 +65,16 @@ public class AI_Bush : AI_Wanderer
             _vel.y = 0;
             if (_vel.magnitude > 2f)
             {
-                ck.SetBool("walk", true);
+                anim.SetBool("walk", true);
             }
             else
             {
-                ck.SetBool("walk", false);
+                anim.SetBool("walk", false);
             }
 
             checkForStun();
 
-            if (ci > 0) ci -= Time.fixedDeltaTime;
+            if (stateTimer > 0) stateTimer -= Time.fixedDeltaTime;
             if (wTimer > 0) wTimer -= Time.fixedDeltaTime;
 
             switch (GetState())
@@ -116,18 +116,18 @@ public class AI_Bush : AI_Wanderer
                 case AIState.Attack:
                     canAim = true;
                     SoundEngine.Event("SeedlingAim", gameObject);
-                    ck.SetTrigger("shoot");
+                    anim.SetTrigger("shoot");
                     angle = transform.rotation.eulerAngles.y;
                     break;
                 case AIState.Defend:
                     body.isKinematic = true;
-                    ck.SetBool("hide", true);
+                    anim.SetBool("hide", true);
                     SoundEngine.Event("SeedlingHide", gameObject);
                     break;
                 case AIState.Feared:
-                    ci = 5;
-                    initialHealth = cj.GetCurrentHealth();
-                    ck.SetBool("fear", true);
+                    stateTimer = 5;
+                    initialHealth = damageable.GetCurrentHealth();
+                    anim.SetBool("fear", true);
                     break;
             }
         }
@@ -149,7 +149,7 @@ public class AI_Bush : AI_Wanderer
 
     private void endDefend()
     {
-        ck.SetBool("hide", false);
+        anim.SetBool("hide", false);
     }
 
     private void updateDefend()
@@ -160,7 +160,7 @@ public class AI_Bush : AI_Wanderer
             return;
         }
 
-        cj.SetInvul(0.1f);
+        damageable.SetInvul(0.1f);
     }
 
     private void updateAttack()
@@ -255,7 +255,7 @@ public class AI_Bush : AI_Wanderer
 
     private void checkForStun()
     {
-        if(cj.GetCurrentHealth() < initialHealth)
+        if(damageable.GetCurrentHealth() < initialHealth)
         {
             SetState(AIState.Feared);
         }

@@ -27,7 +27,7 @@ public class AI_Drone : AI_Brain
     // Update is called once per frame
     void FixedUpdate()
     {
-        if (ci > 0) ci -= Time.deltaTime;
+        if (stateTimer > 0) stateTimer -= Time.deltaTime;
 
         switch (GetState())
         {
@@ -37,25 +37,25 @@ public class AI_Drone : AI_Brain
 
             case AIState.DecideAttack:
                 orbitMaster();
-                if (ci <= 0) SetState(AIState.Idle);
+                if (stateTimer <= 0) SetState(AIState.Idle);
                 break;
 
             case AIState.Shoot:
                 orbitMaster();
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     shoot();
-                    ci = timeBetweenShots;
+                    stateTimer = timeBetweenShots;
                 }
                 if (shotCount >= 2) SetState(AIState.DecideAttack);
                 break;
 
             case AIState.Attack:
                 orbitMaster();
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     shoot();
-                    ci = timeBetweenShots;
+                    stateTimer = timeBetweenShots;
                 }
                 if (shotCount >= 4) SetState(AIState.DecideAttack);
                 break;
@@ -76,13 +76,13 @@ public class AI_Drone : AI_Brain
                     break;
 
                 case AIState.DecideAttack:
-                    ci = 2f;
+                    stateTimer = 2f;
                     shotCount = 0;
                     break;
 
                 case AIState.Shoot:
                 case AIState.Attack:
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
             }
         }

@@ -25,7 +25,7 @@ public class AI_FirePlant : AI_Brain
     {
         base.Start();
 
-        ck = GetComponent<Animator>();
+        anim = GetComponent<Animator>();
         _propBlock = new MaterialPropertyBlock();
         meshes = GetComponentsInChildren<SkinnedMeshRenderer>();
         angle = transform.rotation.eulerAngles.y;
@@ -56,13 +56,13 @@ public class AI_FirePlant : AI_Brain
                     angle = Mathf.LerpAngle(angle, targetAngle, Time.deltaTime / rotationTime * accel);
 
                     transform.rotation = Quaternion.Euler(0, angle, 0);
-                    ci = 0;
+                    stateTimer = 0;
                 }
                 else
                 {
-                    if (ci < timeBetweenShots)
+                    if (stateTimer < timeBetweenShots)
                     {
-                        ci += Time.deltaTime;
+                        stateTimer += Time.deltaTime;
                     }
                     else
                     {
@@ -92,14 +92,14 @@ public class AI_FirePlant : AI_Brain
 
     void startAttack()
     {
-        ck.SetTrigger("shoot");
+        anim.SetTrigger("shoot");
         attacking = true;
         endAim = false;
     }
 
     public void OnDeath()
     {
-        ck.SetTrigger("die");
+        anim.SetTrigger("die");
         Collider[] cols = GetComponentsInChildren<Collider>();
         foreach (Collider c in cols)
         {
@@ -142,7 +142,7 @@ public class AI_FirePlant : AI_Brain
 
     public void GetHit()
     {
-        ck.SetTrigger("hit");
+        anim.SetTrigger("hit");
     }
 
     void updateDead()

@@ -112,7 +112,7 @@ public class AI_Ghoul : AI_Wanderer
 			lookIk.LookAt(PlayerGlobal.instance.transform.position, 1);
 		}
 
-		ck.SetFloat("speed", movement.GetVelocity().magnitude/10);
+		anim.SetFloat("speed", movement.GetVelocity().magnitude/10);
 	}
 
 	private void LateUpdate()
@@ -140,7 +140,7 @@ public class AI_Ghoul : AI_Wanderer
 			shootCooldown -= Time.fixedDeltaTime;
 		}
 
-		if(ci > 0) ci -= Time.fixedDeltaTime;
+		if(stateTimer > 0) stateTimer -= Time.fixedDeltaTime;
 
 		//switch states
 		switch(GetState())
@@ -148,7 +148,7 @@ public class AI_Ghoul : AI_Wanderer
 			case AIState.Idle: updateIdle(); break;
 			case AIState.Chase: run(); break;
 			case AIState.Interrupt:
-				if(ci <= 0)
+				if(stateTimer <= 0)
 				{
 					SetState(AIState.Chase);
 				}
@@ -162,7 +162,7 @@ public class AI_Ghoul : AI_Wanderer
 
 		//Update weapon state animation
 		useWeaponStateValue = Mathf.Lerp(useWeaponStateValue, weaponStateValue, Time.fixedDeltaTime * 4);
-		ck.SetFloat("Weapon", useWeaponStateValue);
+		anim.SetFloat("Weapon", useWeaponStateValue);
 	}
 
 	public override bool SetState(AIState newState)
@@ -184,16 +184,16 @@ public class AI_Ghoul : AI_Wanderer
 					break;
 				case AIState.Shoot:
 					shootCooldown = maxShootCooldown;
-					ck.SetBool("cancelshot", false);
-					ck.SetTrigger("shoot");
+					anim.SetBool("cancelshot", false);
+					anim.SetTrigger("shoot");
 					SoundEngine.Event("GhoulChargeArrow", gameObject);
 
 					spawnArrow();
 					break;
 				case AIState.Laser:
 					shootCooldown = maxShootCooldown;
-					ck.SetBool("cancelshot", false);
-					ck.SetTrigger("shoot_multi");
+					anim.SetBool("cancelshot", false);
+					anim.SetTrigger("shoot_multi");
 					SoundEngine.Event("GhoulChargeArrow", gameObject);
 
 					spawnArrow();
@@ -331,8 +331,8 @@ public class AI_Ghoul : AI_Wanderer
 		body.velocity = Vector3.zero;
 		pathfinder.StopMovement();
 		movement.SetVelocity(Vector3.zero);
-		ci = 0.5f;
-		ck.SetTrigger("cancelshot");
+		stateTimer = 0.5f;
+		anim.SetTrigger("cancelshot");
 
 		if(theArrow != null)
 		{
@@ -340,7 +340,7 @@ public class AI_Ghoul : AI_Wanderer
 		}
 
 		SetState(AIState.Interrupt);
-		ck.SetTrigger("hit");
+		anim.SetTrigger("hit");
 	}
 
 	//Anim: repeat shoot (spawn next arrow)

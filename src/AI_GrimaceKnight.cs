@@ -31,7 +31,7 @@ public class AI_GrimaceKnight : AI_Brain
 	protected override void Start()
 	{
 		base.Start();
-		ck = GetComponent<Animator>();
+		anim = GetComponent<Animator>();
 		lookIk = GetComponent<AILookAtIK>();
 		damageable = GetComponent<DamageableGrimaceKnight>();
 		shieldCollider = GetComponent<BoxCollider>();
@@ -39,7 +39,7 @@ public class AI_GrimaceKnight : AI_Brain
 
 	void FixedUpdate()
 	{
-		ci -= Time.fixedDeltaTime;
+		stateTimer -= Time.fixedDeltaTime;
 
 		if (defenceBroken > 0f)
 		{
@@ -55,7 +55,7 @@ public class AI_GrimaceKnight : AI_Brain
 				chase();
 				break;
 			case AIState.Dead:
-				if (ci <= 0f)
+				if (stateTimer <= 0f)
 				{
 					GameObject rd = Instantiate(ragDollPrefab, transform.position, transform.rotation);
 					if (rd != null && currentRoom != null)
@@ -67,10 +67,10 @@ public class AI_GrimaceKnight : AI_Brain
 			case AIState.DecideAttack:
 				break;
 			case AIState.PrepAttack:
-				if (ci <= 0f)
+				if (stateTimer <= 0f)
 				{
-					ck.SetTrigger("bite");
-					ck.SetTrigger("bitedash");
+					anim.SetTrigger("bite");
+					anim.SetTrigger("bitedash");
 					SoundEngine.Event("GrimacePrepBite", gameObject);
 					SetState(AIState.Attack);
 				}
@@ -81,7 +81,7 @@ public class AI_GrimaceKnight : AI_Brain
 					rotateToLookAtPlayer();
 					rotateTimer -= Time.fixedDeltaTime;
 				}
-				if (ci > 0f)
+				if (stateTimer > 0f)
 				{
 					lookAt(PlayerGlobal.instance.transform.position, .5f);
 				}
@@ -98,7 +98,7 @@ public class AI_GrimaceKnight : AI_Brain
 					rotateToLookAtPlayer(2f);
 					rotateTimer -= Time.fixedDeltaTime;
 				}
-				if (ci <= 0f)
+				if (stateTimer <= 0f)
 				{
 					decideAttack();
 				}
@@ -107,7 +107,7 @@ public class AI_GrimaceKnight : AI_Brain
 				rotateToLookAtPlayer();
 				break;
 			case AIState.SwordSlam:
-				if (ci <= 0f)
+				if (stateTimer <= 0f)
 				{
 					decideAttack();
 				}
@@ -135,19 +135,19 @@ public class AI_GrimaceKnight : AI_Brain
 			{
 				if (dot2 < 0f)
 				{
-					ck.SetBool("turn_ccw", true);
-					ck.SetBool("turn_cw", false);
+					anim.SetBool("turn_ccw", true);
+					anim.SetBool("turn_cw", false);
 				}
 				else
 				{
-					ck.SetBool("turn_cw", true);
-					ck.SetBool("turn_ccw", false);
+					anim.SetBool("turn_cw", true);
+					anim.SetBool("turn_ccw", false);
 				}
 			}
 			else
 			{
-				ck.SetBool("turn_ccw", false);
-				ck.SetBool("turn_cw", false);
+				anim.SetBool("turn_ccw", false);
+				anim.SetBool("turn_cw", false);
 			}
 		}
 	}
@@ -159,19 +159,19 @@ public class AI_GrimaceKnight : AI_Brain
 
 	public void BreakDefence()
 	{
-		ck.SetTrigger("breakdef");
+		anim.SetTrigger("breakdef");
 	}
 
 	public void SetShieldStamina(float percent)
 	{
-		ck.SetFloat("shield", percent);
+		anim.SetFloat("shield", percent);
 	}
 
 	public void DefenceBroken()
 	{
 		defenceBroken = 10f;
 		setDefending(false);
-		ci = 1f;
+		stateTimer = 1f;
 		SetState(AIState.PrepAttack);
 	}
 
@@ -194,7 +194,7 @@ public class AI_GrimaceKnight : AI_Brain
 	{
 		rotateTimer = 0.2f;
 		SoundEngine.Event("GrimaceBite", gameObject);
-		ci = 0f;
+		stateTimer = 0f;
 	}
 
 	public void anim_Vomit()
@@ -268,19 +268,19 @@ public class AI_GrimaceKnight : AI_Brain
 				setDefending(true);
 				break;
 			case AIState.JumpSlam:
-				ci = 4f;
-				ck.SetTrigger("backstep");
+				stateTimer = 4f;
+				anim.SetTrigger("backstep");
 				SoundEngine.Event("GrimacePrepBackstep", gameObject);
 				break;
 			case AIState.Attack:
-				ci = 5f;
+				stateTimer = 5f;
 				break;
 			case AIState.PrepSwordSlam:
-				ck.SetTrigger("spin");
+				anim.SetTrigger("spin");
 				SoundEngine.Event("GrimaceBeginTwirl", gameObject);
 				break;
 			case AIState.SwordSlam:
-				ci = 1f;
+				stateTimer = 1f;
 				break;
 		}
 		return true;
@@ -289,7 +289,7 @@ public class AI_GrimaceKnight : AI_Brain
 	void setWalking(bool w)
 	{
 		walking = w;
-		ck.SetBool("walking", walking);
+		anim.SetBool("walking", walking);
 	}
 
 	void setDefending(bool d)
@@ -298,10 +298,10 @@ public class AI_GrimaceKnight : AI_Brain
 		{
 			defending = false;
 		}
-		ck.SetBool("defence", d);
+		anim.SetBool("defence", d);
 		shieldCollider.enabled = d;
-		ck.SetBool("turn_ccw", false);
-		ck.SetBool("turn_cw", false);
+		anim.SetBool("turn_ccw", false);
+		anim.SetBool("turn_cw", false);
 	}
 
 	public void anim_DefenceActive()
@@ -414,8 +414,8 @@ public class AI_GrimaceKnight : AI_Brain
 	public void Die()
 	{
 		SetState(AIState.Dead);
-		ck.SetTrigger("dead");
-		ci = 1f;
+		anim.SetTrigger("dead");
+		stateTimer = 1f;
 	}
 
 	public void Generate()

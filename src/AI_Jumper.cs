@@ -112,15 +112,15 @@ public class AI_Jumper : AI_Brain {
 			aimTimer -= Time.deltaTime / 0.2f;
 			control.UpdateRotation (Time.deltaTime * 8f, (transform.position - PlayerGlobal.instance.transform.position).normalized, 180f);
 		}
-		if (ci > 0f) {
-			ci -= Time.deltaTime;
+		if (stateTimer > 0f) {
+			stateTimer -= Time.deltaTime;
 		}
 		switch (GetState ()) {
 		case AIState.Idle:
 			updateIdle ();
 			break;
 		case AIState.Interrupt:
-			if (ci <= 0)
+			if (stateTimer <= 0)
 				decideAttack ();
 			break;
 		case AIState.BackStep:
@@ -128,11 +128,11 @@ public class AI_Jumper : AI_Brain {
 			break;
 		case AIState.DecideAttack:
 			stopLookingAtPlayer (0.1f);
-			if (ci <= 0)
+			if (stateTimer <= 0)
 				decideAttack ();
 			break;
 		case AIState.Slam:
-			if (ci <= 0)
+			if (stateTimer <= 0)
 				decideAttack ();
 			break;
 		case AIState.PrepJump:
@@ -166,11 +166,11 @@ public class AI_Jumper : AI_Brain {
 		if (success) {
 			switch (newState) {
 			case AIState.BackStep:
-				ck.SetTrigger ("hop");
+				anim.SetTrigger ("hop");
 				break;
 			case AIState.PrepJump:
 				Debug.Log ("Wants to jump");
-				ck.SetTrigger ("jump");
+				anim.SetTrigger ("jump");
 				justShot = false;
 				break;
 			case AIState.Jump:
@@ -190,14 +190,14 @@ public class AI_Jumper : AI_Brain {
 			case AIState.Slam:
 				ScreenShake.ShakeXY (4f, 20f, 12, 0f, gameObject);
 				doSlam ();
-				ci = 0.5f;
+				stateTimer = 0.5f;
 				break;
 			case AIState.PrepShoot:
 				justShot = true;
 				if (leftHandBoomerang.enabled) {
-					ck.SetTrigger ("boomerang_skip");
+					anim.SetTrigger ("boomerang_skip");
 				} else {
-					ck.SetTrigger ("boomerang");
+					anim.SetTrigger ("boomerang");
 				}
 				break;
 			case AIState.Shoot:
@@ -212,9 +212,9 @@ public class AI_Jumper : AI_Brain {
 		if (CanSeePlayer (fov, false)) {
 			SetState (AIState.BackStep);
 		} else {
-			if (ci <= 0f) {
-				ck.SetTrigger ("look");
-				ci = 5f + Random.Range (0f, 5f);
+			if (stateTimer <= 0f) {
+				anim.SetTrigger ("look");
+				stateTimer = 5f + Random.Range (0f, 5f);
 			}
 		}
 	}
@@ -256,9 +256,9 @@ public class AI_Jumper : AI_Brain {
 	void doCatch(){
 		shouldCatch = false;
 		boomerActive = false;
-		ck.SetBool ("has_boomer", false);
+		anim.SetBool ("has_boomer", false);
 		jumpRowCount = 0;
-		ck.Play ("Boomer_catch");
+		anim.Play ("Boomer_catch");
 		Anim_GrabBoomerangOnReturn ();
 	}
 
@@ -270,7 +270,7 @@ public class AI_Jumper : AI_Brain {
 			emitDustRing ();
 			SetState (AIState.Jump);
 			gameObject.layer = LayerMask.NameToLayer ("Corpses");
-			cj.SetInvul (3f);
+			damageable.SetInvul (3f);
 		}
 	}
 
@@ -340,7 +340,7 @@ public class AI_Jumper : AI_Brain {
 			Instantiate (slamImpactPrefab, dustRing.transform.position, Quaternion.Euler(-90f,0f,0f));
 		}
 		gameObject.layer = LayerMask.NameToLayer ("Enemy");
-		cj.SetInvul (0f);
+		damageable.SetInvul (0f);
 		if (shouldCatch) {
 			doCatch ();
 		} else {
@@ -375,7 +375,7 @@ public class AI_Jumper : AI_Brain {
 		leftHandBoomerang.enabled = false;
 		ikWeight = 0.5f;
 		ikLook.LookAt (lookTarget, ikWeight);
-		ci = 0.25f;
+		stateTimer = 0.25f;
 	}
 
 	public void Anim_BoomerThrow(){
@@ -384,7 +384,7 @@ public class AI_Jumper : AI_Brain {
 			headBoomerang.enabled = false;
 			rightHandBoomerang.enabled = false;
 			leftHandBoomerang.enabled = false;
-			ck.SetBool ("has_boomer", true);
+			anim.SetBool ("has_boomer", true);
 			boomerActive = true;
 			SetState(AIState.PrepJump);
 		}
@@ -416,7 +416,7 @@ public class AI_Jumper : AI_Brain {
 
 	public void GetHit(){
 		if (GetState () != AIState.Jump) {
-			ck.SetTrigger ("hit");
+			anim.SetTrigger ("hit");
 		}
 		if (GetState () == AIState.Idle) {
 			SetState (AIState.BackStep);
@@ -427,9 +427,9 @@ public class AI_Jumper : AI_Brain {
 		if (GetState () != AIState.Jump) {
 			if (GetState () != AIState.Shoot) {
 				Debug.Log ("Stagger");
-				ck.SetTrigger ("stagger");
+				anim.SetTrigger ("stagger");
 				SetState (AIState.Interrupt);
-				ci = 0.25f;
+				stateTimer = 0.25f;
 			}
 		}
 	}

@@ -41,9 +41,9 @@ public class AI_Jumperold : AI_Brain
     {
         playerDistance = PlayerGlobal.instance.transform.position - transform.position;
 
-        if (ci > 0f)
+        if (stateTimer > 0f)
         {
-            ci -= Time.fixedDeltaTime;
+            stateTimer -= Time.fixedDeltaTime;
         }
 
         switch (GetState())
@@ -65,21 +65,21 @@ public class AI_Jumperold : AI_Brain
                     updateJump();
                 break;
             case AIState.PrepShoot:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
-                    ci = 2.5f;
+                    stateTimer = 2.5f;
                     ThrowBoomerang();
                     SetState(AIState.Shoot);
                 }
                 break;
             case AIState.Shoot:
-                if (ci<=0)
+                if (stateTimer<=0)
                 {
                     decideAttack();
                 }
                 break;
             case AIState.Pause:
-                if (ci <= 0f)
+                if (stateTimer <= 0f)
                 {
                     decideAttack();
                 }
@@ -103,18 +103,18 @@ public class AI_Jumperold : AI_Brain
             switch (newState)
             {
                 case AIState.PrepJump:
-                    ck.SetTrigger("jump");
+                    anim.SetTrigger("jump");
                     jumpAttack = false;
                     break;
                 case AIState.Slam:
-                    ck.SetTrigger("jump");
+                    anim.SetTrigger("jump");
                     jumpAttack = true;
                     break;
                 case AIState.PrepShoot:
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
                 case AIState.Pause:
-                    ci = 1f;
+                    stateTimer = 1f;
                     shootCounter = jumpCounter = 0;
                     break;
             }
@@ -177,7 +177,7 @@ public class AI_Jumperold : AI_Brain
         jumpTarget = jumpDestination;
         jumpTween = 0;
         body.isKinematic = true;
-        ck.SetBool("in_air", true);
+        anim.SetBool("in_air", true);
         SetState(AIState.JumpSlam);
     }
 
@@ -189,7 +189,7 @@ public class AI_Jumperold : AI_Brain
         jumpTarget = transform.position;
         jumpTween = 0;
         body.isKinematic = true;
-        ck.SetBool("in_air", true);
+        anim.SetBool("in_air", true);
         SetState(AIState.JumpSlam);
     }
 
@@ -199,7 +199,7 @@ public class AI_Jumperold : AI_Brain
 
         if (jumpTween > .5f)
         {
-            ck.SetBool("falling", true);
+            anim.SetBool("falling", true);
         }
 
         bool wasInAir = jumpTween < 1;
@@ -223,7 +223,7 @@ public class AI_Jumperold : AI_Brain
 
         if (jumpTween > .5f)
         {
-            ck.SetBool("falling", true);
+            anim.SetBool("falling", true);
         }
 
         bool wasInAir = jumpTween < 1;
@@ -243,8 +243,8 @@ public class AI_Jumperold : AI_Brain
 
     void land()
     {
-        ck.SetBool("in_air", false);
-        ck.SetBool("falling", false);
+        anim.SetBool("in_air", false);
+        anim.SetBool("falling", false);
         ScreenShake.ShakeXY(2f, 5f, 8, 0f);
         if (jumpAttack)
         {

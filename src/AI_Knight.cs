@@ -60,7 +60,7 @@ public class AI_Knight : AI_Brain {
 
     void updateChase() {
         pathfinder.MoveToPoint(PlayerGlobal.instance.transform.position, 2f);
-        if(ci <= 0f) {
+        if(stateTimer <= 0f) {
             boredOfChasing();
         }
         if(pDiff.magnitude < meleeRange) {
@@ -74,7 +74,7 @@ public class AI_Knight : AI_Brain {
     }
 
     public void OnDeath() {
-        ck.SetBool("dead", true);
+        anim.SetBool("dead", true);
         SetState(AIState.Dead);
     }
     
@@ -84,7 +84,7 @@ public class AI_Knight : AI_Brain {
         }
         pDiff = transform.position - PlayerGlobal.instance.transform.position;
         updateDir(true);
-        ci -= Time.fixedDeltaTime;
+        stateTimer -= Time.fixedDeltaTime;
         switch(GetState()) {
             case AIState.Idle: if(CanSeePlayer(fov, false)) { EngageCombat(); return; } break;
             case AIState.PrepAttack: updateDir(true); break;
@@ -93,17 +93,17 @@ public class AI_Knight : AI_Brain {
             }
                 break;
             case AIState.Chase: updateChase(); break;
-            case AIState.EndAttack: if(ci <= 0f) { decideAttack(); } break;
+            case AIState.EndAttack: if(stateTimer <= 0f) { decideAttack(); } break;
             case AIState.Dead: updateDead(); break;
 
             case AIState.Jump: updateJump();
-                if(ci <= 0f) {
+                if(stateTimer <= 0f) {
                     decideAttack();
                 }
                 break;
             case AIState.Dash: if(isDashing) {
                     
-                    if(ci > 0f) {
+                    if(stateTimer > 0f) {
                         rawRotateTo(PlayerGlobal.instance.transform.position, 10f);
                     } else {
                         rawRotateTo(PlayerGlobal.instance.transform.position, 2f);
@@ -135,34 +135,34 @@ public class AI_Knight : AI_Brain {
                         pathfinder.StopMovement();
                         movement.FootUp(0);
                         attackAimSpeed = 0f;
-                        ck.SetTrigger("start_slam");
+                        anim.SetTrigger("start_slam");
                         slamCount = 0;
                         break;
                     }
                 case AIState.Jump: {
-                        ck.SetTrigger("jump");
-                        ci = 5f;
+                        anim.SetTrigger("jump");
+                        stateTimer = 5f;
                         break;
                     }
                 case AIState.Dash: {
                         Debug.Log("Dashing");
                         dashTimer = 4f;
-                        ck.SetTrigger("dash");
+                        anim.SetTrigger("dash");
                         attackAimSpeed = 0f;
                         movement.FootUp(0);
                         slamCount = 0;
                         break;
                     }
                 case AIState.Attack: {
-                        ci = 0.2f;
+                        stateTimer = 0.2f;
                         break;
                     }
                 case AIState.Chase: {
-                        ci = 1f;
+                        stateTimer = 1f;
                         break;
                     }
                 case AIState.EndAttack: {
-                        ci = 1.5f;
+                        stateTimer = 1.5f;
                         movement.Stop();
                         pathfinder.StopMovement();
                         movement.FootUp(0);
@@ -208,7 +208,7 @@ public class AI_Knight : AI_Brain {
         Debug.Log("dashing cancel");
         movement.Stop();
         Anim_EndAttackAim();
-        ck.SetBool("dash", false);
+        anim.SetBool("dash", false);
         if(pDiff.magnitude < meleeRange) {
             SetState(AIState.PrepAttack);
         } else if (pDiff.magnitude > dashRange){
@@ -218,20 +218,20 @@ public class AI_Knight : AI_Brain {
 
     void decideMultiSlam() {
         if(pDiff.magnitude > meleeRange) {
-            ck.SetBool("extra_slam", false);
+            anim.SetBool("extra_slam", false);
             return;
         }
         if(slamCount < 3) {
-            ck.SetTrigger("extra_slam");
+            anim.SetTrigger("extra_slam");
         }
     }
 
     void increaseSlamCount() {
         slamCount++;
-        ck.SetFloat("slam_count", slamCount - 1);
+        anim.SetFloat("slam_count", slamCount - 1);
         if(pDiff.magnitude <= (meleeRange + 2f)) {
             if(slamCount < 3) {
-                ck.SetTrigger("extra_slam");
+                anim.SetTrigger("extra_slam");
             }
         }
     }
@@ -253,7 +253,7 @@ public class AI_Knight : AI_Brain {
             }
         }
         realDir = Mathf.Lerp(realDir, targetDir, Time.fixedDeltaTime * 10f);
-        ck.SetFloat("dir", realDir);
+        anim.SetFloat("dir", realDir);
     }
 
     float decay = 0f;
@@ -277,8 +277,8 @@ public class AI_Knight : AI_Brain {
             initialJumpTween -= Time.fixedDeltaTime/ initialJumpTweenTime;
             transform.position = Vector3.Lerp(jumpStart, forcejumpPoint.position, 1f -initialJumpTween) + (jumpCurve.Evaluate(1f - initialJumpTween) * Vector3.up);
             if(initialJumpTween <= 0f) {
-                ck.SetTrigger("end_jump");
-                ci = 1f;
+                anim.SetTrigger("end_jump");
+                stateTimer = 1f;
             }
         }
     }
@@ -311,7 +311,7 @@ public class AI_Knight : AI_Brain {
     }
     public void Anim_DashStart() {
         isDashing = true;
-        ci = 0.5f;
+        stateTimer = 0.5f;
     }
     float attackAimSpeed;
     public void Anim_StartAttackAim(float value) {
@@ -341,7 +341,7 @@ public class AI_Knight : AI_Brain {
     }
     void Anim_CheckNext() {}
     public void Anim_PreppedEngage() {
-        ck.SetFloat("engage_value", 1f);
+        anim.SetFloat("engage_value", 1f);
     }
     public void Anim_CheckPreppedSlam() {
         if(GetState() != AIState.Jump) {

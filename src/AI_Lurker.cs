@@ -59,9 +59,9 @@ public class AI_Lurker : AI_Brain
         pDiff.y = 0f;
         float dot = Vector3.Dot(transform.forward, pDiff.normalized);
 
-        if (ci > 0f)
+        if (stateTimer > 0f)
         {
-            ci -= Time.fixedDeltaTime;
+            stateTimer -= Time.fixedDeltaTime;
         }
 
         if (CanSeePlayer())
@@ -85,10 +85,10 @@ public class AI_Lurker : AI_Brain
         switch (GetState())
         {
             case AIState.SpawnMinion:
-                if (ch.IsOnGround())
+                if (groundSensor.IsOnGround())
                 {
                     gameObject.layer = LayerMask.NameToLayer("Enemy");
-                    ck.enabled = true;
+                    anim.enabled = true;
                     movement.enabled = true;
                     if (spawnTimer <= 0f)
                     {
@@ -116,7 +116,7 @@ public class AI_Lurker : AI_Brain
                     {
                         updateSideStep();
                         movement.UpdateRotation(Time.fixedDeltaTime * 5f, pDiff.normalized);
-                        if (ci <= 0f && pDiff.magnitude < maxDistance) // close enough
+                        if (stateTimer <= 0f && pDiff.magnitude < maxDistance) // close enough
                         {
                             if (Random.Range(0, 100) > 50)
                             {
@@ -233,10 +233,10 @@ public class AI_Lurker : AI_Brain
     public void SpawnFromEgg(Vector3 v, float speedMod = 1f)
     {
         gameObject.layer = LayerMask.NameToLayer("Corpses");
-        ck = GetComponent<Animator>();
-        if (ck)
+        anim = GetComponent<Animator>();
+        if (anim)
         {
-            ck.enabled = false;
+            anim.enabled = false;
         }
         body = GetComponent<Rigidbody>();
         movement = GetComponent<SpiderMovementControl>();
@@ -247,8 +247,8 @@ public class AI_Lurker : AI_Brain
         body.velocity = v.normalized * (10f + Random.Range(0f, 10f)) * speedMod;
         spawnVelocity = body.velocity;
         spawnTimer = 1f;
-        cj = GetComponent<Damageable>();
-        cj.SetInvul(0.5f);
+        damageable = GetComponent<Damageable>();
+        damageable.SetInvul(0.5f);
         SetState(AIState.SpawnMinion);
     }
 
@@ -276,18 +276,18 @@ public class AI_Lurker : AI_Brain
             switch (GetState())
             {
                 case AIState.Chase:
-                    ci = Random.Range(minAttackWait, maxAttackWait);
+                    stateTimer = Random.Range(minAttackWait, maxAttackWait);
                     break;
                 case AIState.Attack:
-                    ck.SetTrigger("attack");
+                    anim.SetTrigger("attack");
                     dodger.OnCooldown();
                     break;
                 case AIState.Jump:
-                    ck.SetTrigger("hop");
+                    anim.SetTrigger("hop");
                     break;
                 case AIState.Dash:
                     inAir = true;
-                    ck.SetTrigger("dodge");
+                    anim.SetTrigger("dodge");
                     dodgeVector = Quaternion.Euler(0f, dodgeRotation, 0f) * pDiff.normalized;
                     break;
             }
@@ -297,8 +297,8 @@ public class AI_Lurker : AI_Brain
 
     private void updateVisualVelocity()
     {
-        ck.SetFloat("forward", relativeVelocity.z);
-        ck.SetFloat("side",relativeVelocity.x);
+        anim.SetFloat("forward", relativeVelocity.z);
+        anim.SetFloat("side",relativeVelocity.x);
     }
 
     private void updateSideStep()
@@ -327,7 +327,7 @@ public class AI_Lurker : AI_Brain
         {
             return;
         }
-        ci += Time.fixedDeltaTime;
+        stateTimer += Time.fixedDeltaTime;
         relativeVelocity.z = Mathf.Lerp(relativeVelocity.z, 1f, Time.fixedDeltaTime * 5f);
         relativeVelocity.x = Mathf.Lerp(relativeVelocity.x, 0f, Time.fixedDeltaTime * 5f);
 

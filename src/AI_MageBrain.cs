@@ -56,7 +56,7 @@ public class AI_MageBrain : AI_Brain
         movement.SetGravity(0);
         movement.SetShouldUpdateRotation(false);
         
-        ck.keepAnimatorControllerStateOnDisable = true;
+        anim.keepAnimatorControllerStateOnDisable = true;
     }
 
     public override void WakeSibling()
@@ -92,9 +92,9 @@ public class AI_MageBrain : AI_Brain
     {
 
 
-        if (ci > 0)
+        if (stateTimer > 0)
         {
-            ci -= Time.deltaTime;
+            stateTimer -= Time.deltaTime;
         }
 
         if (PlayerGlobal.instance == null)
@@ -121,7 +121,7 @@ public class AI_MageBrain : AI_Brain
                 {
                     if (scaleTime <= 0.5f)
                     {
-                        cj.SetInvul(1);
+                        damageable.SetInvul(1);
                     }
                     scaleTime -= Time.deltaTime * 2;
                     if (scaleTime <= 0)
@@ -157,7 +157,7 @@ public class AI_MageBrain : AI_Brain
                 break;
 
             case AIState.Teleport:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     pickTeleportPos(PlayerGlobal.instance.GetLastOnGroundPosition());
                     SetState(AIState.TeleportIn);
@@ -183,9 +183,9 @@ public class AI_MageBrain : AI_Brain
                 break;
 
             case AIState.Interrupt:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
-                    ck.SetBool("hit", false);
+                    anim.SetBool("hit", false);
                     SetState(AIState.TeleportOut);
                 }
                 break;
@@ -209,10 +209,10 @@ public class AI_MageBrain : AI_Brain
                 break;
 
             case AIState.Feared:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
-                    ck.SetBool("hit", false);
-                    ck.SetBool("spiral", false);
+                    anim.SetBool("hit", false);
+                    anim.SetBool("spiral", false);
                     SetState(AIState.TeleportOut);
                 }
                 movement.SetVelocity(bounceVector.normalized * 6);
@@ -225,7 +225,7 @@ public class AI_MageBrain : AI_Brain
     float decay;
     public override bool SetState(AIState newState)
     {
-        if (GetState() == AIState.Interrupt && ci >= 0 && newState != AIState.Dead)
+        if (GetState() == AIState.Interrupt && stateTimer >= 0 && newState != AIState.Dead)
         {
             return false;
         }
@@ -250,24 +250,24 @@ public class AI_MageBrain : AI_Brain
                     gameObject.layer = LayerMask.NameToLayer("Corpses");
                     SoundEngine.Event("MageDisappear", gameObject);
                     scaleTime = 1;
-                    ck.SetTrigger("teleport_out");
+                    anim.SetTrigger("teleport_out");
                     break;
                 case AIState.TeleportIn:
                     gameObject.layer = LayerMask.NameToLayer("Enemy");
                     playParticles(true);
                     SoundEngine.Event("MageAppear", gameObject);
                     scaleTime = 0;
-                    ck.Play("Teleport_in");
+                    anim.Play("Teleport_in");
                     break;
                 case AIState.Attack:
-                    ci = 1;
+                    stateTimer = 1;
                     if (shootThree)
                     {
-                        ck.SetTrigger("shoot3");
+                        anim.SetTrigger("shoot3");
                     }
                     else
                     {
-                        ck.SetTrigger("shoot");
+                        anim.SetTrigger("shoot");
                     }
                     SoundEngine.Event("MageCharge", gameObject);
                     break;
@@ -275,15 +275,15 @@ public class AI_MageBrain : AI_Brain
                     DisengageCombat();
                     break;
                 case AIState.Interrupt:
-                    ci = 0.1f;
+                    stateTimer = 0.1f;
                     break;
                 case AIState.Teleport:
                     transform.position = new Vector3(0, 0, -999);
-                    ci = 0.1f;
+                    stateTimer = 0.1f;
                     break;
                 case AIState.Feared:
-                    ci = 2.0f;
-                    ck.SetBool("spiral", true);
+                    stateTimer = 2.0f;
+                    anim.SetBool("spiral", true);
                     break;
             }
             return true;
@@ -407,9 +407,9 @@ public class AI_MageBrain : AI_Brain
     {
         if (CanSeePlayer(fov, false))
         {
-            if (cl)
+            if (siblingGroup)
             {
-                cl.WakeSiblings();
+                siblingGroup.WakeSiblings();
             }
             EngageCombat();
             cullAtRange = false;
@@ -435,8 +435,8 @@ public class AI_MageBrain : AI_Brain
     public void OnDeath()
     {
         DisengageCombat();
-        ck.Play("Death");
-        ck.SetBool("spiral", false);
+        anim.Play("Death");
+        anim.SetBool("spiral", false);
         SetState(AIState.Dead);
         transform.localScale = Vector3.one;
     }
@@ -474,7 +474,7 @@ public class AI_MageBrain : AI_Brain
 
     public void GetHit()
     {
-        if (!cm)
+        if (!engaged)
         {
             EngageCombat();
             cullAtRange = false;
@@ -497,7 +497,7 @@ public class AI_MageBrain : AI_Brain
             {
                 SetState(AIState.Interrupt);
             }
-            ck.SetBool("hit", true);
+            anim.SetBool("hit", true);
         }
         EngageCombat();
     }

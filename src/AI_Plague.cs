@@ -54,11 +54,11 @@ public class AI_Plague : AI_Brain {
 		if (attackTimer > 0) {
 			attackTimer -= Time.fixedDeltaTime;
 		}
-		if (ci > 0) {
-			ci -= Time.fixedDeltaTime;
+		if (stateTimer > 0) {
+			stateTimer -= Time.fixedDeltaTime;
 		}
 
-		Debug.Log("Plague timer: " + ci);
+		Debug.Log("Plague timer: " + stateTimer);
 
 		switch (GetState()) {
 			case AIState.Idle:
@@ -68,12 +68,12 @@ public class AI_Plague : AI_Brain {
 				aimIkOn = false;
 				Debug.Log("DIST: " + Vector3.Distance(transform.position, moveToPoint) + " point: " + moveToPoint);
 				if (Vector3.Distance(transform.position, moveToPoint) < 2) {
-					ck.SetFloat("speed", 0);
+					anim.SetFloat("speed", 0);
 					attackTimer = 0;
 					decideAttack();
 				} else {
 					pathfinder.MoveToPoint(moveToPoint, 2f);
-					ck.SetFloat("speed", 1);
+					anim.SetFloat("speed", 1);
 				}
 				break;
 			case AIState.Shoot:
@@ -82,8 +82,8 @@ public class AI_Plague : AI_Brain {
 				calculateAiming();
 				rotateTo(PlayerGlobal.instance.transform.position, 2);
 				if (!didShoot) {
-					if (ci <= 0) {
-						ck.SetTrigger("fire");
+					if (stateTimer <= 0) {
+						anim.SetTrigger("fire");
 						didShoot = true;
 					}
 				}
@@ -114,19 +114,19 @@ public class AI_Plague : AI_Brain {
 			Debug.Log("PLAGUE SET STATE: " + newState);
 			switch (newState) {
 				case AIState.Idle:
-					ck.SetTrigger("idle");
+					anim.SetTrigger("idle");
 					break;
 				case AIState.Shoot:
 					aimIkOn = true;
 					didShoot = false;
 					attackTimer = 0.5f;
-					ck.SetTrigger("prep_shoot");
-					ck.SetTrigger("shoot");
+					anim.SetTrigger("prep_shoot");
+					anim.SetTrigger("shoot");
 					break;
 				case AIState.PrepAttack:
 					aimIkOn = false;
 					attackTimer = 0.5f;
-					ck.SetTrigger("melee");
+					anim.SetTrigger("melee");
 					break;
 			}
 		}
@@ -212,10 +212,10 @@ public class AI_Plague : AI_Brain {
 			float rDot = Vector3.Dot(transform.right, diff.normalized);
 			if (rDot < 0) {
 				Debug.Log("TURN LEFT");
-				ck.SetTrigger("turn_left");
+				anim.SetTrigger("turn_left");
 			} else {
 				Debug.Log("TURN RIGHT");
-				ck.SetTrigger("turn_right");
+				anim.SetTrigger("turn_right");
 			}
 		}
 	}
@@ -235,7 +235,7 @@ public class AI_Plague : AI_Brain {
 
 	public void Anim_ShootBomb() {
 		HurlPot lob = Instantiate(plagueBomb, bombSpawnPos, Quaternion.identity).GetComponent<HurlPot>();
-		ci = shootTime;
+		stateTimer = shootTime;
 		Vector3 diff = PlayerGlobal.instance.transform.position - transform.position;
 		lob.maxHeight = 1f / diff.magnitude * 100;
 		if (lob.maxHeight > 20) {

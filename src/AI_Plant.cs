@@ -90,7 +90,7 @@ public class AI_Plant : AI_Brain
 
             rotate = true;
             accel = 0;
-            ck.SetTrigger("bite");
+            anim.SetTrigger("bite");
             attacking = true;
             endAim = false;
 
@@ -126,7 +126,7 @@ public class AI_Plant : AI_Brain
             SoundEngine.Event("BitePlantDie");
 
             alive = false;
-            ck.SetTrigger("die");
+            anim.SetTrigger("die");
             Collider[] cols = GetComponentsInChildren<Collider>();
             foreach (Collider c in cols)
             {

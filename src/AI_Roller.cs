@@ -56,16 +56,16 @@ public class AI_Roller : AI_Brain
         movement = GetComponent<CharacterMovementControl>();
         body = GetComponent<Rigidbody>();
         doTurtle();
-        ci = 2f;
+        stateTimer = 2f;
         movement.SetVelocity(v);
         body.velocity = v;
     }
 
     void Update()
     {
-        if (ci>0f)
+        if (stateTimer>0f)
         {
-            ci -= Time.deltaTime;
+            stateTimer -= Time.deltaTime;
         }
 
         switch (state)
@@ -74,7 +74,7 @@ public class AI_Roller : AI_Brain
                 updateIdle();
                 break;
             case AIState.DecideAttack:
-                if (ci<=0f)
+                if (stateTimer<=0f)
                 {
                     revertToChase();
                 }
@@ -86,7 +86,7 @@ public class AI_Roller : AI_Brain
             case AIState.PathTest:
                 break;
             case AIState.PrepAttack:
-                if (ci<=0)
+                if (stateTimer<=0)
                 {
                     SetState(AIState.Attack);
                 }
@@ -99,14 +99,14 @@ public class AI_Roller : AI_Brain
                 updateAttackDash();
                 break;
             case AIState.BeingBorn:
-                if (ci<=0)
+                if (stateTimer<=0)
                 {
                     movement.enabled = true;
                     revertToChase();
                 }
                 break;
             case AIState.Stunned:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     revertToChase();
                 }
@@ -122,7 +122,7 @@ public class AI_Roller : AI_Brain
         switch (newState)
         {
             case AIState.DecideAttack:
-                ci = 1f;
+                stateTimer = 1f;
                 break;
             case AIState.Idle:
                 visionDistance = baseVisionDistance;
@@ -144,7 +144,7 @@ public class AI_Roller : AI_Brain
                 SoundEngine.Event("RollerCrash", gameObject);
                 starRing.SetActive(true);
                 doTurtle(false);
-                ci = 3f;
+                stateTimer = 3f;
                 break;
         }
         return base.SetState(newState);
@@ -154,7 +154,7 @@ public class AI_Roller : AI_Brain
     {
         body.isKinematic = true;
         body.velocity = Vector3.zero;
-        float scalar = 1f - (ci / pauseAimTime);
+        float scalar = 1f - (stateTimer / pauseAimTime);
         transform.position = jumpStartPos + Vector3.up * jumpHeight * jumpCurve.Evaluate(scalar);
     }
 
@@ -250,7 +250,7 @@ public class AI_Roller : AI_Brain
     void startAttack()
     {
         doTurtle();
-        ci = pauseAimTime;
+        stateTimer = pauseAimTime;
         SetState(AIState.PrepAttack);
     }
 

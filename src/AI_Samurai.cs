@@ -31,8 +31,8 @@ public class AI_Samurai : AI_Wanderer
 
     void FixedUpdate()
     {
-        if (ci > 0)
-            ci -= Time.fixedDeltaTime;
+        if (stateTimer > 0)
+            stateTimer -= Time.fixedDeltaTime;
         if (dashCooldown > 0)
             dashCooldown -= Time.fixedDeltaTime;
         switch (GetState())
@@ -45,7 +45,7 @@ public class AI_Samurai : AI_Wanderer
                 chaseToRange(1);
                 break;
             case AIState.Attack:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     leftSword.localRotation = neutral_left;
                     rightSword.localRotation = neutral_right;
@@ -55,21 +55,21 @@ public class AI_Samurai : AI_Wanderer
             case AIState.PrepAttack:
                 trackPlayerPos();
                 rotateToTarget(Time.fixedDeltaTime * 3f);
-                if (ci <= 0)
+                if (stateTimer <= 0)
                     SetState(AIState.Attack);
                 break;
             case AIState.PrepSwordSlam:
                 trackPlayerPos();
                 rotateToTarget(.25f);
-                if (ci <= 0)
+                if (stateTimer <= 0)
                     SetState(AIState.SwordSlam);
                 break;
             case AIState.SwordSlam:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                     chooseAction();
                 break;
             case AIState.BackStep:
-                if (ci < 0)
+                if (stateTimer < 0)
                 {
                     startShockwave();
                     return;
@@ -78,7 +78,7 @@ public class AI_Samurai : AI_Wanderer
                 body.MovePosition(transform.position + transform.forward * backstepAccelCurve.Evaluate(backstepTween));
                 break;
             case AIState.PrepDash:
-                if (ci <= 0 && CanSeePlayer(false))
+                if (stateTimer <= 0 && CanSeePlayer(false))
                 {
                     SetState(AIState.Dash);
                 }
@@ -107,7 +107,7 @@ public class AI_Samurai : AI_Wanderer
             {
                 case AIState.PrepAttack:
                     pathfinder.StopMovement();
-                    ci = .4f;
+                    stateTimer = .4f;
                     if (attackIndex == 0)
                         leftSword.localRotation = prep_left;
                     else if (attackIndex == 1)
@@ -121,7 +121,7 @@ public class AI_Samurai : AI_Wanderer
                 case AIState.Attack:
                     rotateToTarget(1f);
                     SwordSlam();
-                    ci = .4f;
+                    stateTimer = .4f;
                     if (attackIndex == 0)
                     {
                         leftSword.localRotation = slam_left;
@@ -138,7 +138,7 @@ public class AI_Samurai : AI_Wanderer
                         rightSword.localRotation = slam_right;
                         doDamageLeft();
                         doDamageRight();
-                        ci = 1f;
+                        stateTimer = 1f;
                     }
                     attackCount++;
                     attackIndex++;
@@ -150,7 +150,7 @@ public class AI_Samurai : AI_Wanderer
                     rotateToTarget(1f);
                     pathfinder.StopMovement();
                     backstepTween = 0f;
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
                 case AIState.SwordSlam:
                     attackCount = 0;
@@ -162,12 +162,12 @@ public class AI_Samurai : AI_Wanderer
                     rotateToTarget(1f);
                     leftSword.localRotation = slam_left;
                     rightSword.localRotation = slam_right;
-                    ci = 2f;
+                    stateTimer = 2f;
                     break;
                 case AIState.PrepDash:
                     dashCooldown = 6;
                     control.maxSpeed = .4f * maxSpeed;
-                    ci = 1;
+                    stateTimer = 1;
                     dashTween = 0f;
                     rightSword.localRotation = leftSword.localRotation = dashslash;
                     break;
@@ -241,7 +241,7 @@ public class AI_Samurai : AI_Wanderer
         }
         leftSword.localRotation = prep_left;
         rightSword.localRotation = prep_right;
-        ci = 1f;
+        stateTimer = 1f;
         SetState(AIState.PrepSwordSlam);
     }
 

@@ -77,7 +77,7 @@ public class AI_SilentServant : AI_Brain
 		Debug.Log("SHOOT BOMB: " + GetState());
 		if (GetState() != AIState.Throw)
 		{
-			ck.SetTrigger("shoot");
+			anim.SetTrigger("shoot");
 			if (headFireParticles)
 			{
 				headFireParticles.Stop();
@@ -96,7 +96,7 @@ public class AI_SilentServant : AI_Brain
 
 	void FixedUpdate()
 	{
-		if (cm && IsAlive() && camFocus && camFocus.strength < 0.5f)
+		if (engaged && IsAlive() && camFocus && camFocus.strength < 0.5f)
 		{
 			camFocus.strength += Time.fixedDeltaTime / 4.0f;
 		}
@@ -137,9 +137,9 @@ public class AI_SilentServant : AI_Brain
 			missileCooldown -= Time.fixedDeltaTime;
 		}
 		updateTuningSpeedLock();
-		if (ci > 0.0f)
+		if (stateTimer > 0.0f)
 		{
-			ci -= Time.fixedDeltaTime;
+			stateTimer -= Time.fixedDeltaTime;
 		}
 		if (canAim > 0.0f)
 		{
@@ -159,7 +159,7 @@ public class AI_SilentServant : AI_Brain
 			}
 			break;
 		case AIState.Teleport:
-			if (ci <= 0.0f)
+			if (stateTimer <= 0.0f)
 			{
 				SetState(AIState.DecideAttack);
 			}
@@ -207,7 +207,7 @@ public class AI_SilentServant : AI_Brain
 			updateShootMissiles();
 			break;
 		case AIState.BirthChild:
-			if (ci <= 0.0f)
+			if (stateTimer <= 0.0f)
 			{
 				SetState(AIState.DecideAttack);
 			}
@@ -246,10 +246,10 @@ public class AI_SilentServant : AI_Brain
 				}
 				else
 				{
-					ck.SetTrigger("end_hookshot");
-					ck.SetBool("hookshot", false);
-					ck.SetBool("hookshot_fire", false);
-					ci = 2.0f;
+					anim.SetTrigger("end_hookshot");
+					anim.SetBool("hookshot", false);
+					anim.SetBool("hookshot_fire", false);
+					stateTimer = 2.0f;
 					SetState(AIState.Teleport);
 				}
 			}
@@ -276,7 +276,7 @@ public class AI_SilentServant : AI_Brain
 				else
 				{
 					SoundEngine.Event("ServantHookshotDash", gameObject);
-					ck.SetTrigger("hookshot_fire");
+					anim.SetTrigger("hookshot_fire");
 					SetState(AIState.Dash);
 				}
 				dashEnd = Vector3.Lerp(bombSpawnTransform.position, getTargetHookshotPos(), hookshotTween);
@@ -343,16 +343,16 @@ public class AI_SilentServant : AI_Brain
 			switch (newState)
 			{
 			case AIState.Dead:
-				ci = 2.5f;
+				stateTimer = 2.5f;
 				cullAtRange = false;
 				break;
 			case AIState.Chase:
-				ci = 2.0f;
+				stateTimer = 2.0f;
 				movement.SetShouldUpdateRotation(true);
 				break;
 			case AIState.Slash:
 				hookshotCharges = 0;
-				ck.SetTrigger("spin");
+				anim.SetTrigger("spin");
 				movement.SetShouldUpdateRotation(false);
 				pathfinder.StopMovement();
 				SoundEngine.Event("ServantSwipe", gameObject);
@@ -360,17 +360,17 @@ public class AI_SilentServant : AI_Brain
 			case AIState.Slam:
 				movement.SetShouldUpdateRotation(false);
 				pathfinder.StopMovement();
-				ck.SetTrigger("slam");
+				anim.SetTrigger("slam");
 				canAim = 1.0f;
 				break;
 			case AIState.Interrupt:
 				movement.SetShouldUpdateRotation(false);
 				pathfinder.StopMovement();
-				ck.SetTrigger("tune_slam");
+				anim.SetTrigger("tune_slam");
 				tuningCooldown = 16.0f;
 				break;
 			case AIState.SlamLeft:
-				ck.SetTrigger("thrust");
+				anim.SetTrigger("thrust");
 				movement.SetShouldUpdateRotation(false);
 				pathfinder.StopMovement();
 				break;
@@ -379,13 +379,13 @@ public class AI_SilentServant : AI_Brain
 				decideAttack();
 				break;
 			case AIState.BirthChild:
-				ci = 4.0f;
+				stateTimer = 4.0f;
 				movement.SetShouldUpdateRotation(false);
 				pathfinder.StopMovement();
-				ck.SetTrigger("start_fireball");
+				anim.SetTrigger("start_fireball");
 				break;
 			case AIState.Throw:
-				ck.SetBool("end_missiles", false);
+				anim.SetBool("end_missiles", false);
 				canAim = 1.0f;
 				missileCount = 0;
 				missileCooldown = 12.0f;
@@ -395,7 +395,7 @@ public class AI_SilentServant : AI_Brain
 				break;
 			case AIState.Jump:
 				movement.AbsorbCurrentAngle();
-				ck.SetTrigger("jump");
+				anim.SetTrigger("jump");
 				jumpTween = 0.0f;
 				startJump = transform.position;
 				if (jumpMid || !PlayerGlobal.instance.IsOnGround())
@@ -416,7 +416,7 @@ public class AI_SilentServant : AI_Brain
 				animLocked = true;
 				canAim = 1.5f;
 				hookshotCooldown = 8.0f;
-				ck.SetTrigger("hookshot");
+				anim.SetTrigger("hookshot");
 				movement.SetShouldUpdateRotation(false);
 				pathfinder.StopMovement();
 				dashVector = getTargetHookshotPos() - transform.position;
@@ -450,7 +450,7 @@ public class AI_SilentServant : AI_Brain
 
 	void decideAttack()
 	{
-		float hpToUse = cj.GetCurrentHealthPercent();
+		float hpToUse = damageable.GetCurrentHealthPercent();
 		phase2 = hpToUse < 0.5f;
 		if (hasAllPowers)
 		{
@@ -536,7 +536,7 @@ public class AI_SilentServant : AI_Brain
 		}
 		Debug.Log("Die");
 		SetState(AIState.Dead);
-		ck.SetBool("dead", true);
+		anim.SetBool("dead", true);
 		movement.Stop();
 		pathfinder.StopMovement();
 		if (headFireParticles)
@@ -652,7 +652,7 @@ public class AI_SilentServant : AI_Brain
 
 	void updateAllPowers()
 	{
-		float hpToUse = cj.GetCurrentHealthPercent();
+		float hpToUse = damageable.GetCurrentHealthPercent();
 		if (hpToUse < 0.9f)
 		{
 			hasBombs = true;
@@ -860,9 +860,9 @@ public class AI_SilentServant : AI_Brain
 	bool inAir;
 	public void Anim_JumpInAir()
 	{
-		ck.SetBool("slash", false);
-		ck.SetBool("slam", false);
-		ck.SetBool("thrust", false);
+		anim.SetBool("slash", false);
+		anim.SetBool("slam", false);
+		anim.SetBool("thrust", false);
 		inAir = true;
 		gameObject.layer = LayerMask.NameToLayer("Corpses");
 	}
@@ -919,7 +919,7 @@ public class AI_SilentServant : AI_Brain
 
 	void shootMissiles()
 	{
-		ck.SetTrigger("start_missiles");
+		anim.SetTrigger("start_missiles");
 		missileCount = 0;
 		missileTimer = 1.0f;
 	}
@@ -932,7 +932,7 @@ public class AI_SilentServant : AI_Brain
 			int maxMissiles = maxMissileCount;
 			if (missileCount >= maxMissiles)
 			{
-				ck.SetTrigger("end_missiles");
+				anim.SetTrigger("end_missiles");
 				if (hasAllPowers)
 				{
 					jumpMid = true;

@@ -57,7 +57,7 @@ public class AI_Slime : AI_Brain
     }
     private void FixedUpdate()
     {
-        if (ch.IsOnGround())
+        if (groundSensor.IsOnGround())
         {
             if (onGround == false)
             {
@@ -101,8 +101,8 @@ public class AI_Slime : AI_Brain
             switch (newState)
             {
                 case AIState.Attack:
-                    ck.SetBool("hop", false);
-                    ck.SetTrigger("attack");
+                    anim.SetBool("hop", false);
+                    anim.SetTrigger("attack");
                     break;
                 case AIState.Patrol:
                     {
@@ -165,7 +165,7 @@ public class AI_Slime : AI_Brain
         if (hopFixTimer > maxHopWait)
         {
             hopTimer = Random.Range(minHopWait, maxHopWait);
-            ck.SetTrigger("hop");
+            anim.SetTrigger("hop");
             hopFixTimer = 0;
         }
         else
@@ -176,7 +176,7 @@ public class AI_Slime : AI_Brain
             {
                 hopFixTimer = 0;
                 hopTimer = Random.Range(minHopWait, maxHopWait);
-                ck.SetTrigger("hop");
+                anim.SetTrigger("hop");
                 return;
             }
             hopTimer -= Time.fixedDeltaTime;
@@ -222,10 +222,10 @@ public class AI_Slime : AI_Brain
     {
         if (inAir)
         {
-            ck.applyRootMotion = true;
+            anim.applyRootMotion = true;
             inAir = false;
             playSlimeSound("Land");
-            ck.SetTrigger("slump");
+            anim.SetTrigger("slump");
             SetState(AIState.Patrol);
         }
     }
@@ -299,9 +299,9 @@ public class AI_Slime : AI_Brain
             }
             else
                 go.transform.rotation = Quaternion.identity;
-            Animator ck = go.GetComponent<Animator>();
-            if (ck)
-                ck.Play("split_right");
+            Animator splitAnim = go.GetComponent<Animator>();
+            if (splitAnim)
+                splitAnim.Play("split_right");
             if (slm == null)
                 return;
             go = Instantiate(subSlimePrefab, transform.position - dir, transform.rotation);
@@ -314,9 +314,9 @@ public class AI_Slime : AI_Brain
                 if (enemyWave)
                     enemyWave.AddBrain(slm);
             }
-            ck = go.GetComponent<Animator>();
-            if (ck)
-                ck.Play("split_left");
+            splitAnim = go.GetComponent<Animator>();
+            if (splitAnim)
+                splitAnim.Play("split_left");
         }
     }
     public void Anim_EndAttack()

@@ -1,6 +1,6 @@
 /*
  * Drives a hopping enemy through a fixed-step state machine. Idle waits out a spawn delay and then
- * watches for the player. Chase holds still and hops once the shared countdown ci runs out.
+ * watches for the player. Chase holds still and hops once the shared countdown stateTimer runs out.
  * ChaseToAttack follows the airborne hop, a possible downward slam and the landing that returns it
  * to Chase. Landing is found by comparing the ground sensor with wasOnGround, which each takeoff
  * clears. On death the sludge scatters splitCount copies of splitPrefab in a fan and keeps the
@@ -68,7 +68,7 @@ public class AI_SludgeBrain : AI_Brain {
         dmgComp = GetComponent<DamageableCharacter>();
         movement.SetRotationSpeed(10f);
         // Initial countdown, so the first Chase hop waits about one second.
-        ci = 1f;
+        stateTimer = 1f;
         wasOnGround = !spawned;
         startPos = transform.position;
     }
@@ -95,14 +95,14 @@ public class AI_SludgeBrain : AI_Brain {
     }
 
     /// <summary>
-    /// ci counts down on every step whatever the state. Ground checking runs before the state step,
+    /// stateTimer counts down on every step whatever the state. Ground checking runs before the state step,
     /// so a landing resets the attack flags before updateHop and updateAttack read them.
     /// </summary>
     void FixedUpdate()
     {
-        if (ci > 0f)
+        if (stateTimer > 0f)
         {
-            ci -= Time.fixedDeltaTime;
+            stateTimer -= Time.fixedDeltaTime;
         }
         if (!hasTarget)
         {
@@ -119,7 +119,7 @@ public class AI_SludgeBrain : AI_Brain {
                 // drift builds up while waiting.
                 velocity = body.velocity = Vector3.zero;
                 movement.SetVelocity(Vector3.zero);
-                if (ci <= 0f)
+                if (stateTimer <= 0f)
                 {
                     hop();
                 }
@@ -175,7 +175,7 @@ public class AI_SludgeBrain : AI_Brain {
     void resetHopTimer ()
     {
         // Example: with timeBetweenHops at 2, the next hop waits between 2 and 3 seconds.
-        ci = timeBetweenHops + Random.Range(0f, timeBetweenHops * 0.5f);
+        stateTimer = timeBetweenHops + Random.Range(0f, timeBetweenHops * 0.5f);
         SetState(AIState.Chase);
     }
 
@@ -264,7 +264,7 @@ public class AI_SludgeBrain : AI_Brain {
                 {
                     Debug.Log("Start attack: " + body.velocity.y);
                     attacking = true;
-                    ci = 0.25f;
+                    stateTimer = 0.25f;
                     movement.SetVelocity(Vector3.zero);
                 }
             }
@@ -274,7 +274,7 @@ public class AI_SludgeBrain : AI_Brain {
             // Jump(0) is called on each windup step while the jiggle is damped, which holds the
             // squash until the slam begins.
             movement.Jump(0f);
-            if (ci <= 0f)
+            if (stateTimer <= 0f)
             {
                 doSlam = true;
                 movement.Jump(-100f);
@@ -294,7 +294,7 @@ public class AI_SludgeBrain : AI_Brain {
         attacking = false;
         jiggle.Jiggle(0.5f);
         // The 0.1 s countdown keeps updateHop from reading the takeoff step as a landing.
-        ci = 0.1f;
+        stateTimer = 0.1f;
         // Horizontal velocity points at the target with length hopDistance; if the target is the
         // current position, the normalized vector is zero and the hop goes straight up.
         velocity = (lastKnownTargetPos - transform.position).normalized * hopDistance;
@@ -307,7 +307,7 @@ public class AI_SludgeBrain : AI_Brain {
 
     void updateHop()
     {
-        if (groundSensor.IsOnGround() && ci <= 0f)
+        if (groundSensor.IsOnGround() && stateTimer <= 0f)
         {
             resetHopTimer();
         }
@@ -413,7 +413,7 @@ public class AI_SludgeBrain : AI_Brain {
 
     /// <summary>
     /// Wandering ends when the pathfinder has no destination, followed by a 0.5 s pause. A new
-    /// point is chosen only on the ground once ci runs out, and ci is the same countdown that
+    /// point is chosen only on the ground once stateTimer runs out, and stateTimer is the same countdown that
     /// spaces the hops.
     /// </summary>
     protected void updateWander()
@@ -423,12 +423,12 @@ public class AI_SludgeBrain : AI_Brain {
             if (!pathfinder.HasDestination())
             {
                 wandering = false;
-                ci = 0.5f;
+                stateTimer = 0.5f;
             }
         }
         else if (groundSensor.IsOnGround())
         {
-            if (ci <= 0f)
+            if (stateTimer <= 0f)
             {
                 pickWanderPoint();
             }

@@ -17,11 +17,11 @@ public class AI_SlugHands : AI_Brain
     {
         base.Start();
         groundSensor = GetComponentInChildren<GroundSensor>();
-        ci = delay;
+        stateTimer = delay;
         mesh = GetComponentInChildren<Renderer>();
         spawnPos = transform.position;
         mesh.enabled = false;
-        ck.enabled = false;
+        anim.enabled = false;
         go();
     }
 
@@ -33,26 +33,26 @@ public class AI_SlugHands : AI_Brain
     private void go()
     {
         SetState(AIState.Jump);
-        ck.SetBool("drop", false);
+        anim.SetBool("drop", false);
         dropFinished = true;
     }
 
     void FixedUpdate()
     {
-        if (ci > 0)
+        if (stateTimer > 0)
         {
-            ci -= Time.fixedDeltaTime;
+            stateTimer -= Time.fixedDeltaTime;
         }
         switch (GetState())
         {
             case AIState.Idle:
-                if (ci <= 0f)
+                if (stateTimer <= 0f)
                 {
                     if (!groundSensor.IsOnGround())
                     {
-                        ck.SetTrigger("drop");
-                        ck.SetBool("climb", false);
-                        ci = 2f;
+                        anim.SetTrigger("drop");
+                        anim.SetBool("climb", false);
+                        stateTimer = 2f;
                         SetState(AIState.Jump);
                         return;
                     }
@@ -62,13 +62,13 @@ public class AI_SlugHands : AI_Brain
                 break;
 
             case AIState.Jump:
-                if (ci <= 0f && dropFinished)
+                if (stateTimer <= 0f && dropFinished)
                 {
                     mesh.enabled = true;
-                    ck.enabled = true;
+                    anim.enabled = true;
                     dropFinished = false;
                     transform.position = oldPos = spawnPos - transform.forward * maxDist * 0.5f;
-                    ck.SetTrigger("climb");
+                    anim.SetTrigger("climb");
                     SetState(AIState.Idle);
                 }
                 break;

@@ -48,15 +48,15 @@ public class AI_StiltGruntBig : AI_Wanderer
                 case AIState.Idle:
                     break;
                 case AIState.Chase:
-                    ci = 3;
+                    stateTimer = 3;
                     break;
                 case AIState.Attack:
-                    ck.SetFloat("speed", 0);
-                    ck.SetTrigger("attack");
-                    ci = 2;
+                    anim.SetFloat("speed", 0);
+                    anim.SetTrigger("attack");
+                    stateTimer = 2;
                     break;
                 case AIState.Patrol:
-                    ci = 3;
+                    stateTimer = 3;
                     break;
             }
         }
@@ -68,9 +68,9 @@ public class AI_StiltGruntBig : AI_Wanderer
         pVector = transform.position - PlayerGlobal.instance.transform.position;
         pVector.y = 0;
 
-        if (ci > 0)
+        if (stateTimer > 0)
         {
-            ci -= Time.fixedDeltaTime;
+            stateTimer -= Time.fixedDeltaTime;
         }
 
         switch (GetState())
@@ -86,14 +86,14 @@ public class AI_StiltGruntBig : AI_Wanderer
                 break;
             case AIState.Chase:
                 pathfinder.MoveToPoint(PlayerGlobal.instance.transform.position, attackDistance);
-                if (pVector.magnitude < attackDistance && ci <= 0)
+                if (pVector.magnitude < attackDistance && stateTimer <= 0)
                 {
                     pathfinder.StopMovement();
                     SetState(AIState.Attack);
                 }
                 break;
             case AIState.Attack:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     decideMoveAfterAttack();
                 }
@@ -152,7 +152,7 @@ public class AI_StiltGruntBig : AI_Wanderer
             }
         }
 
-        if (pVector.magnitude < attackDistance && ci <= 0)
+        if (pVector.magnitude < attackDistance && stateTimer <= 0)
         {
             SetState(AIState.Attack);
         }
@@ -191,13 +191,13 @@ public class AI_StiltGruntBig : AI_Wanderer
             {
                 rightStilt[0].SetActive(false);
                 rightStilt[1].SetActive(false);
-                ck.SetTrigger("right_break");
+                anim.SetTrigger("right_break");
             }
             else
             {
                 leftStilt[0].SetActive(false);
                 leftStilt[1].SetActive(false);
-                ck.SetTrigger("left_break");
+                anim.SetTrigger("left_break");
             }
 
             SetState(AIState.Feared);

@@ -3,7 +3,7 @@
  * named Anim_*. The loop handles sighting, walking toward the player and turning during wind-ups.
  * The events apply hits, fire bullets and choose the next move through decideAttack. Single
  * slashes alternate with a jump-back that leads into a double slash sending bullets and rings
- * outward. ci is a shared countdown that gates the Attack, BackStep, Interrupt and PrepDash
+ * outward. stateTimer is a shared countdown that gates the Attack, BackStep, Interrupt and PrepDash
  * states.
  */
 using UnityEngine;
@@ -49,9 +49,9 @@ public class AI_Swan : AI_Brain {
 
     void FixedUpdate ()
     {
-        if (ci > 0)
+        if (stateTimer > 0)
         {
-            ci -= Time.fixedDeltaTime;
+            stateTimer -= Time.fixedDeltaTime;
         }
 
         if (endSlashTimer > 0f)
@@ -93,13 +93,13 @@ public class AI_Swan : AI_Brain {
                 control.UpdateRotation(0.035f, pDiff, 180f);
                 break;
             case AIState.Attack:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     decideAttack();
                 }
                 break;
             case AIState.BackStep:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     decideAttack();
                 }
@@ -109,14 +109,14 @@ public class AI_Swan : AI_Brain {
                 }
                 break;
             case AIState.Interrupt:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     Debug.Log("INTERRUPT OVER");
                     decideAttack();
                 }
                 break;
             case AIState.PrepDash:
-                if (ci <= 0f)
+                if (stateTimer <= 0f)
                 {
                     doJumpBack(true);
                 }
@@ -136,13 +136,13 @@ public class AI_Swan : AI_Brain {
             Debug.Log("State: " + newState);
             if (oldState == AIState.Chase)
             {
-                ck.SetBool("walk", false);
+                anim.SetBool("walk", false);
                 aimWalk = false;
             }
             switch(newState)
             {
                 case AIState.Chase:
-                    ck.SetBool("walk", true);
+                    anim.SetBool("walk", true);
                     Debug.Log("WALK!!!!!!!!!!!!!");
                     break;
                 case AIState.PrepAttack:
@@ -151,22 +151,22 @@ public class AI_Swan : AI_Brain {
                         // attacking blocks a second slash trigger until Anim_EndSlash clears it.
                         if (attacking == false)
                         {
-                            ck.SetTrigger("slash");
+                            anim.SetTrigger("slash");
                             attacking = true;
                             if (dir)
                             {
-                                ck.SetFloat("side", 1f);
+                                anim.SetFloat("side", 1f);
                             }
                             else
                             {
-                                ck.SetFloat("side", -1f);
+                                anim.SetFloat("side", -1f);
                             }
                             dir = !dir;
                         }
                     }
                     break;
                 case AIState.PrepSwordSlam:
-                    ck.SetTrigger("doubleslash");
+                    anim.SetTrigger("doubleslash");
                     break;
                 case AIState.Attack:
                     // Attack fixes the current facing and stops pathing, so the swing happens in
@@ -185,7 +185,7 @@ public class AI_Swan : AI_Brain {
     void decideAttack()
     {
         // Beyond 10 units the boss chases. Within 10, the first choice is a slash and the next is
-        // PrepDash, which resets the count and with ci at 0 jumps back on the next step with a
+        // PrepDash, which resets the count and with stateTimer at 0 jumps back on the next step with a
         // slam queued.
         if (pDist < 10)
         {
@@ -196,9 +196,9 @@ public class AI_Swan : AI_Brain {
             else
             {
                 slashCount = 0;
-                ci = 0;
+                stateTimer = 0;
                 SetState(AIState.PrepDash);
-                ck.SetBool("walk", true);
+                anim.SetBool("walk", true);
             }
         }   
         else
@@ -224,7 +224,7 @@ public class AI_Swan : AI_Brain {
         control.UpdateRotation(0.2f, pDiff.normalized, 180f);
         slashRing.SetDirection(d == 1);
         slashRing.Trigger();
-        ci = 0.5f;
+        stateTimer = 0.5f;
         SetState(AIState.Attack);
         AimSlash(false);
         if (d == 0)
@@ -237,9 +237,9 @@ public class AI_Swan : AI_Brain {
     void doJumpBack(bool slam = false)
     {
         slamAfterJumpBack = slam;
-        ck.SetTrigger("jumpback");
+        anim.SetTrigger("jumpback");
         SetState(AIState.BackStep);
-        ci = 2f;
+        stateTimer = 2f;
     }
 
     public void Anim_PrepSlash ( int i)
@@ -265,7 +265,7 @@ public class AI_Swan : AI_Brain {
             Vector3 v = t.position - transform.position;
             shootBullet(t.position, v.normalized);
         }
-        ci = 1.6f;
+        stateTimer = 1.6f;
         SetState(AIState.Attack);
         for (int i = 0; i < xRing.Length; i ++)
         {
@@ -364,8 +364,8 @@ public class AI_Swan : AI_Brain {
     /// </summary>
     public void Stagger ()
     {
-        ck.SetTrigger("stagger");
-        ci = 1f;
+        anim.SetTrigger("stagger");
+        stateTimer = 1f;
         SetState(AIState.Interrupt);
         Debug.Log("STAGGER");
     }

@@ -70,12 +70,12 @@ public class Betty : AI_Brain {
 
 	public void OnDeath() {
 		//play death anim
-		foreach (AnimatorControllerParameter p in ck.parameters) {
+		foreach (AnimatorControllerParameter p in anim.parameters) {
 			if (p.type == AnimatorControllerParameterType.Bool || p.type == AnimatorControllerParameterType.Trigger) {
-				ck.SetBool(p.name, false);
+				anim.SetBool(p.name, false);
 			}
 		}
-		ck.SetBool("dead", true);
+		anim.SetBool("dead", true);
 		enabled = false;
 		body.isKinematic = true;
 		body.velocity = Vector3.zero;
@@ -85,7 +85,7 @@ public class Betty : AI_Brain {
     }
 
 	void calculatePhase() {
-		float ph = cj.GetCurrentHealthPercent();
+		float ph = damageable.GetCurrentHealthPercent();
 		if (ph > 0.6f) {
 			bossPhase = Phase.One;
 		} else if (ph > 0.3f) {
@@ -97,8 +97,8 @@ public class Betty : AI_Brain {
 
 	void FixedUpdate() {
 		if (!active) return;
-		if (ci > 0) {
-			ci -= Time.fixedDeltaTime;
+		if (stateTimer > 0) {
+			stateTimer -= Time.fixedDeltaTime;
 		}
 		calculatePhase();
 		if (smashFloorTimer > 0f) smashFloorTimer -= Time.fixedDeltaTime;
@@ -128,7 +128,7 @@ public class Betty : AI_Brain {
 		switch (GetState()) {
 			case AIState.Wait:
 				body.velocity = Vector3.zero;
-				if (ci <= 0f) {
+				if (stateTimer <= 0f) {
 					SetState(waitNextState);
 				}
 				break;
@@ -168,7 +168,7 @@ public class Betty : AI_Brain {
 				break;
 			case AIState.Attack:
 				body.velocity *= 0;
-				if (ci <= 0f) {
+				if (stateTimer <= 0f) {
 					if (attackCounter > 0) {
 						if (pDiff.magnitude > 12f) {
 							outOfRange();
@@ -293,7 +293,7 @@ public class Betty : AI_Brain {
 
 	void wallSmash() {
 		ScreenShake.ShakeVector(dashVector, 30f, 12);
-		ck.SetTrigger("endmegadash");
+		anim.SetTrigger("endmegadash");
 		jumpTween = 0f;
 		jumpStartPos = transform.position;
 		returnToGroundPos = getLandPos();
@@ -354,28 +354,28 @@ public class Betty : AI_Brain {
 				case AIState.Slam:
 					b = IsInFront();
 					r = IsOnRight();
-					ck.SetBool("infront", b);
-					ck.SetBool("right", r);
+					anim.SetBool("infront", b);
+					anim.SetBool("right", r);
 					rightHand = !rightHand;
-					ck.SetBool("right_hand", rightHand);
-					ck.SetTrigger("punch");
+					anim.SetBool("right_hand", rightHand);
+					anim.SetTrigger("punch");
 					SoundEngine.Event("BettyPrepPunch", gameObject);
 					didSwipe = !b;
 					side = !side;
 					break;
 				case AIState.Attack:
 					attackCounter--;
-					ci = timeBetweenMeleeAttacks;
+					stateTimer = timeBetweenMeleeAttacks;
 					if (attackCounter <= 0) {
-						ci = timeBetweenMeleeLastAttacks;
+						stateTimer = timeBetweenMeleeLastAttacks;
 					}
 					break;
 				case AIState.PrepAttack:
-					ck.SetTrigger("roar");
+					anim.SetTrigger("roar");
 					SoundEngine.Event("BettyPrepBigPunch", gameObject);
 					break;
 				case AIState.BackStep:
-					ck.SetTrigger("backstep");
+					anim.SetTrigger("backstep");
 					jumpTween = 0f;
 					jumpStartPos = transform.position;
 					jumpEndPos = transform.position + pDiffNormalized * 15f;
@@ -390,7 +390,7 @@ public class Betty : AI_Brain {
 					throwCount = 0;
 					attackBlockCounter--;
 					jumpTween = 0f;
-					ck.SetTrigger("doublepunch");
+					anim.SetTrigger("doublepunch");
 					jumpStartPos = transform.position;
 					jumpEndPos = PlayerGlobal.instance.transform.position;
 					limitJumpDistance(12f);
@@ -398,7 +398,7 @@ public class Betty : AI_Brain {
 					break;
 				case AIState.PrepDefend:
 					smashFloorTimer = 15f;
-					ck.SetTrigger("backstep");
+					anim.SetTrigger("backstep");
 					jumpTween = 0f;
 					jumpStartPos = transform.position;
 					jumpEndPos = transform.position + pDiffNormalized * 15f;
@@ -409,7 +409,7 @@ public class Betty : AI_Brain {
 					break;
 				case AIState.MegaDashPrep:
 					rollCount--;
-					ck.SetTrigger("megadash");
+					anim.SetTrigger("megadash");
 					break;
 				case AIState.MegaDash:
 					dashVector = PlayerGlobal.instance.transform.position - transform.position;
@@ -420,11 +420,11 @@ public class Betty : AI_Brain {
 					turnSpeed = 5f;
 					break;
 				case AIState.Defend:
-					ck.SetTrigger("megaslam");
+					anim.SetTrigger("megaslam");
 					break;
 				case AIState.Throw:
 					throwCount++;
-					ck.SetTrigger("throw");
+					anim.SetTrigger("throw");
 					break;
 				default:
 					break;
@@ -679,7 +679,7 @@ public class Betty : AI_Brain {
 
 	void wait(AIState next, float t) {
 		waitNextState = next;
-		ci = t;
+		stateTimer = t;
 		SetState(AIState.Wait);
 	}
 

@@ -57,13 +57,13 @@ public class FatFrogBoss : AI_Brain
 		lookIk = GetComponent<AILookAtIK>();
 		jumpOffPos = jumpOffPoint.position;
 		startPos = startPoint.position;
-		ck.SetTrigger("start");
-		ck.keepAnimatorControllerStateOnDisable = true;
+		anim.SetTrigger("start");
+		anim.keepAnimatorControllerStateOnDisable = true;
 	}
 
 	private void FixedUpdate()
 	{
-		ci -= Time.fixedDeltaTime;
+		stateTimer -= Time.fixedDeltaTime;
 		switch (GetState())
 		{
 			case AIState.PrepShoot:
@@ -73,7 +73,7 @@ public class FatFrogBoss : AI_Brain
 					suckStrength += Time.fixedDeltaTime * 2;
 				}
 				pullPlayer();
-				if(ci <= 0)
+				if(stateTimer <= 0)
 				{
 					suckTileCount ++;
 					floor.SuckRandomTile(mouthBone);
@@ -81,7 +81,7 @@ public class FatFrogBoss : AI_Brain
 					{
 						SetState(AIState.Idle);
 					}
-					ci = 0.5f;
+					stateTimer = 0.5f;
 				}
 				
 				break;
@@ -108,9 +108,9 @@ public class FatFrogBoss : AI_Brain
 				break;
 			
 			case AIState.Stunned:
-				if(ci <= 0)
+				if(stateTimer <= 0)
 				{
-					ck.SetTrigger("end_stun");
+					anim.SetTrigger("end_stun");
 				}
 				break;
 		}
@@ -176,11 +176,11 @@ public class FatFrogBoss : AI_Brain
 			{
 				case AIState.PrepShoot:
 					suckTileCount = 0;
-					ci = 0.5f;
+					stateTimer = 0.5f;
 					break;
 
 				case AIState.Jump:
-					cj.SetInvul(0.5f);
+					damageable.SetInvul(0.5f);
 					jumpStart = transform.position;
 					if(firstJump)
 					{
@@ -199,7 +199,7 @@ public class FatFrogBoss : AI_Brain
 					break;
 
 				case AIState.Stunned:
-					ci = 4f;
+					stateTimer = 4f;
 					suckStrength = 0;
 					break;
 			}
@@ -261,7 +261,7 @@ public class FatFrogBoss : AI_Brain
 	public void SuckUpBomb()
 	{
 		SoundEngine.Event("SwampKing_BombSpecialHit", gameObject);
-		ck.SetTrigger("suckbomb");
+		anim.SetTrigger("suckbomb");
 		SetState(AIState.Stunned);
 		floor.Drop();
 		if (mouthExplosionParticles)
@@ -278,7 +278,7 @@ public class FatFrogBoss : AI_Brain
 			return;
 		}
 		floor.LiftUp();
-		ck.SetBool("tilt", false);
+		anim.SetBool("tilt", false);
 		SoundEngine.Event("SwampKingPush", gameObject);
 	}
 
@@ -307,7 +307,7 @@ public class FatFrogBoss : AI_Brain
 	{
 		SetState(AIState.Jump);
 		gameObject.layer = LayerMask.NameToLayer("Corpses");
-		cj.SetInvul(0.8f);
+		damageable.SetInvul(0.8f);
 		inAir = true;
 		drips.Emit(5);
 		SoundEngine.Event("SwampKingJumpFromWater", gameObject);
@@ -339,7 +339,7 @@ public class FatFrogBoss : AI_Brain
 		shots ++;
 		if(shots > 5)
 		{
-			ck.SetTrigger("stop");
+			anim.SetTrigger("stop");
 			SetState(AIState.Idle);
 			shots = 0;
 		}
@@ -352,12 +352,12 @@ public class FatFrogBoss : AI_Brain
 		if(jumpAway)
 		{
 			jumpEnd = startPos;
-			ck.SetTrigger("tilt");
+			anim.SetTrigger("tilt");
 		}
 		else
 		{
 			jumpEnd = jumpOffPos;
-			ck.SetTrigger("shoot");
+			anim.SetTrigger("shoot");
 		}
 		
 		jumpAway = !jumpAway;
@@ -391,7 +391,7 @@ public class FatFrogBoss : AI_Brain
 		{
 			diedOnPlatform = true;
 			SoundEngine.Event("SwampKing_DeathPlatform", gameObject);
-			ck.SetTrigger("die_land");
+			anim.SetTrigger("die_land");
 			if(drylock)
 			{
 				drylock.Unlock();
@@ -400,7 +400,7 @@ public class FatFrogBoss : AI_Brain
 		else
 		{
 			SoundEngine.Event("SwampKing_DeathWater", gameObject);
-			ck.SetTrigger("die_water");
+			anim.SetTrigger("die_water");
 			if(wetLock)
 			{
 				wetLock.Unlock();	

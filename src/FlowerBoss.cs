@@ -48,9 +48,9 @@ public class FlowerBoss : _BOSS
 
     private void FixedUpdate()
     {
-	    if (ci > 0)
+	    if (stateTimer > 0)
 	    {
-		    ci -= Time.fixedDeltaTime;
+		    stateTimer -= Time.fixedDeltaTime;
 	    }
 	    checkGroundFlag();
 	    updateState();
@@ -146,7 +146,7 @@ public class FlowerBoss : _BOSS
 				    break;
 			    case AIState.Dash:
 				    bigDashFailsafe = 10;
-				    ci = 0.1f;
+				    stateTimer = 0.1f;
 				    control.SetVelocity(Vector3.zero);
 				    control.slowDownMultiplier = 0.95f;
 				    dashVector = (PlayerGlobal.instance.transform.position - transform.position).normalized;
@@ -158,7 +158,7 @@ public class FlowerBoss : _BOSS
 				    control.SetVelocity(Vector3.zero);
 				    currentTargetPos = roomCenter.position;
 				    pathfinder.MoveToPoint(currentTargetPos, 2);
-				    ci = 1.5f;
+				    stateTimer = 1.5f;
 				    break;
 			    case AIState.Attack:
 				    rootList.Clear();
@@ -176,7 +176,7 @@ public class FlowerBoss : _BOSS
 				    break;
 			    case AIState.SwordSlam:
 				    vines.StartSlams();
-				    ci = 6f;
+				    stateTimer = 6f;
 				    break;
 		    }
 	    }
@@ -214,7 +214,7 @@ public class FlowerBoss : _BOSS
 			    break;
 		    case AIState.SwordSlam:
 			    updateSlamming();
-			    if (ci <= 0)
+			    if (stateTimer <= 0)
 			    {
 				    SetState(AIState.PrepDash);
 			    }
@@ -245,7 +245,7 @@ public class FlowerBoss : _BOSS
 	    {
 		    SetState(AIState.PrepAttack);
 	    }
-	    if (ci > 0)
+	    if (stateTimer > 0)
 	    {
 		    dashVector = (PlayerGlobal.instance.transform.position - transform.position).normalized;
 	    }
@@ -317,7 +317,7 @@ public class FlowerBoss : _BOSS
 			rootTimer = 1;
 		}
 
-		if (ci <= 0)
+		if (stateTimer <= 0)
 		{
 			randomHeadFlop();
 		}
@@ -328,7 +328,7 @@ public class FlowerBoss : _BOSS
 
 	private void randomHeadFlop()
 	{
-		ci = 4;
+		stateTimer = 4;
 		Vector3 r = new Vector3(Random.Range(-1, 1f), 0, Random.Range(-1, 1f));
 		if (r.magnitude <= 0)
 		{
@@ -441,7 +441,7 @@ public class FlowerBoss : _BOSS
 		if (lessThanHalfHP && hitWallCount <= 3)
 		{
 			hitWallCount++;
-			ci = 0.5f;
+			stateTimer = 0.5f;
 			dashVector = (PlayerGlobal.instance.transform.position - transform.position).normalized;
 			currentTargetPos = PlayerGlobal.instance.transform.position;
 		}

@@ -109,8 +109,8 @@ public class ForestMother : AI_Brain
 				endDoor.SetActive(value: true);
 			}
 		}
-		cj.enabled = false;
-		cj.ResetCracks();
+		damageable.enabled = false;
+		damageable.ResetCracks();
 	}
 
 	private void engageFight()
@@ -132,9 +132,9 @@ public class ForestMother : AI_Brain
 		{
 			slamTimer -= Time.fixedDeltaTime;
 		}
-		if (ci > 0f)
+		if (stateTimer > 0f)
 		{
-			ci -= Time.fixedDeltaTime;
+			stateTimer -= Time.fixedDeltaTime;
 		}
 		if (stopRotateTimer > 0f)
 		{
@@ -171,7 +171,7 @@ public class ForestMother : AI_Brain
 			{
 				SetState(AIState.SlamLeft);
 				engageFight();
-				cj.enabled = true;
+				damageable.enabled = true;
 				if (engageKey)
 				{
 					engageKey.Unlock();
@@ -179,7 +179,7 @@ public class ForestMother : AI_Brain
 			}
 			break;
 		case AIState.DecideAttack:
-			if (ci <= 0f)
+			if (stateTimer <= 0f)
 			{
 				SetState(AIState.PrepDash);
 			}
@@ -188,13 +188,13 @@ public class ForestMother : AI_Brain
 			updatePrepAttack();
 			break;
 		case AIState.SlamLeft:
-			if (ci <= 0f)
+			if (stateTimer <= 0f)
 			{
 				slam();
 			}
 			break;
 		case AIState.SlamRight:
-			if (ci <= 0f)
+			if (stateTimer <= 0f)
 			{
 				bigSlamCount++;
 				if (bigSlamCount > 1)
@@ -215,7 +215,7 @@ public class ForestMother : AI_Brain
 				{
 					flowerBase.StartSlowSpin();
 					flowerBase.accelTime = oldAccelTime;
-					ck.SetTrigger("slowspin");
+					anim.SetTrigger("slowspin");
 					for (int j = 0; j < vines.Length; j++)
 					{
 						vines[j].SetDoDamage(state: true);
@@ -246,8 +246,8 @@ public class ForestMother : AI_Brain
 			}
 			break;
 		case AIState.PrepDash:
-			emitParticles((int)((1f - ci) * 4f));
-			if (ci <= 0f)
+			emitParticles((int)((1f - stateTimer) * 4f));
+			if (stateTimer <= 0f)
 			{
 				SetState(AIState.Dash);
 			}
@@ -256,18 +256,18 @@ public class ForestMother : AI_Brain
 			updateDash();
 			break;
 		case AIState.BackStep:
-			if (ci <= 0f)
+			if (stateTimer <= 0f)
 			{
-				ck.SetTrigger("lift");
+				anim.SetTrigger("lift");
 				SetState(AIState.BeingBorn);
 			}
 			body.velocity *= 0.9f;
 			break;
 		case AIState.Defend:
-			if (ci < 0f && !vineBroken)
+			if (stateTimer < 0f && !vineBroken)
 			{
-				ci = timeBetweenShots;
-				ck.SetTrigger("shoot");
+				stateTimer = timeBetweenShots;
+				anim.SetTrigger("shoot");
 			}
 			break;
 		}
@@ -295,19 +295,19 @@ public class ForestMother : AI_Brain
 			case AIState.Defend:
 				body.isKinematic = true;
 				mainCollider.enabled = false;
-				ci = timeBetweenShots * 0.5f;
+				stateTimer = timeBetweenShots * 0.5f;
 				break;
 			case AIState.SlamLeft:
 				slamCount = 0;
-				ck.SetTrigger("startspin");
-				ci = 3f;
+				anim.SetTrigger("startspin");
+				stateTimer = 3f;
 				break;
 			case AIState.SlamRight:
-				ck.SetTrigger("endspin");
-				ci = 1f;
+				anim.SetTrigger("endspin");
+				stateTimer = 1f;
 				break;
 			case AIState.JumpSlam:
-				ck.SetTrigger("slam_slow");
+				anim.SetTrigger("slam_slow");
 				oldAccelTime = flowerBase.accelTime;
 				flowerBase.accelTime = 0.25f;
 				flowerBase.EndSpin();
@@ -316,30 +316,30 @@ public class ForestMother : AI_Brain
 			case AIState.PrepDash:
 				bigSlamCount = 0;
 				control.slowDownMultiplier = 0.97f;
-				ck.SetTrigger("hyper");
-				ci = 1f;
+				anim.SetTrigger("hyper");
+				stateTimer = 1f;
 				break;
 			case AIState.DecideAttack:
 				flowerBase.accelTime = oldAccelTime;
-				ck.SetTrigger("endspin");
+				anim.SetTrigger("endspin");
 				flowerBase.EndSpin();
 				for (int i = 0; i < vines.Length; i++)
 				{
 					vines[i].SetDoDamage(state: false);
 				}
-				ci = 1f;
+				stateTimer = 1f;
 				break;
 			case AIState.Dash:
-				ci = 0f;
+				stateTimer = 0f;
 				dashVector = -(PlayerGlobal.instance.transform.position - base.transform.position).normalized;
 				break;
 			case AIState.PrepAttack:
 				control.slowDownMultiplier = 0.88f;
 				control.SetVelocity(Vector3.zero);
-				ci = 1.5f;
+				stateTimer = 1.5f;
 				break;
 			case AIState.BackStep:
-				ci = 3.5f;
+				stateTimer = 3.5f;
 				break;
 			}
 		}
@@ -428,15 +428,15 @@ public class ForestMother : AI_Brain
 		Debug.Log("SLAM SWITCH " + slamAlt);
 		if (slamAlt)
 		{
-			ck.SetTrigger("slam2");
-			ck.SetTrigger("slam3");
+			anim.SetTrigger("slam2");
+			anim.SetTrigger("slam3");
 		}
 		else
 		{
-			ck.SetTrigger("slam1");
-			ck.SetTrigger("slam4");
+			anim.SetTrigger("slam1");
+			anim.SetTrigger("slam4");
 		}
-		ci = timeBetweenSlams;
+		stateTimer = timeBetweenSlams;
 		slamCount++;
 		if (slamCount <= 1)
 		{
@@ -478,7 +478,7 @@ public class ForestMother : AI_Brain
 				body.velocity *= 0.9f;
 				return;
 			}
-			ck.SetTrigger("endhyper");
+			anim.SetTrigger("endhyper");
 			flowerBase.EndSpin(instant: true);
 			SetState(AIState.BackStep);
 		}
@@ -516,12 +516,12 @@ public class ForestMother : AI_Brain
 
 	public float GetCurrentHealthPercent()
 	{
-		if (cj)
+		if (damageable)
 		{
-			return cj.GetCurrentHealthPercent();
+			return damageable.GetCurrentHealthPercent();
 		}
-		cj = GetComponent<Damageable>();
-		return cj.GetCurrentHealthPercent();
+		damageable = GetComponent<Damageable>();
+		return damageable.GetCurrentHealthPercent();
 	}
 
 	private void hitWall(Vector3 collisionNormal)
@@ -536,7 +536,7 @@ public class ForestMother : AI_Brain
 				hitWallCount++;
 				if (hitWallCount == 1)
 				{
-					ci = 1f;
+					stateTimer = 1f;
 				}
 				dashVector = (centre.position - base.transform.position).normalized * 0.5f + (PlayerGlobal.instance.transform.position - base.transform.position).normalized * 0.5f;
 				body.velocity = dashVector;
@@ -565,7 +565,7 @@ public class ForestMother : AI_Brain
 		{
 			SoundEngine.Event("PlantBossLegBreak2", base.gameObject);
 			vineBroken = false;
-			ck.SetTrigger("fall");
+			anim.SetTrigger("fall");
 			body.isKinematic = false;
 			mainCollider.enabled = true;
 			SetState(AIState.Feared);
@@ -576,11 +576,11 @@ public class ForestMother : AI_Brain
 			vineBroken = true;
 			if (right)
 			{
-				ck.SetTrigger("vinehurt_r");
+				anim.SetTrigger("vinehurt_r");
 			}
 			else
 			{
-				ck.SetTrigger("vinehurt_l");
+				anim.SetTrigger("vinehurt_l");
 			}
 		}
 	}
@@ -588,7 +588,7 @@ public class ForestMother : AI_Brain
 	public void OnDeath()
 	{
 		SetState(AIState.Dead);
-		ck.SetTrigger("death");
+		anim.SetTrigger("death");
 		flowerBase.Die();
 		pDeathPoint = base.transform.position - PlayerGlobal.instance.transform.position;
 		ikLook.enabled = false;
@@ -597,22 +597,22 @@ public class ForestMother : AI_Brain
 		{
 			componentInChildren.enabled = false;
 		}
-		ck.SetBool("skiphyper", value: false);
-		ck.SetBool("slowspin", value: false);
-		ck.SetBool("endspin", value: false);
-		ck.SetBool("slam_slow", value: false);
-		ck.SetBool("fall", value: false);
-		ck.SetBool("lift", value: false);
-		ck.SetBool("endhyper", value: false);
-		ck.SetBool("hyper", value: false);
-		ck.SetBool("startspin", value: false);
-		ck.SetBool("slam1", value: false);
-		ck.SetBool("slam2", value: false);
-		ck.SetBool("slam3", value: false);
-		ck.SetBool("slam4", value: false);
-		ck.SetBool("vinehurt_l", value: false);
-		ck.SetBool("vinehurt_r", value: false);
-		ck.SetBool("shoot", value: false);
+		anim.SetBool("skiphyper", value: false);
+		anim.SetBool("slowspin", value: false);
+		anim.SetBool("endspin", value: false);
+		anim.SetBool("slam_slow", value: false);
+		anim.SetBool("fall", value: false);
+		anim.SetBool("lift", value: false);
+		anim.SetBool("endhyper", value: false);
+		anim.SetBool("hyper", value: false);
+		anim.SetBool("startspin", value: false);
+		anim.SetBool("slam1", value: false);
+		anim.SetBool("slam2", value: false);
+		anim.SetBool("slam3", value: false);
+		anim.SetBool("slam4", value: false);
+		anim.SetBool("vinehurt_l", value: false);
+		anim.SetBool("vinehurt_r", value: false);
+		anim.SetBool("shoot", value: false);
 		GameSave.GetSaveData().SetKeyState("bosskill_forestmother", state: true);
 		deathCutscene.gameObject.SetActive(value: true);
 		deathCutscene.DoActivateTrigger();
@@ -715,7 +715,7 @@ public class ForestMother : AI_Brain
 	{
 		bigSlamCount = 0;
 		control.slowDownMultiplier = 0.97f;
-		ck.SetTrigger("skiphyper");
+		anim.SetTrigger("skiphyper");
 		flowerBase.StartHyperSpin();
 		SetState(AIState.Dash);
 	}

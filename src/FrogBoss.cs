@@ -79,8 +79,8 @@ public class FrogBoss : AI_Brain {
 			}
 		}
 		musicControl.PlayFromFrog();
-		if(ci>0){
-			ci-=Time.fixedDeltaTime;
+		if(stateTimer>0){
+			stateTimer-=Time.fixedDeltaTime;
 		}
 		if(transform.position.y<floorCentre.position.y-2.0f){
 			splashDown();
@@ -90,7 +90,7 @@ public class FrogBoss : AI_Brain {
 		
 		switch (GetState()) {
 			case AIState.Idle:
-				if(ci<=0){
+				if(stateTimer<=0){
 					SetState(AIState.PrepJump);
 				}
 			
@@ -129,7 +129,7 @@ public class FrogBoss : AI_Brain {
 		}else if(state==AIState.Scream){
 			updateHitToSubmerge();
 		}else if(state==AIState.Swim){
-			if(ci<=0){
+			if(stateTimer<=0){
 				startUnderwater();
 			}
 			if(tileTimer>0){
@@ -163,18 +163,18 @@ public class FrogBoss : AI_Brain {
 		if (result) {
 			Debug.Log("State: "+oldState +" to: "+newState);
 			if (newState == AIState.Idle) {
-				ci = 2f;
+				stateTimer = 2f;
 			}
 			if(newState == AIState.PrepJump){
 				pogoCount = 0;
-				ck.SetTrigger("pogo");
+				anim.SetTrigger("pogo");
 			}
 			if(newState == AIState.Teleport){
 				pogoCount = 0;
-				ck.SetTrigger("smash");
+				anim.SetTrigger("smash");
 			}
 			if(newState == AIState.Swim){
-				ci = 2f;
+				stateTimer = 2f;
 				tileTimer = 2.4f;
 				pogoCount = 0;
 			}
@@ -197,7 +197,7 @@ public class FrogBoss : AI_Brain {
         	}
         }
         dripParticles.Emit(4);
-        ci=0.9f;
+        stateTimer=0.9f;
 	}
 	
 	private void splashDown(){
@@ -257,7 +257,7 @@ public class FrogBoss : AI_Brain {
 			return;
 		}
 		Debug.Log(" FROG HIT");
-		ck.SetTrigger("hit");
+		anim.SetTrigger("hit");
 		popped = false;
 		SoundEngine.Event("SwampKingWeakSpotHit", this.gameObject);
 		if(weakSpotId==0){
@@ -448,7 +448,7 @@ public class FrogBoss : AI_Brain {
 		Debug.Log("POGO: "+pogoCount);
 		if(pogoCount>maxPogoJumps){
 			pogoCount = -1;
-			ck.SetTrigger("endpogo");
+			anim.SetTrigger("endpogo");
 		}
 	}
 	
@@ -465,7 +465,7 @@ public class FrogBoss : AI_Brain {
 		pogoCount+=1;
 		if(pogoCount>maxPogoJumps){
 			pogoCount = -1;
-			ck.SetTrigger("endpogo");
+			anim.SetTrigger("endpogo");
 		}
 	}
 

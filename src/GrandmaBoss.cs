@@ -162,9 +162,9 @@ public class GrandmaBoss : AI_Brain
 	public void SetOnFire()
 	{
 		isOnFire = true;
-		ci = 0f;
+		stateTimer = 0f;
 		cannonMode = false;
-		ck.SetTrigger("setonfire");
+		anim.SetTrigger("setonfire");
 		SoundEngine.Event("GrandmaBoss_FireWeakness", gameObject);
 		AchievementControl.UnlockAchievement("ach_hotpot");
 		SetState(AIState.Interrupt);
@@ -220,7 +220,7 @@ public class GrandmaBoss : AI_Brain
 
 	Phase getPhase()
 	{
-		float p = cj.GetCurrentHealthPercent();
+		float p = damageable.GetCurrentHealthPercent();
 		if (p > 0.7f) return Phase.One;
 		if (p > 0.3f) return Phase.Two;
 		return Phase.Three;
@@ -247,7 +247,7 @@ public class GrandmaBoss : AI_Brain
 		pDist = PlayerGlobal.instance.transform.position - transform.position;
 		pDistN = pDist.normalized;
 
-		ci -= Time.fixedDeltaTime;
+		stateTimer -= Time.fixedDeltaTime;
 		switch (GetState())
 		{
 
@@ -258,7 +258,7 @@ public class GrandmaBoss : AI_Brain
 			case AIState.PrepTransform:
 				throwCounter = 0;
 				doubleCounter = 0;
-				if (ci <= 0)
+				if (stateTimer <= 0)
 				{
 					SetState(AIState.Transform);
 				}
@@ -266,16 +266,16 @@ public class GrandmaBoss : AI_Brain
 				break;
 			case AIState.TeleportIn:
 				orbitRoom(1f, 1f, 0.97f);
-				if (ci <= 0)
+				if (stateTimer <= 0)
 				{
-					ck.SetBool("teleport", false);
-					ck.SetTrigger("teleportin");
+					anim.SetBool("teleport", false);
+					anim.SetTrigger("teleportin");
 					SetState(AIState.TeleportEnd);
 				}
 				break;
 			case AIState.PrepTeleport:
 				orbitRoom(1f, 1f, 0.97f);
-				if (ci <= 0)
+				if (stateTimer <= 0)
 				{
 					SetState(AIState.Teleport);
 				}
@@ -296,7 +296,7 @@ public class GrandmaBoss : AI_Brain
 						updateShoot();
 					}
 
-					if ((shotCount>=3)&&(ci<=0))
+					if ((shotCount>=3)&&(stateTimer<=0))
 					{
 						tripleShot = false;
 						SetState(AIState.Patrol);
@@ -309,10 +309,10 @@ public class GrandmaBoss : AI_Brain
 					{
 						hopChase();
 					}
-					if (ci<=0)
+					if (stateTimer<=0)
 					{
-						ck.SetBool("faceout", false);
-						ck.SetTrigger("potcannon");
+						anim.SetBool("faceout", false);
+						anim.SetTrigger("potcannon");
 						SetState(AIState.Laser);
 					}
 				break;
@@ -321,10 +321,10 @@ public class GrandmaBoss : AI_Brain
 				{
 					bulletPhase();
 				}
-				if (cannonMode && ci <= 0)
+				if (cannonMode && stateTimer <= 0)
 				{
 					cannonMode = false;
-					ck.SetTrigger("endanim");
+					anim.SetTrigger("endanim");
 				}
 
 				break;
@@ -386,15 +386,15 @@ public class GrandmaBoss : AI_Brain
 						absorbAngle();
 						break;
 					case AIState.PrepTeleport:
-						ci = 0.25f; //Time before re-teleporting
+						stateTimer = 0.25f; //Time before re-teleporting
 						break;
 					case AIState.TeleportOut:
 						break;
 					case AIState.TeleportIn:
-						ci = 0.5f;
+						stateTimer = 0.5f;
 						break;
 					case AIState.Teleport:
-						ck.SetBool("teleport", true);
+						anim.SetBool("teleport", true);
 						lockSkirt();
 						grannyCam.SetFocus(null);
 						break;
@@ -406,7 +406,7 @@ public class GrandmaBoss : AI_Brain
 						break;
 					case AIState.Laser:
 						didPlayShoot = false;
-							ci = 8f;
+							stateTimer = 8f;
 						break;
 					case AIState.Slam:
 							break;
@@ -422,7 +422,7 @@ public class GrandmaBoss : AI_Brain
 							break;
 					case AIState.PrepDash:
 						lockSkirt();
-						ck.SetTrigger("spin");
+						anim.SetTrigger("spin");
 						dashPushPower = 0f;
 						spiralCounter = 0f;
 						spiralStartAngle = angle;
@@ -432,7 +432,7 @@ public class GrandmaBoss : AI_Brain
 						dashTween = 0f;
 						dashStart = transform.position;
 						dashPoint = pickRandomTeleportPoint();
-						ck.SetBool("endanim", false);
+						anim.SetBool("endanim", false);
 						break;
 					case AIState.PrepBirthChild:
 						break;
@@ -444,11 +444,11 @@ public class GrandmaBoss : AI_Brain
 					dashCount = 0;
 					centreFocus = false;
 						absorbAngle();
-						ck.SetBool("endanim", false);
-						ci = 1f;
+						anim.SetBool("endanim", false);
+						stateTimer = 1f;
 						break;
 					case AIState.Transform:
-					ck.SetBool("pot", true);
+					anim.SetBool("pot", true);
 
 						break;
 					case AIState.Shoot:
@@ -456,19 +456,19 @@ public class GrandmaBoss : AI_Brain
 						shotCount = 0;
 						targetLookIkWeight = 0f;
 						lookIkWeight *= 0.4f;
-						ck.SetTrigger("shootsqueeze");
+						anim.SetTrigger("shootsqueeze");
 						break;
 					case AIState.PrepShoot:
-						ck.SetBool("faceout", true);
-						ci = 5f;
+						anim.SetBool("faceout", true);
+						stateTimer = 5f;
 						break;
 					case AIState.Defend:
-						ck.SetBool("faceout", false);
-						ck.SetTrigger("potcannon");
+						anim.SetBool("faceout", false);
+						anim.SetTrigger("potcannon");
 						SetState(AIState.Laser);
 						break;
 					case AIState.Scream:
-						ck.SetTrigger("cannontransform");
+						anim.SetTrigger("cannontransform");
 						break;
 				}
 			}
@@ -477,7 +477,7 @@ public class GrandmaBoss : AI_Brain
 
 			if (oldState == AIState.PrepShoot)
 			{
-				ck.SetBool("hop", false);
+				anim.SetBool("hop", false);
 				chasing = false;
 			}
 
@@ -493,7 +493,7 @@ public class GrandmaBoss : AI_Brain
 			if (!chasing)
 			{
 
-				ck.SetBool("hop", true);
+				anim.SetBool("hop", true);
 				chasing = true;
 			}
 		}
@@ -548,15 +548,15 @@ public class GrandmaBoss : AI_Brain
 	{
 		ikControl.masterWeight = 0f;
 		SetState(AIState.Dead);
-		foreach (AnimatorControllerParameter a in ck.parameters)
+		foreach (AnimatorControllerParameter a in anim.parameters)
 		{
 			if (a.type == AnimatorControllerParameterType.Bool || a.type == AnimatorControllerParameterType.Trigger)
 			{
-				ck.SetBool(a.name, false);
+				anim.SetBool(a.name, false);
 			}
 		}
 
-		ck.SetTrigger("dead");
+		anim.SetTrigger("dead");
 
 		for (int a = 0; a < chaserList.Count; a++)
 		{
@@ -653,7 +653,7 @@ public class GrandmaBoss : AI_Brain
 
 	public void Anim_Teleport()
 	{
-		ck.SetBool("throw", false);
+		anim.SetBool("throw", false);
 		SetState(AIState.TeleportIn);
 	}
 
@@ -722,7 +722,7 @@ public class GrandmaBoss : AI_Brain
 
 	public void Anim_Pot_FullTransform()
 	{
-		ck.SetBool("pot", false);
+		anim.SetBool("pot", false);
 		Instantiate(poofPrefabTeleport, potExternalBone.position, Quaternion.identity);
 		Anim_Visible(0);
 		Anim_Teleport();
@@ -849,7 +849,7 @@ public class GrandmaBoss : AI_Brain
 		throwCounter++;
 		if (throwCounter >= 2)
 		{
-			ck.SetBool("double", true);
+			anim.SetBool("double", true);
 		}
 		if (throwCounter > 3)
 		{
@@ -947,7 +947,7 @@ public class GrandmaBoss : AI_Brain
 	{
 		cannonMode = true;
 		bAngleAcc = cannonTween = 0f;
-		ci = 8f;
+		stateTimer = 8f;
 	}
 
 	public void Anim_FireExplode()
@@ -991,7 +991,7 @@ public class GrandmaBoss : AI_Brain
 			dashTween += Time.deltaTime / 1.5f;
 			if (dashTween >= 0.5f && dashAnimPlaying)
 			{
-				ck.SetTrigger("endanim");
+				anim.SetTrigger("endanim");
 				dashAnimPlaying = false;
 			}
 			body.MovePosition(dashStart+dashVector*dashCurve.Evaluate(dashTween));
@@ -1038,7 +1038,7 @@ public class GrandmaBoss : AI_Brain
 	void startThrow()
 	{
 		throwTimer = 0f;
-		ck.SetTrigger("throw");
+		anim.SetTrigger("throw");
 	}
 
 	void setupBullets()
@@ -1195,7 +1195,7 @@ public class GrandmaBoss : AI_Brain
 			shotCount++;
 			if (shotCount >= 3)
 			{
-				ci = 0.5f;
+				stateTimer = 0.5f;
 			}
 			shotTimer -= timeBetweenShots;
 			GameObject poo = Instantiate(bulletPrefab, potExternalBone.position + Vector3.up * 1f, Quaternion.identity);

@@ -101,10 +101,10 @@ public class LodBoss : AI_Brain
         {
             slamTarget.gameObject.SetActive(false);
         }
-        ci = 1;
+        stateTimer = 1;
         if (fightPhase == Phase.Final)
         {
-            ck.SetFloat("combat", 1f);
+            anim.SetFloat("combat", 1f);
         }
 
         dmg = GetComponent<DamageableLordOfDoors>();
@@ -124,16 +124,16 @@ public class LodBoss : AI_Brain
             switch (newState)
             {
                 case AIState.Idle:
-                    ci = .5f;
+                    stateTimer = .5f;
                     ikTarget = 1f;
                     ikLerpSpeed = 6f;
                     break;
                 case AIState.Teleport:
-                    ci = 0f;
+                    stateTimer = 0f;
                     break;
 
                 case AIState.Attack:
-                    ck.SetTrigger("punch");
+                    anim.SetTrigger("punch");
                     canAim = 0f;
                     break;
                 case AIState.Shoot:
@@ -143,24 +143,24 @@ public class LodBoss : AI_Brain
                     melee_count--;
                     ikTarget = 0f;
                     ikLerpSpeed = 4f;
-                    ck.SetTrigger("melee_chain");
+                    anim.SetTrigger("melee_chain");
                     canAim = 0f;
                     break;
 
                 case AIState.TeleportOut:
-                    ci = 1f;
+                    stateTimer = 1f;
                     teleportOut = false;
                     break;
 
                 case AIState.MegaDash:
-                    ck.SetTrigger("teleport_out");
+                    anim.SetTrigger("teleport_out");
                     break;
 
                 case AIState.TeleportIn:
                     teleportInTween = 0f;
                     visible = true;
                     dropSpeed = 10;
-                    ck.SetTrigger("teleport_in");
+                    anim.SetTrigger("teleport_in");
                     teleportStart = safeTransform.position + Vector3.up * 30;
                     transform.position = teleportStart;
                     break;
@@ -172,12 +172,12 @@ public class LodBoss : AI_Brain
                     bullsSpawning = false;
                     bullList.Clear();
 
-                    ck.SetTrigger("bullshooting");
+                    anim.SetTrigger("bullshooting");
                     break;
 
                 case AIState.DecideAttack:
-                    ck.SetBool("guns", false);
-                    ck.SetBool("shootdoor", false);
+                    anim.SetBool("guns", false);
+                    anim.SetBool("shootdoor", false);
                     break;
 
                 case AIState.PrepJump:
@@ -187,7 +187,7 @@ public class LodBoss : AI_Brain
                     drop = false;
                     shotFired = false;
                     jumpTween = 0f;
-                    ci = 1f;
+                    stateTimer = 1f;
                     prepJump = false;
                     GameNode n = GameNode.GrabFurthestNode(transform.position, 40f);
                     if (n)
@@ -204,7 +204,7 @@ public class LodBoss : AI_Brain
                     break;
 
                 case AIState.Slam:
-                    ck.SetTrigger("aoe_slam");
+                    anim.SetTrigger("aoe_slam");
                     Anim_SetIK(0);
                     ikLerpSpeed = 8;
                     break;
@@ -214,13 +214,13 @@ public class LodBoss : AI_Brain
                     slamTarget.localScale = Vector3.zero;
                     visible = true;
                     megaSlam = false;
-                    ci = 1.5f;
+                    stateTimer = 1.5f;
                     slamTarget.gameObject.SetActive(true);
                     slamTargetPos = floorRoot.position;
                     break;
 
                 case AIState.TeleportEnd:
-                    ci = 2f;
+                    stateTimer = 2f;
                     break;
 
                 case AIState.MegaSlam:
@@ -228,13 +228,13 @@ public class LodBoss : AI_Brain
                     inAir = false;
                     canAim = 0f;
                     Anim_SetIK(0);
-                    ck.SetTrigger("mega_clap");
-                    ci = 5f;
+                    anim.SetTrigger("mega_clap");
+                    stateTimer = 5f;
                     break;
 
                 case AIState.Scream:
                     firedMissiles = true;
-                    ck.SetTrigger("missile");
+                    anim.SetTrigger("missile");
                     break;
 
             }
@@ -263,15 +263,15 @@ public class LodBoss : AI_Brain
 
         updateJumpPunches();
 
-        if (ci > 0f)
+        if (stateTimer > 0f)
         {
-            ci -= Time.fixedDeltaTime;
+            stateTimer -= Time.fixedDeltaTime;
         }
 
         switch (GetState())
         {
             case AIState.Idle:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     if (fightPhase == Phase.Two)
                     {
@@ -298,13 +298,13 @@ public class LodBoss : AI_Brain
                     if (fightPhase == Phase.One)
                     {
                         Debug.Log("SNAP FINGER");
-                        ck.SetTrigger("snap_finger");
+                        anim.SetTrigger("snap_finger");
                         SetState(AIState.DecideAttack);
                     }
                     else if (fightPhase == Phase.Two)
                     {
                         Debug.Log("SNAP FINGER");
-                        ck.SetTrigger("snap_finger");
+                        anim.SetTrigger("snap_finger");
                         SetState(AIState.DecideAttack);
                     }
                 }
@@ -318,7 +318,7 @@ public class LodBoss : AI_Brain
                 break;
 
             case AIState.Teleport:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     lodSpaghetti.transform.position = transform.position;
                     lodSpaghetti.transform.rotation = transform.rotation;
@@ -351,7 +351,7 @@ public class LodBoss : AI_Brain
                 {
                     if (floatingSafePoint)
                     {
-                        ck.SetTrigger("teleport_float");
+                        anim.SetTrigger("teleport_float");
                         body.isKinematic = true;
                         body.velocity = Vector3.zero;
                         SetState(AIState.TeleportEnd);
@@ -365,11 +365,11 @@ public class LodBoss : AI_Brain
                 break;
 
             case AIState.TeleportOut:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     if (!teleportOut)
                     {
-                        ck.SetTrigger("teleport_out");
+                        anim.SetTrigger("teleport_out");
                         teleportOut = true;
                     }
                 }
@@ -383,7 +383,7 @@ public class LodBoss : AI_Brain
                 {
                     teleportInTween += Time.fixedDeltaTime / 2f;
                 }
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     SetState(AIState.SpawnMinion);
                 }
@@ -393,10 +393,10 @@ public class LodBoss : AI_Brain
 
                 if (fireBulls)
                 {
-                    if (ci <= 0)
+                    if (stateTimer <= 0)
                     {
                         Debug.Log("BULLSHIT: " + fireBullIndex + " + " + bullList.Count);
-                        ci = timeBetweenBulls;
+                        stateTimer = timeBetweenBulls;
                         if (fireBullIndex < bullList.Count)
                         {
                             bullList[fireBullIndex].Trigger();
@@ -411,9 +411,9 @@ public class LodBoss : AI_Brain
 
                 if (bullsSpawning)
                 {
-                    if (ci <= 0)
+                    if (stateTimer <= 0)
                     {
-                        ci = .25f;
+                        stateTimer = .25f;
                         spawnBull();
 
                         if (bullList.Count >= randBullPosList.Length)
@@ -426,12 +426,12 @@ public class LodBoss : AI_Brain
                 break;
 
             case AIState.PrepJump:
-                if (ci <= 0f)
+                if (stateTimer <= 0f)
                 {
                     if (!prepJump)
                     {
                         prepJump = true;
-                        ck.SetTrigger("shootdoor");
+                        anim.SetTrigger("shootdoor");
                     }
                 }
                 break;
@@ -441,13 +441,13 @@ public class LodBoss : AI_Brain
                 break;
 
             case AIState.MegaDashAtPlayer:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     if (!megaSlam)
                     {
                         megaSlam = true;
                         transform.localScale = Vector3.one;
-                        ck.SetTrigger("forceslam");
+                        anim.SetTrigger("forceslam");
                     }
                     slamTarget.rotation = Quaternion.Euler(0, slamTarget.rotation.eulerAngles.y + Time.fixedDeltaTime * 200f, 0);
 
@@ -464,10 +464,10 @@ public class LodBoss : AI_Brain
                                 chromaPulse.Pulse(1f, 1.5f, .1f, 20);
                             }
                             slamTarget.gameObject.SetActive(false);
-                            ck.SetBool("aoe_slam", false);
+                            anim.SetBool("aoe_slam", false);
                             SetState(AIState.Idle);
                             canAoeSlam = true;
-                            ci = 2f;
+                            stateTimer = 2f;
                         }
                     }
                 }
@@ -484,7 +484,7 @@ public class LodBoss : AI_Brain
                 break;
 
             case AIState.MegaSlam:
-                if (ci <= 0f)
+                if (stateTimer <= 0f)
                 {
                     SetState(AIState.Idle);
                 }
@@ -671,7 +671,7 @@ public class LodBoss : AI_Brain
         if (!drop && jumpLerp.y < lastY)
         {
             drop = true;
-            ck.SetTrigger("drop_slam");
+            anim.SetTrigger("drop_slam");
         }
 
         if (jumpTween > .5f && !shotFired)
@@ -709,7 +709,7 @@ public class LodBoss : AI_Brain
 
     void slamLand()
     {
-        ck.SetTrigger("teleport_land");
+        anim.SetTrigger("teleport_land");
         ScreenShake.ShakeXY(5f, 12f, 14, 0f);
         Instantiate(slamImpactPrefab, transform.position, Quaternion.Euler(-90f, 0f, 0f));
     }
@@ -897,15 +897,15 @@ public class LodBoss : AI_Brain
         float dot = Vector3.Dot(transform.right, pDiffN);
         if (dot > .5f)
         {
-            ck.SetFloat("side", -1f);
+            anim.SetFloat("side", -1f);
         }
         else if (dot < -.5f)
         {
-            ck.SetFloat("side", 1f);
+            anim.SetFloat("side", 1f);
         }
         else
         {
-            ck.SetFloat("side", 0f);
+            anim.SetFloat("side", 0f);
         }
     }
 
@@ -945,15 +945,15 @@ public class LodBoss : AI_Brain
         float dot = Vector3.Dot(transform.right, pDiffN);
         if (dot > .5f)
         {
-            ck.SetFloat("side", -1f);
+            anim.SetFloat("side", -1f);
         }
         else if (dot < -.5f)
         {
-            ck.SetFloat("side", 1f);
+            anim.SetFloat("side", 1f);
         }
         else
         {
-            ck.SetFloat("side", 0f);
+            anim.SetFloat("side", 0f);
         }
     }
 
@@ -964,15 +964,15 @@ public class LodBoss : AI_Brain
             float dot = Vector3.Dot(transform.right, pDiffN);
             if (dot > .5f)
             {
-                ck.SetFloat("side", -1f);
+                anim.SetFloat("side", -1f);
             }
             else if (dot < -.5f)
             {
-                ck.SetFloat("side", 1f);
+                anim.SetFloat("side", 1f);
             }
             else
             {
-                ck.SetFloat("side", 0f);
+                anim.SetFloat("side", 0f);
             }
             Debug.Log("DOT: " + dot);
             return;
@@ -985,7 +985,7 @@ public class LodBoss : AI_Brain
         {
             if (pDiff.magnitude < attackRange)
             {
-                ck.SetTrigger("double_punch");
+                anim.SetTrigger("double_punch");
             }
             else
             {
@@ -1093,6 +1093,6 @@ public class LodBoss : AI_Brain
         }
         ScreenShake.ShakeXY(12f, 12f, 12, 0f);
         Debug.Log("AOE CLAP RELEASE");
-        ci = 1.5f;
+        stateTimer = 1.5f;
     }
 }

@@ -73,7 +73,7 @@ public class LodBoss2 : AI_Brain
 		movement = GetComponent<CharacterMovementControl>();
 		lookIk = GetComponent<AILookAtIK>();
 		theLaser = GetComponentInChildren<RedeemerLaser>();
-		ci = 1f;	
+		stateTimer = 1f;	
 		for (int i = 0; i < bullKnockerSpawns.Length; i++){
 			bullKnockerSpawns[i].gameObject.SetActive(false);
 		}
@@ -185,17 +185,17 @@ public class LodBoss2 : AI_Brain
 			}
 		}
 		
-		if(ci > 0f) ci -= Time.fixedDeltaTime;
+		if(stateTimer > 0f) stateTimer -= Time.fixedDeltaTime;
 		
 		switch(GetState())
 		{
 			case AIState.Idle:
-				if(ci <= 0f && fightStarted){
+				if(stateTimer <= 0f && fightStarted){
 					SetState(AIState.DecideAttack);
 				}
 				break;
 			case AIState.DecideAttack:
-				if(ci <= 0f){
+				if(stateTimer <= 0f){
 					decideOnNextAttack();
 				}
 				break;
@@ -211,7 +211,7 @@ public class LodBoss2 : AI_Brain
 			case AIState.SpawnMinion:
 					
 					if(theLaser) theLaser.transform.position = laserPos;
-					if(ci <= 0f){
+					if(stateTimer <= 0f){
 						trackingCam.SetCameraTrackingPower(0.1f, 2f);
 					}	
 					
@@ -225,13 +225,13 @@ public class LodBoss2 : AI_Brain
 					}
 				break;
 			case AIState.Laser:
-					if(ci <= 0f && fireBullIndex >= bullList.Count)
+					if(stateTimer <= 0f && fireBullIndex >= bullList.Count)
 					{
 						clearBulls();
 						fireBulls = false;
 						if(theLaser) theLaser.StopAll();
-						ck.SetTrigger("end_laser");
-						ck.SetBool("land_slam", false);
+						anim.SetTrigger("end_laser");
+						anim.SetBool("land_slam", false);
 						trackingCam.ResetZoom();
 						setIkOn(false);
 						SetState(AIState.Jump);
@@ -251,7 +251,7 @@ public class LodBoss2 : AI_Brain
 				
 				break;
 			case AIState.Shoot:
-				if(ci <= 0f){
+				if(stateTimer <= 0f){
 					decideNextAttack();
 				}
 				break;
@@ -263,7 +263,7 @@ public class LodBoss2 : AI_Brain
 				break;
 			
 			case AIState.Teleport:
-				if(ci <= 0f){
+				if(stateTimer <= 0f){
 					lodSpaghetti.transform.position = transform.position;
 					lodSpaghetti.transform.rotation = transform.rotation;
 					lodSpaghetti.SetActive(true);
@@ -273,7 +273,7 @@ public class LodBoss2 : AI_Brain
 				break;
 				
 			case AIState.Transform:
-				if(ci <= 0f){					
+				if(stateTimer <= 0f){					
 					SetState(AIState.TeleportOut);
 				}
 				break;
@@ -350,7 +350,7 @@ public class LodBoss2 : AI_Brain
 			switch(newState)
 			{
 				case AIState.Idle:
-					ci = 0.5f;
+					stateTimer = 0.5f;
 					ikTarget = 1f;
 					ikLerpSpeed = 6f;
 					break;
@@ -361,16 +361,16 @@ public class LodBoss2 : AI_Brain
 				case AIState.Melee:
 					ikTarget = 0f;
 					ikLerpSpeed = 4f;
-					ck.SetTrigger("melee_chain");
+					anim.SetTrigger("melee_chain");
 					movement.AbsorbCurrentAngle();
 					break;
 				case AIState.PrepDash:
 					setIkOn(false);
 					inAir = false;
-					ck.SetTrigger("prep_roll");
+					anim.SetTrigger("prep_roll");
 					break;
 				case AIState.Attack:
-					ck.SetTrigger("backswing");
+					anim.SetTrigger("backswing");
 					backswingCount--;
 					break;
 				case AIState.SpawnMinion:
@@ -378,7 +378,7 @@ public class LodBoss2 : AI_Brain
 					{
 						bullThroneTimer = 0.75f;
 					}
-					ci = 1.25f;
+					stateTimer = 1.25f;
 					fireBulls = false;
 					ikTarget = 1f;
 					ikLerpSpeed = 4f;
@@ -386,18 +386,18 @@ public class LodBoss2 : AI_Brain
 					laserMoveTween = 0f;
 					trackingCam.SetCameraTrackingPower(0.7f, 2f);
 					trackingCam.ZoomOut();
-					ck.SetTrigger("float_spawn");
+					anim.SetTrigger("float_spawn");
 					Anim_PlaySound("Lord_RisingFingerGuns");
 					if(thronePhase)
 					{
-						ck.SetTrigger("float_idle");	
+						anim.SetTrigger("float_idle");	
 					}
 					decideRandomBullOrder();
 					break;
 				case AIState.Laser:
 					ikTarget = 0f;
 					ikLerpSpeed = 4f;
-					ci = 6f;
+					stateTimer = 6f;
 					trackingCam.SetCameraTrackingPower(0.1f, 2f);
 					break;
 				case AIState.Jump:
@@ -412,23 +412,23 @@ public class LodBoss2 : AI_Brain
 					break;
 				case AIState.Slam:
 					silenceCooldown = 8f;
-					ck.SetTrigger("silent");
+					anim.SetTrigger("silent");
 					setIkOn(true);
 					break;
 				case AIState.Shoot:
 					setIkOn(true);
-					ci = 5f;
-					ck.SetTrigger("snap");
+					stateTimer = 5f;
+					anim.SetTrigger("snap");
 					break;
 				case AIState.JumpSlam:
 					hopCount = 0;
-					ck.SetTrigger("hop");
-					ck.SetBool("hop_fall", false);
+					anim.SetTrigger("hop");
+					anim.SetBool("hop_fall", false);
 					setIkOn(false);
 					break;
 				case AIState.Scream:
 					setIkOn(false);
-					ck.SetTrigger("aoe_clap");
+					anim.SetTrigger("aoe_clap");
 					break;
 					
 				case AIState.TeleportOut:
@@ -436,7 +436,7 @@ public class LodBoss2 : AI_Brain
 				break;	
 				
 				case AIState.Teleport:
-					ci = 0f;
+					stateTimer = 0f;
 					break;	
 			}
 		}
@@ -446,14 +446,14 @@ public class LodBoss2 : AI_Brain
 	
 	void doTeleportOut()
 	{
-		foreach(AnimatorControllerParameter param in ck.parameters)
+		foreach(AnimatorControllerParameter param in anim.parameters)
 		{
 			if(param.type == AnimatorControllerParameterType.Bool || param.type == AnimatorControllerParameterType.Trigger)
 			{
-				ck.SetBool(param.name, false);
+				anim.SetBool(param.name, false);
 			}
 		}
-		ck.SetTrigger("snap_teleport");		
+		anim.SetTrigger("snap_teleport");		
 	}
 	
 	protected override void OnEnable()
@@ -597,10 +597,10 @@ public class LodBoss2 : AI_Brain
 	{
 		Debug.Log("Land slam");
 
-		ck.SetTrigger("land_slam");
+		anim.SetTrigger("land_slam");
 		if(nextPhaseCalled)
 		{
-			ci = 1f;
+			stateTimer = 1f;
 			SetState(AIState.Transform);
 		}
 		else
@@ -611,7 +611,7 @@ public class LodBoss2 : AI_Brain
 	
 	void decideNextAttack(float t = 0f)
 	{
-		ci = t;
+		stateTimer = t;
 		SetState(AIState.DecideAttack);
 	}
 	
@@ -626,7 +626,7 @@ public class LodBoss2 : AI_Brain
 			
 			Debug.Log("DOT: " + dDot + " cw: " + dCW);
 			Debug.Log("DOT bool: " + (dDot < 0f) + " cw: " + (dCW < 0f));
-			ck.SetBool("clockwise", dCW < 0f);
+			anim.SetBool("clockwise", dCW < 0f);
 			return (dDot > -0.1f && SetState(AIState.Attack));
 	}
 	
@@ -768,7 +768,7 @@ public class LodBoss2 : AI_Brain
 				
 				if(hopTween > 0.5f)
 				{
-					ck.SetTrigger("hop_fall");
+					anim.SetTrigger("hop_fall");
 				}
 				
 				if(hopTween >= 1f)
@@ -777,13 +777,13 @@ public class LodBoss2 : AI_Brain
 					{
 						hopTween = 0f;
 						hopCount++;
-						ck.SetTrigger("hop_repeat");
+						anim.SetTrigger("hop_repeat");
 						isHopping = false;
 						shootBullet();
 					}
 					else
 					{
-						ck.SetTrigger("hop_end");
+						anim.SetTrigger("hop_end");
 						decideNextAttack(1f);
 						isHopping = false;
 						shootBullet();
@@ -829,10 +829,10 @@ public class LodBoss2 : AI_Brain
 	public void EndRollDoOneHop()
 	{
 		SetState(AIState.JumpSlam);
-		ck.SetBool("hop", false);
-		ck.SetBool("hop_fall", false);
+		anim.SetBool("hop", false);
+		anim.SetBool("hop_fall", false);
 		Anim_HopStart();
-		ck.Play("EndRollBounce");
+		anim.Play("EndRollBounce");
 		hopCount = 3;
 	}
 	
@@ -973,7 +973,7 @@ public class LodBoss2 : AI_Brain
 	public void Anim_SpawnShooterDoor()
 	{
 		shooterDoorControl.Anim_SpawnShooterDoor();
-		ci = 1f;
+		stateTimer = 1f;
 	}
 	
 	public void Anim_EndFingerGuns()
@@ -989,8 +989,8 @@ public class LodBoss2 : AI_Brain
 		clearBulls();
 		fireBulls = false;
 		if(theLaser) theLaser.StopAll();
-		ck.SetTrigger("end_laser");
-		ck.SetBool("land_slam", false);
+		anim.SetTrigger("end_laser");
+		anim.SetBool("land_slam", false);
 		trackingCam.ResetZoom();
 		setIkOn(false);
 		SetState(AIState.Jump);
@@ -1154,12 +1154,12 @@ public class LodBoss2 : AI_Brain
 		
 		float r = Vector3.Dot(transform.right, pDiffN);
 		if(r > 0.5f){
-			ck.SetFloat("side", -1f);
+			anim.SetFloat("side", -1f);
 		}else{
 			if(r < -0.5f){
-				ck.SetFloat("side", 1f);
+				anim.SetFloat("side", 1f);
 			}else{
-				ck.SetFloat("side", 0f);
+				anim.SetFloat("side", 0f);
 			}
 		}
 	}
@@ -1250,7 +1250,7 @@ public class LodBoss2 : AI_Brain
 	public void EndRoll(Vector3 v)
 	{
 		body.velocity = Vector3.zero;
-		ck.Play("LOD_BOSS_Land_Slam");
+		anim.Play("LOD_BOSS_Land_Slam");
 		Anim_PlaySound("Lord_BettyRollEndLand");
 		temp = (PlayerGlobal.instance.transform.position - transform.position).normalized;
 		movement.AbsorbCurrentAngle();

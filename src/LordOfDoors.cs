@@ -45,9 +45,9 @@ public class LordOfDoors : _BOSS
 		pDiff = PlayerGlobal.instance.transform.position - transform.position;
 		pVector = pDiff.normalized;
 		pDist = pDiff.magnitude;
-		if (ci > 0)
+		if (stateTimer > 0)
 		{
-			ci -= Time.fixedDeltaTime;
+			stateTimer -= Time.fixedDeltaTime;
 		}
 		switch(GetState())
 		{
@@ -61,7 +61,7 @@ public class LordOfDoors : _BOSS
 				moveThroughDoor();
 				break;
 			case AI_Brain.AIState.Attack:
-				if (ci <= 0)
+				if (stateTimer <= 0)
 				{
 					chooseAction();
 				}
@@ -69,13 +69,13 @@ public class LordOfDoors : _BOSS
 			case AI_Brain.AIState.PrepSwordSlam:
 				rotateToPlayer(5f);
 				weapon.localRotation = Quaternion.Lerp(weapon.localRotation, Quaternion.Euler(-20,0,0), Time.fixedDeltaTime * 5);
-				if (ci <= 0)
+				if (stateTimer <= 0)
 				{
 					SetState(AI_Brain.AIState.SwordSlam);
 				}
 				break;
 			case AI_Brain.AIState.SwordSlam:
-				if (ci <= 0)
+				if (stateTimer <= 0)
 				{
 					weapon.localRotation = Quaternion.Euler(-20,0,0);
 					chooseAction();
@@ -95,7 +95,7 @@ public class LordOfDoors : _BOSS
 				}
 				else
 				{
-					if (ci <= 0)
+					if (stateTimer <= 0)
 					{
 						chooseAction();
 					}
@@ -103,7 +103,7 @@ public class LordOfDoors : _BOSS
 				break;
 			case AI_Brain.AIState.Throw:
 				rotateToPlayer(6f);
-				if (ci <= 0 || currentBoomerang == null)
+				if (stateTimer <= 0 || currentBoomerang == null)
 				{
 					weapon.gameObject.SetActive(true);
 					chooseAction();
@@ -111,14 +111,14 @@ public class LordOfDoors : _BOSS
 				break;
 			case AI_Brain.AIState.BackStep:
 				updateBackStep();
-				if (ci <= 0)
+				if (stateTimer <= 0)
 				{
 					control.enabled = true;
 					SetState(AI_Brain.AIState.Attack);
 				}
 				break;
 			case AI_Brain.AIState.Laser:
-				if (ci <= 0)
+				if (stateTimer <= 0)
 				{
 					chooseAction();
 				}
@@ -136,11 +136,11 @@ public class LordOfDoors : _BOSS
 			switch(newState)
 			{
 				case AI_Brain.AIState.Chase:
-					ci = 4;
+					stateTimer = 4;
 					break;
 				case AI_Brain.AIState.PrepSwordSlam:
 					attackCount++;
-					ci = 1;
+					stateTimer = 1;
 					break;
 				case AI_Brain.AIState.SwordSlam:
 					weapon.localRotation = Quaternion.Euler(130, 0,0);
@@ -148,14 +148,14 @@ public class LordOfDoors : _BOSS
 					{
 						Instantiate(slamPrefab, weaponHitbox.position, Quaternion.Euler(-90, 0,0));
 					}
-					ci = 1;
+					stateTimer = 1;
 					break;
 				case AI_Brain.AIState.Attack:
-					ci = 2;
+					stateTimer = 2;
 					startDoorPunch();
 					break;
 				case AI_Brain.AIState.Shoot:
-					ci = 3;
+					stateTimer = 3;
 					shootDoorDelay = 0.1f;
 					shootDoorCount = 0;
 					break;
@@ -163,11 +163,11 @@ public class LordOfDoors : _BOSS
 					attackCount++;
 					pathfinder.StopMovement();
 					weapon.gameObject.SetActive(false);
-					ci = 3f;
+					stateTimer = 3f;
 					throwWeapon();
 					break;
 				case AI_Brain.AIState.Laser:
-					ci = 2.5f;
+					stateTimer = 2.5f;
 					spawnLaserDoor();
 					break;
 			}
@@ -332,7 +332,7 @@ public class LordOfDoors : _BOSS
 	public void EndPhase()
 	{
 		Debug.Log("NO HP LEFT");
-		cj.AddHealth(25f);
+		damageable.AddHealth(25f);
 		advancePhase();
 	}
 
@@ -340,7 +340,7 @@ public class LordOfDoors : _BOSS
 	{
 		moveToDoor(doorList[currentPhase]);
 		currentPhase++;
-		Debug.Log("PHASE: " + currentPhase + " HP: " + cj.GetCurrentHealth());
+		Debug.Log("PHASE: " + currentPhase + " HP: " + damageable.GetCurrentHealth());
 		pathfinder.StopMovement();
 		body.velocity = Vector3.zero;
 	}
@@ -371,7 +371,7 @@ public class LordOfDoors : _BOSS
 		transform.position = spawnPoints[currentPhase - 1].position;
 		if (currentPhase == 2)
 		{
-			cj.ForceHealth(1);
+			damageable.ForceHealth(1);
 		}
 		SetState(AI_Brain.AIState.Idle);
 	}
@@ -414,7 +414,7 @@ public class LordOfDoors : _BOSS
 		LordAttackDoor door = doorObj.GetComponent<LordAttackDoor>();
 		if (door)
 		{
-			door.shootDelay = ci - 2;
+			door.shootDelay = stateTimer - 2;
 		}
 		shootDoorDelay = 0.15f;
 		shootDoorCount++;
@@ -449,7 +449,7 @@ public class LordOfDoors : _BOSS
 			pathfinder.StopMovement();
 			chooseAction();
 		}
-		if (ci <= 0)
+		if (stateTimer <= 0)
 		{
 			SetState(AI_Brain.AIState.Throw);
 		}
@@ -457,7 +457,7 @@ public class LordOfDoors : _BOSS
 
 	void startBackStep()
 	{
-		ci = 1;
+		stateTimer = 1;
 		backStepStartPoint = transform.position;
 		backStepVector = (transform.position - PlayerGlobal.instance.transform.position);
 		backStepVector.Normalize();
@@ -484,8 +484,8 @@ public class LordOfDoors : _BOSS
 	void updateBackStep()
 	{
 		control.enabled = false;
-		body.velocity = backStepVector * Time.fixedDeltaTime * ci * backStepSpeed;
-		Debug.Log("BackStepVel: " + body.velocity + " timer: " + ci);
+		body.velocity = backStepVector * Time.fixedDeltaTime * stateTimer * backStepSpeed;
+		Debug.Log("BackStepVel: " + body.velocity + " timer: " + stateTimer);
 	}
 
 	void updateIdle()

@@ -1,5 +1,5 @@
 /*
- * Runs a boss through a state machine in FixedUpdate, where the inherited countdown ci times every
+ * Runs a boss through a state machine in FixedUpdate, where the inherited countdown stateTimer times every
  * state and SetState resets it on entry. The health percent selects a phase. In phase 0 the boss
  * shoots returning arrows, dashes, and sends Wall4HpGrabber to steal a player health block. In
  * phase 1 LateUpdate animates a hand that tears the UI health bar off and turns it into
@@ -94,15 +94,15 @@ public class LordOfWalls : _BOSS
 
 
     /// <summary>
-    /// ci counts down once per physics step. The UI and weapon bars mirror health every step, and the
+    /// stateTimer counts down once per physics step. The UI and weapon bars mirror health every step, and the
     /// phase is updated before the state logic runs. Roaming is skipped in Defend because there the
     /// portal carries the boss to a teleport point.
     /// </summary>
     private void FixedUpdate()
     {
-        if (ci > 0)
+        if (stateTimer > 0)
         {
-            ci -= Time.fixedDeltaTime;
+            stateTimer -= Time.fixedDeltaTime;
         }
         healthBar.SetPercent(health.GetCurrentHealthPercent());
         hpBarWeapon.SetPercent(health.GetCurrentHealthPercent());
@@ -136,10 +136,10 @@ public class LordOfWalls : _BOSS
                 }
                 break;
             case AIState.Attack:
-                // Attack sets ci to 2 on entry, so this branch aims from the first step. The
+                // Attack sets stateTimer to 2 on entry, so this branch aims from the first step. The
                 // arrows turn to the yaw of the player-to-arrow direction each step and are
                 // released 2 seconds after entry.
-                if (ci <= 2f)
+                if (stateTimer <= 2f)
                 {
                     arrows.Held();
                     
@@ -149,7 +149,7 @@ public class LordOfWalls : _BOSS
 
                     arrows.transform.rotation = Quaternion.Euler(0f, arrowAngle, 0f);
 
-                    if (ci <= 0f)
+                    if (stateTimer <= 0f)
                     {
                         arrows.Release();
                         SetState(AIState.DecideAttack);
@@ -158,11 +158,11 @@ public class LordOfWalls : _BOSS
                 break;
             case AIState.Teleport:
                 // The portal grows from 0 to 5 over one second, with z stretched three times. For
-                // example, at ci 0.4 the scale is 3, 3, 9.
-                portalScale.x = portalScale.y = portalScale.z = (1 - ci) * 5;
+                // example, at stateTimer 0.4 the scale is 3, 3, 9.
+                portalScale.x = portalScale.y = portalScale.z = (1 - stateTimer) * 5;
                 portalScale.z *= 3f;
                 portal.transform.localScale = portalScale;
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     SetState(AIState.TeleportOut);
                 }
@@ -170,36 +170,36 @@ public class LordOfWalls : _BOSS
             case AIState.TeleportOut:
                 // The boss sinks from its start point to 5 units below it over one second. Then
                 // the portal is sent to the chosen point and the boss waits in Defend.
-                transform.position = teleportStartPos - Vector3.up * (1 - ci) * 5;
-                if (ci <= 0)
+                transform.position = teleportStartPos - Vector3.up * (1 - stateTimer) * 5;
+                if (stateTimer <= 0)
                 {
                     portal.MoveToLocation(teleportPoints[teleportIndex].position);
                     SetState(AIState.Defend);
                 }
                 break;
             case AIState.TeleportIn:
-                // The boss rises from 5 units below the portal to the portal's position as ci goes
+                // The boss rises from 5 units below the portal to the portal's position as stateTimer goes
                 // from 1 to 0.
-                transform.position = portal.transform.position - Vector3.up * ci * 5;
-                if (ci <= 0)
+                transform.position = portal.transform.position - Vector3.up * stateTimer * 5;
+                if (stateTimer <= 0)
                 {
                     SetState(AIState.TeleportEnd);
                 }
                 break;
             case AIState.TeleportEnd:
                 // Mirrors Teleport: the portal shrinks from 5 (z at 15) back to 0.
-                portalScale.x = portalScale.y = portalScale.z = ci * 5;
+                portalScale.x = portalScale.y = portalScale.z = stateTimer * 5;
                 portalScale.z *= 3f;
                 portal.transform.localScale = portalScale;
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     SetState(AIState.DecideAttack);
                 }
                 break;
             case AIState.GrabSword:
-                // updatePullBar pins ci at 1 while the pull runs. So after hasBar turns true, the
+                // updatePullBar pins stateTimer at 1 while the pull runs. So after hasBar turns true, the
                 // next attack comes one second after the pull finishes.
-                if (hasBar && ci <= 0)
+                if (hasBar && stateTimer <= 0)
                 {
                     chooseAttack();
                 }
@@ -209,19 +209,19 @@ public class LordOfWalls : _BOSS
                 // Over the one-second wind-up the boss turns quickly toward the player while the
                 // grip eases toward its raised angle.
                 grip.transform.localRotation = Quaternion.Lerp(grip.transform.localRotation, Quaternion.Euler(0, 90, 120), Time.fixedDeltaTime * 5);
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     SetState(AIState.SwordSlam);
                 }
                 break;
             case AIState.SwordSlam:
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     chooseAttack();
                 }
                 break;
             case AIState.SpawnMinion:
-                if(ci <= 0)
+                if(stateTimer <= 0)
                 {
                     spawnEnemy();
                 }
@@ -231,7 +231,7 @@ public class LordOfWalls : _BOSS
                 }
                 break;
             case AIState.Defend:
-                // The boss stays 5 units under the moving portal. From the 1-second ci set on
+                // The boss stays 5 units under the moving portal. From the 1-second stateTimer set on
                 // entry, updateSpawner adds a minion every 1.5 seconds until the portal stops, and
                 // then TeleportIn starts.
                 transform.position = portal.transform.position - Vector3.up * 5;
@@ -243,16 +243,16 @@ public class LordOfWalls : _BOSS
                 break;
             case AIState.PrepDash:
                 updatePrepDash();
-                if (ci <= 0)
+                if (stateTimer <= 0)
                 {
                     SetState(AIState.Dash);
                 }
                 break;
             case AIState.Dash:
                 updateDash();
-                // The dash runs on the 1-second ci and ends once ci falls below 0.45, that is,
+                // The dash runs on the 1-second stateTimer and ends once stateTimer falls below 0.45, that is,
                 // after about 0.55 seconds of the curve.
-                if (ci < 0.45f)
+                if (stateTimer < 0.45f)
                 {
                     endDash();
                 }
@@ -269,7 +269,7 @@ public class LordOfWalls : _BOSS
     }
 
     /// <summary>
-    /// Entry actions run only when the base accepts the change. Each case sets the ci duration that
+    /// Entry actions run only when the base accepts the change. Each case sets the stateTimer duration that
     /// the matching FixedUpdate branch counts down.
     /// </summary>
     public override bool SetState(AI_Brain.AIState newState)
@@ -279,7 +279,7 @@ public class LordOfWalls : _BOSS
             switch (newState)
             {
                 case AIState.DecideAttack:
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
                 case AIState.Teleport:
                     // The body goes kinematic so the scripted position changes of the teleport are
@@ -287,22 +287,22 @@ public class LordOfWalls : _BOSS
                     // at the boss.
                     body.isKinematic = true;
                     selectTeleportLocation();
-                    ci = 1f;
+                    stateTimer = 1f;
                     portal.transform.position = transform.position;
                     break;
                 case AIState.TeleportOut:
                     teleportStartPos = transform.position;
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
                 case AIState.TeleportIn:
                     teleportStartPos = transform.position;
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
                 case AIState.TeleportEnd:
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
                 case AIState.Attack:
-                    ci = 2f;
+                    stateTimer = 2f;
                     // If the arrows are not back yet, entry redirects into PrepAttack through a
                     // nested SetState, which recalls them before the shot.
                     if (!arrows.CanShoot())
@@ -314,26 +314,26 @@ public class LordOfWalls : _BOSS
                     // Dashing drives body.velocity, so the body must be non-kinematic. endDash
                     // makes it kinematic again.
                     body.isKinematic = false;
-                    ci = 0.5f;
+                    stateTimer = 0.5f;
                     break;
                 case AIState.Dash:
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
                 case AIState.Throw:
                     hpGrabber.StartGrab();
                     break;
                 case AIState.PrepSwordSlam:
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
                 case AIState.SwordSlam:
                     // The grip snaps down from its raised angle, and the screen shakes once as the
                     // slam lands.
                     grip.transform.localRotation = Quaternion.Euler(0, 90, 0);
-                    ci = 1f;
+                    stateTimer = 1f;
                     ScreenShake.ShakeXY(4, 20f, 8);
                     break;
                 case AIState.Defend:
-                    ci = 1f;
+                    stateTimer = 1f;
                     break;
             }
             return true;
@@ -390,12 +390,12 @@ public class LordOfWalls : _BOSS
     int attackCounter;
 
     /// <summary>
-    /// Acts only when ci has reached 0. DecideAttack sets ci to 1, so each decision waits one
+    /// Acts only when stateTimer has reached 0. DecideAttack sets stateTimer to 1, so each decision waits one
     /// second. The damage teleport check comes first in phases 0 and 1.
     /// </summary>
     void chooseAttack()
     {
-        if (ci <= 0f)
+        if (stateTimer <= 0f)
         {
             Debug.Log("old: " + oldHealth + "new: " + health.GetCurrentHealth());
             if (phase <= 1 && oldHealth - health.GetCurrentHealth() > 4 && !justTeleported)
@@ -505,8 +505,8 @@ public class LordOfWalls : _BOSS
 
     void updatePullBar()
     {
-        // Pins ci at 1 so the GrabSword state cannot decide an attack until pulling stops.
-        ci = 1f;
+        // Pins stateTimer at 1 so the GrabSword state cannot decide an attack until pulling stops.
+        stateTimer = 1f;
         if (grabTimer < 1)
         {
             grabTimer += Time.deltaTime;
@@ -578,9 +578,9 @@ public class LordOfWalls : _BOSS
 
     void updateDash()
     {
-        // Samples dashCurve on elapsed time (1 − ci) and charges opposite the prep direction,
+        // Samples dashCurve on elapsed time (1 − stateTimer) and charges opposite the prep direction,
         // toward the player, at up to 100 units per second.
-        float percent = dashCurve.Evaluate(1 - ci);
+        float percent = dashCurve.Evaluate(1 - stateTimer);
         body.velocity = -dashVector.normalized * 100f * percent;
     }
 
@@ -589,7 +589,7 @@ public class LordOfWalls : _BOSS
         body.isKinematic = true;
         Debug.Log("END DASH: " + phase);
         // Phase 0 follows the dash with an arrow Attack. In other phases chooseAttack does nothing
-        // until ci reaches 0, so the state stays Dash and this method repeats each step until
+        // until stateTimer reaches 0, so the state stays Dash and this method repeats each step until
         // then.
         if (phase == 0)
         {
@@ -603,10 +603,10 @@ public class LordOfWalls : _BOSS
 
     void updateSpawner()
     {
-        // The first minion comes when Defend's 1-second ci runs out, then one every 1.5 seconds.
-        if (ci <= 0)
+        // The first minion comes when Defend's 1-second stateTimer runs out, then one every 1.5 seconds.
+        if (stateTimer <= 0)
         {
-            ci = 1.5f;
+            stateTimer = 1.5f;
             spawnEnemy();
         }
     }
@@ -615,7 +615,7 @@ public class LordOfWalls : _BOSS
     {
         // The portal scale eases toward a uniform 5 without the z stretch. A new target is picked
         // once the portal is within 4 units; otherwise it keeps being steered. Minions spawn every
-        // 2 seconds on their own timer, independent of ci.
+        // 2 seconds on their own timer, independent of stateTimer.
         Vector3 currentDiff = teleportPoints[teleportIndex].position - portal.transform.position;
         float t = portalScale.x;
         t = Mathf.Lerp(t, 5, Time.fixedDeltaTime);

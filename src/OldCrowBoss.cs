@@ -120,7 +120,7 @@ public class OldCrowBoss : AI_Brain
 		{
 			return;
 		}
-		ci -= Time.fixedDeltaTime;
+		stateTimer -= Time.fixedDeltaTime;
 
 		pDiff = PlayerGlobal.instance.transform.position - transform.position;
 		pDiffNormalized = pDiff.normalized;
@@ -136,9 +136,9 @@ public class OldCrowBoss : AI_Brain
 				dashTimer -= Time.fixedDeltaTime;
 			}
 
-			ck.SetFloat("dash_speed", 1.0f - dashTimer / dashBuildTime);
+			anim.SetFloat("dash_speed", 1.0f - dashTimer / dashBuildTime);
 
-			if(ci <= 0 || forceTurn())
+			if(stateTimer <= 0 || forceTurn())
 			{
 				SetState(AIState.Turn);
 			}
@@ -203,14 +203,14 @@ public class OldCrowBoss : AI_Brain
 		{
 			generateLines();
 
-			if(!isGeneratingLines() && ci <= 0)
+			if(!isGeneratingLines() && stateTimer <= 0)
 			{
 				SetState(AIState.MegaDash);
 			}
 		} break;
 		case AIState.PrepBirthChild:
 		{
-			if(ci <= 0)
+			if(stateTimer <= 0)
 			{
 				endEgg();
 			}
@@ -319,19 +319,19 @@ public class OldCrowBoss : AI_Brain
 			case AIState.Dash:
 			{
 				oldPos = transform.position - transform.forward;
-				ci = 2.0f;
+				stateTimer = 2.0f;
 				dashTimer = dashBuildTime;
 				control.AbsorbCurrentAngle();
 				dashCount += 1;
 			} break;
 			case AIState.Scream:
 			{
-				ck.SetTrigger("scream");
+				anim.SetTrigger("scream");
 			} break;
 			case AIState.Stunned:
 			{
 				Debug.Log("MINI SCREAM STUNNED STATE");
-				ck.SetBool("dash", false);
+				anim.SetBool("dash", false);
 				miniScream = false;
 				
 			} break;
@@ -339,14 +339,14 @@ public class OldCrowBoss : AI_Brain
 			{
 				slowDown = 0;
 				turning = false;
-				ck.SetTrigger("turn");
+				anim.SetTrigger("turn");
 				if(dashCount >= 3)
 				{
-					ck.SetBool("dash", false);
+					anim.SetBool("dash", false);
 				}
 				else
 				{
-					ck.SetBool("dash", true);
+					anim.SetBool("dash", true);
 				}
 				
 			} break;
@@ -365,7 +365,7 @@ public class OldCrowBoss : AI_Brain
 			} break;
 			case AIState.PrepBirthChild:
 			{
-				ck.SetTrigger("egg");
+				anim.SetTrigger("egg");
 				GameObject obj = GameObject.Instantiate(eggPrefab, eggSpawnBone.transform.position, Quaternion.identity);
 				obj.transform.SetParent(eggSpawnBone.transform);
 				egg = obj.GetComponent<OldCrowEgg>();
@@ -373,7 +373,7 @@ public class OldCrowBoss : AI_Brain
 				{
 					egg.SetMaster(this);
 				}
-				ci = 10;
+				stateTimer = 10;
 			} break;
 			case AIState.PrepDefend:
 			{
@@ -393,19 +393,19 @@ public class OldCrowBoss : AI_Brain
 			} break;
 			case AIState.MegaDashPrep:
 			{
-				ci = 2;
+				stateTimer = 2;
 				getDashData();
-				ck.SetTrigger("prep_mega_dash");
+				anim.SetTrigger("prep_mega_dash");
 			} break;
 			case AIState.MegaDashAtPlayer:
 			{
-				ci = 1;
+				stateTimer = 1;
 				getAtPlayerDashData();
-				ck.SetTrigger("prep_mega_dash");
+				anim.SetTrigger("prep_mega_dash");
 			} break;
 			case AIState.MegaDash:
 			{
-				ck.SetBool("mega_dash", true);
+				anim.SetBool("mega_dash", true);
 				Anim_PlaySound("OldCrow_ChainDash");
 			} break;
 			case AIState.BirthChild:
@@ -442,7 +442,7 @@ public class OldCrowBoss : AI_Brain
 			}break;
 			case AIState.SpawnMinion:
 			{
-				ck.SetTrigger("spawn_crows");
+				anim.SetTrigger("spawn_crows");
 			} break;
 
 			default:
@@ -522,11 +522,11 @@ public class OldCrowBoss : AI_Brain
 			{
 				if(bossDamage.GetCurrentHealthPercent() < 0.4f)
 				{
-					ck.SetTrigger("spawn_crows");
+					anim.SetTrigger("spawn_crows");
 				}
 				else
 				{
-					ck.SetTrigger("scream_mini");
+					anim.SetTrigger("scream_mini");
 				}
 				miniScream = true;
 				Debug.Log("mini scream");
@@ -657,7 +657,7 @@ public class OldCrowBoss : AI_Brain
 			if(currentMegaDashLineIndex >= dashLineData.Count)
 			{
 				currentMegaDashLineIndex = 0;
-				ck.SetBool("mega_dash", false);
+				anim.SetBool("mega_dash", false);
 				if(fashDashChain > 0)
 				{
 					fashDashChain--;
@@ -721,7 +721,7 @@ public class OldCrowBoss : AI_Brain
 	void beginDash()
 	{
 		dashCount = 0;
-		ck.SetBool("dash", true);
+		anim.SetBool("dash", true);
 		SetState(AIState.Dash);
 	}
 
@@ -751,7 +751,7 @@ public class OldCrowBoss : AI_Brain
 		float side = Vector3.Dot(pDiffNormalized, transform.right);
 		playerInFront = Vector3.Dot(direction, pDiffNormalized) > 0.2f;
 		Debug.Log("!!!!!!! playerInFront: " + playerInFront);
-		ck.SetBool("side", side > 0);
+		anim.SetBool("side", side > 0);
 	}
 
 	bool forceTurn()
@@ -765,7 +765,7 @@ public class OldCrowBoss : AI_Brain
 
 	void startJump()
 	{
-		ck.SetTrigger("jump");
+		anim.SetTrigger("jump");
 		jumpStartPos = transform.position;
 	}
 
@@ -801,7 +801,7 @@ public class OldCrowBoss : AI_Brain
 		if(!doneSlamAnim && jumpTween >= 0.8f)
 		{
 			doneSlamAnim = true;
-			ck.SetTrigger("slam");
+			anim.SetTrigger("slam");
 		}
 
 		if(jumpTween >= 1)
@@ -834,7 +834,7 @@ public class OldCrowBoss : AI_Brain
 		if(jumpTween >= 0.85f && !jumpSlam)
 		{
 			jumpSlam = true;
-			ck.SetTrigger("full_slam");
+			anim.SetTrigger("full_slam");
 		}
 
 		float newHeight = fallHeightCurve.Evaluate(jumpTween) * maxJumpHeight;
@@ -919,7 +919,7 @@ public class OldCrowBoss : AI_Brain
 		case AIState.Turn:
 		case AIState.MegaDashPrep:
 		case AIState.SpawnMinion:
-			ck.SetTrigger("death");
+			anim.SetTrigger("death");
 			break;
 		case AIState.Dash:
 		case AIState.JumpSlam:
@@ -927,26 +927,26 @@ public class OldCrowBoss : AI_Brain
 		case AIState.MegaDashAtPlayer:
 		case AIState.MegaDash:
 		case AIState.Jump:
-			ck.SetTrigger("death_run");
+			anim.SetTrigger("death_run");
 			break;
 		default:
-			ck.SetTrigger("death");
+			anim.SetTrigger("death");
 			break;
 		}
 
 		SetState(AIState.Dead);
-		ck.SetBool("dash", false);
-		ck.SetBool("scream", false);
-		ck.SetBool("run", false);
-		ck.SetBool("egg", false);
-		ck.SetBool("turn", false);
-		ck.SetBool("mega_dash", false);
-		ck.SetBool("prep_mega_dash", false);
-		ck.SetBool("jump", false);
-		ck.SetBool("slam", false);
-		ck.SetBool("full_slam", false);
-		ck.SetBool("scream_mini", false);
-		ck.SetBool("spawn_crows", false);
+		anim.SetBool("dash", false);
+		anim.SetBool("scream", false);
+		anim.SetBool("run", false);
+		anim.SetBool("egg", false);
+		anim.SetBool("turn", false);
+		anim.SetBool("mega_dash", false);
+		anim.SetBool("prep_mega_dash", false);
+		anim.SetBool("jump", false);
+		anim.SetBool("slam", false);
+		anim.SetBool("full_slam", false);
+		anim.SetBool("scream_mini", false);
+		anim.SetBool("spawn_crows", false);
 
 		if(PlayerGlobal.instance.IsAlive())
 		{
@@ -1027,7 +1027,7 @@ public class OldCrowBoss : AI_Brain
 	{
 		SoundEngine.Event("OldCrow_EggFire", gameObject);
 		egg.ThrowAt(transform.position + transform.forward * 20);
-		ci = 1;
+		stateTimer = 1;
 	}
 
 	public void Anim_StartJump()

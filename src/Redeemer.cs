@@ -74,7 +74,7 @@ public class Redeemer : AI_Brain
     protected override void Start () 
     {
         base.Start();
-        ck.keepAnimatorControllerStateOnDisable = true;
+        anim.keepAnimatorControllerStateOnDisable = true;
         colliders = GetComponentsInChildren<Collider>();
         ikLook = GetComponent<AILookAtIK>();
         partControl = GetComponent<RedeemerPartControl>();
@@ -96,7 +96,7 @@ public class Redeemer : AI_Brain
 
     Phase calcPhase()
     {
-        float hpPercent = cj.GetCurrentHealthPercent();
+        float hpPercent = damageable.GetCurrentHealthPercent();
 
         Phase newPhase = Phase.One;
 
@@ -156,7 +156,7 @@ public class Redeemer : AI_Brain
             if (particleDripper)
             {
                 var emission = particleDripper.emission;
-                var hp = cj.GetCurrentHealthPercent();
+                var hp = damageable.GetCurrentHealthPercent();
                 emission.rateOverTime = (1f - hp - 0.2f) * 35;
             }
             if (rocketCountdown > 0f)
@@ -170,8 +170,8 @@ public class Redeemer : AI_Brain
             updateShootMissiles();
         }
 
-        if (ci > 0f)
-            ci -= Time.deltaTime;
+        if (stateTimer > 0f)
+            stateTimer -= Time.deltaTime;
 
         if (punchCooldown > 0f)
             punchCooldown -= Time.deltaTime;
@@ -197,7 +197,7 @@ public class Redeemer : AI_Brain
                 moveWhileJumping(PlayerGlobal.instance.transform.position);
             break;
             case AIState.Land:
-                if (ci <= 0f)
+                if (stateTimer <= 0f)
                 {
                     SetState(AIState.Chase);
                 }
@@ -219,22 +219,22 @@ public class Redeemer : AI_Brain
                 moveWhileJumping(roomCentre.position, 1);
             break;
             case AIState.Teleport:
-            if (ci <= 0f)
+            if (stateTimer <= 0f)
             {
                 SetState(AIState.Shoot);
             }
             break;
             case AIState.Laser:
                 partControl.TrackPlayer();
-                if (ci <= 0.5f)
+                if (stateTimer <= 0.5f)
                 {
                     theLaser.EndShoot();
                 }
-            if (ci <= 0f)
+            if (stateTimer <= 0f)
             {
                 theLaser.EndShoot();
                 partControl.RevertToNormal();
-                ck.SetTrigger("laser_end");
+                anim.SetTrigger("laser_end");
                 SetState(AIState.TeleportEnd);
                 pulser.SetPulse(false);
                 jumpCooldown = maxJumpCooldown;
@@ -283,39 +283,39 @@ public class Redeemer : AI_Brain
 			{
                 case AIState.Chase:
                 startFight();
-                ck.SetBool("walk", true);
+                anim.SetBool("walk", true);
                 jumpCooldown = maxJumpCooldown;
                 break;
                 case AIState.PrepJump:
-                ck.SetTrigger("jump");
+                anim.SetTrigger("jump");
                 produceSteam_Front();
                 break;
                 case AIState.Attack:
                 doPunch();
                 break;
                 case AIState.Land:
-                ci = 1f;
+                stateTimer = 1f;
                 break;
                 case AIState.PrepTransform:
-                ck.SetTrigger("jump");
+                anim.SetTrigger("jump");
                 prepLaser = true;
                 break;
                 case AIState.Teleport:
                 prepLaser = false;
-                ci = 1f;
+                stateTimer = 1f;
                 break;
                 case AIState.DecideAttack:
                 decideAttack();
                 break;
                 case AIState.Shoot:
-                ck.SetBool("walk", false);
-                ck.SetTrigger("laser");
+                anim.SetBool("walk", false);
+                anim.SetTrigger("laser");
                 break;
                 case AIState.Laser:
                 theLaser.StartShoot();
                 if (currentPhase == Phase.Three)
                     shootMissiles();
-                ci = 8f; // laser length
+                stateTimer = 8f; // laser length
                 break;
                 case AIState.Transform:
                 startForward = transform.forward;
@@ -471,17 +471,17 @@ public class Redeemer : AI_Brain
             missilePool.KillMissiles();
             if (killKey)
                 killKey.Unlock();
-            ci = 3f;
-            foreach (var param in ck.parameters)
+            stateTimer = 3f;
+            foreach (var param in anim.parameters)
             {
                 if (param.type == AnimatorControllerParameterType.Bool || param.type == AnimatorControllerParameterType.Trigger)
                 {
-                    ck.SetBool(param.name, false);
+                    anim.SetBool(param.name, false);
                 }
             }
-            ck.enabled = true;
-            ck.Play("Idle");
-            ck.SetBool("dead", true);
+            anim.enabled = true;
+            anim.Play("Idle");
+            anim.SetBool("dead", true);
             particleDripper.Stop();
             theLaser.StopAll();
             Destroy(theLaser.gameObject);
@@ -498,9 +498,9 @@ public class Redeemer : AI_Brain
 
     public void StopLaser()
     {
-        if (GetState() == AIState.Laser && ci > 0.5f)
+        if (GetState() == AIState.Laser && stateTimer > 0.5f)
         {
-            ci = 0.5f;
+            stateTimer = 0.5f;
         }
     }
 
@@ -518,7 +518,7 @@ public class Redeemer : AI_Brain
             transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0, trackAngle, 0f), jumpTween);
             if (jumpTween >= 1f)
             {
-                ck.SetTrigger("drop");
+                anim.SetTrigger("drop");
             }
         }
     }
@@ -526,7 +526,7 @@ public class Redeemer : AI_Brain
     void setHand(bool right)
     {
         currentHand = right;
-        ck.SetBool("side", currentHand);
+        anim.SetBool("side", currentHand);
     }
 
     bool playerOnRight()
@@ -548,13 +548,13 @@ public class Redeemer : AI_Brain
         {
             count = 0;
             setHand(false);
-            ck.SetTrigger("spin");
+            anim.SetTrigger("spin");
         }
         else
         {
             count++;
-            ck.SetBool("in_front", true);
-            ck.SetTrigger("punch_swipe");
+            anim.SetBool("in_front", true);
+            anim.SetTrigger("punch_swipe");
         }
     }
     int count = 0;
@@ -631,7 +631,7 @@ public class Redeemer : AI_Brain
 
     void shootMissiles()
     {
-        ck.SetBool("rocket", true);
+        anim.SetBool("rocket", true);
         rocketCountdown = 2f;
         missileCount = 0;
         canFireMissilesTimer = missileCooldown;
@@ -661,7 +661,7 @@ public class Redeemer : AI_Brain
                 if (missileCount >= maxCount)
                 {
                     shooting = false;
-                    ck.SetBool("rocket", false);
+                    anim.SetBool("rocket", false);
                 }
                 missileTimer += timeBetweenMissiles;
                 SoundEngine.Event("RedeemerMissileFire", gameObject);
@@ -752,7 +752,7 @@ public class Redeemer : AI_Brain
         Instantiate(impactSlamPrefab, leftHand.transform.position, Quaternion.Euler(90, 0, 0));
         Instantiate(impactSlamPrefab, rightHand.transform.position, Quaternion.Euler(90, 0, 0));
         partControl.SeparateAndAim();
-        ck.SetBool("walk", false);
+        anim.SetBool("walk", false);
         pulser.SetPulse(true);
         SetState(AIState.Laser);
     }

@@ -4,9 +4,9 @@ public class _BOSS : AI_Brain
 {
     protected AILookAtIK ikLookAt;
     protected bool startedFight = false;
-    protected float wait { get => ci; set => ci = value; }
-    protected float timer { get => ci; set => ci = value; }
-    protected Damageable health => cj;
+    protected float wait { get => stateTimer; set => stateTimer = value; }
+    protected float timer { get => stateTimer; set => stateTimer = value; }
+    protected Damageable health => damageable;
 
     public virtual void StartFight() {
         startedFight = true;
@@ -26,7 +26,7 @@ public class _BOSS : AI_Brain
 
 
     public Damageable GetHealth() {
-        return cj;
+        return damageable;
     }
 
     public float GetHealthPercent() {
