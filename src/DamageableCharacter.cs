@@ -32,8 +32,7 @@ public class DamageableCharacter : Damageable
     public int maxFlashes = 5;
     private int flashCount;
 
-    protected Rigidbody cq;
-    protected Rigidbody rigidBody => cq;
+    protected Rigidbody rigidBody;
     private Color meshBaseColor;
     private Damageable.DamageType currentDamageType;
 
@@ -48,7 +47,7 @@ public class DamageableCharacter : Damageable
 
     private bool initialisedMeshes;
 
-    protected MaterialPropertyBlock cr;
+    protected MaterialPropertyBlock propertyBlock;
 
     public ParticleSystem decayParticles;
     private ParticleSystem.EmissionModule decayEmission;
@@ -83,14 +82,14 @@ public class DamageableCharacter : Damageable
             }
 
             initMeshes();
-            cq = GetComponent<Rigidbody>();
+            rigidBody = GetComponent<Rigidbody>();
             control = GetComponent<CharacterMovementControl>();
             currentHealth = maxHealth;
 
             deathFriction = Random.Range(0.86f, 0.94f);
 
             knockBack = GetComponent<CharacterKnockBack>();
-            cr = new MaterialPropertyBlock();
+            propertyBlock = new MaterialPropertyBlock();
 
             setCrackAmount(0.0f);
         }
@@ -133,18 +132,18 @@ public class DamageableCharacter : Damageable
 
     virtual protected void setCrackAmount(float c)
     {
-        if (mesh != null && cr != null)
+        if (mesh != null && propertyBlock != null)
         {
 
             for (int i = 0; i < mesh.Length; i++)
             {
                 if (mesh[i])
                 {
-                    mesh[i].GetPropertyBlock(cr);
+                    mesh[i].GetPropertyBlock(propertyBlock);
 
-                    cr.SetFloat("_Cracked", crackAppearanceCurve.Evaluate(c));
+                    propertyBlock.SetFloat("_Cracked", crackAppearanceCurve.Evaluate(c));
 
-                    mesh[i].SetPropertyBlock(cr);
+                    mesh[i].SetPropertyBlock(propertyBlock);
                 }
             }
 
@@ -175,14 +174,14 @@ public class DamageableCharacter : Damageable
             explosionInvulTimer -= Time.fixedDeltaTime;
         }
 
-        if (!IsAlive() && cq != null)
+        if (!IsAlive() && rigidBody != null)
         {
-            Vector3 newVel = cq.velocity;
+            Vector3 newVel = rigidBody.velocity;
 
             newVel.x *= deathFriction;
             newVel.z *= deathFriction;
 
-            cq.velocity = newVel;
+            rigidBody.velocity = newVel;
         }
 
         updateCracks();
@@ -442,16 +441,16 @@ public class DamageableCharacter : Damageable
         Vector3 hitDir2 = hitDir;
         hitDir2.y = 0.0f;
 
-        if (cq)
+        if (rigidBody)
         {
-            cq.velocity = hitDir2.normalized * 20.0f * Random.Range(1.0f, 1.3f);
+            rigidBody.velocity = hitDir2.normalized * 20.0f * Random.Range(1.0f, 1.3f);
         }
 
         Die();
 
-        if (cq)
+        if (rigidBody)
         {
-            spawnRagDoll(cq.velocity.normalized * 10.0f + Vector3.up * 4.0f);
+            spawnRagDoll(rigidBody.velocity.normalized * 10.0f + Vector3.up * 4.0f);
         }
     }
 
@@ -459,7 +458,7 @@ public class DamageableCharacter : Damageable
     {
         Die();
 
-        if (cq)
+        if (rigidBody)
         {
 
             spawnRagDoll(Vector3.down);
@@ -631,9 +630,9 @@ public class DamageableCharacter : Damageable
         {
             calledDie = true;
 
-            if (cq != null)
+            if (rigidBody != null)
             {
-                becomeRagdollCorpse(cq.velocity);
+                becomeRagdollCorpse(rigidBody.velocity);
             }
 
             setCrackAmount(1.0f);
@@ -669,9 +668,9 @@ public class DamageableCharacter : Damageable
             }
         }
 
-        if (cq)
+        if (rigidBody)
         {
-            cq.useGravity = true;
+            rigidBody.useGravity = true;
         }
 
         gameObject.layer = LayerMask.NameToLayer("Corpses");
@@ -832,9 +831,9 @@ public class DamageableCharacter : Damageable
         {
             drownTimer = 8f;
 
-            if (drownDelay <= 0.0f && cq)
+            if (drownDelay <= 0.0f && rigidBody)
             {
-                cq.isKinematic = true;
+                rigidBody.isKinematic = true;
             }
 
             AI_Brain brainController = GetComponentInChildren<AI_Brain>();
@@ -881,9 +880,9 @@ public class DamageableCharacter : Damageable
                     drownTween -= Time.fixedDeltaTime;
                 }
 
-                if (cq)
+                if (rigidBody)
                 {
-                    cq.isKinematic = true;
+                    rigidBody.isKinematic = true;
                 }
 
                 transform.position += Vector3.down * Time.fixedDeltaTime * drownTween;

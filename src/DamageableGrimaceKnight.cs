@@ -116,28 +116,28 @@ public class DamageableGrimaceKnight : DamageSingle
 
 	protected override void setCrackAmount(float c)
 	{
-		if (meshes != null && cr != null)
+		if (meshes != null && propertyBlock != null)
 			for (int i = 0; i < meshes.Length; i++)
 			{
 				if (meshes[i])
 				{
-					meshes[i].GetPropertyBlock(cr);
-					cr.SetFloat("_Cracked", c);
-					meshes[i].SetPropertyBlock(cr);
+					meshes[i].GetPropertyBlock(propertyBlock);
+					propertyBlock.SetFloat("_Cracked", c);
+					meshes[i].SetPropertyBlock(propertyBlock);
 				}
 			}
 	}
 
 	void setShieldCrackAmount(float c)
 	{
-		if (shieldMeshes != null && cr != null)
+		if (shieldMeshes != null && propertyBlock != null)
 			for (int i = 0; i < shieldMeshes.Length; i++)
 			{
 				if (shieldMeshes[i])
 				{
-					shieldMeshes[i].GetPropertyBlock(cr);
-					cr.SetFloat("_Cracked", c);
-					shieldMeshes[i].SetPropertyBlock(cr);
+					shieldMeshes[i].GetPropertyBlock(propertyBlock);
+					propertyBlock.SetFloat("_Cracked", c);
+					shieldMeshes[i].SetPropertyBlock(propertyBlock);
 				}
 			}
 	}

@@ -42,11 +42,11 @@ public class DamageableLordOfDoors : DamageableCharacter
         {
             if (rs[i])
             {
-                rs[i].GetPropertyBlock(cr);
-                cr.SetFloat("_CrackAmount", v);
-                cr.SetVector("_PulseOrigin", transform.position);
-                cr.SetFloat("_PulseRadius", pulseRadius);
-                rs[i].SetPropertyBlock(cr);
+                rs[i].GetPropertyBlock(propertyBlock);
+                propertyBlock.SetFloat("_CrackAmount", v);
+                propertyBlock.SetVector("_PulseOrigin", transform.position);
+                propertyBlock.SetFloat("_PulseRadius", pulseRadius);
+                rs[i].SetPropertyBlock(propertyBlock);
             }
         }
 
@@ -89,11 +89,11 @@ public class DamageableLordOfDoors : DamageableCharacter
         {
             if (mesh[i])
             {
-                mesh[i].GetPropertyBlock(cr);
-                cr.SetFloat("_CrackAmount", v);
-                cr.SetVector("_PulseOrigin", transform.position);
-                cr.SetFloat("_PulseRadius", pulseRadius);
-                mesh[i].SetPropertyBlock(cr);
+                mesh[i].GetPropertyBlock(propertyBlock);
+                propertyBlock.SetFloat("_CrackAmount", v);
+                propertyBlock.SetVector("_PulseOrigin", transform.position);
+                propertyBlock.SetFloat("_PulseRadius", pulseRadius);
+                mesh[i].SetPropertyBlock(propertyBlock);
             }
         }
     }

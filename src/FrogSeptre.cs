@@ -46,8 +46,8 @@ public class FrogSeptre : DamageableCharacter
         for (int i = 0; i < glowMesh.Length; i++)
         {
             glowMesh[i].GetPropertyBlock(_props);
-            cr.SetFloat("_Glow", onGlow);
-            glowMesh[i].SetPropertyBlock(cr);
+            propertyBlock.SetFloat("_Glow", onGlow);
+            glowMesh[i].SetPropertyBlock(propertyBlock);
         }
 
         loadKey();
@@ -213,8 +213,8 @@ public class FrogSeptre : DamageableCharacter
             for (int i = 0; i < glowMesh.Length; i++)
             {
                 glowMesh[i].GetPropertyBlock(_props);
-                cr.SetFloat("_Glow", on ? onGlow : offGlow);
-                glowMesh[i].SetPropertyBlock(cr);
+                propertyBlock.SetFloat("_Glow", on ? onGlow : offGlow);
+                glowMesh[i].SetPropertyBlock(propertyBlock);
             }
         }
 

@@ -86,7 +86,7 @@ public class GolemGhost : DamageableCharacter {
 				}
 
 				velocity *= friction;
-				cq.velocity = velocity;
+				rigidBody.velocity = velocity;
 
 				lookAtPlayer();
 			}
@@ -152,12 +152,12 @@ public class GolemGhost : DamageableCharacter {
 	}
 
 	void updateCollection() {
-		cq.velocity *= friction;
+		rigidBody.velocity *= friction;
 		collectTween += Time.deltaTime / 4;
 		collectIntroTween += Time.deltaTime;
 		if (collectIntroTween >= 1) {
 			collectIntroTween = 1;
-			cq.velocity *= 0;
+			rigidBody.velocity *= 0;
 		}
 
 		Vector3 targetPosition = Vector3.Lerp(startPosition, destination.GetTargetPosition(), collectCurve.Evaluate(collectTween));
