@@ -3,14 +3,14 @@ using UnityEngine;
 public class BaseLock : MonoBehaviour
 {
 	public BaseKey[] key;
-	protected bool cs = false;
+	protected bool isUnlocked = false;
 
 	public bool invertLock;
 
 	public bool useOrSwitch;
 
 	public float baseUnlockDelay;
-	protected float ct;
+	protected float unlockDelayTimer;
 
 	protected virtual void Start()
 	{
@@ -62,12 +62,12 @@ public class BaseLock : MonoBehaviour
 
 	public bool IsUnlocked()
 	{
-		return cs;
+		return isUnlocked;
 	}
 
 	public bool IsLocked()
     {
-		return !cs;
+		return !isUnlocked;
     }
 
     public bool KeysAreUnlocked()
@@ -140,15 +140,15 @@ public class BaseLock : MonoBehaviour
 
 	public virtual void Unlock(bool force = false)
 	{
-		if (!cs)
+		if (!isUnlocked)
 		{
-			if (!force && ct < baseUnlockDelay)
+			if (!force && unlockDelayTimer < baseUnlockDelay)
 			{
-				ct += Time.deltaTime;
+				unlockDelayTimer += Time.deltaTime;
 				return;
 			}
 
-			cs = true;
+			isUnlocked = true;
 			if (!force)
 			{
 				doUnlock();
@@ -163,8 +163,8 @@ public class BaseLock : MonoBehaviour
 
 	public void Lock()
 	{
-		ct = 0.0f;
-		cs = false;
+		unlockDelayTimer = 0.0f;
+		isUnlocked = false;
 		doLock();
 	}
 

@@ -51,7 +51,7 @@ public class CameraFocusTrigger : BaseLock
         if(finishedKey && finishedKey.IsUnlocked(true))
         {
             gameObject.SetActive(false);
-            cs = true;
+            isUnlocked = true;
         }
     }
 

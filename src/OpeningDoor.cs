@@ -42,7 +42,7 @@ public class OpeningDoor : BaseLock
     }
 
     public override void Unlock(bool force=false){
-        if(!cs){
+        if(!isUnlocked){
             GameSave.GetSaveData().SetKeyState("shop_prompted", true);
             if(unlockKeyId != ""){
                 GameSave.GetSaveData().SetKeyState(unlockKeyId, true);

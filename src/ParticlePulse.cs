@@ -1,7 +1,7 @@
 /*
  * A lock-driven component that plays this object's particle system when it unlocks. At Start it
  * unlocks at once if the key state differs from invertLock. doUnlock does nothing until an Update
- * has seen ct at or below zero.
+ * has seen unlockDelayTimer at or below zero.
  */
 using UnityEngine;
 
@@ -22,7 +22,7 @@ public class ParticlePulse : BaseLock
 	protected override void Update()
 	{
 		base.Update();
-		if (ct <= 0f)
+		if (unlockDelayTimer <= 0f)
 		{
 			canPulseParticles = true;
 		}
