@@ -21,7 +21,7 @@ public class Bullet : MonoBehaviour
 	protected TimedDelete deleter;
 	protected ParticleSystem particles;
 	protected Rigidbody body;
-	protected MeshRenderer df;
+	protected MeshRenderer meshRenderer;
     protected Light lightSource;
 
 	public string soundHitEventId = "ArrowHit";
@@ -41,7 +41,7 @@ public class Bullet : MonoBehaviour
     {
 		deleter = GetComponent<TimedDelete>();
 		particles = GetComponentInChildren<ParticleSystem>();
-		df = GetComponentInChildren<MeshRenderer>();
+		meshRenderer = GetComponentInChildren<MeshRenderer>();
 		lightSource = GetComponentInChildren<Light>();
 
 		speed = shootSpeed;
@@ -159,7 +159,7 @@ public class Bullet : MonoBehaviour
 		if (pooled)
 		{
 			if (particles) particles.Play();
-			if (df) df.enabled = true;
+			if (meshRenderer) meshRenderer.enabled = true;
 			if (lightSource) lightSource.enabled = true;
 		}
 
@@ -284,8 +284,8 @@ public class Bullet : MonoBehaviour
 
 		if (particles)
 			particles.Stop();
-		if (df)
-			df.enabled = false;
+		if (meshRenderer)
+			meshRenderer.enabled = false;
 		if (lightSource)
 			lightSource.enabled = false;
 		alive = false;
