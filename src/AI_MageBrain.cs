@@ -346,7 +346,7 @@ public class AI_MageBrain : AI_Brain
         float angleStep = spreadAngle / Mathf.Max(1.0f, spreadMaxBullets - 1);
         for (int i = 0; i < spreadMaxBullets; i++)
         {
-            GameObject g = (GameObject)Instantiate(bulletPrefab, shootBone.position, Quaternion.identity);
+            GameObject g = Instantiate(bulletPrefab, shootBone.position, Quaternion.identity);
             SoundEngine.Event("MageAttack", g);
             Bullet b = g.GetComponent<Bullet>();
             if (b)

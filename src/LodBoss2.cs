@@ -896,7 +896,7 @@ public class LodBoss2 : AI_Brain
 		Debug.Log("BULL SPAWN: " + bullIndex + " max: " +  bullKnockerSpawns.Length);
 		if(bullIndex < bullKnockerSpawns.Length)
 		{
-			GameObject temp = (GameObject)Instantiate(bullKnockerPrefab, randBullPosList[bullIndex].position, randBullPosList[bullIndex].rotation);
+			GameObject temp = Instantiate(bullKnockerPrefab, randBullPosList[bullIndex].position, randBullPosList[bullIndex].rotation);
 			if(temp)
 			{
 				Bullknocker b = temp.GetComponent<Bullknocker>();
@@ -1095,7 +1095,7 @@ public class LodBoss2 : AI_Brain
 		float toAdd = spreadAngle / (float)spreadMaxBullets;
 		for (int i = 0; i < spreadMaxBullets; i++) 
 		{
-	        GameObject temp2 = (GameObject)Instantiate(bulletPrefab, spawnPos, Quaternion.identity);
+	        GameObject temp2 = Instantiate(bulletPrefab, spawnPos, Quaternion.identity);
 			Anim_PlaySound("MageAttack");
 	        Bullet b = temp2.GetComponent<Bullet>();
 	        if (b) 
@@ -1134,19 +1134,19 @@ public class LodBoss2 : AI_Brain
 		{
 			slamPos = leftHandPos;
 			slamPos.y = transform.position.y;
-			GameObject go = (GameObject)Instantiate(slamImpactPrefab, slamPos , Quaternion.Euler(-90f, 0f, 0f));
+			GameObject go = Instantiate(slamImpactPrefab, slamPos , Quaternion.Euler(-90f, 0f, 0f));
 			go.transform.localScale = Vector3.one * 0.8f;
 		}
 		else if(value == 2)
 		{
 			slamPos = (leftHandPos + rightHandPos) * 0.5f;
 			slamPos.y = transform.position.y;
-			GameObject go = (GameObject)Instantiate(slamImpactPrefab, slamPos , Quaternion.Euler(-90f, 0f, 0f));
+			GameObject go = Instantiate(slamImpactPrefab, slamPos , Quaternion.Euler(-90f, 0f, 0f));
 		}else
 		{
 			slamPos = rightHandPos;
 			slamPos.y = transform.position.y;
-			GameObject go = (GameObject)Instantiate(slamImpactPrefab, slamPos , Quaternion.Euler(-90f, 0f, 0f));
+			GameObject go = Instantiate(slamImpactPrefab, slamPos , Quaternion.Euler(-90f, 0f, 0f));
 			go.transform.localScale = Vector3.one * 0.8f;
 		}
 		
@@ -1270,7 +1270,7 @@ public class LodBoss2 : AI_Brain
 		body.velocity = Vector3.zero;
 		slamPos = (leftHandPos + rightHandPos) * 0.5f;
 		slamPos.y = transform.position.y;
-	    GameObject temp2 = (GameObject)Instantiate(slamImpactPrefab, slamPos , Quaternion.Euler(-90f, 0f, 0f));
+	    GameObject temp2 = Instantiate(slamImpactPrefab, slamPos , Quaternion.Euler(-90f, 0f, 0f));
 	}
 	
 	public void Anim_DropFromEndRoll()
@@ -1310,7 +1310,7 @@ public class LodBoss2 : AI_Brain
 		tuningSpeedLockTimer = 3.5f;
 		
 		
-			GameObject g = (GameObject)Instantiate(silenceEffectPrefab, transform.position, Quaternion.identity);
+			GameObject g = Instantiate(silenceEffectPrefab, transform.position, Quaternion.identity);
 			if(g)
 			{
 				

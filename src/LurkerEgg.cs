@@ -18,7 +18,7 @@ public class LurkerEgg : DamageableCharacter
             dir.x += Random.Range(-0.1f, 0.1f);
             dir.z += Random.Range(-0.1f, 0.1f);
             float rot = Mathf.Atan2(dir.x, dir.z) * Mathf.Rad2Deg;
-            GameObject go = (GameObject)Instantiate(contentsPrefab, transform.position, Quaternion.Euler(0f, rot, 0f));
+            GameObject go = Instantiate(contentsPrefab, transform.position, Quaternion.Euler(0f, rot, 0f));
             go.transform.SetParent(GameRoom.GetCurrentContents());
             AI_Lurker spider = go.GetComponent<AI_Lurker>();
             if (spider)

@@ -178,7 +178,7 @@ public class UIArrowChargeBar : MonoBehaviour
 
         for(int i=0;i<nodes;i++)
         {
-            GameObject newNode = (GameObject)Instantiate(arrowChargeNodePrefab, transform);
+            GameObject newNode = Instantiate(arrowChargeNodePrefab, transform);
             nodeList[i] = newNode.GetComponent<UIArrowChargeNode>();
         }
 

@@ -217,7 +217,7 @@ public class WeaponControl : MonoBehaviour {
 	//prefab helper methods
 	private void spawnWeapon(){
 		//Instantiate weapon
-		currentWeaponReference = (GameObject) Instantiate(weaponPrefab, this.transform.position, Quaternion.identity);
+		currentWeaponReference = Instantiate(weaponPrefab, this.transform.position, Quaternion.identity);
 
 		//Set it as a child
 		currentWeaponReference.transform.SetParent(animationControl.transform);
