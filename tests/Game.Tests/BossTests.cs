@@ -146,9 +146,8 @@ public class BossTests : GameTest {
 		return g;
 	}
 
-	// The witch as her arena holds her: her own damage relay, the pot party around the room's centre, her pots, her two forms and the puff between them.
-	[Fact]
-	public void WitchSpeedsUpHerOrbitAtEachHealthPhaseAndUnlocksHerKeyAtDeath() {
+	// The witch as her arena holds her, not yet active: her own damage relay, the pot party around the room's centre, her pots, her two forms and the puff between them.
+	static WitchBoss witchInArena(float maxHealth) {
 		Transform center = new GameObject("RoomCenter").transform;
 		center.position = new Vector3(0, 0, -20);
 		GameObject g = new GameObject("Witch");
@@ -157,7 +156,7 @@ public class BossTests : GameTest {
 		g.AddComponent<Rigidbody>().useGravity = false;
 		g.AddComponent<CapsuleCollider>().center = Vector3.up;
 		DamageableWitch health = g.AddComponent<DamageableWitch>();
-		health.maxHealth = 20;
+		health.maxHealth = maxHealth;
 		health.maxInvulTime = 0;
 		g.AddComponent<WitchPotParty>().roomCenter = center;
 		WitchBoss witch = g.AddComponent<WitchBoss>();
@@ -169,6 +168,13 @@ public class BossTests : GameTest {
 		witch.transformExplosionPrefab = child(Boot.prefabs, "TransformPuff").gameObject;
 		witch.normalModel = child(g, "WitchModel").gameObject;
 		witch.potFormModel = child(g, "PotModel").gameObject;
+		return witch;
+	}
+
+	[Fact]
+	public void WitchSpeedsUpHerOrbitAtEachHealthPhaseAndUnlocksHerKeyAtDeath() {
+		WitchBoss witch = witchInArena(20);
+		GameObject g = witch.gameObject;
 		KillKey key = new GameObject("WitchKey").AddComponent<KillKey>();
 		key.uniqueId = "c_witchdead";
 		key.enemies = new AI_Brain[] { witch };
@@ -193,33 +199,14 @@ public class BossTests : GameTest {
 	// Out of her cannon form the witch dives into a pot of her party; pots broken before she picks one are passed over.
 	[Fact]
 	public void WitchDivesIntoAnUnbrokenPotOfHerParty() {
-		Transform center = new GameObject("RoomCenter").transform;
-		center.position = new Vector3(0, 0, -20);
-		GameObject g = new GameObject("Witch");
-		g.SetActive(false);
-		g.transform.position = new Vector3(0, 0, -20);
-		g.AddComponent<Rigidbody>().useGravity = false;
-		g.AddComponent<CapsuleCollider>().center = Vector3.up;
-		DamageableWitch health = g.AddComponent<DamageableWitch>();
-		health.maxHealth = 40;
-		health.maxInvulTime = 0;
-		WitchPotParty party = g.AddComponent<WitchPotParty>();
-		party.roomCenter = center;
+		WitchBoss witch = witchInArena(40);
+		WitchPotParty party = witch.GetComponent<WitchPotParty>();
 		party.maxPots = 8;
 		party.radius = 10;
 		party.potPrefab = new GameObject("PartyPot");
 		party.potPrefab.transform.SetParent(Boot.prefabs.transform);
 		party.potPrefab.AddComponent<Pot>();
-		WitchBoss witch = g.AddComponent<WitchBoss>();
-		witch.roomCenter = center;
-		witch.roomWidth = 30;
-		witch.roomDepth = 40;
-		witch.hurlPotPrefab = hurlPot("HurlPot");
-		witch.hurlPotPrefabAlt = hurlPot("HurlPotAlt");
-		witch.transformExplosionPrefab = child(Boot.prefabs, "TransformPuff").gameObject;
-		witch.normalModel = child(g, "WitchModel").gameObject;
-		witch.potFormModel = child(g, "PotModel").gameObject;
-		g.SetActive(true);
+		witch.gameObject.SetActive(true);
 		EngineLoop.RunFor(1.1f);
 
 		// Hurt in her cannon form, she changes back and rises above the arena while the party spawns its ring.
