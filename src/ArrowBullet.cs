@@ -244,7 +244,7 @@ public class ArrowBullet : Bullet
 					if (EnchantController.instance != null)
 					{
 						EnchantController.instance.ActiveAbility(dmg, damage);
-						EnchantController.instance.ActiveArrowAbility(transform.position, shootVector);
+						EnchantController.instance.ActiveArrowAbility(transform.position, shootVector, this);
 					}
 				}
 				else if (!hitDealt && dmg != null && dmg.canPotentiallyDodge)
@@ -307,7 +307,7 @@ public class ArrowBullet : Bullet
     {
 		if (EnchantController.instance != null)
 		{
-			EnchantController.instance.ActiveArrowAbility(transform.position, shootVector);
+			EnchantController.instance.ActiveArrowAbility(transform.position, shootVector, this);
 		}
 
 		createSpark(col.contacts[0].point - (shootVector * 0.1f), col.contacts[0].normal, true);

@@ -95,10 +95,10 @@ public class EnchantController : MonoBehaviour
         }
     }
 
-    public void ActiveArrowAbility(Vector3 pos, Vector3 vec) {
+    public void ActiveArrowAbility(Vector3 pos, Vector3 vec, ArrowBullet arrow) {
         for(int i = 0; i < enchants.Length; i++) {
             if(enchants[i] != null) {
-                enchants[i].ActiveArrowAbility(pos, vec);
+                enchants[i].ActiveArrowAbility(pos, vec, arrow);
             }
         }
     }

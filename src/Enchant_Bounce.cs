@@ -10,16 +10,15 @@ public class Enchant_Bounce : _Enchant
     private ArrowBullet currentArrow;
     public int maxBounces = 1;
 
-    public override void ActiveArrowAbility(Vector3 point, Vector3 oldVelocity) {
+    public override void ActiveArrowAbility(Vector3 point, Vector3 oldVelocity, ArrowBullet arrow) {
         int bounceCount = 0;
-        // The count is read from the most recently spawned ghost, whichever projectile triggered
-        // this call.
-        if(currentArrow) {
-            bounceCount = currentArrow.bounceCount;
+        // The count is read from the projectile that triggered this call.
+        if(arrow) {
+            bounceCount = arrow.bounceCount;
         }
 
         if(bounceCount < maxBounces) {
-            base.ActiveArrowAbility(point, oldVelocity);
+            base.ActiveArrowAbility(point, oldVelocity, arrow);
 
             Debug.Log("Bounce: " + point + " " + oldVelocity + " currentArrow: " + currentArrow);
 

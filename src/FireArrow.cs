@@ -417,7 +417,7 @@ public class FireArrow : ArrowBullet {
 
 		if(!d || d.IsInvul() && !ignoreInvul){
 			if(body.velocity.magnitude > 1.0f && EnchantController.instance){
-				EnchantController.instance.ActiveArrowAbility(base.transform.position, shootVector);
+				EnchantController.instance.ActiveArrowAbility(base.transform.position, shootVector, this);
 			}
 		}
 		

@@ -39,7 +39,7 @@ public class _Enchant : MonoBehaviour
 
     }
 
-    public virtual void ActiveArrowAbility(Vector3 point, Vector3 oldVelocity) {
+    public virtual void ActiveArrowAbility(Vector3 point, Vector3 oldVelocity, ArrowBullet arrow) {
 
     }
 

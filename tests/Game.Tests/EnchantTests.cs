@@ -100,4 +100,21 @@ public class EnchantTests : GameTest {
 		Assert.Equal(withBonus - 2f, health.maxHealth);
 		Assert.Equal(10f, c.DamageModifier(8f), 3);
 	}
+
+	[Fact]
+	public void BounceSendsEachNewArrowOffAWallWhileAnEarlierGhostFlies() {
+		GameObject arrow = ItemDatabase.instance.GetItem("arrow").prefab.GetComponent<_ArrowPower>().arrowPrefab;
+		Equip<Enchant_Bounce>(0, e => e.ghostArrow = new[] { arrow });
+		BoxCollider wall = new GameObject("Wall").AddComponent<BoxCollider>();
+		wall.size = new Vector3(20, 6, 1);
+		wall.transform.position = Boot.player.transform.position - Boot.player.transform.forward * 10f;
+		EngineLoop.Step(2);
+		RangedTests.Shoot(0.8f);
+		// The player steps aside, out of the way of the ghost flying back.
+		PlayerGlobal.instance.SetPosition(Boot.player.transform.position + Boot.player.transform.right * 3f);
+		EngineLoop.RunFor(0.3f);
+		RangedTests.Shoot(0.8f);
+		EngineLoop.RunFor(0.3f);
+		Assert.Equal(2, System.Array.FindAll(Object.FindObjectsOfType<ArrowBullet>(), a => a.bounceCount == 1).Length);
+	}
 }
