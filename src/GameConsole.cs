@@ -261,11 +261,11 @@ public class GameConsoleLog : MonoBehaviour{
 	private List<LogLine> logLines;
 	void Awake() {
 		instance = this;
+		logLines = new List<LogLine>();
 	}
 	// Use this for initialization
 	void Start () {
 		logText = this.GetComponentInChildren<Text>();
-		logLines = new List<LogLine>();
 	}
 
 

@@ -154,6 +154,14 @@ public class ConsoleTests : GameTest {
 	}
 
 	[Fact]
+	public void ALogTakesLinesFromWhenItWakes() {
+		new GameObject("Log").AddComponent<GameConsoleLog>();
+		GameConsole.Log("logged before the log's Start");
+		EngineLoop.Step(2);
+		Assert.Equal("logged before the log's Start", GameConsoleLog.GetInput(0));
+	}
+
+	[Fact]
 	public void KeysToggleConsoleAndKeyViewer() {
 		GameConsole console = GameConsole.instance;
 		GameSave.CreateNewSave().SetKeyState("door_a", true);
