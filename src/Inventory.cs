@@ -1,10 +1,11 @@
 /*
  * Holds the player's owned items as a list of InventoryItem components taken from ItemDatabase, so
- * counts live on those shared components. Every count change is also mirrored into the save's
- * count keys. LoadDefaultValues builds a new-game inventory, and Load rebuilds the list from saved
- * counts. The currency item, shown as souls, and seeds are read by id and pushed to the registered
- * UICount displays, which FixedUpdate refreshes when a shown value differs. Static helpers turn
- * stat item levels into multipliers, a player level and an upgrade price.
+ * counts live on those shared components. Every count change but the new-game defaults is also
+ * mirrored into the save's count keys. LoadDefaultValues builds a new-game inventory, and Load
+ * rebuilds the list from saved counts. The currency item, shown as souls, and seeds are read by id
+ * and pushed to the registered UICount displays, which FixedUpdate refreshes when a shown value
+ * differs. Static helpers turn stat item levels into multipliers, a player level and an upgrade
+ * price.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -86,8 +87,9 @@ public class Inventory : MonoBehaviour {
             // Saved counts are written straight onto the database components, including zero
             // counts for items left out of the list.
             ItemDatabase.instance.data[i].stackCount = c;
-            // Items with a zero count are not added, so after Load, GetItem returns null for them.
-            if (c > 0)
+            // Items with a zero count are not added, so after Load, GetItem returns null for them;
+            // currency stays listed at zero, as in LoadDefaultValues, so souls can be gained.
+            if (c > 0 || ItemDatabase.instance.data[i].id == "currency")
 			{
 				itemList.Add(ItemDatabase.instance.data[i]);
 			}
@@ -175,7 +177,7 @@ public class Inventory : MonoBehaviour {
         }
     }
 
-    public void AddItem(InventoryItem i, int quantity = 1)
+    public void AddItem(InventoryItem i, int quantity = 1, bool save = true)
     {
         // An item already listed is incremented. An unlisted item has its count overwritten, so
         // adding 3 of an unlisted item leaves 3 whatever stackCount held before.
@@ -191,7 +193,8 @@ public class Inventory : MonoBehaviour {
         Debug.Log("ADD ITEM TO INVENTORY: " + i.id + " stackCount: " + i.stackCount);
         i.unlocked = true;
         updateInventory();
-        GameSave.GetSaveData().SetCountKey(i.id, i.stackCount);
+        if (save)
+            GameSave.GetSaveData().SetCountKey(i.id, i.stackCount);
     }
 
     public void RemoveItem(InventoryItem i)
@@ -291,7 +294,7 @@ public class Inventory : MonoBehaviour {
 		InventoryItem itemToAdd = ItemDatabase.instance.GetItem(id);
 		if (itemToAdd != null)
 		{
-            AddItem(itemToAdd, quantity);
+            AddItem(itemToAdd, quantity, save);
             return;
 		}
         Debug.Log("ERROR: ITEM [" + id + "] NOT FOUND");

@@ -140,6 +140,15 @@ public class InventoryTests : GameTest {
 		Assert.Equal(40, inv.GetSoulCount());
 		Assert.Equal(2, inv.GetItemCount("stat_melee"));
 		Assert.Null(inv.GetItem("upgrade_roll"));
+
+		// New-game defaults leave the saved counts alone, and currency stays listed at zero.
+		inv.LoadDefaultValues();
+		inv.Load();
+		Assert.Equal(40, inv.GetSoulCount());
+		GameSave.GetSaveData().SetCountKey("currency", 0);
+		inv.Load();
+		Inventory.GainSoul();
+		Assert.Equal(1, inv.GetSoulCount());
 	}
 
 }
