@@ -99,7 +99,7 @@ public class ButtonPrompt : MonoBehaviour
 	public void UpdateText(string str) {
 		if(textPrompt) {
 			textPrompt.spriteAsset = ControllerIcons.GetSpriteAsset();
-			textPrompt.isRightToLeftText = true;
+			textPrompt.isRightToLeftText = false;
 			textPrompt.text = ControllerIcons.ParseString(str);
         }
 	}

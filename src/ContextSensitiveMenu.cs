@@ -27,7 +27,7 @@ public class ContextSensitiveMenu : MonoBehaviour
     {
         text = GetComponentInChildren<TMP_Text>();
 
-        text.isRightToLeftText = true;
+        text.isRightToLeftText = false;
     }
 
     protected void checkLanguage()

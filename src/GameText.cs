@@ -25,7 +25,7 @@ public class GameText : MonoBehaviour
     {
         text = GetComponentInChildren<TMP_Text>();
 
-        text.isRightToLeftText = true;
+        text.isRightToLeftText = false;
 
         if (text && textId == "")
         {

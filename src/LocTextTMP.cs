@@ -34,7 +34,7 @@ public class LocTextTMP : MonoBehaviour {
 	{
 		text = GetComponent<TMP_Text>();
 
-		text.isRightToLeftText = true;
+		text.isRightToLeftText = false;
 		startScale = transform.localScale;
 
 		check();
@@ -102,7 +102,7 @@ public class LocTextTMP : MonoBehaviour {
 		}
 
 		deviceType = Buttons.GetDeviceType();
-		text.isRightToLeftText = true;
+		text.isRightToLeftText = false;
 
 		text.text = "";
 		dialogueLines = DialogueManager.GetLines( locId );

@@ -67,7 +67,7 @@ public class NPCSpeechBubble : MonoBehaviour
     {
         animator = GetComponent<NPCAnimator>();
         sounds = GetComponent<SoundEventList>();
-        text.isRightToLeftText = true;
+        text.isRightToLeftText = false;
         cameraControl = GetComponent<NPCCameraControl>();
 
         scaleVector = Vector3.one * scale;

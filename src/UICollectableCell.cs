@@ -39,8 +39,8 @@ public class UICollectableCell : UIButton
 	protected override void Start()
 	{
 		base.Start();
-		itemInfoTextArea.isRightToLeftText = true;
-		itemNameTextArea.isRightToLeftText = true;
+		itemInfoTextArea.isRightToLeftText = false;
+		itemNameTextArea.isRightToLeftText = false;
 		itemInfoTextArea.alignment = TextAlignmentOptions.BottomRight;
 	}
 

@@ -19,8 +19,8 @@ public class UIMenuCollectables : UIMenu
     protected override void Start()
     {
         base.Start();
-        itemInfoTextArea.isRightToLeftText = true;
-        itemNameTextArea.isRightToLeftText = true;
+        itemInfoTextArea.isRightToLeftText = false;
+        itemNameTextArea.isRightToLeftText = false;
         // The grid is refilled from the children in hierarchy order, which the index arithmetic
         // below depends on.
         grid = GetComponentsInChildren<UIButton>();

@@ -8,8 +8,8 @@ public class UIWeaponCell : UICollectableCell
     protected override void updateText()
     {
         base.updateText();
-        itemInfoTextArea.isRightToLeftText = true;
-        itemNameTextArea.isRightToLeftText = true;
+        itemInfoTextArea.isRightToLeftText = false;
+        itemNameTextArea.isRightToLeftText = false;
     }
     public override void Highlight()
     {

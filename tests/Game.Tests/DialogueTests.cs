@@ -40,6 +40,7 @@ public class DialogueTests : GameTest {
 		n.Trigger();
 		EngineLoop.RunFor(1f);
 		Assert.Equal("truth_shard_pickup1 English", bubble.text.text);
+		Assert.False(bubble.text.isRightToLeftText);
 		Assert.Same(DialogueManager.instance.fonts[0], bubble.text.font);
 		Assert.True(PlayerGlobal.instance.InputPaused());
 		Input.SetKey(KeyCode.E, true);
@@ -56,6 +57,7 @@ public class DialogueTests : GameTest {
 		UILanguageSelect option = languageOption();
 		EngineLoop.Step(2);
 		Assert.Equal("ctxt_inventory English", label.text);
+		Assert.False(label.isRightToLeftText);
 		option.GainFocus(false);
 		Input.SetKey(KeyCode.RightArrow, true);
 		EngineLoop.Step(2);

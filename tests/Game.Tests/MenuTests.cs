@@ -154,6 +154,8 @@ public class MenuTests : GameTest {
 		Assert.Equal("2", cells[0].counter.text);
 		Assert.True(cells[0].contentRenderer.activeSelf);
 		Assert.False(cells[1].contentRenderer.activeSelf);
+		Assert.False(menu.itemNameTextArea.isRightToLeftText);
+		Assert.False(menu.itemInfoTextArea.isRightToLeftText);
 	}
 
 	[Fact]
