@@ -33,7 +33,7 @@ public class WitchPotParty : MonoBehaviour {
     float tween;
     bool partyActive;
 
-    float height;
+    public float height;
     GameObject rotator;
 
     List<Pot> potList = new List<Pot>();

@@ -196,13 +196,14 @@ public class BossTests : GameTest {
 		Assert.True(GameSave.GetSaveData().IsKeyUnlocked("c_witchdead"));
 	}
 
-	// Out of her cannon form the witch dives into a pot of her party; pots broken before she picks one are passed over.
+	// Out of her cannon form the witch dives into a pot of her party, raised above the floor; pots broken before she picks one are passed over.
 	[Fact]
 	public void WitchDivesIntoAnUnbrokenPotOfHerParty() {
 		WitchBoss witch = witchInArena(40);
 		WitchPotParty party = witch.GetComponent<WitchPotParty>();
 		party.maxPots = 8;
 		party.radius = 10;
+		party.height = 3;
 		party.potPrefab = new GameObject("PartyPot");
 		party.potPrefab.transform.SetParent(Boot.prefabs.transform);
 		party.potPrefab.AddComponent<Pot>();
@@ -219,6 +220,7 @@ public class BossTests : GameTest {
 		EngineLoop.RunFor(1.5f);
 		Pot[] pots = Object.FindObjectsOfType<Pot>();
 		Assert.Equal(7, pots.Length);
+		Assert.Equal(3f, pots[0].transform.position.y, 3);
 		for (int i = 1; i < pots.Length; i++) {
 			Object.Destroy(pots[i].gameObject);
 		}
@@ -227,6 +229,9 @@ public class BossTests : GameTest {
 		EngineLoop.RunFor(1.1f);
 		Assert.Equal(AI_Brain.AIState.Teleport, witch.GetState());
 		Assert.True(Vector3.Distance(pots[0].transform.position, witch.transform.position) < 1f);
+		// With her inside, the ring spins up and then sinks to the floor.
+		EngineLoop.RunFor(3.5f);
+		Assert.Equal(0f, pots[0].transform.position.y, 3);
 	}
 
 	// The cube as its arena holds it: a falling body on the floor, its turning mesh a child.
