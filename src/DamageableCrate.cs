@@ -16,7 +16,7 @@ public class DamageableCrate : DamageableCharacter
 
     public override bool ReceiveDamage(float dmg, float poiseDmg, Vector3 originPos, Vector3 hitPos, DamageType type = DamageType.Standard, float hitForce = 1)
     {
-        if (!base.ReceiveDamage(dmg, poiseDmg, originPos, hitPos, type, hitForce))
+        if (meshIndex >= mesh.Length || !base.ReceiveDamage(dmg, poiseDmg, originPos, hitPos, type, hitForce))
             return false;
 
         mesh[meshIndex].enabled = false;

@@ -129,6 +129,8 @@ public class WorldObjectTests : GameTest {
 		Assert.False(Hit(crate));
 		Assert.False(crate.mesh[1].enabled);
 		Assert.False(crate.IsAlive());
+		// A light hit, which even a broken crate takes, finds no stage left to show.
+		Assert.False(Hit(crate, 0.5f));
 	}
 
 	[Fact]
